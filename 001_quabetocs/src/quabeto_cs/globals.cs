@@ -1,0 +1,3 @@
+internal class globals {
+    internal static System.Collections.Hashtable table;
+}

@@ -1,0 +1,4994 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Collections;
+using System.Runtime;
+using System.Runtime.InteropServices;
+using FTN95;
+
+namespace Quabeto.Fortran
+{
+	public sealed partial class RTLibrary1
+	{
+        unsafe public static byte* __lcase_table;
+        unsafe public static byte* __ucase_table;
+        unsafe public static sbyte* strtok_saved_s1;
+        public static int __suppress_io_failure;
+        public static FileStream[] all_fs;
+        public static int c_init;
+        public static byte[] read_buffer;
+        public static byte[] write_buffer;
+        public static int errno;
+        unsafe private static _file** stdin;
+        unsafe private static _file** stdout;
+        unsafe public static byte* TYPE_SIZE;
+        unsafe public static byte* UNSET;
+        unsafe public static byte* IOTABLES;
+        public static int __InIOStatement;
+        public static int old__InIOStatement;
+        public static int IOReEntrant;
+        public static int UseTempIO;
+        public static int STATIC_IO_INITIALISED;
+        public static int NT_WINDOWS_MODE;
+        public static int DEFAULT_IO_BUFFER_SIZE;
+        unsafe public static IO_type* IO;
+        public static int totalIOcount;
+        unsafe public static IO_type* tempIO;
+        unsafe public static IO_type* savedIO;
+        public static int skipIOAction;
+        public static int ansi;
+        unsafe public static UnitList* unit;
+        unsafe public static short* format_array;
+        unsafe public static sbyte* run_time_format_buffer;
+        public static int run_time_format_buffer_length;
+        unsafe public static Unit* tempUnit;
+        public static int format_array_size;
+        public static short rtf_lastr;
+        public static int last_io_error_num;
+        public static Object criticalSection;
+        public static ArrayList fileStreamList;
+        public static byte[] byteArray;
+
+        public static int tempInt;
+
+        unsafe public static byte* staticArea1;
+        unsafe public static byte* commonNamesFlag;
+        public static Logical3 logicalFlag1;
+        public static Logical3 logicalFlag2;
+        public static Object auxiliaryObject;
+        public static System.Reflection.MethodInfo callbackMethod1;
+        public static System.Reflection.MethodInfo callbackMethod2;
+        public static System.Reflection.MethodInfo callbackMethod3;
+        public static FTN95.Int16Array5 shortArray5;
+        unsafe public static byte* staticArea2;
+        public static int errorSpecifierFlag;
+        public static int intFlag1;
+        unsafe public static byte* staticArea3;
+        unsafe public static sbyte* text1;
+        unsafe public static sbyte* text2;
+        unsafe public static sbyte* text3;
+        unsafe public static sbyte* text4;
+        unsafe public static sbyte* text5;
+        unsafe public static sbyte* text6;
+        unsafe public static sbyte* text7;
+        unsafe public static sbyte* text8;
+        unsafe public static sbyte* text9;
+        unsafe public static sbyte* text10;
+        unsafe public static sbyte* text11;
+        unsafe public static sbyte* text12;
+        unsafe public static byte* staticArea4;
+        unsafe public static byte* staticArea5;
+        unsafe public static sbyte* text13;
+        unsafe public static sbyte* text14;
+        unsafe public static sbyte* text15;
+        unsafe public static sbyte* text16;
+        unsafe public static sbyte* text17;
+        unsafe public static byte* staticArea6;
+        unsafe public static byte* staticArea7;
+        unsafe public static byte* staticArea8;
+        unsafe public static byte* staticArea9;
+        unsafe public static byte* staticArea10;
+        unsafe public static byte* staticArea11;
+        unsafe public static byte* staticArea12;
+        unsafe public static byte* staticArea13;
+        unsafe public static byte* routineNameTable;
+        unsafe public static sbyte* text18;
+        unsafe public static sbyte* text19;
+        unsafe public static sbyte* text20;
+        unsafe public static sbyte* text21;
+        public static int pendingNamelistOffset;
+        unsafe public static byte* staticArea14;
+        public static int intFlag2;
+        unsafe public static sbyte* text22;
+        public static int intFlag3;
+        private static int[] intTable;
+        private static string cachedText;
+
+        [QuabetoArgumentInfo("AAAAxx")]
+        unsafe public static void SearchSortedList(Character* item, Character* list, int* n, int* ires, int _length_of_item_, int _length_of_list_)
+        {
+            int _c = *n - 1;
+            if (_c < 0)
+              _c = -1;
+            int _d = _c;
+            int i, j, port = 0, compare;
+            int _e;
+            *ires = 0;
+            if (*n <= 0)
+              goto L__e;
+            for (j = 1; ; )
+            {
+              _e = j + j;
+              if (*n < _e)
+                goto L___c;
+              j = _e;
+            }
+        L___c:
+            i = j;
+            port = i / 2;
+            for (; ; )
+            {
+              if (*n < i)
+                goto L___d;
+              compare = RTLibrary.c_comp((byte*)item, (byte*)list + (i - 1) * _length_of_list_, _length_of_item_, _length_of_list_);
+              if (compare == 0)
+              {
+                *ires = i;
+                goto L__e;
+              }
+              if (compare < 0)
+                goto L___d;
+               i = port + i;
+              goto L___f;
+        L___d:
+              i -= port;
+        L___f:
+              if (port == 0)
+                goto L___b;
+              port /= 2;
+            }
+        L___b:
+            *ires = 0;
+        L__e:
+            ;
+        }
+        [QuabetoArgumentInfo("AA")]
+        unsafe public static float r_max(float* r1, float* r2)
+        {
+            float _f = *r1 - *r2;
+            if (!(_f >= 0f))
+             _f = 0f;
+            float _g = _f;
+            return _g;
+        }
+        [QuabetoArgumentInfo("AA")]
+        unsafe public static sbyte i_max(sbyte* i1, sbyte* i2)
+        {
+            int _h = *i1 - *i2;
+            if (_h < 0)
+             _h = 0;
+            return (sbyte)_h;
+        }
+        [QuabetoArgumentInfo("AA")]
+        unsafe public static short i2_max(short* i1, short* i2)
+        {
+            int _i = *i1 - *i2;
+            if (_i < 0)
+             _i = 0;
+            return (short)_i;
+        }
+        [QuabetoArgumentInfo("AA")]
+        unsafe public static int i4_max(int* i1, int* i2)
+        {
+            int _j = *i1 - *i2;
+            if (_j < 0)
+              _j = 0;
+            return _j;
+        }
+        [QuabetoArgumentInfo("AA")]
+        unsafe public static double d_max(double* d1, double* d2)
+        {
+            double _k = *d1 - *d2;
+            if (!(_k >= 0))
+              _k = 0;
+            return _k;
+        }
+        [QuabetoArgumentInfo("AA")]
+        unsafe public static int i_mod(int* i1, int* i2)
+        {
+            return *i1 % *i2;
+        }
+        [QuabetoArgumentInfo("AA")]
+        unsafe public static double r_mod(float* r1, float* r2)
+        {
+            return (double)(*r2 * *r1);
+        }
+        [QuabetoArgumentInfo("AA")]
+        unsafe public static sbyte i1_sign(sbyte* ia, sbyte* ib)
+        {
+            sbyte _l = *ia;
+            if ((*ib < 0) != (_l < 0))
+              _l = (sbyte)-_l;
+            return _l;
+        }
+        [QuabetoArgumentInfo("AA")]
+        unsafe public static short i2_sign(short* ia, short* ib)
+        {
+            short _m = *ia;
+            if ((*ib < 0) != (_m < 0))
+              _m = (short)-_m;
+            return _m;
+        }
+        [QuabetoArgumentInfo("AA")]
+        unsafe public static int i4_sign(int* ia, int* ib)
+        {
+            int _n = *ia;
+            if ((*ib < 0) != (_n < 0))
+              _n = -_n;
+            return _n;
+        }
+        [QuabetoArgumentInfo("AA")]
+        unsafe public static double d_sign(double* d1, double* d2)
+        {
+            double _o = *d1;
+            if ((*d2 < 0) != (_o < 0))
+              _o = -_o;
+            return _o;
+        }
+        [QuabetoArgumentInfo("AA")]
+        unsafe public static float r_sign(float* d1, float* d2)
+        {
+            float _p = *d1;
+            if ((*d2 < 0) != (_p < 0))
+              _p = -_p;
+            return _p;
+        }
+        [QuabetoArgumentInfo("A")]
+        unsafe public static float alog_(float *x)
+        {
+            return (float)Math.Log(*x);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static float Atan_(float *x)
+        {
+            return (float)Math.Atan((double)*x);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static float COS_(float *x)
+        {
+            return (float)Math.Cos(*x);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static double Datan_(double *x)
+        {
+            return Math.Atan(*(double *)x);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static double Dexp_(double *x)
+        {
+            return Math.Exp(((double)*x));
+        }
+        [QuabetoArgumentInfo("A")]
+        unsafe public static double DLOG__(double *x)
+        {
+            return Math.Log(*x);
+        }
+        [QuabetoArgumentInfo("A")]
+        unsafe public static double DLOG_(double* x)
+        {
+            return Math.Log(*x)*1.4426950408889634;
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static double Dsin_(double *x)
+        {
+            return Math.Sin(*x);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static double Dcos_(double *x)
+        {
+            return Math.Cos((*x));
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static double Dsqrt_(double *x)
+        {
+            return Math.Sqrt(*x);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static float EXP_(float *x)
+        {
+            return (float)Math.Exp((double)*x);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static float Sin_(float *x)
+        {
+            return (float)Math.Sin((double)*x);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static float SQRT_(float *x)
+        {
+            return (float)Math.Sqrt((double)*x);
+        }
+        [QuabetoArgumentInfo("A")]
+        unsafe public static float dLOG10_(float *x)
+        {
+            return (float)Math.Log10((double)*x);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static double DLOG10__(double *x)
+        {
+            return Math.Log10((*x));
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static float Dtan_(float *x)
+        {
+            return (float)Math.Tan((double)*x);
+        }
+        [QuabetoArgumentInfo("A")]
+        unsafe public static float Cabs_(Complex8 *x)
+        {//moduli
+            float _q = (*x).Real;
+            return (float)Math.Sqrt(_q * _q + ((*x).Imaginary) * ((*x).Imaginary));
+        }
+        [QuabetoArgumentInfo("A")]
+        unsafe public static double Dasin_(double *x)
+        {
+            return Math.Asin(*x);
+        }
+        [QuabetoArgumentInfo("A")]
+        unsafe public static double Dacos_(double *x)
+        {
+            return Math.Acos(*x);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static double Dtan__(double *x)
+        {
+            return Math.Tan(*x);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static double Dsinh_(double *x)
+        {
+            return Math.Sinh(*x);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static double Dcosh_(double *x)
+        {
+            return Math.Cosh(*x);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static double Dtanh_(double *x)
+        {
+            return Math.Tanh(*x);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static float Asin_(float *x)
+        {
+            return (float)Math.Asin((double)*x);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static float Acos_(float *x)
+        {
+            return (float)Math.Acos((double)*x);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static float ALOG2_(float *x)
+        {
+            return (float)(Math.Log((double)*x) * 1.4426950408889634);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static float Sinh_(float *x)
+        {
+            return (float)Math.Sinh((double)*x);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static float Cosh_(float *x)
+        {
+            return (float)Math.Cosh((double)*x);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static float Tanh_(float *x)
+        {
+            return (float)Math.Tanh((double)*x);
+        }
+
+        [QuabetoArgumentInfo("AA")]
+        unsafe public static float Datan2_(float *x1, float *x2)
+        {
+            return (float)Math.Atan2((double)*x1,(double)*x2);
+        }
+        [QuabetoArgumentInfo("AA")]
+        unsafe public static double Datan2__(double *x1, double *x2)
+        {
+            return Math.Atan2(*x1, *x2);
+        }
+        [QuabetoArgumentInfo("A")]
+        unsafe public static double CDABS_(Complex16* x)
+        {//moduli
+            double _r = (*x).Real;
+            return Math.Sqrt(_r * _r + ((*x).Imaginary) * ((*x).Imaginary));
+        }
+        [QuabetoArgumentInfo("A")]
+        unsafe public static double double_(double *x)
+        {
+          double _s = *x;
+          return (_s < 0) ? Math.Ceiling (_s) : Math.Floor (_s);
+        }
+        [QuabetoArgumentInfo("A")]
+        unsafe public static float float_(float* a)
+        {
+            float _t = *a;
+            float _u = (float)((_t < 0) ? Math.Ceiling((double)_t) : Math.Floor((double)_t));
+            return _u;
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static sbyte i1abs_(sbyte* i)
+        {
+            int dummyi = (*(sbyte *)i);
+            if (dummyi < 0)
+            {
+                dummyi = -dummyi;
+            }
+            return (sbyte)dummyi;
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static short i2abs_(short* i)
+        {
+            int dummyi = (*(short *)i);
+            if (dummyi < 0)
+            {
+                dummyi = -dummyi;
+            }
+            return (short)dummyi;
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static int iabs_(int* i)
+        {
+            int dummyi = (*(int*)i);
+            if (dummyi < 0)
+            {
+                dummyi = -dummyi;
+            }
+            return dummyi;
+        }
+        [QuabetoArgumentInfo("A")]
+        unsafe public static double dabs_(double *d)
+        {
+            return Math.Abs(*d);
+        }
+        [QuabetoArgumentInfo("A")]
+        unsafe public static float abs_(float* a)
+        {
+            return (float)Math.Abs((double)(*a));
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static Complex8 RConst_Conjg_(Complex8* z)
+        {
+            Complex8 _v;
+            _v.Imaginary = -(*z).Imaginary;
+            _v.Real = (*z).Real;
+            return _v;
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static Complex16 RConst_DConjg_(Complex16* z)
+        {
+            Complex16 _v;
+            _v.Imaginary = -(*z).Imaginary;
+            _v.Real = (*z).Real;
+            return _v;
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static double RConst_Dimag_(Complex16* z)
+        {
+            return (*(Complex16 *)z).Imaginary;
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static float RConst_Cimag_(Complex8* z)
+        {
+            return (*(Complex8 *)z).Imaginary;
+        }
+        [QuabetoArgumentInfo("AA")]
+        unsafe public static double DMOD_(double *a, double *b)
+        {
+            return (*a) % (*b);
+        }
+
+        [QuabetoArgumentInfo("AA")]
+        unsafe public static float MOD_(float *a, float *b)
+        {
+            return (*a) % (*b);
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static short Nint_(float *r)
+        {
+            _eq1 _w = default(_eq1);
+            if (*r < 0)
+            {
+                double _x = *r + (-0.5);
+                double _y = (_x < 0)?Math.Ceiling(_x):Math.Floor(_x);
+                _w.tk = (short)_y;
+            }
+            else
+            {
+                double _z = *r + (0.5);
+                double _aa = (_z < 0)?Math.Ceiling(_z):Math.Floor(_z);
+                _w.tk = (short)_aa;
+            }
+            return _w.tk;
+        }
+        [QuabetoArgumentInfo("A")]
+        unsafe public static short Dnint_(double *a)
+        {
+            _eq3 _ab = default(_eq3);
+            if (*a < 0)
+            {
+                double _ac = *a + (-0.5);
+                double _ad = (_ac < 0)?Math.Ceiling(_ac):Math.Floor(_ac);
+                _ab.to = (short)_ad;
+            }
+            else
+            {
+                double _ae = *a + (0.5);
+                double _af = (_ae < 0)?Math.Ceiling(_ae):Math.Floor(_ae);
+                _ab.to = (short)_af;
+            }
+            return _ab.tn;
+        }
+        [QuabetoArgumentInfo("A")]
+        unsafe public static int Nint4_(float *r)
+        {
+            _eq2 _ag = default(_eq2);
+            if (*r < 0)
+            {
+                double _ah = *r + (-0.5);
+                double _ai = (_ah < 0)?Math.Ceiling(_ah):Math.Floor(_ah);
+                _ag.tm = (int)_ai;
+            }
+            else
+            {
+                double _aj = *r + (0.5);
+                double _ak = (_aj < 0)?Math.Ceiling(_aj):Math.Floor(_aj);
+                _ag.tm = (int)_ak;
+            }
+            return _ag.tm;
+        }
+        [QuabetoArgumentInfo("A")]
+        unsafe public static int Dnint4_(double *a)
+        {
+            _eq4 _al = default(_eq4);
+            if (*a < 0)
+            {
+                double _am = *a + (-0.5);
+                double _an = (_am < 0)?Math.Ceiling(_am):Math.Floor(_am);
+                _al.tq = (int)_an;
+            }
+            else
+            {
+                double _ao = *a + (0.5);
+                double _ap = (_ao < 0)?Math.Ceiling(_ao):Math.Floor(_ao);
+                _al.tq = (int)_ap;
+            }
+            return _al.tp;
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static float R_Nint_(float *r)
+        {
+            float _aq;
+            if (*r < 0)
+            {
+                float _ar = *r + (-0.5f);
+                _aq = (float)((_ar < 0)?Math.Ceiling(_ar):Math.Floor(_ar));
+            }
+            else
+            {
+                float _as = *r + (0.5f);
+                _aq = (float)((_as < 0)?Math.Ceiling(_as):Math.Floor(_as));
+            }
+            return _aq;
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static double D_Nint_(double *d)
+        {
+            double _at;
+            if (*d < 0)
+            {
+                double _au = *d + (-0.5);
+                _at = (_au < 0)?Math.Ceiling(_au):Math.Floor(_au);
+            }
+            else
+            {
+                double _av = *d + (0.5);
+                _at = (_av < 0)?Math.Ceiling(_av):Math.Floor(_av);
+            }
+            return _at;
+        }
+        [QuabetoArgumentInfo("A")]
+        unsafe public static Complex8 Csin_(Complex8 *z)
+        {
+            float _aw = (*z).Real;
+            float _ax = (*z).Imaginary;
+            Complex8 _ay;
+            _ay.Real = (float)(Math.Cosh(_ax) * Math.Sin(_aw));
+            _ay.Imaginary = (float)(Math.Sinh(_ax) * Math.Cos(_aw));
+            return _ay;
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static Complex16 Zsin_(Complex16 *z)
+        {
+            double _az = (*z).Real;
+            double _ba = (*z).Imaginary;
+            Complex16 _bb;
+            _bb.Real = Math.Cosh(_ba) * Math.Sin(_az);
+            _bb.Imaginary = Math.Sinh(_ba) * Math.Cos(_az);
+            return _bb;
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static Complex8 Ccos_(Complex8 *z)
+        {
+            float _bc = (*z).Real;
+            float _bd = (*z).Imaginary;
+            Complex8 _be;
+            _be.Real = (float)(Math.Cosh(_bd) * Math.Cos(_bc));
+            _be.Imaginary = (float)(-(Math.Sinh(_bd) * Math.Sin(_bc)));
+            return _be;
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static Complex16 Zcos_(Complex16 *z)
+        {
+            double _bf = (*z).Real;
+            double _bg = (*z).Imaginary;
+            Complex16 _bh;
+            _bh.Real = Math.Cosh(_bg) * Math.Cos(_bf);
+            _bh.Imaginary = -(Math.Sinh(_bg) * Math.Sin(_bf));
+            return _bh;
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static Complex8 Cexp_(Complex8 *z)
+        {
+            float _bi = (float)Math.Exp((*z).Real);
+            float _bj = (*z).Imaginary;
+            Complex8 _bk;
+            _bk.Real = (float)(Math.Cos(_bj) * _bi);
+            _bk.Imaginary = (float)(Math.Sin(_bj) * _bi);
+            return _bk;
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static Complex16 Zexp_(Complex16 *z)
+        {
+            double _bl = Math.Exp((*z).Real);
+            Complex16 _bm;
+            double _bn = (*z).Imaginary;
+            _bm.Imaginary = Math.Sin(_bn) * _bl;
+            _bm.Real = Math.Cos(_bn) * _bl;
+            return _bm;
+        }
+		[QuabetoArgumentInfo("")]
+		unsafe public static void CMNAMR()
+		{
+            SetCommonNamesFlag();
+		}
+		[QuabetoArgumentInfo("")]
+		unsafe public static void SetCommonNamesFlag()
+		{
+			*((int*)(commonNamesFlag)) = 1;
+			return;
+		}
+		[QuabetoArgumentInfo("")]
+		unsafe public static int NUMBER_OF_FTN95LIB_BUILD()
+		{
+            return RTLibrary.ftn95lib_build_version();
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void GetMemory(int* addr, int* n)
+		{
+			IntPtr _ap;
+            try
+            {
+            _ap = System.Runtime.InteropServices.Marshal.AllocHGlobal((int)*n);
+            try
+            {
+				*addr = _ap.ToInt32();
+            }
+			catch (Exception _ak)
+			{
+                RTLibrary.CleanupSystemLock();
+				Exception e = _ak;
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(_ap); // Added in case setting pointer to unmanaged memory failed
+                *addr = -1;
+			}
+            } catch (Exception _aj)
+            {
+                RTLibrary.CleanupSystemLock();
+				Exception e = _aj;
+                *addr = -1;
+            }
+			return;
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void ReturnMemory(int* addr)
+		{
+			System.Runtime.InteropServices.Marshal.FreeHGlobal((IntPtr)(*addr));
+			return;
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void ResizeMemory(int* addr, int* n)
+		{
+            try
+            {
+			IntPtr _aq = System.Runtime.InteropServices.Marshal.ReAllocHGlobal(new IntPtr(*addr), new IntPtr(*n));
+			*addr = _aq.ToInt32();
+            }
+            catch (Exception _ar)
+            {
+                RTLibrary.CleanupSystemLock();
+				Exception e = _ar;
+                    RTLibrary.RuntimeError(30);
+            }
+			return;
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void GetStorage(int* addr, int* n)
+		{
+			IntPtr _as;
+            try
+            {
+            _as = System.Runtime.InteropServices.Marshal.AllocHGlobal((int)*n);
+            try
+            {
+				*addr = _as.ToInt32();
+            }
+            catch (Exception _aw)
+            {
+                RTLibrary.CleanupSystemLock();
+				Exception e = _aw;
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(_as); // Added in case setting pointer to unmanaged memory failed
+                *addr = -1;
+            }
+            } catch (Exception _av)
+            {
+                RTLibrary.CleanupSystemLock();
+				Exception e = _av;
+                *addr = -1;
+            }
+			return;
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void ReturnStorage(int* addr)
+		{
+			System.Runtime.InteropServices.Marshal.FreeHGlobal((IntPtr)(*addr));
+			return;
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void ResizeStorage(int* addr, int* n)
+		{
+            try
+            {
+			IntPtr _ax = System.Runtime.InteropServices.Marshal.ReAllocHGlobal(new IntPtr(*addr), new IntPtr(*n));
+			*addr = _ax.ToInt32();
+            } catch(Exception _ay){
+                RTLibrary.CleanupSystemLock();
+				Exception e = _ay;
+                    RTLibrary.RuntimeError(30);
+            }
+			return;
+		}
+		[QuabetoArgumentInfo("AAxx")]
+		unsafe public static int CharIndex(Character* a, Character* b, int _length_of_a_, int _length_of_b_)
+		{
+			_eq5 _az = default(_eq5);
+			int la = _length_of_a_;
+			int lb = _length_of_b_;
+			if (lb > la)
+				goto L__c;
+			int _ba = la - lb + 1;
+			int i;
+			for (i = 1; i <= _ba; i += 1)
+			{
+				if ((*((sbyte*)(((i) + (-1)) + ((sbyte*)a)))) != ((*((sbyte*)((sbyte*)b)))))
+					goto L__b;
+				if (lb == 1)
+				{
+			_az.ts = i;
+				goto L__d;
+				}
+				int _bb = lb;
+				int j;
+				for (j = 2; j <= _bb; j += 1)
+				{
+					int k = j + i;
+					if ((*((sbyte*)(((k) + (-2)) + ((sbyte*)a)))) != ((*((sbyte*)(((j) + (-1)) + ((sbyte*)b))))))
+						goto L__b;
+				}
+			_az.ts = i;
+				goto L__d;
+L__b:
+				;
+			}
+L__c:
+			_az.ts = 0;
+L__d:
+			return _az.ts;
+		}
+		[QuabetoArgumentInfo("AAxx")]
+		unsafe public static int CharIndex2(Character* a, Character* b, int c, int d)
+		{
+			_eq6 _bc = default(_eq6);
+			int i = c;
+			int j = d;
+			if (j > i)
+				goto L__c;
+			int _bd = i - j + 1;
+			int k;
+			for (k = 1; k <= _bd; k += 1)
+			{
+				if ((*((sbyte*)(((k) + (-1)) + ((sbyte*)a)))) != ((*((sbyte*)((sbyte*)b)))))
+					goto L__b;
+				if (j == 1)
+				{
+			_bc.tu = k;
+				goto L__d;
+				}
+				int _be = j;
+				int l;
+				for (l = 2; l <= _be; l += 1)
+				{
+					int n = k + l;
+					if ((*((sbyte*)(((n) + (-2)) + ((sbyte*)a)))) != ((*((sbyte*)(((l) + (-1)) + ((sbyte*)b))))))
+						goto L__b;
+				}
+			_bc.tu = k;
+				goto L__d;
+L__b:
+				;
+			}
+L__c:
+			_bc.tu = 0;
+L__d:
+			return _bc.tt;
+		}
+
+		[QuabetoArgumentInfo("Ax")]
+		unsafe public static int RTLIBRARYLEN(Character* c, int _length_of_c_)
+		{
+			int i = _length_of_c_;
+			return i;
+		}
+		[QuabetoArgumentInfo("AAAxx")]
+		unsafe public static int SearchString(Character* a, Character* b, Logical3* back, int _length_of_a_, int _length_of_b_)
+		{
+			int la = _length_of_a_;
+			int lb = _length_of_b_;
+			int _bh;
+			if (lb > la)
+			{
+				_bh = 0;
+				goto L__j;
+			}
+			if (lb == 0)
+			{
+				if (*((int *)(back))==(0))
+				{
+					_bh = 1;
+					goto L__j;
+				}
+				else
+				{
+					_bh = la + 1;
+					goto L__j;
+				}
+			}
+			int i;
+			int j;
+			if (lb == 1)
+			{
+				if (*((int *)(back))==(0))
+				{
+					i = la;
+					j = 1;
+					for (; i>=j; j += 1)
+					{
+						if ((*((sbyte*)(((j) + (-1)) + ((sbyte*)a)))) == ((*((sbyte*)((sbyte*)b)))))
+						{
+							_bh = j;
+							goto L__j;
+						}
+					}
+				}
+				else
+				{
+					j = la;
+					for (; 1 <= j; j += -1)
+					{
+						if ((*((sbyte*)(((j) + (-1)) + ((sbyte*)a)))) == ((*((sbyte*)((sbyte*)b)))))
+						{
+							_bh = j;
+							goto L__j;
+						}
+					}
+				}
+			}
+			else
+			{
+				int k;
+				int l;
+				int n;
+				if (*((int *)(back))==(0))
+				{
+					k = la - lb + 1;
+					for (j = 1; k>=j; j += 1)
+					{
+						l = lb;
+						for (n = 1; l>=n; n += 1)
+						{
+							int r = n + j;
+							if ((*((sbyte*)(((r) + (-2)) + ((sbyte*)a)))) != ((*((sbyte*)(((n) + (-1)) + ((sbyte*)b))))))
+								goto L__k;
+						}
+						_bh = j;
+						goto L__j;
+L__k:
+						;
+					}
+				}
+				else
+				{
+					for (j = la - lb + 1; 1 <= j; j += -1)
+					{
+						int s = lb;
+						for (n = 1; s>=n; n += 1)
+						{
+							int x = n + j;
+							if ((*((sbyte*)(((x) + (-2)) + ((sbyte*)a)))) != ((*((sbyte*)(((n) + (-1)) + ((sbyte*)b))))))
+								goto L__l;
+						}
+						_bh = j;
+						goto L__j;
+L__l:
+						;
+					}
+				}
+			}
+			_bh = 0;
+L__j:
+			return _bh;
+		}
+		[QuabetoArgumentInfo("AAAAAx")]
+		unsafe public static void h_it_query_(Character* buffer, short* bsize, short* blen, short* action, short* ifail, int _length_of_buffer_)
+		{
+			if (*action == 2)
+			{
+				nint b = (nint)buffer;
+				int c = *blen;
+				if (c < 0)
+				  c = 0;
+				int a = c;
+				hr((Character *)b, a);
+			}
+			*ifail = 0;
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void ErrorOutputRoutine(int* inum)
+		{
+            RTLibrary.RuntimeError(*inum);
+			return;
+		}
+
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static long CircularShift(long* i, long* j, int* k)
+		{
+			long result;
+			if ((*k) < 0 || (*j) == 0)
+			{
+				result = *i;
+			}
+			else
+			{
+				int l = (int)(*j);
+				int _bk = *k;
+				if (_bk > 64)
+				  _bk = 64;
+				long n;
+				if (_bk == 64)
+					n = -1;
+				else
+					n = (1L << _bk) + (-1);
+				long r = n ^ -1;
+				long _bl = (*i) & n;
+				long _bm;
+				long _bj;
+				if (l < 0)
+				{
+					_bj = _bl >> -l;
+					_bm = _bl << _bk + l;
+				}
+				else
+				{
+					_bj = _bl << l;
+					_bm = _bl >> _bk - l;
+				}
+				result = ((_bm | _bj) & n) | ((*i) & r);
+			}
+			return result;
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void EnableReentrantIOFlag(Logical3* enabled)
+		{
+			ENABLE_REENTRANT_IO__((int*)enabled);
+			return;
+		}
+		[QuabetoArgumentInfo("")]
+		public static void MarkIOMemoryFree()
+		{
+			MARK_IO_MEMORY_AS_FREE__();
+		}
+		[QuabetoArgumentInfo("")]
+		unsafe public static int LastIOError()
+		{
+			int unit = (int)GET_LAST_IO_ERROR__();
+			return unit;
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void CurrentFortranUnit(short* i)
+		{
+			GET_CURRENT_FORTRAN_UNIT__(i);
+			return;
+		}
+		[QuabetoArgumentInfo("AAAAA")]
+		unsafe public static void CurrentFortranIO(short* iunit, int* recn, int* recl, short* status, int* nchs)
+		{
+			GET_CURRENT_FORTRAN_IO__(iunit, recn, recl, status, nchs);
+			return;
+		}
+		[QuabetoArgumentInfo("")]
+		unsafe public static int CurrentFortranIOLF()
+		{
+			int f = (int)CURRENT_FORTRAN_IO_LF__();
+			return f;
+		}
+		[QuabetoArgumentInfo("")]
+		unsafe public static int GetCurrentIOLF()
+		{
+			int f = (int)GET_CURRENT_FORTRAN_IO_LF__();
+			return f;
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void OpenUnitToWindow(short* lu, int* window)
+		{
+			OPEN_TO_WINDOW__(lu, window);
+			return;
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void OpenUnitToEditBox(int* lu, int* edit_info)
+		{
+			OPEN_TO_EDIT_BOX__(lu, edit_info);
+			return;
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void OpenUnitToPrinter(int* lu)
+		{
+			OPEN_TO_PRINTER__(lu);
+			return;
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void OpenUnitToHtmlPrinter(int* lu)
+		{
+			OPEN_TO_HTML_PRINTER__(lu);
+			return;
+		}
+		[QuabetoArgumentInfo("")]
+		public static void CloseAllUnitsNow()
+		{
+			CLOSE_ALL_FORTRAN_UNITS__();
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void ReadTabs(int* stream)
+		{
+			READ_TABS__(stream);
+			return;
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void *__New(uint size)
+		{
+			return RTLibrary.PtrFromIntPtr (System.Runtime.InteropServices.Marshal.AllocHGlobal ((int)size));
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void __Delete(void *ptr)
+		{
+			System.Runtime.InteropServices.Marshal.FreeHGlobal ((IntPtr)ptr);
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static int strcmp(sbyte *s1, sbyte *s2)
+		{
+            for (;;)
+            {
+                int n = *s1 - *s2;
+                if (n < 0) return -1;
+                if (n > 0) return  1;
+                if (*s1 == 0) return 0;
+                s1++;
+                s2++;
+            }
+		}
+
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static int strncmp(sbyte *s1, sbyte *s2, uint maxlen)
+		{
+            while (maxlen > 0)
+            {
+                int n = *s1 - *s2;
+                if (n < 0) return -1;
+                if (n > 0) return  1;
+                if (*s1 == 0) return 0;
+                --maxlen;
+                ++s1;
+                ++s2;
+            }
+            return(0);
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static int stricmp(sbyte *s1, sbyte *s2)
+		{
+			return (strcmpl(s1, s2));
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static int strcmpi(sbyte *s1, sbyte *s2)
+		{
+			return (strcmpl(s1, s2));
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static int strcmpl(sbyte *s1, sbyte *s2)
+		{
+            for (;;)
+            {
+                int n = __lcase_table[*s1] - __lcase_table[*s2];
+                if (n < 0) return -1;
+                if (n > 0) return  1;
+                if (*s1 == 0) return 0;
+                s1++;
+                s2++;
+            }
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static sbyte* strcat(sbyte *string1,sbyte *string2)
+		{
+			sbyte *start;
+			start = strend(string1);
+			strcpy(start, string2);
+			return (string1);
+		}
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static sbyte* strncat(sbyte *string1,sbyte *string2, uint maxlen)
+		{
+			sbyte *start;
+			start = strend(string1);
+			while (*string2 != 0 && maxlen > 0)
+			{
+				*start++ = *string2++;
+				--maxlen;
+			}
+			*start = 0;
+			return (string1);
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static sbyte *index(sbyte *s, int c)
+		{
+			return strchr(s, c);
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void *rindex(sbyte *s, int c)
+		{
+			return strrchr(s, c);
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static sbyte *strrchr(sbyte *@string, int ch)
+		{
+			sbyte *start = null;
+			while (*@string != 0)
+			{
+				if (*@string == ch)
+				start = @string;
+				@string++;
+			}
+			return start;
+		}
+		[QuabetoArgumentInfo("AA")]
+			unsafe public static sbyte* strcpy(sbyte *string1, sbyte *string2)
+		{
+			sbyte *start;
+			start = string1;
+			while ((*start = *string2)!=0)
+			{
+				start++;
+				string2++;
+			}
+			return string1;
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static sbyte* stpcpy(sbyte *string1, sbyte *string2)
+		{
+			sbyte *start;
+			start = string1;
+			while ((*start = *string2)!=0)
+			{
+				start++;
+				string2++;
+			}
+			return start;
+		}
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static sbyte* strncpy(sbyte *string1,sbyte* string2, uint maxlen)
+		{
+			sbyte *start;
+			start = string1;
+			while (maxlen > 0)
+			{
+				if ((*start = *string2) == 0)
+				  break;
+				start++;
+				string2++;
+				--maxlen;
+			}
+			while (maxlen > 0)
+			{
+				*start++ = 0;
+				--maxlen;
+			}
+			return string1;
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static uint strlen(sbyte *@string)
+		{
+			int ctr = 0;
+			while (*@string!=0)
+			{
+				ctr++;
+				@string++;
+			}
+			return (uint)ctr;
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static sbyte *strlwr(sbyte *@string)
+		{
+			byte *cp;
+			for (cp = (byte *)@string;*cp != 0;cp++)
+			{
+				*cp = __lcase_table[*cp];
+			}
+			return @string;
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static sbyte *strupr(sbyte *@string)
+		{
+			byte *cp;
+			for (cp = (byte *)@string;*cp != 0;cp++)
+			{
+				*cp = __ucase_table[*cp];
+			}
+			return @string;
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static uint strspn(sbyte *s1, sbyte *s2)
+		{
+			uint result = 0;
+			while (*s1 != 0 && strchr(s2, *s1) != null)
+			{
+				s1++;
+				result++;
+			}
+			return result;
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static sbyte* strdup(sbyte *@string)
+		{
+			sbyte *newbuf = (sbyte*)malloc(strlen(@string)+1);
+			strcpy(newbuf,@string);
+			return newbuf;
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static sbyte* strend(sbyte *s1)
+		{
+			while (*s1 != 0)
+				s1++;
+			return s1;
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static sbyte toupper(sbyte c)
+		{
+			return (sbyte)(c >= 'a' && c <= 'z' ? c + ('A' - 'a') : c);
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static sbyte tolower(sbyte c)
+		{
+			return (sbyte)(c >= 'A' && c <= 'Z' ? c + ('a' - 'A') : c);
+		}
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static void *malloc(uint size)
+        {
+            return RTLibrary.PtrFromIntPtr (System.Runtime.InteropServices.Marshal.AllocHGlobal ((int)size));
+        }
+
+        [QuabetoArgumentInfo("A")]
+        unsafe public static void free(void *ptr)
+        {
+            System.Runtime.InteropServices.Marshal.FreeHGlobal ((IntPtr)ptr);
+        }
+
+        [QuabetoArgumentInfo("AA")]
+        unsafe public static void *realloc(void *ptr, uint size)
+        {
+            return RTLibrary.PtrFromIntPtr (System.Runtime.InteropServices.Marshal.ReAllocHGlobal
+                (new IntPtr(ptr), new IntPtr ((int)size)));
+        }
+
+
+        [QuabetoArgumentInfo("AAAAAAA")]
+		unsafe public static sbyte *mf(sbyte *src, sbyte *dest, int minwidth, int leftjustify, int zero_pad, int explicit_sign,int precision)
+		{
+			// returns a pointer to the end of the whole string it's managed to print
+			int datalen=( int) strlen(src);
+			sbyte *at_data=src;
+			// the next line adds the sign if it can
+			if (explicit_sign!=0 && zero_pad!=0)
+			{
+				*dest++=*at_data++;
+				--datalen;
+				--minwidth;
+			}
+			// now calculate the amount of zero padding to insert
+			int zeroes;
+			if (datalen<precision)
+			  zeroes=precision-datalen;
+			else zeroes=0;
+			int blanks;
+			if ((zeroes+datalen)<minwidth)
+			  blanks=-(zeroes+datalen)+minwidth;
+			else blanks=0;
+			// if we're not left justifying insert the padding
+			if (leftjustify == 0)
+			  if(blanks!=0)
+			  {
+				  sbyte blank;
+				  if (zero_pad!=0) blank=(sbyte)'0';
+				  else blank=(sbyte)' ';
+				  for (; blanks-- != 0;)
+					*dest++= blank;
+			  }
+			// next add the sign and make sure the pointer points to the next character
+			// (and lower the data length by one)
+			if (*at_data=='+'|| *at_data=='-' ||
+				(explicit_sign!=0 && *at_data==' '))
+			{
+				*dest++=*at_data++;
+				--datalen;
+			}
+			// now that we've dealt with the sign we insert the zero_padding 
+			while (zeroes-->0)
+			  *dest++=(sbyte)'0';
+			// insert the text data we wish to print
+			strcpy(dest,at_data);
+			dest+=datalen;
+			// pad for left justification
+			for (; blanks-- > 0;)
+			  *dest++=(sbyte)' ';
+			// maintain compatibility by returning the ending pointer
+			return dest;
+		}
+		//this is a modified version of mf for fixed format REALS
+		[QuabetoArgumentInfo("AAAAAA")]
+		unsafe public static sbyte *mg(sbyte *src, sbyte *dest, int minwidth, int leftjustify, int zero_pad,int fix_source_len)
+		{
+			// returns a pointer to the end of the whole string it's managed to print
+			int datalen=( int) strlen(src);
+            if (datalen > fix_source_len)
+              datalen = fix_source_len;
+			sbyte *at_data=src;
+			// now calculate the amount of padding to insert
+			int blanks; 
+			if (datalen<minwidth)
+			  blanks=minwidth-datalen;
+			else blanks=0;
+			// if we're not left justifying insert the padding
+			if (leftjustify == 0)
+			  if(blanks!=0)
+			  {
+				  sbyte blank;
+				  if (zero_pad!=0) blank=(sbyte)'0';
+				  else blank=(sbyte)' ';
+				  for (; blanks-- != 0;)
+					*dest++= blank;
+			  }
+			// insert the text data we wish to print
+			strncpy(dest,at_data,(uint)datalen);
+			dest+=datalen;
+			// pad for left justification
+			for (; blanks-- > 0;)
+			  *dest++=(sbyte)' ';
+			// maintain compatibility by returning the ending pointer
+			return dest;
+		}
+		/// <summary>
+		/// Inserts the sign into the string if there is a sign, if not use ' ' instead
+		/// </summary>
+		/// <param name="dest">ptr to the character to insert the sign at</param>
+		/// <param name="width">number of characters in precision, precisioni and zero padding</param>
+		/// <param name="leftjustify">is set to left justify</param>
+		/// <param name="sign_given">Is a sign given in the variable</param>
+		/// <returns>returns a pointer to src + whatever is written(i.e. the original pointer + the number written</returns>
+		[QuabetoArgumentInfo("AAAA")]
+		unsafe public static sbyte* mh(sbyte* dest, int width, int leftjustify,
+			int sign_given)
+		{
+			// returns a pointer to the end of the whole string it's managed to print
+
+			// this is the harder bit,if its a leftjustify we have to put the sign before
+			// all the output,if the width is zero we just print the sign,else
+			// just print the blanks.
+			if (width != 0)
+			{
+				if (leftjustify != 0 && sign_given != 0)
+				{
+					*dest++ = (sbyte)'+';
+					sign_given = 0;
+					--width;
+				}
+				while (width-- != 0)
+				{
+					*dest++ = (sbyte)' ';
+				}
+				if (sign_given != 0)
+				  dest[-1] = (sbyte)'+';
+			}
+			else
+			{
+				if (sign_given != 0)
+				{
+					*dest++ = (sbyte)'+';
+				}
+			}
+            *dest = (sbyte)'\0';
+			return dest;
+		}
+
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static int sprintf(sbyte *buffer, sbyte *format, object[] a)
+		{
+			__varargs *va = (__varargs *)__New(12);
+			va->numargs = 0;
+			va->data = a;
+			int ret_sprintf = mi(buffer,format,va);
+			return ret_sprintf;
+		}
+
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static int vsprintf(sbyte *s, sbyte *format, __varargs * args)
+		{
+			return mi (s, format, args);
+		}
+
+		[QuabetoArgumentInfo("A")]
+		public static FileStream GetFileStream(int x)
+		{
+			return all_fs[x];
+		}
+
+
+		[QuabetoArgumentInfo("A")]
+		public static int OpenFileSlot(FileStream f)
+		{
+			int k = 0;
+			for (; all_fs[k] != null; k++)
+			{
+			}
+
+			all_fs[k] = f;
+			return k;
+		}
+
+		[QuabetoArgumentInfo("A")]
+		public static void CloseFileSlot(int k)
+		{
+			all_fs[k] = null;
+		}
+
+		[QuabetoArgumentInfo("A")]
+		public static FileStream FindFileStream(int k)
+		{
+			return all_fs[k];
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static _file *fopen(sbyte* filename, sbyte* mode)
+		{
+			_file *fp = mj();
+			fp->__flag &= ~8;
+			fp->__flag &= ~1;
+			fp->__flag &= ~2;
+			fp->__flag &= ~4;
+			FileMode fm = new FileMode();
+			FileAccess fa = new FileAccess();
+			fm = FileMode.Open;
+			fa = FileAccess.Read;
+			for (; *mode != 0; mode++)
+			{
+				switch ((char)*mode)
+				{
+					case 'r': //read
+						fm = FileMode.Open;
+						fa = FileAccess.Read;
+						fp->__flag |= 1;
+						fp->__flag &= ~2;
+						break;
+					case 'w': //write
+						fm = FileMode.Create;
+						fa = FileAccess.Write;
+						fp->__flag &= ~1;
+						fp->__flag |= 2;
+						break;
+					case '+': //update
+						fm = FileMode.Create;
+						fa = FileAccess.ReadWrite;
+						fp->__flag |= 1;
+						fp->__flag |= 2;
+						break;
+					case 'a': //append
+						fm = FileMode.Append;
+						fa = FileAccess.Write;
+						fp->__flag &= ~1;
+						fp->__flag |= 2;
+						break;
+					case 't':
+						fp->__flag &= ~8;
+						break;
+					case 'b':
+						fp->__flag |= 8;
+						break;
+				}
+			}
+
+			try
+			{
+				fp->fd = OpenFileSlot(new FileStream(new string(filename), fm, fa));
+			} 
+			catch(Exception)
+			{
+				fp->__magic = 0;
+				__Delete(fp);
+				fp = null;
+			}
+			return fp;
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static int fclose(_file *f)
+		{
+			int retcode = 0;
+
+			if (f == null || f->__magic != 1179208774)
+			{
+				RTLibrary.RuntimeError(343);
+			}
+
+			if ((f->__flag & 4)==0)
+			{
+				try
+				{
+					FileStream fsi = FindFileStream(f->fd);
+					fsi.Close();
+					CloseFileSlot(f->fd);
+				}
+				catch(Exception) 
+				{
+					retcode = 1;
+				}
+			}
+			f->__magic = 0;
+			__Delete (f);
+			return retcode;
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static int ferror(_file *stream)
+		{
+			if (stream == null || stream->__magic != 1179208774)
+			{
+				RTLibrary.RuntimeError(343);
+			}
+
+			return (stream->__flag >> 4) & 0x1;
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void clearerr(_file *stream)
+		{
+			if (stream == null || stream->__magic != 1179208774)
+			{
+				RTLibrary.RuntimeError(343);
+			}
+			stream->__flag &= ~16;
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static int feof(_file *stream)
+		{
+			if (stream == null || stream->__magic != 1179208774)
+			{
+				RTLibrary.RuntimeError(343);
+			}
+
+			return (stream->__flag >> 5) & 0x1;
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static int ungetc(int c, _file *stream) 
+		{
+			RTLibrary.RuntimeError (369);
+			return 0;
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static int fputs(sbyte *s, _file *fp)
+		{
+			return fwrite (s, 1, strlen (s), fp) != 0 ? (ferror(fp) == 0 ? 0 : -1) : -1;
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static int puts(sbyte *s)
+		{
+			int i,j;
+			i = j = fputs (s, *stdout);
+			return (j >= 0 ? i : -1);
+		}
+		/* Convert the floating point value to a string and put it in the
+	   buffer d. Use no more than prec significant digits. */
+		[QuabetoArgumentInfo("AAAAA")]
+		unsafe public static void __gcvt(double value, sbyte *d, int prec,
+		  int upper_e, int width)
+		{
+			/* Get an idea of how many decimal places the value will need.  Then
+		   use the f or e format as appropriate. */
+			double val = value;
+			if (!(val >= 0))
+			  val = -val;
+			float e10;
+			if (val == 0)
+				e10 = 0;
+			else if (!(val >= 1e-300d))
+				e10 = -300;
+			else if (!(val <= 1e300d))
+				e10 = 300;
+			else
+				e10 = (float)Math.Floor(log10(Math.Abs(value)));
+
+			short pt = 0;
+			if (e10 < -4 || !((double) prec > (double) e10))
+			{
+				__ecvt(value, d, prec, 0, upper_e);
+			}
+			else
+			{
+				__fcvt(value, d, prec, 0, width,pt);
+			}
+		}
+
+		[QuabetoArgumentInfo("A")]
+		public static double log10(double d)
+		{
+			return (Math.Log10(d));
+		}
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static sbyte *u64toa(ulong value, sbyte *str, int radix)
+		{
+			string s = System.Convert.ToString((long)value,radix);
+				s = s.ToUpper();
+				int l = s.Length;
+				for (int i = 0; i < l; i++)
+				{
+					*str++ = (sbyte)s[i];
+				}
+				*str = 0;
+			return (str);
+
+		}
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static sbyte *i64toa(long value, sbyte *str, int radix)
+		{
+			sbyte *start = str;
+			if (value < 0 && radix == 10)
+			{
+				*str = (sbyte)'-';
+				str++;
+				value = -value;
+			}
+			u64toa((ulong)value, str, radix);
+			return (start);
+		}
+
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static sbyte *utoa(uint value, sbyte *str, int radix)
+		{
+			string s;
+			if (radix == 10)
+			{
+				long value1 = value;
+				s = System.Convert.ToString(value1,radix);
+			}
+			else
+			{
+				s = System.Convert.ToString((int)value ,radix);
+			}
+			s = s.ToUpper();
+			int l = s.Length;
+			for (int i = 0; i < l; i++)
+			{
+				*str++ = (sbyte)s[i];
+			}
+			*str = 0;
+			return (str);
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static int atoi(sbyte *nptr)
+		{
+			return strtol (nptr, (sbyte **)null, 10);
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static int atol(sbyte *nptr)
+		{
+			return strtol (nptr, (sbyte **)null, 10);
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static double atof(sbyte *nptr)
+		{
+            return strtod(nptr,(sbyte **)null);
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void EnableReentrantIO(int enabled)
+		{
+			IOReEntrant = enabled;
+		}
+
+		[QuabetoArgumentInfo("")]
+		unsafe public static void PopIOState()
+		{
+			IO_type *tmp = IO;
+			IO = IO->tail;
+			sbyte *oldformat = tmp->format;
+			__Delete (oldformat);
+			tmp->format = null;
+			__Delete (tmp);
+			tmp = null;
+			__InIOStatement = IO->__IOStatement;
+			totalIOcount--;
+		}
+
+		[QuabetoArgumentInfo("")]
+		unsafe public static void RestoreSavedIO()
+		{
+			UseTempIO = 0;
+			if (savedIO == null)
+			{
+				if (IO != null)
+					IO->__IOStatement = 0;
+			}
+			else
+			{
+				IO = savedIO;
+				savedIO = null;
+			}
+		}
+
+		[QuabetoArgumentInfo("")]
+		unsafe public static void DO_ERROR_CHECK()
+		{
+			if (*(int *)((byte *)(IO) + 1676) != 0)
+			{
+				for (IO_type *other = IO->tail; other != null; other = other->tail)
+				{
+					if (*(int *)((byte *)(other) + 16) == *(int *)((byte *)(IO) + 16))
+						IO_Clean_Up(433);
+				}
+			}
+			if (*(int *)((byte *)(IO) + 1676) == 0 && *(int *)((byte *)(IO) + 492) == 0)
+			{
+				*(int *)((byte *)(IO) + 16) = -1;
+				*(int *)((byte *)(IO) + 20) = (int)oz(unit, -1);
+			}
+			if (*(int *)((byte *)(IO) + 1680) != 0 && IO->action > 2)
+				IO_Clean_Up(214);
+			if (*(int *)((byte *)(IO) + 1676) != 0 && *(int *)((byte *)(IO) + 16) < 0)
+			{
+				if (IO->action != 8)
+					IO_Clean_Up(60);
+			}
+			else if (*(int *)((byte *)(IO) + 20) != 0)
+				*(int *)((byte *)(IO) + 160) = *(int *)((byte *)(IO) + 20);
+			else
+				*(int *)((byte *)(IO) + 160) = 0;
+
+			byte *io = (byte *)IO;
+			switch (IO->action)
+			{
+				case 1:
+				case 2:
+				case 11:
+				case 12:
+					RSF1__(*(int *)(io + 1876), *(int *)(io + 1680), *(int *)(io + 2008));
+					break;
+				case 3:
+					pi();
+					break;
+				case 4:
+					ph();
+					break;
+				case 5:
+					pg();
+					break;
+				case 6:
+					IO_open(*(int *)(io + 1612), *(int *)(io + 1700), *(int *)(io + 1636), *(int *)(io + 1708),
+						*(int *)(io + 1640), *(int *)(io + 1764), *(int *)(io + 1644), *(int *)(io + 1684),
+						*(int *)(io + 1632), *(int *)(io + 1716), *(int *)(io + 1648), *(int *)(io + 1724),
+						*(int *)(io + 1652), *(int *)(io + 1916), *(int *)(io + 1656), *(int *)(io + 1796),
+						*(int *)(io + 1628), *(int *)(io + 1820), *(int *)(io + 1660), *(int *)(io + 1828),
+						*(int *)(io + 1664), *(int *)(io + 1836), *(int *)(io + 1668), *(int *)(io + 1844),
+						*(int *)(io + 1672), *(int *)(io + 1932), *(int *)(io + 1936), *(int *)(io + 1940),
+						*(int *)(io + 1924), *(int *)(io + 1944), *(int *)(io + 1948), *(int *)(io + 1976),
+						*(int *)(io + 1980), *(int *)(io + 1984), *(int *)(io + 1988), *(int *)(io + 1992));
+					break;
+				case 7:
+					pd(*(int *)(io + 1684), *(int *)(io + 1632), *(int *)(io + 1692), *(int *)(io + 1624),
+						*(int *)(io + 1924), *(int *)(io + 1928));
+					break;
+				case 8:
+					IO_inquire(*(int *)(io + 1676), *(short *)(io + 1616), *(int *)(io + 1892), *(int *)(io + 1700),
+						*(int *)(io + 1708), *(int *)(io + 1772), *(int *)(io + 1716), *(int *)(io + 1732),
+						*(int *)(io + 1764), *(int *)(io + 1748), *(int *)(io + 1740), *(int *)(io + 1756),
+						*(int *)(io + 1780), *(int *)(io + 1620), *(int *)(io + 1812), *(int *)(io + 1804),
+						*(short *)(io + 1608), *(int *)(io + 1900), *(short *)(io + 1610), *(int *)(io + 1884),
+						*(int *)(io + 1908), *(int *)(io + 1788), *(int *)(io + 1796), *(int *)(io + 1820),
+						*(int *)(io + 1828), *(int *)(io + 1836), *(int *)(io + 1844), *(int *)(io + 1852),
+						*(int *)(io + 1860), *(int *)(io + 1868), *(int *)(io + 1932), *(int *)(io + 1936),
+						*(int *)(io + 1944), *(int *)(io + 1952), *(int *)(io + 1940), *(int *)(io + 1956),
+						*(int *)(io + 1960), *(int *)(io + 1964), *(int *)(io + 1968), *(int *)(io + 1972),
+						*(int *)(io + 1976), *(int *)(io + 1980), *(int *)(io + 1984), *(int *)(io + 1988),
+						*(int *)(io + 1992), *(int *)(io + 1996), *(int *)(io + 2000), *(int *)(io + 2004));
+					break;
+				case 9:
+				case 10:
+					RSU1__();
+					break;
+				case 13:
+				case 14:
+					RDU1__();
+					break;
+				case 15:
+					RNML__();
+					break;
+				case 16:
+					WNML__();
+					break;
+			}
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void InitIOBuffer(IO_type *io)
+		{
+			mx(io, DEFAULT_IO_BUFFER_SIZE, 0);
+			io->mem_not_used_yet = 1;
+		}
+
+		[QuabetoArgumentInfo("")]
+		unsafe public static void MarkIOMemoryAsFree()
+		{
+			IO->mem_not_used_yet = 0;
+		}
+
+		[QuabetoArgumentInfo("")]
+		unsafe public static int GetCurrentFortranIOLF()
+		{
+			int mylf;
+			if ((IO->lf_specs == 0) && (IO->ra_lf_set == 0))
+				mylf = 0;
+			else
+			  mylf = 1;
+
+			return mylf ^ 1;		// the reverse of mylf as true returns 0
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void OpenToWindow(short *lu, int *window)
+		{
+			if (STATIC_IO_INITIALISED == 0)
+			  mz();
+			Monitor.Enter(criticalSection);
+
+			unit_main_free_unit_number(unit, *lu);
+			Unit *temp = unit_main_make_insert(unit, *lu, 1);
+			*(int *)((byte *)(temp) + 48) = 1;
+			*(int *)((byte *)(temp) + 52) = 1;
+			*(int *)((byte *)(temp) + 80) = 1;
+			*(int *)((byte *)(temp) + 76) = 1;
+			*(int *)((byte *)(temp) + 136) = 0;
+			*(int *)((byte *)(temp) + 40) = 2;
+			*(int *)((byte *)(temp) + 32) = *window;
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void SPEW_OUT_TABS(int width)
+		{
+			if (*(short *)(IOTABLES + IO->action * 2) != 0)
+				IO->col = ((IO->pad < width)?IO->pad:width) + IO->col;
+		}
+
+
+		// designed to close all the files
+		[QuabetoArgumentInfo("")]
+		unsafe public static void CloseAllFortranUnits()
+		{
+			if (STATIC_IO_INITIALISED != 0)
+			  os(unit);
+		}
+
+
+		[QuabetoArgumentInfo("")]
+		public static int GetLastIOError()
+		{
+			return last_io_error_num;
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void IO_Clean_Up(int ierr)
+		{
+			 nk(ierr, null, 0);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void IO_Clean_Up(int ierr, sbyte *srname)
+		{
+			 nk(ierr, srname, 1);
+		}
+		[QuabetoArgumentInfo("A")]
+		public static void __SetMaximumIOBufferSize(int size)
+		{
+			// Only sizes of 32768 or greater are accepted
+			if (size>32767) DEFAULT_IO_BUFFER_SIZE=size;			
+		}
+        [QuabetoArgumentInfo("AAAA")]
+        unsafe public static void BeginIO(uint code, void *value,
+						 int stringlength, int action)
+        {
+            if (STATIC_IO_INITIALISED == 0)
+                mz();
+            Monitor.Enter(criticalSection);
+            try
+            {
+                if(IO == null ||
+                  IO->recursive_io != 0)
+                {
+                    mt (action);
+                    IO->recursive_io = 0;
+                }
+                int fcode = (int)(code & 0xff);
+                int typecode = (int)((code >> 8) & 0xf);
+
+                if((code & 0x20000000) != 0)
+                    errorSpecifierFlag = 1;
+
+                mu(fcode, typecode, (sbyte *)value,stringlength);
+
+                if(errorSpecifierFlag != 0)
+                {
+                    int errorFlag = 1;
+                    if(fcode == 11)
+                        mu(5, 2, errorFlag, -1);
+                    if(fcode == 59)
+                        mu(5, 2, errorFlag, -1);
+                    else if(fcode == 57)
+                        mu(4, 2, errorFlag, -1);
+                    else if(fcode == 58)
+                        mu(50, 2, errorFlag, -1);
+                }
+                if((code & 0x80000000) != 0)
+                {
+                    IO->recursive_io = 1;
+                    DO_ERROR_CHECK ();
+                }
+            }
+            catch(IOLibraryException)
+            {
+
+            }
+            Monitor.Exit(criticalSection);
+        }
+
+        [QuabetoArgumentInfo("")]
+		unsafe public static void CloseAllUnits()
+		{
+			 CloseAllFortranUnits();
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void ENABLE_REENTRANT_IO__(int *enable)
+		{
+			EnableReentrantIO(*enable);
+		}
+
+		[QuabetoArgumentInfo("")]
+		public static void MARK_IO_MEMORY_AS_FREE__()
+		{
+			MarkIOMemoryAsFree();
+		}
+
+		[QuabetoArgumentInfo("")]
+		public static int GET_LAST_IO_ERROR__()
+		{
+			return GetLastIOError();
+		}
+		[QuabetoArgumentInfo("")]
+		public static int CURRENT_FORTRAN_IO_LF__()
+		{
+			return GetCurrentFortranIOLF();
+		}
+		[QuabetoArgumentInfo("")]
+		public static int GET_CURRENT_FORTRAN_IO_LF__()
+		{
+			return GetCurrentFortranIOLF();
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void OPEN_TO_WINDOW__(short* lu, int*window)
+		{
+			OpenToWindow(lu, window);
+		}
+
+		[QuabetoArgumentInfo("")]
+		public static void CLOSE_ALL_FORTRAN_UNITS__()
+		{
+			CloseAllFortranUnits();
+		}
+        [QuabetoArgumentInfo("AAAA")]
+        unsafe public static void OPENW__(sbyte *fname, ref short fhandle, ref short error_code, int filenamelength)
+        {
+            no(fname, filenamelength, ref fhandle, ref error_code, 65, 1);
+        }
+        [QuabetoArgumentInfo("AAAA")]
+        unsafe public static void OPENRW__(sbyte *fname, ref short fhandle, ref short error_code, int filenamelength)
+        {
+            no(fname, filenamelength, ref fhandle, ref error_code, 34, 0);
+        }
+        [QuabetoArgumentInfo("AAAA")]
+        unsafe public static void OPENR__(sbyte *fname, ref short fhandle, ref short error_code, int filenamelength)
+        {
+            no(fname, filenamelength, ref fhandle, ref error_code, 32, 0);
+        }
+        [QuabetoArgumentInfo("AA")]
+        public static void CLOSEF__(ref short fhandle, ref short error_code)
+        {
+            np(ref fhandle, ref error_code, 0);
+        }
+        [QuabetoArgumentInfo("AA")]
+        public static void CLOSEFD__(ref short fhandle, ref short error_code)
+        {
+            np(ref fhandle, ref error_code, 1);
+        }
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _Open(int code, void *value)
+		{
+			BeginIO((uint)code, value, -1, 6);
+			return;
+		}
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void _OpenC(int code, void *value, int stringlength)
+		{
+			BeginIO((uint)code, value, stringlength, 6);
+			return;
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _Close(int code, void *value)
+		{
+			BeginIO((uint)code, value, -1, 7);
+			return;
+		}
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void _CloseC(int code, void *value, int stringlength)
+		{
+			BeginIO((uint)code, value, stringlength, 7);
+			return;
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _Inquire(int code, void *value)
+		{
+			BeginIO((uint)code, value, -1, 8);
+			return;
+		}
+
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void _InquireC(int code, void *value,int stringlength)
+		{
+			BeginIO((uint)code, value, stringlength, 8);
+			return;
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _BackSpace(int code, void *value)
+		{
+			BeginIO((uint)code, value, -1, 5);
+			return;
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _Rewind(int code, void* value)
+		{
+			BeginIO((uint)code, value, -1, 4);
+			return;
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _EndFile(int code, void *value)
+		{
+			BeginIO((uint)code, value, -1, 3);
+			return;
+		}
+
+//sequential write
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _IniWrSeqFrm(int code, int *value)
+		{
+			BeginIO((uint)code, value, -1, 2);
+			return;
+		}
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void _IniWrSeqFrmC(int code, sbyte *value, int stringlength)
+		{
+			BeginIO((uint)code, value, stringlength, 2);
+			return;
+		}
+
+		[QuabetoArgumentInfo("")]
+		public static void _EndWrSeqFrm()
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+			 WSF2__();
+			}
+			catch (IOLibraryException)
+			{
+
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void _WrSeqFrmCH(void *ch, int *array_length, int ch_len)
+		{
+			if (skipIOAction != 0)
+				return;
+
+			Monitor.Enter(criticalSection);
+			try
+			{
+				CH__WSF((SByte *)ch, array_length, ch_len);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqFrmI1(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 1;
+				I_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqFrmI2(short *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 2;
+				I_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqFrmI4(int *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 4;
+				I_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqFrmI8(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 8;
+				I_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+		
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqFrmL1(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 1;
+				L_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqFrmL2(short *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 2;
+				L_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqFrmL4(int *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 4;
+				L_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqFrmC8(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				C8__WSF((complex *)variable, array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqFrmCD(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				CD__WSF((double_complex *)variable, array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqFrmCX(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				CX__WSF((long_double_complex *)variable, array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqFrmR4(float *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 4;
+				R_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqFrmD8(double *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 8;
+				R_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqFrmRX(double *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 10;
+				R_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+// Direct Formatted Write
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _IniWrDirFrm(int code, int *value)
+		{
+			BeginIO((uint)code, value, -1, 12);
+			return;
+		}
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void _IniWrDirFrmC(int code, sbyte *value,int stringlength)
+		{
+			BeginIO((uint)code, value, stringlength, 12);
+			return;
+		}
+
+		[QuabetoArgumentInfo("")]
+		public static void _EndWrDirFrm()
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+			 WSF2__();
+			}
+			catch (IOLibraryException)
+			{
+
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void _WrDirFrmCH(void *ch, int *array_length, int ch_len)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				CH__WSF((SByte *)ch, array_length, ch_len);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirFrmI1(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 1;
+				I_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirFrmI2(short *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 2;
+				I_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirFrmI4(int *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 4;
+				I_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirFrmI8(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 8;
+				I_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+		
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirFrmL1(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 1;
+				L_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirFrmL2(short *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 2;
+				L_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirFrmL4(int *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 4;
+				L_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirFrmC8(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				C8__WSF((complex *)variable, array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirFrmCD(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				CD__WSF((double_complex *)variable, array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirFrmCX(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				CX__WSF((long_double_complex *)variable, array_length);
+			}
+			catch (IOLibraryException)
+			{
+
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirFrmR4(float *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 4;
+				R_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirFrmD8(double *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 8;
+				R_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirFrmRX(double *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 10;
+				R_WSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+// Sequential Unformatted Write
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _IniWrSeqUnf(int code, int *value)
+		{
+			BeginIO((uint)code, value, -1, 10);
+			return;
+		}
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void _IniWrSeqUnfC(int code, sbyte *value, int stringlength)
+		{
+			BeginIO((uint)code, value, stringlength, 10);
+			return;
+		}
+
+		[QuabetoArgumentInfo("")]
+		public static void _EndWrSeqUnf()
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+			 WSU2__();
+			}
+			catch (IOLibraryException)
+			{
+
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void _WrSeqUnfCH(void *ch, int *array_length, int ch_len)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 1 /*char*/;
+				XSUX__((SByte *)ch, array_length, ref size, ch_len);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqUnfI1(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = -1 /*byte*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqUnfI2(short *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 2 /*word*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqUnfI4(int *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 4 /*int*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqUnfI8(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 8 /*long int*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+		
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqUnfL1(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 1 /*logical*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqUnfL2(short *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 2 /*logical2*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqUnfL4(int *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 4 /*logical4*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqUnfC8(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 8 /*complex*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqUnfCD(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+			 short size = 16 /*double complex*/;
+			 XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqUnfCX(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 20 /*long double complex*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqUnfR4(float *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 4/*float*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqUnfD8(double *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 8/*double*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrSeqUnfRX(double *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 10/*long double*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+// Direct Unformatted Write
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _IniWrDirUnf(int code, int *value)
+		{
+			BeginIO((uint)code, value, -1, 14);
+			return;
+		}
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void _IniWrDirUnfC(int code, sbyte *value, int stringlength)
+		{
+			BeginIO((uint)code, value, stringlength, 14);
+			return;
+		}
+
+		[QuabetoArgumentInfo("")]
+		public static void _EndWrDirUnf()
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+			 WDU2__();
+			}
+			catch (IOLibraryException)
+			{
+
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void _WrDirUnfCH(void *ch, int *array_length, int ch_len)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 1/*char*/;
+				XSUX__((SByte *)ch,
+					array_length, ref size, ch_len);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirUnfI1(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = -1/*byte*/;
+				XSUX__((SByte *)variable,
+					array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirUnfI2(short *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 2/*word*/;
+				XSUX__((SByte *)variable,
+					array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirUnfI4(int *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 4 /*int*/;
+				XSUX__((SByte *)variable,
+					array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirUnfI8(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 8/*longint*/;
+				XSUX__((SByte *)variable,
+					array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+		
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirUnfL1(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 1/*logical*/;
+				XSUX__((SByte *)variable,
+					array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirUnfL2(short *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 2/*logical2*/;
+				XSUX__((SByte *)variable,
+					array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirUnfL4(int *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 4/*logical4*/;
+				XSUX__((SByte *)variable,
+					array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirUnfC8(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 8/*complex*/;
+				XSUX__((SByte *)variable,
+					array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirUnfCD(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+			 short size = 16/*double complex*/;
+			 XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirUnfCX(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 20/*long double complex*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirUnfR4(float *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 4/*float*/;
+				XSUX__((SByte *)variable,
+					array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirUnfD8(double *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 8/*double*/;
+				XSUX__((SByte *)variable,
+					array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _WrDirUnfRX(double *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 10/*long double*/;
+				XSUX__((SByte *)variable,
+					array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+// Sequential Formatted Read
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _IniRdSeqFrm(int code, int *value)
+		{
+			BeginIO((uint)code, value, -1, 1);
+			return;
+		}
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void _IniRdSeqFrmC(int code, sbyte *value, int stringlength)
+		{
+			BeginIO((uint)code, value, stringlength, 1);
+			return;
+		}
+
+		[QuabetoArgumentInfo("")]
+		public static void _EndRdSeqFrm()
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+			 WSF2__();
+			}
+			catch (IOLibraryException)
+			{
+
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void _RdSeqFrmCH(void *ch, int *array_length, int ch_len)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				CH__RSF((SByte *)ch, array_length, ch_len);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqFrmI1(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 1;
+				I_RSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqFrmI2(short *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 2;
+				I_RSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqFrmI4(int *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 4;
+				I_RSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqFrmI8(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 8;
+				I_RSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+		
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqFrmL1(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 1;
+				L_RSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqFrmL2(short *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 2;
+				L_RSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqFrmL4(int *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 4;
+				L_RSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqFrmC8(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				C8__RSF((complex *)variable, array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqFrmCD(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				CD__RSF((double_complex *)variable, array_length); 
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqFrmCX(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				CX__RSF((long_double_complex *)variable, array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqFrmR4(float *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 4;
+				R_RSF_main((SByte *)variable, *array_length); 
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+ 
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqFrmD8(double *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 8;
+				R_RSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqFrmRX(double *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 10;
+				R_RSF_main((SByte *)variable, *array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+// Direct Formatted Read
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _IniRdDirFrm(int code, int *value)
+		{
+			BeginIO((uint)code, value, -1, 11);
+			return;
+		}
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void _IniRdDirFrmC(int code, sbyte *value, int stringlength)
+		{
+			BeginIO((uint)code, value, stringlength, 11);
+			return;
+		}
+
+		[QuabetoArgumentInfo("")]
+		public static void _EndRdDirFrm()
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+			 WSF2__();
+			}
+			catch (IOLibraryException)
+			{
+
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void _RdDirFrmCH(void *ch, int *array_length, int ch_len)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				CH__RSF((SByte *)ch,
+					array_length, ch_len);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirFrmI1(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 1;
+				I_RSF_main((SByte *)variable,
+					*array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirFrmI2(short *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 2;
+				I_RSF_main((SByte *)variable,
+					*array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirFrmI4(int *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 4;
+				I_RSF_main((SByte *)variable,
+					*array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirFrmI8(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 8;
+				I_RSF_main((SByte *)variable,
+					*array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+		
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirFrmL1(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 1;
+				L_RSF_main((SByte *)variable,
+					*array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirFrmL2(short *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 2;
+				L_RSF_main((SByte *)variable,
+					*array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirFrmL4(int *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 4;
+				L_RSF_main((SByte *)variable,
+					*array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirFrmC8(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				C8__RSF((complex *)variable,
+					array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirFrmCD(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				CD__RSF((double_complex *)variable,
+					array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirFrmCX(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				CX__RSF((long_double_complex *)variable, array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+ 
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirFrmR4(float *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 4;
+				R_RSF_main((SByte *)variable,
+					*array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirFrmD8(double *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 8;
+				R_RSF_main((SByte *)variable,
+					*array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirFrmRX(double *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->vartype = 10;
+				R_RSF_main((SByte *)variable,
+					*array_length);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+
+		}
+
+// Sequential Unformatted Read
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _IniRdSeqUnf(int code, int *value)
+		{
+			BeginIO((uint)code, value, -1, 9);
+			return;
+		}
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void _IniRdSeqUnfC(int code, sbyte *value, int stringlength)
+		{
+			BeginIO((uint)code, value, stringlength, 9);
+			return;
+		}
+
+		[QuabetoArgumentInfo("")]
+		unsafe public static void _EndRdSeqUnf()
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->__IOStatement = 0;
+				if (IO->tail != null)
+				  PopIOState();
+			
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void _RdSeqUnfCH(void *ch, int *array_length, int ch_len)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 1/*char*/;
+				XSUX__((SByte *)ch, array_length, ref size, ch_len);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqUnfI1(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 1/*byte*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqUnfI2(short *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 2/*word*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqUnfI4(int *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 4/*int*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqUnfI8(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 8/*longint*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+		
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqUnfL1(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 1/*logical*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqUnfL2(short *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 2/*logical2*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqUnfL4(int *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 4/*logical4*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqUnfC8(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 8/*complex*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqUnfCD(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 16/*double complex*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqUnfCX(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 20/*long double complex*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqUnfR4(float *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 4/*float*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqUnfD8(double *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 8/*double*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdSeqUnfRX(double *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 10/*long double*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+// Direct Unformatted Read
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _IniRdDirUnf(int code, int *value)
+		{
+			BeginIO((uint)code, value, -1, 13);
+			return;
+		}
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void _IniRdDirUnfC(int code, sbyte *value, int stringlength)
+		{
+			BeginIO((uint)code, value, stringlength, 13);
+			return;
+		}
+
+		[QuabetoArgumentInfo("")]
+		unsafe public static void _EndRdDirUnf()
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				IO->__IOStatement = 0;
+				if (IO->tail != null)
+				  PopIOState();
+			
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void _RdDirUnfCH(void *ch, int *array_length, int ch_len)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 1/*char*/;
+				XSUX__((SByte *)ch, array_length, ref size, ch_len);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirUnfI1(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 1/*byte*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirUnfI2(short *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 2/*word*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirUnfI4(int *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 4/*int*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirUnfI8(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 8/*longint*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+		
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirUnfL1(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 1/*logical*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirUnfL2(short *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 2/*logical2*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirUnfL4(int *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 4/*logical4*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirUnfC8(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 8/*complex*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirUnfCD(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 16/*double complex*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirUnfCX(void *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 20/*long double complex*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirUnfR4(float *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 4/*float*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirUnfD8(double *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 8/*double*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _RdDirUnfRX(double *variable, int *array_length)
+		{
+			if (skipIOAction != 0)
+				return;
+			Monitor.Enter(criticalSection);
+			try
+			{
+				short size = 10/*long double*/;
+				XSUX__((SByte *)variable, array_length, ref size, 0);
+			}
+			catch (IOLibraryException)
+			{
+			}
+			Monitor.Exit(criticalSection);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _IniWrNml(int code, int *value)
+		{
+			BeginIO((uint)code, value, -1, 16);
+			return;
+		}
+
+
+		[QuabetoArgumentInfo("")]
+		unsafe public static void _EndWrNml()
+		{
+		}
+
+
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void _IniRdNml(int code, int *value)
+		{
+			BeginIO((uint)code, value, -1, 15);
+			return;
+		}
+
+		[QuabetoArgumentInfo("")]
+		public static void _EndRdNml()
+		{
+			return;
+		}
+
+		[QuabetoArgumentInfo("")]
+		public static int IsNTWindowsMode()
+		{
+			return !RTLibrary.GetAllowSalflibc() ? 0 : FTN95.Clib.GetNtWindowsModev4();
+		}
+
+		[QuabetoArgumentInfo("A")]
+		public static void ExitProgram(int status)
+		{
+            RTLibrary.ExitCleanup();
+            System.Environment.Exit(status);
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void IOErrorAtField(int error_number, int kw)
+		{
+			 *(int *)((byte *)(IO) + (int)4 * 55) -= *(int *)((byte *)(IO) + (int)4 * 107) - *(int *)((byte *)(IO) + (int)4 * 57);
+			*(int *)((byte *)(IO) + (int)4 * 57) = *(int *)((byte *)(IO) + (int)4 * 107);
+			*(int *)((byte *)(IO) + (int)4 * 61) = *(int *)((byte *)(IO) + (int)4 * 57) + kw;
+			IO_Clean_Up(error_number);
+		}
+
+		[QuabetoArgumentInfo("")]
+		public static void ClearInIOStatement()
+		{
+			__InIOStatement = (int)0;
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void ClearIOStatus(IOStatus *iostatus)
+		{
+			*((int *)((byte *)(iostatus) + 4 * 0)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 1)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 2)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 3)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 4)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 5)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 6)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 7)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 8)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 9)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 10)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 11)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 12)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 13)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 14)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 15)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 16)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 17)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 18)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 19)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 20)) = 0;
+			*((int *)((byte *)(iostatus) + 4 * 21)) = 0;
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void u_free(Unit *unit)
+		{
+			if (*(int *)((byte *)(unit) + 4 * 2) > (int)-1 && *(int *)((byte *)(unit) + 4 * 15) != (int)0)
+			{
+				 mt((int)7);
+				*(int *)((byte *)(IO) + (int)4 * 119) = (int)0;
+				 mu((int)22, 2, (sbyte *)((byte *)(unit) + 4 * 2), 0);
+				 DO_ERROR_CHECK();
+			}
+			if (*(int *)((byte *)(unit) + 4 * 6) != (int)0)free((void *)*(int *)((byte *)(unit) + 4 * 6));
+			if (*((int *)((byte *)(unit) + 4 * 103)) != 0)
+			{
+				sbyte *string_ptr = (sbyte *)*(int *)((byte *)(unit) + 4 * 103);
+				__Delete(string_ptr);
+				*((int *)((byte *)(unit) + 4 * 103))=0;
+			}
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void u_new(Unit *unit)
+		{
+			ClearIOStatus((IOStatus *)((byte *)(unit) + (int)4 * (int)12));
+			*(int *)((byte *)(unit) + (int)4 * (int)11) = (int)0;
+		}
+        [QuabetoArgumentInfo("A")]
+        unsafe public static uint u_status_bits(Unit *unit)
+        {
+            uint dummy = (uint)(
+            (*(int *)((byte *)(unit) + (int)4*(int)27))<<8|
+            (*(int *)((byte *)(unit) + (int)4*(int)26))<<9|
+            (*(int *)((byte *)(unit) + (int)4*(int)25))<<10|
+            (*(int *)((byte *)(unit) + (int)4*(int)24))<<11|
+            (*(int *)((byte *)(unit) + (int)4*(int)23))<<12|
+            (*(int *)((byte *)(unit) + (int)4*(int)22))<<13|
+            (*(int *)((byte *)(unit) + (int)4*(int)10))<<19|
+            (*(int *)((byte *)(unit) + (int)4*(int)21))<<21|
+            (*(int *)((byte *)(unit) + (int)4*(int)19))<<22|
+            (*(int *)((byte *)(unit) + (int)4*(int)20))<<23|
+            (*(int *)((byte *)(unit) + (int)4*(int)18))<<24|
+            (*(int *)((byte *)(unit) + (int)4*(int)17))<<25|
+            (*(int *)((byte *)(unit) + (int)4*(int)14))<<28|
+            (*(int *)((byte *)(unit) + (int)4*(int)16))<<26|
+            (*(int *)((byte *)(unit) + (int)4*(int)15))<<27|
+            (*(int *)((byte *)(unit) + (int)4*(int)13))<<29|
+            (*(int *)((byte *)(unit) + (int)4*(int)12))<<30|
+            int.MinValue
+            );
+            return dummy;
+        }
+        [QuabetoArgumentInfo("A")]
+        unsafe public static uint u_mode_bits(Unit *unit)
+        {
+            uint dummy2 = (uint)(
+            (*(int *)((byte *)(unit) + (int)4*(int)31))<<3|
+            (*(int *)((byte *)(unit) + (int)4*(int)11))&7|
+            (*(int *)((byte *)(unit) + (int)4*(int)28))<<7|
+            (*(int *)((byte *)(unit) + (int)4*(int)29))<<6|
+            (*(int *)((byte *)(unit) + (int)4*(int)30))<<5|
+            (*(int *)((byte *)(unit) + (int)4*(int)32))<<4);
+            return dummy2;
+        }
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void unit_main_insert(UnitList *unitlist, Unit *unit)
+		{
+			*(int *)((byte *)(unit)) = *(int *)((byte *)(unitlist));
+			*(int *)((byte *)(unitlist)) = (int)unit;
+		}
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static Unit *unit_main_make_insert(UnitList *unitlist, int unit_number, int wantbuffer)
+		{
+			Unit *unit = ol (unit_number, wantbuffer);
+			unit_main_insert(unitlist, unit);
+			return unit;
+		}
+
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void unit_main_unlink(UnitList *unitlist, Unit *unit)
+		{
+			Unit *ptr;
+			Unit *previous;
+			ptr = *((Unit **)((byte *)(unitlist) + (int)4 * (int)0));
+			previous = null;
+			while ((ptr != null) && (ptr != unit))
+			{
+				previous = ptr;
+				ptr = *((Unit **)((byte *)(ptr) + (int)4 * (int)0));
+			}
+			if (ptr != null)
+			{
+				//unit is in the list
+				if (previous != null)
+				//middle or end of list
+				{
+					*((Unit **)((byte *)(previous) + (int)4 * 0)) = *((Unit **)((byte *)(ptr) + (int)4 * 0));
+				}
+				else
+				{
+					//beginning of list
+					*((Unit **)((byte *)(unitlist) + (int)4 * (int)0)) = *((Unit **)((byte *)(ptr) + (int)4 * (int)0));
+				}
+			}
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static Unit *unit_main_find_remove(UnitList *unitlist, int unit_number)
+		{
+			Unit *ptr;
+			Unit *previous;
+			ptr = *((Unit **)((byte *)(unitlist)));
+			previous = null;
+			while ((ptr != null) && (*(int *)((byte *)(ptr) + 8) != unit_number))
+			{
+				previous = ptr;
+				ptr = *((Unit **)((byte *)(ptr)));
+			}
+			if (ptr != null)
+			{
+				if (previous != null)
+				{
+					*((Unit **)((byte *)(previous))) = *((Unit **)((byte *)(ptr)));
+				}
+				else
+				{
+					*((Unit **)((byte *)(unitlist))) = *((Unit **)((byte *)(ptr)));
+				}
+			}
+			return ptr;
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void unit_main_free_unit(UnitList *unitlist, Unit *unit)
+		{
+			unit_main_unlink(unitlist, unit);
+			u_free(unit);
+			__Delete(unit);
+			unit = null;
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void unit_main_free_unit_number(UnitList *unitlist, int unit_number)
+		{
+			Unit *unit = unit_main_find_remove(unitlist, unit_number);
+			if (unit != null)
+			{
+				u_free(unit);
+				__Delete(unit);
+				unit = null;
+			}
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static Unit *unit_main_head(UnitList *unitlist)
+		{
+			Unit *temp = *((Unit **)((byte *)(unitlist) + (int)4 * (int)0));
+			return temp;
+		}
+		[QuabetoArgumentInfo("")]
+		unsafe public static void EndFormattedItem()
+		{
+			if (*(short *)((byte *)(IOTABLES) + (int)2 * (int)((*(int *)((byte *)(IO) + (int)4 * (int)15))) + (int)2 * (int)68) != (int)0)
+			{
+				*((int *)((byte *)(IO) + 4 * 90)) = *((int *)((byte *)(IO) + 4 * 90)) + 1;
+			}
+			if (*(short *)((byte *)(IOTABLES) + (int)2 * (int)((*(int *)((byte *)(IO) + (int)4 * (int)15))) + (int)2 * (int)17) != (int)0)
+			{
+				if (*(int *)((byte *)(IO) + 4 * (int)70) == (int)0)*(int *)((byte *)(IO) + (int)4 * (int)61) = *(int *)((byte *)(IO) + (int)4 * (int)55);
+				else *(int *)((byte *)(IO) + (int)4 * (int)61) = *(int *)((byte *)(IO) + (int)4 * (int)61) <= *(int *)((byte *)(IO) + (int)4 * (int)55) ? *(int *)((byte *)(IO) + (int)4 * (int)55) : *(int *)((byte *)(IO) + (int)4 * (int)61);
+				*(short *)((byte *)(IO) + (int)2 * 178) = (short)0;
+				WSF3__();
+			}
+			 pj();
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static int AdjustTabPosition(int field_width)
+		{
+			int temp;
+			if ((*(int *)((byte *)(IO) + (int)4 * (int)65)) != (*(int *)((byte *)(IO) + (int)4 * (int)59)))temp = (int)0;else
+			{
+				*(int *)((byte *)(IO) + (int)4 * (int)59) = *(int *)((byte *)(IO) + (int)4 * (int)55) - *(int *)((byte *)(IO) + (int)4 * (int)65) + field_width - 1 + *(int *)((byte *)(IO) + (int)4 * (int)59);
+				temp = (int)1;
+			}
+			return temp;
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void IOErrorWithRoutineName(int error_number)
+		{
+			int what_to_do = 0;
+			if (*(short *)((byte *)(IOTABLES) + (int)2 * (int)((*(int *)((byte *)(IO) + (int)4 * (int)15))) + (int)2 * (int)51) != (int)0)
+			{
+				what_to_do = 2;
+			}
+			if (*(short *)((byte *)(IOTABLES) + (int)2 * (int)((*(int *)((byte *)(IO) + (int)4 * (int)15))) + (int)2 * (int)17) != (int)0)
+			{
+				what_to_do = what_to_do + 1;
+			}
+			IO_Clean_Up(error_number, (sbyte *)*(int *)((long *)routineNameTable + what_to_do));
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static int IO_parse_format_string(sbyte *line, short *new_format_array)
+		{
+			format_array = new_format_array;
+			return sd(ref line, (int)1, (int)0);
+		}
+		[QuabetoArgumentInfo("")]
+		unsafe public static void END_RU__()
+		{
+			IO->__IOStatement = 0;
+			if (IO->tail != null)
+				PopIOState();
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static NamelistEntryID *NextNamelistEntryID(NamelistEntryID *namelistentryid)
+		{
+			int offset;
+			if (pendingNamelistOffset != 0)
+			{
+				offset = pendingNamelistOffset;
+				pendingNamelistOffset = 0;
+			}
+			else
+			offset = *((byte *)namelistentryid);
+			NamelistEntryID *nameid = (NamelistEntryID *)((byte *)namelistentryid + offset);
+			return nameid;
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static int NamelistElementOffset(NamelistEntry *var, subscript *subs)
+		{
+			int nameid;
+			int offset = *((sbyte *)var + 13);
+			int off1 = *((int *)subs) - *((int *)((byte *)var + (int)14));
+			int off2 = *((int *)((byte *)var + (int)18)) - *((int *)((byte *)var + (int)14)) + 1;
+			for (nameid = 1; nameid < offset; nameid++)
+			{
+				off1 = (*((int *)(((byte *)subs + (int)nameid * (int)12))) - *((int *)((byte *)var + 8 * nameid + (int)14))) * off2 + off1;
+				off2 = (*((int *)((byte *)var + 8 * nameid + (int)18)) - *((int *)((byte *)var + 8 * nameid + (int)14)) + 1) * off2;
+			}
+			return off1;
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void SetupNamelistSubscripts(NamelistEntry *var, subscript *subs)
+		{
+			int nameid = 0;
+			while (*(sbyte *)((byte *)var + (int)13) > nameid)
+			{
+				*((int *)((byte *)subs + (int)12 * nameid)) = *((int *)((byte *)var + (int)8 * nameid + (int)14));
+				*((int *)((byte *)subs + (int)12 * nameid + (int)4)) = *((int *)((byte *)var + (int)8 * nameid + (int)18));
+				if (nameid == 0)
+				{
+					*((int *)((byte *)subs + (int)12 * nameid + (int)8)) = 1;
+				}
+				else
+				{
+					*((int *)((byte *)subs + (int)12 * nameid + (int)8)) = (*((int *)((byte *)var + (int)8 * nameid + (int)6 + (int)4)) - *((int *)((byte *)var + (int)8 * nameid + (int)6)) + 1) * *((int *)((byte *)(subs) + (int)12 * (nameid - 1) + (int)8));
+				}
+				nameid = nameid + 1;
+			}
+			if ((*((sbyte *)var)) == 9)
+			{
+				*((int *)((byte *)subs + (int)12 * nameid)) = 1;
+				*((int *)((byte *)subs + (int)12 * nameid + (int)4)) = *((int *)((byte *)var + (int)9));
+				*((int *)((byte *)subs + (int)12 * nameid + (int)8)) = 0;
+			}
+			int size;
+			if ((*((sbyte *)((byte *)var)) == 9) || (*((sbyte *)((byte *)var)) == 14))
+			{
+				size = *(int *)((byte *)var + (int)4 * (int)2 + (int)1);
+			} else size = *((int *)((byte *)TYPE_SIZE + *((sbyte *)var) * 4));
+			nameid = (int)0;
+			while ((*((sbyte *)((byte *)var + (int)13))) > nameid)
+			{
+				*((int *)((byte *)subs + (int)12 * nameid + (int)8)) = *((int *)((byte *)(subs) + (int)12 * nameid + (int)8)) * size;
+				nameid = nameid + 1;
+			}
+		}
+		[QuabetoArgumentInfo("AAA")]
+		unsafe public static void CopyStringToCharArray(string str, sbyte *chararray, int chararraylen)
+		{
+			int len = str.Length;
+			int i = 0;
+			chararraylen = chararraylen - 1;
+			while ((i < len) && (i < chararraylen))
+			{
+				*(i + (chararray)) = (sbyte)str[i];
+				i++;
+			}
+			*(i + chararray) = (sbyte)0;
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void ResetUnitPosition(Unit *unit)
+		{
+			FileStream stream;
+			stream = (FileStream)fileStreamList[*(int *)((byte *)(unit) + 404)];
+			if (*(long *)((byte *)(unit) + 428) != *(long *)((byte *)(unit) + 420))
+			{
+				*(long *)((byte *)(unit) + 428) = *(long *)((byte *)(unit) + 420);
+				SeekOrigin origin;
+				origin = SeekOrigin.Begin;
+				*(long *)((byte *)(unit) + 428) = stream.Seek(
+					*(long *)((byte *)(unit) + 428),
+					origin);
+			}
+			*(int *)((byte *)(unit) + 460) = (int)0;
+			*(int *)((byte *)(unit) + 456) = (int)0;
+			*(int *)((byte *)(unit) + 452) = (int)0;
+			*(long *)((byte *)(unit) + 436) = *(long *)((byte *)(unit) + 420);
+			*(int *)((byte *)(unit) + 480) = (int)3;
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void FlushAndReleaseUnitBuffer(Unit *unit)
+		{
+			 FlushUnitBuffer(unit);
+			*(int *)((byte *)(unit) + 468) = (int)0;
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static int FlushUnitBuffer(Unit *unit)
+		{
+			FileStream stream;
+			stream = (FileStream)fileStreamList[*(int *)((byte *)(unit) + 404)];
+			uint length;
+			length = (uint)*((int *)((byte *)(unit) + 460));
+
+			if (*(int *)((byte *)(unit) + 468) != (int)0)
+			{
+				if ((*(int *)((byte *)(unit) + 464)) != (int)0)
+				{
+					if (*(long *)((byte *)(unit) + 428) != *(long *)((byte *)(unit) + 436))
+					{
+						*(long *)((byte *)(unit) + 428) = *(long *)((byte *)(unit) + 436);
+						SeekOrigin origin;
+						origin = SeekOrigin.Begin;
+						*(long *)((byte *)(unit) + 428) = stream.Seek(*(long *)((byte *)(unit) + 428), origin);
+					}
+					*(long *)((byte *)(unit) + 420) = *(long *)((byte *)(unit) + 436);
+					*(int *)((byte *)(unit) + 464) = 0;
+
+					Marshal.Copy(new IntPtr(*((int *)((byte *)unit + 412))), byteArray, 0, (int)length);
+
+					int ret_code = 0;
+					try
+					{
+						stream.Write(byteArray, 0, (int)length);
+
+					}
+					catch(Exception e)
+					{
+						ret_code = qx(e, 5);
+					}
+
+					if(ret_code != 0)
+						return ret_code;
+
+					*(int *)((byte *)(unit) + 456) = 0;
+					*(int *)((byte *)(unit) + 452) = (int)length;
+					*(long *)((byte *)(unit) + 428) = (int)length + *(long *)((byte *)(unit) + 428);
+					*(long *)((byte *)(unit) + 420) = *(long *)((byte *)(unit) + 428);
+					if (*(long *)((byte *)(unit) + 444) < *(long *)((byte *)(unit) + 428))
+					{
+						*(long *)((byte *)(unit) + 444) = *(long *)((byte *)(unit) + 428);
+					}
+					return 0;
+				}
+			} else if ((*(int *)((byte *)unit + 472)) != 0)
+			{
+				int ret_code = 0;
+				try
+				{
+					stream.Flush();
+
+				}
+				catch(Exception e)
+				{
+					ret_code = qx(e,5);
+				}
+				if(ret_code != 0)
+					return ret_code;
+			}
+			return 0;
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static int FileExists(sbyte *filename)
+		{
+			if (File.Exists(new string(filename)))
+			   return 1;
+			return 0;
+		}
+
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void WriteConsoleLine(sbyte *@string)
+		{
+			if (NT_WINDOWS_MODE != 0)
+			{
+				FTN95.Clib.c_coua_atv11(@string,(int)strlen(@string));
+			}
+			else
+			{
+				string st;
+				st = new string(@string);
+				Console.Write(st);
+			}
+			 rt();
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void WriteConsoleLineN(sbyte *@string, int length)
+		{
+			if (NT_WINDOWS_MODE != 0)
+			{
+				FTN95.Clib.c_coua_atv11(@string,(int)length);
+			}
+			else
+			{
+				string st;
+				st = new string(@string, 0, length);
+				Console.Write(st);
+			}
+			 rt();
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static void WriteConsoleText(sbyte *@string)
+		{
+			if (NT_WINDOWS_MODE != 0)
+			{
+				FTN95.Clib.c_coua_atv11(@string,(int)strlen(@string));
+			}
+			else
+			{
+				string st;
+				st = new string(@string);
+				Console.Write(st);
+			}
+		}
+		[QuabetoArgumentInfo("AA")]
+		unsafe public static void WriteConsoleTextN(sbyte *@string, int length)
+		{
+			if (NT_WINDOWS_MODE != 0)
+			{
+				FTN95.Clib.c_coua_atv11(@string,(int)length);
+			}
+			else
+			{
+				string st;
+				st = new string(@string, 0, length);
+				Console.Write(st);
+			}
+		}
+		[QuabetoArgumentInfo("A")]
+		unsafe public static int QuotedStringLength(sbyte *s)
+		{
+			// The first character is the delimiter; a doubled delimiter counts as one character
+			sbyte delimiter;
+			delimiter = *s;
+			s++;
+			int locals2 = 0;
+			while (*(s) != 0)
+			{
+				if ((*s) == delimiter)
+				{
+					if ((*(s + 1)) == delimiter)
+					{
+						locals2++;
+						s++;
+					} else
+					{
+						break;
+					}
+				}
+				else locals2++;
+				s++;
+			}
+			return locals2;
+		}
+	}
+}
