@@ -2,6 +2,7 @@ using System;
 using System.Security;
 using System.Runtime.InteropServices;
 using Quabeto.Fortran;
+using static ftn95lib.intrinsics;
 
 namespace FTN95
 {
@@ -205,6 +206,14 @@ unsafe public struct IO_type
     [FieldOffset(156)] public Int32 buffer_length;
     [FieldOffset(152)] public Int32 run_time_format_length;
     [FieldOffset(144)] public sbyte* run_time_format_address;
+    [FieldOffset(104)] public Int32 ra_lf_set;
+    [FieldOffset(100)] public Int32 lf_specs;
+    [FieldOffset(96)] public Int32 mem_not_used_yet;
+    [FieldOffset(92)] public Int32 pad;
+    [FieldOffset(88)] public Int32 col;
+    [FieldOffset(80)] public sbyte* format;
+    [FieldOffset(72)] public Int32 recursive_io;
+    [FieldOffset(68)] public Int32 vartype;
     [FieldOffset(64)] public Int32 bracket_level;
     [FieldOffset(60)] public Int32 action;
     [FieldOffset(52)] public Namelist* namelist;

@@ -275,7 +275,7 @@ public sealed class RTLibrary {
       Microsoft.Win32.RegistryKey key;
       object o;
       key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"software\microsoft\.NETFramework");
-      o = key.GetValue("DbgJITDebugLaunchSetting");
+      o = key == null ? null : key.GetValue("DbgJITDebugLaunchSetting");
       if (o==null || ((int) o)==1)
          if (Options.allowSalflibc)
             quabeto_error_report(e.GetType().ToString(), e.Message, e.StackTrace);
@@ -1189,6 +1189,17 @@ public sealed class RTLibrary {
          }
       }
       return addr;
+   }
+   
+   unsafe public static void DeAllocate(void* ptr, int* stat) {
+      try {
+         Marshal.FreeHGlobal((IntPtr) ptr);
+      } catch {
+         if (stat != null) *stat = 1;
+         else {
+            throw NewRuntimeException(407);
+         }
+      }
    }
    
    unsafe public static void* PtrFromIntPtr(IntPtr p)

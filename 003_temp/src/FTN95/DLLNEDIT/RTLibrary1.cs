@@ -8,6 +8,8 @@ using FTN95;
 
 namespace Quabeto.Fortran
 {
+    using static ftn95lib.intrinsics;
+    using subscript = ftn95lib.libgfortran.subscript;
 	public sealed partial class RTLibrary1
 	{
         unsafe public static byte* __lcase_table;
@@ -1496,8 +1498,8 @@ L__j:
 		unsafe public static int sprintf(sbyte *buffer, sbyte *format, object[] a)
 		{
 			__varargs *va = (__varargs *)__New(12);
-			va->numargs = 0;
-			va->data = a;
+			va->na = 0;
+			va->args = a;
 			int ret_sprintf = mi(buffer,format,va);
 			return ret_sprintf;
 		}
@@ -1794,13 +1796,13 @@ L__j:
 		unsafe public static void PopIOState()
 		{
 			IO_type *tmp = IO;
-			IO = IO->tail;
+			IO = IO->previousIO;
 			sbyte *oldformat = tmp->format;
 			__Delete (oldformat);
 			tmp->format = null;
 			__Delete (tmp);
 			tmp = null;
-			__InIOStatement = IO->__IOStatement;
+			__InIOStatement = IO->inIOStatement;
 			totalIOcount--;
 		}
 
@@ -1811,7 +1813,7 @@ L__j:
 			if (savedIO == null)
 			{
 				if (IO != null)
-					IO->__IOStatement = 0;
+					IO->inIOStatement = 0;
 			}
 			else
 			{
@@ -1825,7 +1827,7 @@ L__j:
 		{
 			if (*(int *)((byte *)(IO) + 1676) != 0)
 			{
-				for (IO_type *other = IO->tail; other != null; other = other->tail)
+				for (IO_type *other = IO->previousIO; other != null; other = other->previousIO)
 				{
 					if (*(int *)((byte *)(other) + 16) == *(int *)((byte *)(IO) + 16))
 						IO_Clean_Up(433);
@@ -3898,8 +3900,8 @@ L__j:
 			Monitor.Enter(criticalSection);
 			try
 			{
-				IO->__IOStatement = 0;
-				if (IO->tail != null)
+				IO->inIOStatement = 0;
+				if (IO->previousIO != null)
 				  PopIOState();
 			
 			}
@@ -4179,8 +4181,8 @@ L__j:
 			Monitor.Enter(criticalSection);
 			try
 			{
-				IO->__IOStatement = 0;
-				if (IO->tail != null)
+				IO->inIOStatement = 0;
+				if (IO->previousIO != null)
 				  PopIOState();
 			
 			}
@@ -4726,8 +4728,8 @@ L__j:
 		[QuabetoArgumentInfo("")]
 		unsafe public static void END_RU__()
 		{
-			IO->__IOStatement = 0;
-			if (IO->tail != null)
+			IO->inIOStatement = 0;
+			if (IO->previousIO != null)
 				PopIOState();
 		}
 		[QuabetoArgumentInfo("A")]

@@ -1,5 +1,5 @@
 using System.Runtime.InteropServices;
-using Ftn95lib;
+using ftn95lib;
 using Quabeto.Fortran;
 [StructLayout(LayoutKind.Explicit,Pack=8,Size=0x8)] public struct UnitList
 {
