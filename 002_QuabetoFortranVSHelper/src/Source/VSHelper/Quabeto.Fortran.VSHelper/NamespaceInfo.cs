@@ -158,6 +158,7 @@ namespace Quabeto.Fortran.VSHelper
 							classMethodInfo.nType = ENTITYTYPE_NAMESPACE;
 							classMethodInfo.listMethods = null;
 							AddToNamespaceList(nsp);
+							wholeArrayList.Add(classMethodInfo);
 						}
 						else
 						{
