@@ -953,8 +953,12 @@ namespace Quabeto
                         if (current_function != null)
                         {
                             il_gen = current_function.function_builder.GetILGenerator();
-                            il_gen.UsingNamespace("Quabeto.Fortran");
-                            il_gen.UsingNamespace(PrivateClassName);
+                            try
+                            {
+                                il_gen.UsingNamespace("Quabeto.Fortran");
+                                il_gen.UsingNamespace(PrivateClassName);
+                            }
+                            catch (NotImplementedException) { }     // Mono: no symbol scope
                         }
 
                         if (processing_entry_point)
@@ -1007,7 +1011,7 @@ namespace Quabeto
                     case 3:  		// BYTE MSIL INSTRUCTION
                         int opn_id3 = utils.bytes_to_int16(file_data, ref n);
                         int op_in2int8 = (sbyte)file_data[n];
-                        il_gen.Emit(op_info[opn_id3].op, op_in2int8);
+                        il_gen.Emit(op_info[opn_id3].op, (sbyte)op_in2int8);
                         break;
 
                     case 4: 		// [INT32] MSIL INSTRUCTION
@@ -1045,12 +1049,12 @@ namespace Quabeto
                         {
                             if (opn_id12 == ms_op_ldsfld)
                             {
-                                il_gen.Emit(OpCodes.Callvirt, get_type(static_type).GetMethod("get_" + static_field));
+                                il_gen.Emit(OpCodes.Call, get_type(static_type).GetMethod("get_" + static_field));
                                 break;
                             }
                             else if (opn_id12 == 128)
                             {
-                                il_gen.Emit(OpCodes.Callvirt, get_type(static_type).GetMethod("set_" + static_field));
+                                il_gen.Emit(OpCodes.Call, get_type(static_type).GetMethod("set_" + static_field));
                                 break;
                             }
                             else

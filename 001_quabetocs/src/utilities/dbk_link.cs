@@ -353,7 +353,11 @@ namespace Quabeto
 					fatal_error("Main program not permitted in DLL");
 				}
 				assembly_bldr.SetEntryPoint((MethodInfo)main_method.function_builder);
-				module_bldr.SetUserEntryPoint((MethodInfo)main_method.function_builder);
+				try
+				{
+					module_bldr.SetUserEntryPoint((MethodInfo)main_method.function_builder);
+				}
+				catch (NotImplementedException) { }	// Mono: no user entry point in the symbols
 			}
 			else
 			{
@@ -411,11 +415,11 @@ namespace Quabeto
 					writeArray[0] = 0x02;
 					exeFile.Seek ( 0xDC, SeekOrigin.Begin );
 					exeFile.Write ( writeArray, 0, 1 );
-					exeFile.Seek ( 0x418, SeekOrigin.Begin );
+					exeFile.Seek ( cli_header_flags ( exeFile ), SeekOrigin.Begin );
 					exeFile.Write( sysFlag, 0, 1);
 
 				}
-				exeFile.Seek ( 0x218, SeekOrigin.Begin );
+				exeFile.Seek ( cli_header_flags ( exeFile ), SeekOrigin.Begin );
 				exeFile.Write ( sysFlag, 0, 1 );
 				exeFile.Close ( );
 			}

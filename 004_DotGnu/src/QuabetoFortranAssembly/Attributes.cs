@@ -41,6 +41,26 @@ namespace Quabeto.Fortran {
         }
     }
 
+    // A routine that a host (e.g. dbk_link) exports under a Fortran name and calling convention.
+    public class QuabetoExportAttribute : Attribute {
+        public string Name;
+        public string Convention;
+        public QuabetoExportAttribute(string name, string convention) {
+            Name = name;
+            Convention = convention;
+        }
+    }
+
+    // A host method that runs when a linked program refers to the routine of that name.
+    public class QuabetoResolveAttribute : Attribute {
+        public string Name;
+        public string Convention;
+        public QuabetoResolveAttribute(string name, string convention) {
+            Name = name;
+            Convention = convention;
+        }
+    }
+
     public class QuabetoUserInfoAttribute : Attribute {
 
         public object Info;

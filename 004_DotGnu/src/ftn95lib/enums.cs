@@ -41,6 +41,18 @@ namespace Quabeto.Fortran
 		TRUE,
 	}
 
+	// Fortran default INTEGER and LOGICAL (4 bytes), as exported routines declare them.
+	// GUESS: the default LOGICAL is the 4-byte one, like Logical3.
+	public enum Integer : int
+	{
+	}
+
+	public enum Logical : int
+	{
+		FALSE,
+		TRUE,
+	}
+
 	public enum TextColour 
 	{
 		Black=0,	
