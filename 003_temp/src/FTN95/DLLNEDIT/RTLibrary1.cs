@@ -1836,7 +1836,7 @@ L__j:
 			if (*(int *)((byte *)(IO) + 1676) == 0 && *(int *)((byte *)(IO) + 492) == 0)
 			{
 				*(int *)((byte *)(IO) + 16) = -1;
-				*(int *)((byte *)(IO) + 20) = (int)oz(unit, -1);
+				IO->current_unit = oz(unit, -1);
 			}
 			if (*(int *)((byte *)(IO) + 1680) != 0 && IO->action > 2)
 				IO_Clean_Up(214);
@@ -1845,10 +1845,10 @@ L__j:
 				if (IO->action != 8)
 					IO_Clean_Up(60);
 			}
-			else if (*(int *)((byte *)(IO) + 20) != 0)
-				*(int *)((byte *)(IO) + 160) = *(int *)((byte *)(IO) + 20);
+			else if (IO->current_unit != null)
+				IO->unit_file_handle = IO->current_unit;
 			else
-				*(int *)((byte *)(IO) + 160) = 0;
+				IO->unit_file_handle = null;
 
 			byte *io = (byte *)IO;
 			switch (IO->action)
@@ -1857,7 +1857,7 @@ L__j:
 				case 2:
 				case 11:
 				case 12:
-					RSF1__(*(int *)(io + 1876), *(int *)(io + 1680), *(int *)(io + 2008));
+					RSF1__(IO->initialOptions.advanceAd, IO->initialOptions.advanceIn, IO->initialOptions.advanceLen);
 					break;
 				case 3:
 					pi();
@@ -2043,7 +2043,10 @@ L__j:
             {
 
             }
-            Monitor.Exit(criticalSection);
+            finally
+            {
+                Monitor.Exit(criticalSection);
+            }
         }
 
         [QuabetoArgumentInfo("")]
@@ -2203,7 +2206,10 @@ L__j:
 			{
 
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 
@@ -2221,7 +2227,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2238,7 +2247,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2255,7 +2267,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2272,7 +2287,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2289,7 +2307,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 		
 		[QuabetoArgumentInfo("AA")]
@@ -2306,7 +2327,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2324,7 +2348,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2342,7 +2369,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2359,7 +2389,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2376,7 +2409,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -2394,7 +2430,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2411,7 +2450,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2428,7 +2470,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2446,7 +2491,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 // Direct Formatted Write
@@ -4484,9 +4532,9 @@ L__j:
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static void IOErrorAtField(int error_number, int kw)
 		{
-			 *(int *)((byte *)(IO) + (int)4 * 55) -= *(int *)((byte *)(IO) + (int)4 * 107) - *(int *)((byte *)(IO) + (int)4 * 57);
-			*(int *)((byte *)(IO) + (int)4 * 57) = *(int *)((byte *)(IO) + (int)4 * 107);
-			*(int *)((byte *)(IO) + (int)4 * 61) = *(int *)((byte *)(IO) + (int)4 * 57) + kw;
+			 IO->buffer_pointer -= IO->buffer_pointer_begin - IO->buffer_start_pointer;
+			IO->buffer_start_pointer = IO->buffer_pointer_begin;
+			IO->blen = IO->buffer_start_pointer + kw;
 			IO_Clean_Up(error_number);
 		}
 
@@ -4533,12 +4581,12 @@ L__j:
 				 mu((int)22, 2, (sbyte *)((byte *)(unit) + 4 * 2), 0);
 				 DO_ERROR_CHECK();
 			}
-			if (*(int *)((byte *)(unit) + 4 * 6) != (int)0)free((void *)*(int *)((byte *)(unit) + 4 * 6));
-			if (*((int *)((byte *)(unit) + 4 * 103)) != 0)
+			if (unit->saved_buffer != null)free((void *)unit->saved_buffer);
+			if (unit->pBuffer != null)
 			{
-				sbyte *string_ptr = (sbyte *)*(int *)((byte *)(unit) + 4 * 103);
+				sbyte *string_ptr = unit->pBuffer;
 				__Delete(string_ptr);
-				*((int *)((byte *)(unit) + 4 * 103))=0;
+				unit->pBuffer = null;
 			}
 		}
 
@@ -4588,8 +4636,8 @@ L__j:
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static void unit_main_insert(UnitList *unitlist, Unit *unit)
 		{
-			*(int *)((byte *)(unit)) = *(int *)((byte *)(unitlist));
-			*(int *)((byte *)(unitlist)) = (int)unit;
+			unit->next = unitlist->list;
+			unitlist->list = unit;
 		}
 		[QuabetoArgumentInfo("AAA")]
 		unsafe public static Unit *unit_main_make_insert(UnitList *unitlist, int unit_number, int wantbuffer)
@@ -4685,8 +4733,8 @@ L__j:
 			}
 			if (*(short *)((byte *)(IOTABLES) + (int)2 * (int)((*(int *)((byte *)(IO) + (int)4 * (int)15))) + (int)2 * (int)17) != (int)0)
 			{
-				if (*(int *)((byte *)(IO) + 4 * (int)70) == (int)0)*(int *)((byte *)(IO) + (int)4 * (int)61) = *(int *)((byte *)(IO) + (int)4 * (int)55);
-				else *(int *)((byte *)(IO) + (int)4 * (int)61) = *(int *)((byte *)(IO) + (int)4 * (int)61) <= *(int *)((byte *)(IO) + (int)4 * (int)55) ? *(int *)((byte *)(IO) + (int)4 * (int)55) : *(int *)((byte *)(IO) + (int)4 * (int)61);
+				if (IO->format_address == null)IO->blen = IO->buffer_pointer;
+				else IO->blen = IO->blen <= IO->buffer_pointer ? IO->buffer_pointer : IO->blen;
 				*(short *)((byte *)(IO) + (int)2 * 178) = (short)0;
 				WSF3__();
 			}
@@ -4697,9 +4745,9 @@ L__j:
 		unsafe public static int AdjustTabPosition(int field_width)
 		{
 			int temp;
-			if ((*(int *)((byte *)(IO) + (int)4 * (int)65)) != (*(int *)((byte *)(IO) + (int)4 * (int)59)))temp = (int)0;else
+			if (IO->buffer_upto != IO->buffer_end_pointer)temp = (int)0;else
 			{
-				*(int *)((byte *)(IO) + (int)4 * (int)59) = *(int *)((byte *)(IO) + (int)4 * (int)55) - *(int *)((byte *)(IO) + (int)4 * (int)65) + field_width - 1 + *(int *)((byte *)(IO) + (int)4 * (int)59);
+				IO->buffer_end_pointer = IO->buffer_pointer - IO->buffer_upto + field_width - 1 + IO->buffer_end_pointer;
 				temp = (int)1;
 			}
 			return temp;
@@ -4717,7 +4765,7 @@ L__j:
 			{
 				what_to_do = what_to_do + 1;
 			}
-			IO_Clean_Up(error_number, (sbyte *)*(int *)((long *)routineNameTable + what_to_do));
+			IO_Clean_Up(error_number, (sbyte *)*((long *)routineNameTable + what_to_do));
 		}
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static int IO_parse_format_string(sbyte *line, short *new_format_array)
