@@ -117,7 +117,7 @@ namespace Quabeto.Fortran
 					}
 					break;
 				case 2:
-					IO->da_record_number = (int)IntegerValue(value, typecode);
+					IO->da_record_number = (int)IntegerValue(value, ((int *)TYPE_SIZE)[typecode]);
 					break;
 				case 3:
 					CharacterSpecifier(&o->advanceIn, &o->advanceAd, &o->advanceLen, value, length);
@@ -125,7 +125,7 @@ namespace Quabeto.Fortran
 				case 11:
 					IO->iostat_addr = (int *)value;
 					IO->iostat_type = (short)typecode;
-					SetInteger(value, typecode, 0);
+					SetInteger(value, ((int *)TYPE_SIZE)[typecode], 0);
 					break;
 				case 12:
 					IO->size_addr = (int *)value;
@@ -149,7 +149,7 @@ namespace Quabeto.Fortran
 					else
 					{
 						o->unitIn = 1;
-						IO->unit_number = (int)IntegerValue(value, typecode);
+						IO->unit_number = (int)IntegerValue(value, ((int *)TYPE_SIZE)[typecode]);
 						IO->current_unit = oz(unit, IO->unit_number);
 					}
 					break;
@@ -163,7 +163,7 @@ namespace Quabeto.Fortran
 				case 32: CharacterSpecifier(&o->accessIn, &o->accessAd, &o->accessLen, value, length); break;
 				case 33: CharacterSpecifier(&o->formIn, &o->formAd, &o->formLen, value, length); break;
 				case 34:
-					o->recLen = (int)IntegerValue(value, typecode);
+					o->recLen = (int)IntegerValue(value, ((int *)TYPE_SIZE)[typecode]);
 					o->reclType = (short)typecode;
 					o->reclAd = (short *)value;
 					break;
@@ -223,7 +223,7 @@ namespace Quabeto.Fortran
 			if (handled != 0)
 			{
 				if (io->iostat_addr != null)
-					SetInteger((sbyte *)io->iostat_addr, io->iostat_type, ierr);
+					SetInteger((sbyte *)io->iostat_addr, ((int *)TYPE_SIZE)[io->iostat_type], ierr);
 				if (io->newio_error_flag_addr != null)
 					*io->newio_error_flag_addr = ierr;
 			}
@@ -811,9 +811,9 @@ namespace Quabeto.Fortran
 			return new string(text);
 		}
 
-		unsafe private static long IntegerValue(sbyte *p, int typecode)
+		unsafe private static long IntegerValue(sbyte *p, int size)
 		{
-			switch (((int *)TYPE_SIZE)[typecode])
+			switch (size)
 			{
 				case 1: return *p;
 				case 2: return *(short *)p;
@@ -822,9 +822,9 @@ namespace Quabeto.Fortran
 			}
 		}
 
-		unsafe private static void SetInteger(sbyte *p, int typecode, int value)
+		unsafe private static void SetInteger(sbyte *p, int size, int value)
 		{
-			switch (((int *)TYPE_SIZE)[typecode])
+			switch (size)
 			{
 				case 1: *p = (sbyte)value; break;
 				case 2: *(short *)p = (short)value; break;
