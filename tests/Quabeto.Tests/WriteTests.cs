@@ -104,6 +104,16 @@ namespace Quabeto.Tests
             Assert.Equal("  1*** -5*****" + NL, output.ToString());
         }
 
+        [Fact]
+        public void TabsMoveInTheRecordAndItKeepsItsLength()
+        {
+            int one = 1, i = 1234;
+            Format("(I4, T2, 'ab', TR2, 'c', TL4, 'X')");
+            RTLibrary1._WrSeqFrmI4(&i, &one);
+            RTLibrary1._EndWrSeqFrm();
+            Assert.Equal("1aX4 c" + NL, output.ToString());
+        }
+
         [Theory]
         [InlineData("(F4.3)", 0.5, ".500")]
         [InlineData("(1PE10.3)", 1234.56, " 1.235E+03")]
