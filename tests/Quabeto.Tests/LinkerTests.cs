@@ -11,8 +11,8 @@ namespace Quabeto.Tests
     public class LinkerTests
     {
         static readonly string bin = Path.GetDirectoryName(typeof(LinkerTests).Assembly.Location);
-        const short ldc_i4_s = 0x1F, ldc_i4 = 0x20, ret = 0x2A, ldind_i4 = 0x4A, ldsfld = 0x7E, ldsflda = 0x7F, stsfld = 0x80;
-        const int INT = 3, VOID = 0, BYTE = 15, BYTE_PTR = 30;   // type ids (the linker's base ids; 30 made by record 21)
+        const short ldc_i4_s = 0x1F, ldc_i4 = 0x20, ret = 0x2A, ldind_i4 = 0x4A, ldsfld = 0x7E, ldsflda = 0x7F, stsfld = 0x80, conv_u = 0xE0;
+        const int INT = 3, VOID = 0, BYTE = 15, BYTE_PTR = 30, INT_PTR = 31;   // type ids (the linker's base ids; 30 made by record 21)
 
         // One DBK record: [len][type][payload]; int = int32, short = int16 (opcode), byte, string (NUL-ended), byte[].
         static byte[] R(int type, params object[] parts)
@@ -157,6 +157,20 @@ namespace Quabeto.Tests
             // mark_as_used("WinMain") makes the link a Windows (GUI) application: PE subsystem 2
             byte[] pe = File.ReadAllBytes(Path.Combine(dir, "p.exe"));
             Assert.Equal(2, BitConverter.ToInt16(pe, BitConverter.ToInt32(pe, 0x3C) + 24 + 68));
+        }
+
+        // PRINT *, 42, 7 as compiled code does it: the runtime's I/O entry points called through ESYSCALL (15).
+        public static byte[] PrintProgram => Main(R(21, INT, INT_PTR),
+            R(24, "", 200, 4, BitConverter.GetBytes(42)), R(24, "", 201, 4, BitConverter.GetBytes(7)), R(24, "", 202, 4, BitConverter.GetBytes(1)),
+            R(4, ldc_i4, unchecked((int)0x80000001)), R(4, ldc_i4, 0), R(6, conv_u), R(15, "_IniWrSeqFrm", VOID, 2, INT, INT_PTR),
+            R(5, ldsflda, 200), R(5, ldsflda, 202), R(15, "_WrSeqFrmI4", VOID, 2, INT_PTR, INT_PTR),
+            R(5, ldsflda, 201), R(5, ldsflda, 202), R(15, "_WrSeqFrmI4", VOID, 2, INT_PTR, INT_PTR),
+            R(15, "_EndWrSeqFrm", VOID, 0));
+
+        [Fact]
+        public void LinkedProgramPrintsThroughTheRuntimeIO()
+        {
+            Assert.Equal("          42           7\n", LinkAndRun(new[] { PrintProgram }, "f0.dbk", 0).Item1);
         }
 
         [Fact]
