@@ -17,5 +17,12 @@ namespace Quabeto.Tests
             Assert.Equal(TextColour.Red, ColourConsole.SetColour(TextColour.Green));
             ColourConsole.SetColour(first);
         }
+
+        [Fact]
+        public void AnUnhandledExceptionIsReportedWithoutTheWindowsRegistryKey()
+        {
+            // Mono has no .NETFramework key: the report still goes through (to the stand-in's stderr).
+            RTLibrary.ReportUnhandledException(new InvalidOperationException("reported"));
+        }
     }
 }
