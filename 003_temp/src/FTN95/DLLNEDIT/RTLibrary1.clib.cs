@@ -183,7 +183,7 @@ namespace Quabeto.Fortran
 				if (conv == 'c' || conv == 's')
 					fixed (sbyte *p = new sbyte[text.Length + 1])
 					{
-						PutText(text, p);
+						CopyStringToCharArray(text, p, int.MaxValue);
 						dest = mg(p, dest, width, left, 0, prec < 0 || conv == 'c' ? int.MaxValue : prec);
 					}
 				else
@@ -193,7 +193,7 @@ namespace Quabeto.Fortran
 					int signed = (text[0] == '-' || text[0] == '+' || text[0] == ' ') ? 1 : 0;
 					fixed (sbyte *p = new sbyte[text.Length + 1])
 					{
-						PutText(text, p);
+						CopyStringToCharArray(text, p, int.MaxValue);
 						// mf counts the sign among the digits that precision asks for
 						dest = mf(p, dest, width, left, zero, signed, prec < 0 ? 0 : prec + signed);
 					}
@@ -201,14 +201,6 @@ namespace Quabeto.Fortran
 			}
 			*dest = 0;
 			return (int)(dest - buffer);
-		}
-
-		// Copies the characters of s into d and NUL-terminates them.
-		unsafe public static void PutText(string s, sbyte *d)
-		{
-			foreach (char c in s)
-				*d++ = (sbyte)c;
-			*d = 0;
 		}
 
 		unsafe public static _file *mj()
@@ -348,7 +340,7 @@ namespace Quabeto.Fortran
 			if (double.IsNaN(value) || double.IsInfinity(value))
 			{
 				string t = double.IsNaN(value) ? "nan" : value < 0 ? "-inf" : "inf";
-				PutText(upper_e != 0 ? t.ToUpper() : t, d);
+				CopyStringToCharArray(upper_e != 0 ? t.ToUpper() : t, d, int.MaxValue);
 				return;
 			}
 			string s = value.ToString("E" + (prec - 1), CultureInfo.InvariantCulture);
@@ -357,7 +349,7 @@ namespace Quabeto.Fortran
 			int exponent = int.Parse(s.Substring(k + 1), CultureInfo.InvariantCulture);
 			if (flag == 0 && mantissa.IndexOf('.') >= 0)
 				mantissa = mantissa.TrimEnd('0').TrimEnd('.');
-			PutText(mantissa + (upper_e != 0 ? "E" : "e") + (exponent < 0 ? "-" : "+") + Math.Abs(exponent).ToString("00"), d);
+			CopyStringToCharArray(mantissa + (upper_e != 0 ? "E" : "e") + (exponent < 0 ? "-" : "+") + Math.Abs(exponent).ToString("00"), d, int.MaxValue);
 		}
 
 		// Writes value into d in fixed form, [-]ddd.ddd. pt nonzero (%f): prec digits after the point;
@@ -379,7 +371,7 @@ namespace Quabeto.Fortran
 			string s = value.ToString("F" + prec, CultureInfo.InvariantCulture);
 			if (flag == 0 && s.IndexOf('.') >= 0)
 				s = s.TrimEnd('0').TrimEnd('.');
-			PutText(s, d);
+			CopyStringToCharArray(s, d, int.MaxValue);
 		}
 
 		// h_it_query_ (action 2) hands on the first length characters of its buffer.
