@@ -10,12 +10,12 @@ namespace Quabeto.Tests
     // Runs the real dbk_link.exe on DBK files written here, then the linked program under mono.
     public class LinkerTests
     {
-        static readonly string bin = Path.GetDirectoryName(typeof(LinkerTests).Assembly.Location);
-        const short ldc_i4_s = 0x1F, ldc_i4 = 0x20, ret = 0x2A, ldind_i4 = 0x4A, ldsfld = 0x7E, ldsflda = 0x7F, stsfld = 0x80, conv_u = 0xE0;
-        const int INT = 3, VOID = 0, BYTE = 15, BYTE_PTR = 30, INT_PTR = 31;   // type ids (the linker's base ids; 30 made by record 21)
+        internal static readonly string bin = Path.GetDirectoryName(typeof(LinkerTests).Assembly.Location);
+        internal const short ldc_i4_s = 0x1F, ldc_i4 = 0x20, ret = 0x2A, ldind_i4 = 0x4A, ldsfld = 0x7E, ldsflda = 0x7F, stsfld = 0x80, conv_u = 0xE0;
+        internal const int INT = 3, VOID = 0, BYTE = 15, BYTE_PTR = 30, INT_PTR = 31;   // type ids (the linker's base ids; 30 made by record 21)
 
         // One DBK record: [len][type][payload]; int = int32, short = int16 (opcode), byte, string (NUL-ended), byte[].
-        static byte[] R(int type, params object[] parts)
+        internal static byte[] R(int type, params object[] parts)
         {
             var body = new MemoryStream();
             body.WriteByte((byte)type);
@@ -31,7 +31,7 @@ namespace Quabeto.Tests
             return rec.ToArray();
         }
 
-        static byte[] Cat(params byte[][] records)
+        internal static byte[] Cat(params byte[][] records)
         {
             var all = new MemoryStream();
             foreach (byte[] r in records) all.Write(r, 0, r.Length);
@@ -39,7 +39,7 @@ namespace Quabeto.Tests
         }
 
         // record 2 with pass 1's extension: return type, argument types, signature (flag 2: main program)
-        static byte[] Routine(string name, int flags, int ret_type, params int[] args)
+        internal static byte[] Routine(string name, int flags, int ret_type, params int[] args)
         {
             var parts = new object[args.Length + 5];
             parts[0] = (byte)flags; parts[1] = name; parts[2] = ret_type; parts[3] = args.Length;
@@ -48,15 +48,15 @@ namespace Quabeto.Tests
             return R(2, parts);
         }
 
-        static byte[] WriteLine(string type) => R(53, (byte)0, "System.Console", "WriteLine(" + type + ")");
-        static byte[] Call(string name, int id, params int[] args) =>
+        internal static byte[] WriteLine(string type) => R(53, (byte)0, "System.Console", "WriteLine(" + type + ")");
+        internal static byte[] Call(string name, int id, params int[] args) =>
             Cat(R(14, id, name, (byte)0, VOID, args.Length, args.Length > 0 ? BitConverter.GetBytes(args[0]) : new byte[0], new string('v', args.Length)),
                 R(13, id, 0, (byte)0));
-        static byte[] End => Cat(R(6, ret), R(56));
-        static byte[] Sub => Cat(Routine("SUB", 1, VOID, INT), R(58, (short)1), WriteLine("System.Int32"), End);
-        static byte[] Main(params byte[][] body) => Cat(Routine("MAIN", 2, VOID), Cat(body), End);
+        internal static byte[] End => Cat(R(6, ret), R(56));
+        internal static byte[] Sub => Cat(Routine("SUB", 1, VOID, INT), R(58, (short)1), WriteLine("System.Int32"), End);
+        internal static byte[] Main(params byte[][] body) => Cat(Routine("MAIN", 2, VOID), Cat(body), End);
 
-        static (int, string) Run(string dir, string exe, string args)
+        internal static (int, string) Run(string dir, string exe, string args)
         {
             var psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + args)
             {
@@ -71,7 +71,7 @@ namespace Quabeto.Tests
         }
 
         // Writes the DBK files into a fresh folder beside the runtime, links them with the arguments given.
-        static (int, string, string) Link(byte[][] dbks, string args)
+        internal static (int, string, string) Link(byte[][] dbks, string args)
         {
             string dir = Path.Combine(Path.GetTempPath(), "dbk_link_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -83,7 +83,7 @@ namespace Quabeto.Tests
         }
 
         // Links into p.exe, runs it, checks its exit code; gives its output and the folder.
-        static (string, string) LinkAndRun(byte[][] dbks, string args, int expected_exit)
+        internal static (string, string) LinkAndRun(byte[][] dbks, string args, int expected_exit)
         {
             var (rc, output, dir) = Link(dbks, args + " /OUT p.exe");
             Assert.True(rc == 0, output);

@@ -11,8 +11,8 @@ namespace Quabeto.Tests
     // (WriteConsoleLine/WriteConsoleText outside ClearWin mode), so the tests read it there.
     public unsafe class WriteTests : IDisposable
     {
-        const int Last = unchecked((int)0x80000000), ErrorSpecifier = 0x20000000, Int4 = 2 << 8;
-        const int FMT = 1, IOSTAT = 11, UNIT = 22;
+        internal const int Last = unchecked((int)0x80000000), ErrorSpecifier = 0x20000000, Int4 = 2 << 8;
+        internal const int FMT = 1, IOSTAT = 11, UNIT = 22;
         static readonly string NL = Environment.NewLine;
 
         readonly TextWriter console = Console.Out;
@@ -22,14 +22,14 @@ namespace Quabeto.Tests
 
         public void Dispose() { Console.SetOut(console); }
 
-        static void Format(string format)
+        internal static void Format(string format)
         {
             byte[] text = Encoding.ASCII.GetBytes(format);
             fixed (byte* f = text)
             RTLibrary1._IniWrSeqFrmC(Last | FMT, (sbyte*)f, text.Length);
         }
 
-        static void Text(string s)
+        internal static void Text(string s)
         {
             byte[] text = Encoding.ASCII.GetBytes(s);
             int one = 1;
