@@ -30,7 +30,7 @@ namespace Quabeto.Fortran
 			int n = paths.Length;
 			while ( a == null && i < n )
 			{
-				string f = paths[i]+'\\'+name;
+				string f = paths[i]+Path.DirectorySeparatorChar+name;
 				if ( File.Exists(f) )
 				{
 					found_file = true;
@@ -178,7 +178,7 @@ namespace Quabeto.Fortran
 		{
 			RTLibrary.InitLibrary();
 			sepChar=new char[1];
-			sepChar[0]=(char)';';
+			sepChar[0]=Path.PathSeparator;
 		}
 	}
 
