@@ -25,8 +25,9 @@ namespace Quabeto.Tests
         [DllImport("libc")]
         static extern IntPtr mmap(IntPtr addr, UIntPtr length, int prot, int flags, int fd, IntPtr offset);
 
-        // The compiler front end is a 32-bit program: its buffers lie low, so an int holds their address.
-        // One page block mapped at a low hint address (PROT_READ|PROT_WRITE, MAP_PRIVATE|MAP_ANONYMOUS).
+        // The compiler front end is a 32-bit program: its buffers lie below 2 GB, so an int holds their address
+        // (CompilerServer sign-extends it). A block mapped at a low hint address (PROT_READ|PROT_WRITE,
+        // MAP_PRIVATE|MAP_ANONYMOUS; MAP_32BIT exists only on x86_64).
         static readonly IntPtr low = mmap((IntPtr)0x10000000, (UIntPtr)0x10000, 3, 0x22, -1, IntPtr.Zero);
         const int BUFFER = 0x8000;
 
