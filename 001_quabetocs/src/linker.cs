@@ -655,6 +655,7 @@ namespace Quabeto
                             variable ghv = new variable();
                             ghv.name = str;
                             all_things[gl_variable_id] = ghv;
+                            all_global_things[str] = ghv;
                         }
                         break;
 

@@ -408,13 +408,21 @@ namespace Quabeto {
 					case 48:
 						str = utils.bytes_to_string(data, ref n);
 						id = utils.bytes_to_int32(data, ref n);
+						int num_components = utils.bytes_to_int32(data, ref n);
 						if (all_derived_types[str] == null) {
 							TypeBuilder t = module_bldr.DefineType(str, TypeAttributes.Public | TypeAttributes.Sealed |
 								TypeAttributes.SequentialLayout, typeof(ValueType));
 							all_derived_types[str] = t;
 							types_to_create.Add(t);
+							// GUESS: the components follow the count in record 48 itself (read by pass 1 only), each
+							// its name and its type id; a type defined again in another file keeps its first components.
+							for (int i = 0; i < num_components; i++) {
+								string component = utils.bytes_to_string(data, ref n);
+								t.DefineField(component, (Type)all_types[utils.bytes_to_int32(data, ref n)], FieldAttributes.Public);
+							}
+							t.CreateType();		// Mono finds fields by name (record 73) only in a created type
 						}
-						init_type((Type)all_derived_types[str], id, utils.bytes_to_int32(data, ref n), str);
+						init_type((Type)all_derived_types[str], id, num_components, str);
 						break;
 					case 2:
 						// GUESS: after record 2's flags and name come the return type id and the argument
@@ -684,13 +692,19 @@ namespace Quabeto {
 		}
 
 		// A block of count elements: an array type, or the element type itself.
+		// GUESS: the array type is the value type of the block's size in bytes that global_memory gives static
+		// blocks (records 17, 19 and 30 reach the elements through the block's address; 30 copies sizeof bytes).
 		static Type find_block_type(int base_type, long count) {
 			Type t = (Type)all_types[base_type];
-			return (count > 1) ? t.MakeArrayType() : t;
+			return (count > 1) ? block_type(count * (int)type_size[base_type]) : t;
 		}
 
 		// Static storage of size bytes (COMMON blocks, static blocks): a field of a value type of that size.
 		static FieldBuilder global_memory(string name, long size) {
+			return global_type.DefineField(name, block_type(size), FieldAttributes.Public | FieldAttributes.Static);
+		}
+
+		static TypeBuilder block_type(long size) {
 			TypeBuilder block = (TypeBuilder)block_types[size];
 			if (block == null) {
 				block = module_bldr.DefineType("$block" + size, TypeAttributes.Public | TypeAttributes.Sealed |
@@ -698,7 +712,7 @@ namespace Quabeto {
 				block_types[size] = block;
 				types_to_create.Add(block);
 			}
-			return global_type.DefineField(name, block, FieldAttributes.Public | FieldAttributes.Static);
+			return block;
 		}
 
 		// Each EQUIVALENCE block becomes a value type whose fields overlap at their offsets; the block's
