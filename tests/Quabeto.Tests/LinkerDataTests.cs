@@ -12,7 +12,7 @@ namespace Quabeto.Tests
     // address fix-ups and debug info (DBK version 0: sizes are int32).
     public class LinkerDataTests
     {
-        const short ldind_i2 = 0x48, stind_i4 = 0x54, add = 0x58, ldfld = 0x7B, stfld = 0x7D, ldloca = 256 + 13, whole_block = -1;
+        const short stind_i4 = 0x54, add = 0x58, ldfld = 0x7B, stfld = 0x7D, ldloca = 256 + 13, whole_block = -1;
         const int SHORT = 2, INTPTR = 17;
 
         static byte[] Common(int id) => R(25, id, "BLK", 4);
@@ -30,16 +30,6 @@ namespace Quabeto.Tests
                 R(26, 300), R(4, ldc_i4, 7), R(6, stind_i4), Call("SUB2", 100));
             byte[] sub = Cat(Routine("SUB2", 1, VOID), Common(301), R(64, 301, 5), R(26, 301), R(6, ldind_i4), WriteLine("System.Int32"), End);
             Assert.Equal("5\n7\n", LinkAndRun(new[] { main, sub }, "f0.dbk f1.dbk", 0).Item1);
-        }
-
-        [Fact]
-        public void CommonBlockGivenDataTwiceIsRefused()
-        {
-            byte[] main = Main(Common(300), R(64, 300, 1));
-            byte[] sub = Cat(Routine("SUB2", 1, VOID), Common(300), R(64, 300, 2), End);
-            var (rc, output, _) = Link(new[] { main, sub }, "f0.dbk f1.dbk /OUT p.exe");
-            Assert.NotEqual(0, rc);
-            Assert.Contains("COMMON block /BLK/ has been initialised more than once", output);
         }
 
         [Fact]
@@ -81,11 +71,14 @@ namespace Quabeto.Tests
         [Fact]
         public void DerivedTypeComponentIsWrittenAndReadByName()
         {
-            // TYPE POINT; INTEGER X, Y; END TYPE (record 48 with its components); P%Y = 9; PRINT *, P%Y
-            byte[] main = Cat(R(48, "POINT", 40, 2, "X", INT, "Y", INT), Main(R(77, 700, "P"), R(1, 700, 40),
+            // TYPE POINT; INTEGER X, Y; END TYPE (record 48 with its components); a local P and a static array Q(2):
+            // P%Y = 9; Q(2)%X = 5 (Q(2) 8 bytes on); PRINT *, P%Y, Q(2)%X
+            byte[] main = Cat(R(48, "POINT", 40, 2, "X", INT, "Y", INT), Main(R(77, 700, "P"), R(1, 700, 40), R(77, 701, "Q"), R(19, 701, 40, 2),
                 R(5, ldloca, 700), R(4, ldc_i4, 9), R(73, (byte)1, 40, "Y"),
-                R(5, ldloca, 700), R(73, (byte)0, 40, "Y"), WriteLine("System.Int32")));
-            Assert.Equal("9\n", LinkAndRun(new[] { main }, "f0.dbk", 0).Item1);
+                R(5, ldsflda, 701), R(4, ldc_i4, 8), R(6, add), R(4, ldc_i4, 5), R(73, (byte)1, 40, "X"),
+                R(5, ldloca, 700), R(73, (byte)0, 40, "Y"), WriteLine("System.Int32"),
+                R(5, ldsflda, 701), R(4, ldc_i4, 8), R(6, add), R(73, (byte)0, 40, "X"), WriteLine("System.Int32")));
+            Assert.Equal("9\n5\n", LinkAndRun(new[] { main }, "f0.dbk", 0).Item1);
         }
 
         [Fact]
@@ -101,16 +94,40 @@ namespace Quabeto.Tests
         [Fact]
         public void DebugInfoOfCommonBlockAndModuleVariableIsAttached()
         {
-            // record 52: COMMON /BLK/'s layout (5 bytes) on its field, a reference to it in MAIN's record 50 data;
-            // record 51: module variable MV's description on its field
-            byte[] main = Main(Common(300), R(52, 1, "BLK", 1, 77, 5, new byte[] { 1, 2, 3, 4, 5 }), R(50, -1),
+            // MAIN (record 50): local K's description, then COMMON /BLK/ (record 52: layout 0, its 5 bytes on the
+            // block's field); SUB2 sees /BLK/ in another layout (crc 78): field /BLK/1; module variable MV (record 51)
+            byte[] main = Main(Common(300), R(50, 901, "K", 0, 1, 2, 0), R(52, 1, "BLK", 1, 77, 5, new byte[] { 1, 2, 3, 4, 5 }), R(50, -1),
                 R(77, 900, "MV"), R(16, 900, INT), R(51, 900, "MV", 0, 1, 2, 0));
-            var (_, dir) = LinkAndRun(new[] { main }, "f0.dbk", 0);
+            byte[] sub = Cat(Routine("SUB2", 1, VOID), Common(300), R(52, 1, "BLK", 2, 78, 5, new byte[] { 6, 7, 8, 9, 10 }), R(50, -1), End);
+            var (_, dir) = LinkAndRun(new[] { main, sub }, "f0.dbk f1.dbk", 0);
             Type p = Assembly.LoadFile(Path.Combine(dir, "p.exe")).GetType("p");
             byte[] Info(MemberInfo m) => m.GetCustomAttribute<DebugInfoAttribute>().Info;
+            byte[] Blob(params object[] parts) => R(0, parts).Skip(2).Concat(new byte[] { 0 }).ToArray();
             Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, Info(p.GetField("/BLK/")));
-            Assert.Equal(Cat(R(0, "BLK", 24, 0, 1, 0)).Skip(2).Concat(new byte[] { 0 }), Info(p.GetMethod("MAIN")));
-            Assert.Equal(Cat(R(0, "MV", 0, 1, 2, 0)).Skip(2).Concat(new byte[] { 0 }), Info(p.GetField("MV")));
+            Assert.Equal(new byte[] { 6, 7, 8, 9, 10 }, Info(p.GetField("/BLK/1")));
+            Assert.Equal(Blob("K", 0, 1, 2, 0, "BLK", 24, 0, 1, 0), Info(p.GetMethod("MAIN")));
+            Assert.Equal(Blob("BLK", 24, 1, 2, 0), Info(p.GetMethod("SUB2")));
+            Assert.Equal(Blob("MV", 0, 1, 2, 0), Info(p.GetField("MV")));
+        }
+
+        [Theory]
+        [InlineData("COMMON block /BLK/ has been initialised more than once")]
+        [InlineData("Bad DBK - reference to COMMON block id 301")]
+        [InlineData("Unexpected debug common name - NONE")]
+        [InlineData("Bad DBK - msil_handle 520 is not defined")]
+        public void DataErrorsStopTheLinkWithTheirMessage(string message)
+        {
+            // the second file gives /BLK/ data again, data to an unknown block, debug info of an unknown block,
+            // or reaches a global (record 77) that no routine declared
+            byte[] main = Main(Common(300), R(64, 300, 1));
+            byte[] bad = message.Contains("more than once") ? R(64, 300, 2)
+                : message.Contains("COMMON block id") ? R(64, 301, 2)
+                : message.Contains("debug") ? R(52, 1, "NONE", 1, 77, 0)
+                : Cat(R(77, unchecked((int)0x80000000) | 520, "NOSUCH"), R(5, ldsfld, 520));
+            var (rc, output, dir) = Link(new[] { main, Cat(Routine("SUB2", 1, VOID), Common(300), bad, End) }, "f0.dbk f1.dbk /OUT p.exe");
+            Assert.NotEqual(0, rc);
+            Assert.Contains(message, output);
+            Assert.False(File.Exists(Path.Combine(dir, "p.exe")));
         }
     }
 }

@@ -680,9 +680,10 @@ namespace Quabeto {
 		static void append_xp_xml() {
 		}
 
-		// GUESS: a derived type's components come with the type; the record gives it its type id.
+		// A derived type (pass 1 has defined its components and created it) under its type id, with its size.
 		static void init_type(Type t, int type_id, int num_components, string name) {
 			all_types[type_id] = t;
+			type_size[type_id] = Marshal.SizeOf(((TypeBuilder)t).CreateType());
 		}
 
 		static CustomAttributeBuilder GetCustomAttributeBuilder(Type attribute, object [] args) {
