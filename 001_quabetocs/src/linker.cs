@@ -191,8 +191,7 @@ namespace Quabeto
                         w.Write(resource_array);
                         w.Close();
                         f1.Close();
-                        if (windows_application && !noXPstyle)
-                            append_xp_xml();
+                        // the XP manifest is appended in run_link: a call of FRTSUP makes a Windows application later
                         resource_file = TempResourceFile;
                         break;
 
@@ -936,7 +935,8 @@ namespace Quabeto
                         break;
 
                     case 57: // EPRIVATE_ENTRY_DEFINED
-                        il_gen.MarkLabel(entry_label);
+                        if (processing_entry_point)		// the routine itself runs on past its ENTRY points
+                            il_gen.MarkLabel(entry_label);
                         break;
 
                     case 2:
@@ -994,6 +994,7 @@ namespace Quabeto
                         {
                             mb.SetCustomAttribute(ca);
                         }
+                        function_attributes = new ArrayList();
                         assembly_interface_name = null;
                         break;
 

@@ -220,8 +220,7 @@ namespace Quabeto {
 		public static bool assembly_interface_compile, assembly_interface_compile_is_mixed;
 
 		// from the settings file and the host program
-		static ArrayList runtime_classes;
-		static string stdcall_library;
+		static ArrayList runtime_classes, stdcall_libraries;
 		static Hashtable resolve_hooks, used_names;
 
 		const string usage = "Usage: dbk_link file.dbk ... [/OUT file] [/MAP file] [/DLL] [/WINDOWS] [/STACK bytes] [/SILENT] [/SHOW_RECORDS]";
@@ -243,14 +242,15 @@ namespace Quabeto {
 			 "EADDRESS_FIXUP_INFO,FIND_OVERLOAD,EPTRFROM_INTPTR,EUNBOXVAR,EUNINFL_CONSTANT").Split(',').CopyTo(record_names, 0);
 
 			// the settings file sits beside the linker: the runtime classes that hold library routines (searched
-			// in order) and the DLL that STDCALL routines come from.
+			// in order) and the native libraries that STDCALL routines are looked up in (in order).
 			XmlDocument settings = new XmlDocument();
 			settings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, settings_file));
 			runtime_classes = new ArrayList();
 			foreach (XmlNode node in settings.SelectNodes("/dbk_link/runtime_class"))
 				runtime_classes.Add(node.InnerText.Trim());
-			XmlNode dll = settings.SelectSingleNode("/dbk_link/stdcall_library");
-			stdcall_library = (dll == null) ? null : dll.InnerText.Trim();
+			stdcall_libraries = new ArrayList();
+			foreach (XmlNode node in settings.SelectNodes("/dbk_link/stdcall_library"))
+				stdcall_libraries.Add(node.InnerText.Trim());
 
 			// the host's [QuabetoResolve] methods run when a linked program refers to their routine
 			resolve_hooks = new Hashtable();
@@ -319,7 +319,10 @@ namespace Quabeto {
 					write_map_information();
 					map_stream_writer.Close();
 				}
-				if (resource_file != null) assembly_bldr.DefineUnmanagedResource(resource_file);
+				if (resource_file != null) {
+					if (windows_application && !noXPstyle) append_xp_xml();
+					assembly_bldr.DefineUnmanagedResource(resource_file);
+				}
 				write_executable();
 			}
 			catch (LinkerException) {
@@ -429,7 +432,8 @@ namespace Quabeto {
 					case 55:
 						str = utils.bytes_to_string(data, ref n);
 						n += 5;
-						n += 4 * utils.bytes_to_int32(data, ref n);
+						id = utils.bytes_to_int32(data, ref n);
+						n += 4 * id;
 						id = utils.bytes_to_int32(data, ref n);
 						fixLocalName(ref str, true);
 						this_signature = null;
@@ -642,7 +646,15 @@ namespace Quabeto {
 			return f;
 		}
 
+		// A routine of the first native library of the settings that exports it (P/Invoke on externs_type);
+		// null when none does.
 		static salf_function stdcall_function(string name, Type ret, Type [] args) {
+			this_function = null;
+			string stdcall_library = null;
+			foreach (string library in stdcall_libraries) {
+				if (stdcall_library == null && library_exports(library, name)) stdcall_library = library;
+			}
+			if (stdcall_library == null) return null;
 			MethodBuilder mb = externs_type.DefinePInvokeMethod(name, stdcall_library,
 				MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.PinvokeImpl,
 				CallingConventions.Standard, ret, args, CallingConvention.StdCall, CharSet.Ansi);
@@ -654,11 +666,45 @@ namespace Quabeto {
 			return this_function;
 		}
 
+		// GUESS: a library exports a routine when the system's loader finds it there: dlopen/dlsym, and
+		// LoadLibrary/GetProcAddress on Windows. A library that is not there exports nothing.
+		static bool library_exports(string library, string name) {
+			try {
+				if (Path.DirectorySeparatorChar == '\\') {
+					IntPtr module = LoadLibrary(library);
+					return module != IntPtr.Zero && GetProcAddress(module, name) != IntPtr.Zero;
+				}
+				IntPtr handle = dlopen(library, 2);		// RTLD_NOW
+				return handle != IntPtr.Zero && dlsym(handle, name) != IntPtr.Zero;
+			}
+			catch (DllNotFoundException) { return false; }
+			catch (EntryPointNotFoundException) { return false; }
+		}
+
+		[DllImport("kernel32.dll")] static extern IntPtr LoadLibrary(string file);
+		[DllImport("kernel32.dll")] static extern IntPtr GetProcAddress(IntPtr module, string name);
+		[DllImport("libdl.so.2")] static extern IntPtr dlopen(string file, int mode);
+		[DllImport("libdl.so.2")] static extern IntPtr dlsym(IntPtr handle, string name);
+
+		// A call matches its routine when it passes as many arguments, with the routine's call signature
+		// (where both are known) and each of the routine's type. Types are compared by name: pass 1 and
+		// pass 2 each make their own pointer types of the program's own types.
 		static void validate_function_arguments(Type ret, Type [] args, string signature, salf_function f) {
 			if (f.in_library || f.synthesised || f.argument_types == null || args == null) return;
 			if (f.argument_types.Length != args.Length)
 				error("Routine " + f.name + " called with " + args.Length + " argument(s), defined with " +
 					f.argument_types.Length);
+			else if (signature != null && f.argument_signature != null && signature != f.argument_signature)
+				error("Routine " + f.name + " called with signature " + signature + ", the routine expects " +
+					f.argument_signature);
+			else {
+				for (int i = 0; i < args.Length; i++) {
+					if (Convert.ToString(args[i]) == Convert.ToString(f.argument_types[i])) continue;
+					error("Argument " + (i + 1) + " of " + f.name + " is " + args[i] + ", the routine expects " +
+						f.argument_types[i]);
+					break;
+				}
+			}
 		}
 
 		static void print_il_top_of_stack(ILGenerator g, int type_id) {
@@ -668,8 +714,27 @@ namespace Quabeto {
 			g.Emit(OpCodes.Call, get_library_function("PrintStackTop"));
 		}
 
-		// GUESS: Mono draws no XP visual styles, so no manifest is added to the resources.
+		// Appends the XP-style manifest (RT_MANIFEST 24, id 1: common controls version 6) to the resource
+		// file, as one more entry of the .res format.
 		static void append_xp_xml() {
+			byte [] xml = System.Text.Encoding.UTF8.GetBytes(
+				"<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?>\r\n" +
+				"<assembly xmlns=\"urn:schemas-microsoft-com:asm.v1\" manifestVersion=\"1.0\">\r\n" +
+				"<dependency><dependentAssembly><assemblyIdentity type=\"win32\" name=\"Microsoft.Windows.Common-Controls\" " +
+				"version=\"6.0.0.0\" processorArchitecture=\"*\" publicKeyToken=\"6595b64144ccf1df\" language=\"*\"/>" +
+				"</dependentAssembly></dependency>\r\n</assembly>\r\n");
+			FileStream f = new FileStream(TempResourceFile, FileMode.Append);
+			f.Write(new byte [4], 0, (int)((4 - f.Length % 4) % 4));		// entries start on a DWORD boundary
+			int_to_stream(xml.Length, f);
+			int_to_stream(32, f);					// header size
+			int_to_stream(0xFFFF | 24 << 16, f);	// type RT_MANIFEST
+			int_to_stream(0xFFFF | 1 << 16, f);		// name 1
+			int_to_stream(0, f);					// data version
+			int_to_stream(0x1030 | 0x0409 << 16, f);	// memory flags, language
+			int_to_stream(0, f);					// version
+			int_to_stream(0, f);					// characteristics
+			f.Write(xml, 0, xml.Length);
+			f.Close();
 		}
 
 		// GUESS: a derived type's components come with the type; the record gives it its type id.
@@ -746,6 +811,9 @@ namespace Quabeto {
 		// GUESS: an ENTRY is a copy of the routine it sits in: a record 2 with the ENTRY flag and the
 		// entry's name, then the routine's records after its record 2 up to its end (record 56), less
 		// the ENTRY records; the copy jumps to the entry's label (record 57).
+		// GUESS: result_ids are the DBK numbers of the entry's arguments, in order: they become the
+		// copy's ARGUMENT_MAP (record 59) in place of the routine's; of the ENTRY labels (record 57)
+		// the copy keeps the first after this entry's record 55 (at rec_type_pos).
 		static dbk_source duplicate_entry_code(dbk_source dbk, int rec_type_pos, string name, Type ret,
 		                                       Type [] args, int [] result_ids, int grade) {
 			MemoryStream copy = new MemoryStream();
@@ -753,6 +821,15 @@ namespace Quabeto {
 			copy.WriteByte(2);
 			copy.WriteByte(4);
 			string_to_stream(name, copy);
+			int map_length = 1 + 4 * result_ids.Length;
+			if (map_length < 256) copy.WriteByte((byte)map_length);
+			else {
+				copy.WriteByte(0);
+				int_to_stream(map_length, copy);
+			}
+			copy.WriteByte(59);
+			foreach (int id in result_ids) int_to_stream(id, copy);
+			bool entry_label_copied = false;
 			int rec_type;
 			int n = start_of_routine;
 			int end_of_record = next_record(dbk.data, ref n, out rec_type);
@@ -760,7 +837,11 @@ namespace Quabeto {
 				int start = end_of_record;
 				n = start;
 				end_of_record = next_record(dbk.data, ref n, out rec_type);
-				if (rec_type != 55) copy.Write(dbk.data, start, end_of_record - start);
+				if (rec_type == 57) {
+					if (entry_label_copied || start < rec_type_pos) continue;
+					entry_label_copied = true;
+				}
+				if (rec_type != 55 && rec_type != 59) copy.Write(dbk.data, start, end_of_record - start);
 			} while (rec_type != 56 && end_of_record < dbk.size);
 			dbk_source entry = new dbk_source();
 			entry.file_name = dbk.file_name;

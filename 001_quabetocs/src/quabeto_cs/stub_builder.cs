@@ -228,8 +228,8 @@ namespace Quabeto {
 
             } else if ((returntype == typeof(Quabeto.Fortran.Character)) && Linker.assembly_interface_return_size != -2) {  // possible bad clash of character function types here
                 ilg.Emit(System.Reflection.Emit.OpCodes.Pop);
-                ilg.Emit(System.Reflection.Emit.OpCodes.Ldsfld, Linker.ftn95lib_type.GetField("CharRetVal"));
-                ilg.Emit(System.Reflection.Emit.OpCodes.Ldsfld, Linker.ftn95lib_type.GetField("CharRetLen"));
+                ilg.Emit(System.Reflection.Emit.OpCodes.Ldsfld, Linker.ftn95lib_type.GetField("CharRetVal", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static));
+                ilg.Emit(System.Reflection.Emit.OpCodes.Ldsfld, Linker.ftn95lib_type.GetField("CharRetLen", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static));
                 ilg.Emit(System.Reflection.Emit.OpCodes.Call, Linker.get_library_function("CharacterToString"));
             } else if (Linker.assembly_interface_return_rank > 0) {
                 int j = Linker.assembly_interface_return_rank;
