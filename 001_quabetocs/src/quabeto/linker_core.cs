@@ -432,8 +432,8 @@ namespace Quabeto {
 					case 55:
 						str = utils.bytes_to_string(data, ref n);
 						n += 5;
-						id = utils.bytes_to_int32(data, ref n);
-						n += 4 * id;
+						int result_count = utils.bytes_to_int32(data, ref n);
+						n += 4 * result_count;
 						id = utils.bytes_to_int32(data, ref n);
 						fixLocalName(ref str, true);
 						this_signature = null;
