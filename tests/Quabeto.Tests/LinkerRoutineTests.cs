@@ -20,13 +20,15 @@ namespace Quabeto.Tests
         static byte[] Throw15 => Cat(R(4, ldc_i4, 15), R(15, "RuntimeError", VOID, 1, INT));
 
         [Fact]
-        public void RoutineAndItsEntryRunEachFromItsOwnStartWithItsOwnArgument()
+        public void RoutineAndItsEntriesRunEachFromItsOwnStartWithItsOwnArgument()
         {
-            // SUBROUTINE SUB(A): PRINT A; RETURN; ENTRY ENT(B): PRINT B
+            // SUBROUTINE SUB(A): PRINT A; RETURN; ENTRY ENT(B): PRINT B; RETURN; ENTRY ENT2(C): PRINT C
             byte[] sub = Cat(Routine("SUB", 1, VOID, INT), Arg(1), WriteLine("System.Int32"), R(6, ret),
-                R(55, "ENT", (byte)0, 0, 1, 2, VOID, 1, INT), R(57), Arg(2), WriteLine("System.Int32"), End);
-            byte[] main = Main(R(4, ldc_i4, 1), Call("SUB", 100, INT), R(4, ldc_i4, 2), Call("ENT", 101, INT));
-            Assert.Equal("1\n2\n", LinkAndRun(new[] { main, sub }, "f0.dbk f1.dbk", 0).Item1);
+                R(55, "ENT", (byte)0, 0, 1, 2, VOID, 1, INT), R(57), Arg(2), WriteLine("System.Int32"), R(6, ret),
+                R(55, "ENT2", (byte)0, 0, 1, 3, VOID, 1, INT), R(57), Arg(3), WriteLine("System.Int32"), End);
+            byte[] main = Main(R(4, ldc_i4, 1), Call("SUB", 100, INT), R(4, ldc_i4, 2), Call("ENT", 101, INT),
+                R(4, ldc_i4, 3), Call("ENT2", 102, INT));
+            Assert.Equal("1\n2\n3\n", LinkAndRun(new[] { main, sub }, "f0.dbk f1.dbk", 0).Item1);
         }
 
         [Fact]
