@@ -137,7 +137,8 @@ public sealed class RTLibrary {
       return res;
    }
 
-   public static unsafe object box_complex16_array1(int xdata, int n) {
+   // GUESS: compiled code hands over the array's address as a 64-bit integer (an int loses its high half here).
+   public static unsafe object box_complex16_array1(long xdata, int n) {
       double* p = (double*)xdata;
       Complex16[] res = new Complex16[n];
       int i;
@@ -148,7 +149,7 @@ public sealed class RTLibrary {
       return res;
    }
 
-   public static unsafe object box_complex16_array2(int xdata, int n1, int n2) {
+   public static unsafe object box_complex16_array2(long xdata, int n1, int n2) {
       double* p = (double*) xdata;
       Complex16[,] res = new Complex16[n1,n2];
       int i1, i2;
@@ -160,7 +161,7 @@ public sealed class RTLibrary {
       return res;
    }
 
-   public static unsafe object box_complex16_array3(int xdata, int n1, int n2, int n3) {
+   public static unsafe object box_complex16_array3(long xdata, int n1, int n2, int n3) {
       double* p = (double*) xdata;
       Complex16[,,] res = new Complex16[n1,n2,n3];
       int i1, i2, i3;
@@ -983,7 +984,7 @@ public sealed class RTLibrary {
 
    public unsafe static byte AdjustR(Character* dest, long dest_len, Character* src, long src_len) {
       byte* a = ((byte*) src)+src_len-1;
-      while (*a == ' ' || *a == 0) a--;
+      while (a >= (byte*) src && (*a == ' ' || *a == 0)) a--;
       long a_len = (a-(byte*)src)+1;
       long offset = src_len-a_len;
       CopyCharacter((byte*) src, offset+(byte*) dest, a_len, a_len);
@@ -993,7 +994,7 @@ public sealed class RTLibrary {
 
    public unsafe static byte AdjustR(Character* dest, int dest_len, Character* src, int src_len) {
       byte* a = ((byte*) src)+src_len-1;
-      while (*a == ' ' || *a == 0) a--;
+      while (a >= (byte*) src && (*a == ' ' || *a == 0)) a--;
       int a_len = (int) (a-(byte*)src)+1;
       int offset = src_len-a_len;
       CopyCharacter((byte*) src, offset+(byte*) dest, a_len, a_len);

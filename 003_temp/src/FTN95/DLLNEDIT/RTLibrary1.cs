@@ -1036,13 +1036,13 @@ L__j:
 				long _bj;
 				if (l < 0)
 				{
-					_bj = _bl >> -l;
+					_bj = (long)((ulong)_bl >> -l);
 					_bm = _bl << _bk + l;
 				}
 				else
 				{
 					_bj = _bl << l;
-					_bm = _bl >> _bk - l;
+					_bm = (long)((ulong)_bl >> _bk - l);
 				}
 				result = ((_bm | _bj) & n) | ((*i) & r);
 			}
