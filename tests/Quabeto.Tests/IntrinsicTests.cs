@@ -516,6 +516,47 @@ namespace Quabeto.Tests
             Assert.True(f2 >= f1 && d2 > d1);
         }
 
+        // COMMAND_ARGUMENT_COUNT, GET_COMMAND ... called by a program that dbk_link links; it prints what they give.
+        // Its scratch memory: COMMON /BUF/ (id 300); At(k) pushes the address of its byte k.
+        // 0 length/argc, 4 status, 8 number, 16 argv, 32.. text
+        const short add = 0x58, sub = 0x59, mul = 0x5A, ldind_i = 0x4D, stind_i4 = 0x54;
+        const int STRING = 12, INT_REF = 32, BYTE_PP = 33, BYTE_PP_REF = 34, STRINGS = 35;
+        static byte[] At(int k) => Cat(R(26, 300), R(4, ldc_i4, k), R(6, add));
+        static byte[] Int(int k) => Cat(At(k), R(6, ldind_i4), WriteLine("System.Int32"));
+        static byte[] Text(int len) => Cat(At(32), At(32), R(4, ldc_i4, len), R(15, "Leng", INT, 2, BYTE_PTR, INT),
+            R(15, "CharacterToString", STRING, 2, BYTE_PTR, INT), WriteLine("System.String"));
+        static byte[] CString() => Cat(R(6, ldind_i), R(53, (byte)0, "System.Runtime.InteropServices.Marshal", "PtrToStringAnsi(System.IntPtr)"),
+            WriteLine("System.String"));
+        static byte[] GetArgument(int number) => Cat(At(8), R(4, ldc_i4, number), R(6, stind_i4), At(4), R(4, ldc_i4, 7), R(6, stind_i4),
+            At(8), At(32), At(0), At(4), R(4, ldc_i4, 12), R(15, "GET_COMMAND_ARGUMENT", VOID, 5, INT_REF, BYTE_PTR, INT_PTR, INT_PTR, INT),
+            Text(12), Int(0), Int(4));
+
+        [Fact]
+        public void LinkedProgramReadsItsCommandLine()
+        {
+            byte[] main = Main(R(21, INT, INT_PTR), R(21, BYTE, BYTE_PTR), R(22, INT, INT_REF), R(21, BYTE_PTR, BYTE_PP),
+                R(22, BYTE_PP, BYTE_PP_REF), R(61, STRINGS, "System.String[]"), R(25, 300, "BUF", 256L),
+                R(15, "COMMAND_ARGUMENT_COUNT", INT, 0), WriteLine("System.Int32"),
+                R(15, "IARGC", INT, 0), WriteLine("System.Int32"),
+                At(32), At(0), At(4), R(4, ldc_i4, 100), R(15, "GET_COMMAND", VOID, 4, BYTE_PTR, INT_PTR, INT_PTR, INT), Text(100), Int(0), Int(4),
+                GetArgument(2), GetArgument(3), GetArgument(4),
+                At(32), R(4, ldc_i4, 100), R(15, "COMMAND_LINE", VOID, 2, BYTE_PTR, INT), Text(100),
+                At(32), R(4, ldc_i4, 100), R(15, "get_program_name_AT", VOID, 2, BYTE_PTR, INT), Text(100),
+                R(53, (byte)0, "System.Environment", "GetCommandLineArgs()"), At(0), At(16),
+                R(15, "__build_main_args", VOID, 3, STRINGS, INT_REF, BYTE_PP_REF), Int(0),
+                At(16), R(6, ldind_i), CString(),
+                At(16), R(6, ldind_i), At(0), R(6, ldind_i4), R(4, ldc_i4, 1), R(6, sub), R(4, ldc_i4, 8), R(6, mul), R(6, add), CString());
+            var (rc, output, dir) = Link(new[] { main }, "f0.dbk /OUT p.exe");
+            Assert.True(rc == 0, output);
+            var (prc, poutput) = Run(dir, "p.exe", "alpha \"b c\" 7");
+            Assert.Equal(0, prc);
+            // the count twice; GET_COMMAND, its length and status; arguments 2, 3 and 4 (out of range: status 1, the rest
+            // untouched); COMMAND_LINE; the program's name; argc, argv[0] and argv[argc-1] for a C main
+            string exe = System.IO.Path.Combine(dir, "p.exe"), command = exe + " alpha \"b c\" 7";
+            Assert.Equal("3\n3\n" + command + "\n" + command.Length + "\n0\nb c\n3\n0\n7\n1\n0\n7\n1\n1\nalpha \"b c\" 7\n"
+                + exe + "\n5\n" + exe + "\n7\n", poutput);
+        }
+
         [Fact]
         public void VStringOperations()
         {
