@@ -1847,10 +1847,13 @@ L__j:
 			}
 			else if (IO->current_unit != null)
 				IO->unit_file_handle = IO->current_unit;
+			else if (IO->internal_file == 0 && (IO->action <= 2 || IO->action >= 9))
+				IO->unit_file_handle = PreconnectedUnit(IO->unit_number);
 			else
 				IO->unit_file_handle = null;
 
-			byte *io = (byte *)IO;
+			// the OPEN, CLOSE and INQUIRE specifiers, their addresses whole (IO_type's initialOptions)
+			InitialOptions *o = &IO->initialOptions;
 			switch (IO->action)
 			{
 				case 1:
@@ -1869,33 +1872,33 @@ L__j:
 					pg();
 					break;
 				case 6:
-					IO_open(*(int *)(io + 1612), *(int *)(io + 1700), *(int *)(io + 1636), *(int *)(io + 1708),
-						*(int *)(io + 1640), *(int *)(io + 1764), *(int *)(io + 1644), *(int *)(io + 1684),
-						*(int *)(io + 1632), *(int *)(io + 1716), *(int *)(io + 1648), *(int *)(io + 1724),
-						*(int *)(io + 1652), *(int *)(io + 1916), *(int *)(io + 1656), *(int *)(io + 1796),
-						*(int *)(io + 1628), *(int *)(io + 1820), *(int *)(io + 1660), *(int *)(io + 1828),
-						*(int *)(io + 1664), *(int *)(io + 1836), *(int *)(io + 1668), *(int *)(io + 1844),
-						*(int *)(io + 1672), *(int *)(io + 1932), *(int *)(io + 1936), *(int *)(io + 1940),
-						*(int *)(io + 1924), *(int *)(io + 1944), *(int *)(io + 1948), *(int *)(io + 1976),
-						*(int *)(io + 1980), *(int *)(io + 1984), *(int *)(io + 1988), *(int *)(io + 1992));
+					IO_open(o->recLen, o->accessAd, o->accessIn, o->blankAd,
+						o->blankIn, o->formAd, o->formIn, o->statusAd,
+						o->statusIn, o->treenameAd, o->treenameIn, o->filetypeAd,
+						o->filetypeIn, o->devAd, o->devIn, o->shareAd,
+						o->shareIn, o->positionAd, o->positionIn, o->actionAd,
+						o->actionIn, o->delimAd, o->delimIn, o->padAd,
+						o->padIn, o->accessLen, o->blankLen, o->formLen,
+						o->statusLen, o->treenameLen, o->filetypeLen, o->shareLen,
+						o->positionLen, o->actionLen, o->delimLen, o->padLen);
 					break;
 				case 7:
-					pd(*(int *)(io + 1684), *(int *)(io + 1632), *(int *)(io + 1692), *(int *)(io + 1624),
-						*(int *)(io + 1924), *(int *)(io + 1928));
+					pd(o->statusAd, o->statusIn, o->renameAd, o->renameIn,
+						o->statusLen, o->renameLen);
 					break;
 				case 8:
-					IO_inquire(*(int *)(io + 1676), *(short *)(io + 1616), *(int *)(io + 1892), *(int *)(io + 1700),
-						*(int *)(io + 1708), *(int *)(io + 1772), *(int *)(io + 1716), *(int *)(io + 1732),
-						*(int *)(io + 1764), *(int *)(io + 1748), *(int *)(io + 1740), *(int *)(io + 1756),
-						*(int *)(io + 1780), *(int *)(io + 1620), *(int *)(io + 1812), *(int *)(io + 1804),
-						*(short *)(io + 1608), *(int *)(io + 1900), *(short *)(io + 1610), *(int *)(io + 1884),
-						*(int *)(io + 1908), *(int *)(io + 1788), *(int *)(io + 1796), *(int *)(io + 1820),
-						*(int *)(io + 1828), *(int *)(io + 1836), *(int *)(io + 1844), *(int *)(io + 1852),
-						*(int *)(io + 1860), *(int *)(io + 1868), *(int *)(io + 1932), *(int *)(io + 1936),
-						*(int *)(io + 1944), *(int *)(io + 1952), *(int *)(io + 1940), *(int *)(io + 1956),
-						*(int *)(io + 1960), *(int *)(io + 1964), *(int *)(io + 1968), *(int *)(io + 1972),
-						*(int *)(io + 1976), *(int *)(io + 1980), *(int *)(io + 1984), *(int *)(io + 1988),
-						*(int *)(io + 1992), *(int *)(io + 1996), *(int *)(io + 2000), *(int *)(io + 2004));
+					IO_inquire(o->unitIn, o->numberIn, o->numberAd, o->accessAd,
+						o->blankAd, o->existAd, o->treenameAd, o->directAd,
+						o->formAd, o->formattedAd, o->unformattedAd, o->nameAd,
+						o->sequentialAd, o->nameIn, o->namedAd, o->openedAd,
+						o->reclType, o->reclAd, o->nextrecType, o->nextrecAd,
+						o->funitAd, o->transparentAd, o->shareAd, o->positionAd,
+						o->actionAd, o->delimAd, o->padAd, o->readwriteAd,
+						o->readeqlAd, o->writeeqlAd, o->accessLen, o->blankLen,
+						o->treenameLen, o->directLen, o->formLen, o->formattedLen,
+						o->unformattedLen, o->nameLen, o->sequentialLen, o->transparentLen,
+						o->shareLen, o->positionLen, o->actionLen, o->delimLen,
+						o->padLen, o->readwriteLen, o->readeqlLen, o->writeeqlLen);
 					break;
 				case 9:
 				case 10:
@@ -4579,6 +4582,8 @@ L__j:
 				 mt((int)7);
 				*(int *)((byte *)(IO) + (int)4 * 119) = (int)0;
 				 mu((int)22, 2, (sbyte *)((byte *)(unit) + 4 * 2), 0);
+				// the unit is already out of the list, where oz looks for it
+				IO->current_unit = unit;
 				 DO_ERROR_CHECK();
 			}
 			if (unit->saved_buffer != null)free((void *)unit->saved_buffer);
@@ -4905,7 +4910,7 @@ L__j:
 					*(long *)((byte *)(unit) + 420) = *(long *)((byte *)(unit) + 436);
 					*(int *)((byte *)(unit) + 464) = 0;
 
-					Marshal.Copy(new IntPtr(*((int *)((byte *)unit + 412))), byteArray, 0, (int)length);
+					Marshal.Copy(new IntPtr(unit->pBuffer), byteArray, 0, (int)length);
 
 					int ret_code = 0;
 					try

@@ -52,6 +52,9 @@ namespace Quabeto.Fortran
 			unit->list = null;
 			// the console: unit *, and 5 and 6 while they are not OPENed (oz)
 			unit_main_make_insert(unit, -1, 0);
+			// the FileStreams of the units OPENed on files (Unit.handle), and FlushUnitBuffer's copy of a buffer
+			fileStreamList = new ArrayList();
+			byteArray = new byte[DEFAULT_IO_BUFFER_SIZE];
 			// ExitCleanup runs only on STOP
 			AppDomain.CurrentDomain.ProcessExit += delegate { CloseAllFortranUnits(); };
 			STATIC_IO_INITIALISED = 1;
@@ -222,8 +225,9 @@ namespace Quabeto.Fortran
 			int handled = (io->iostat_addr != null || io->ERR_label != null || (ierr == 57 && io->END_label != null) || (ierr == 215 && io->EOR_label != null)) ? 1 : 0;
 			if (handled != 0)
 			{
+				// GUESS: IOSTAT= is -1 at the end of the file
 				if (io->iostat_addr != null)
-					SetInteger((sbyte *)io->iostat_addr, ((int *)TYPE_SIZE)[io->iostat_type], ierr);
+					SetInteger((sbyte *)io->iostat_addr, ((int *)TYPE_SIZE)[io->iostat_type], ierr == 57 ? -1 : ierr);
 				if (io->newio_error_flag_addr != null)
 					*io->newio_error_flag_addr = ierr;
 			}
@@ -323,7 +327,7 @@ namespace Quabeto.Fortran
 			// Entries (shorts): 0 end; 1 I w m (m -1: none); 2 F w d; 3 E w d e; 4 D w d e; 5 G w d e (e 0:
 			// none); 6 A w (0: the item's length); 7 L w; 8 X n; 9 /; 10 T n; 11 TL n; 12 TR n; 13 P k; 14 :;
 			// 15 a literal: n, then n characters; 16 a group: repeat, count left, index of its 17; 17 the
-			// group's end: index of its 16. A repeated edit descriptor (3I5, 2/) is a group of one.
+			// group's end: index of its 16; 18 BN, 19 BZ. A repeated edit descriptor (3I5, 2/) is a group of one.
 			short *f = format_array;
 			int j = flag;
 			if (level == 1)
@@ -458,6 +462,12 @@ namespace Quabeto.Fortran
 				f[j] = (short)(c == '/' ? 9 : 14);
 				return j + 1;
 			}
+			if (c == 'B' && (toupper(*line) == 'N' || toupper(*line) == 'Z'))
+			{
+				f[j] = (short)(toupper(*line) == 'N' ? 18 : 19);
+				line++;
+				return j + 1;
+			}
 			if (c == 'T')
 			{
 				f[j] = 10;
@@ -511,6 +521,11 @@ namespace Quabeto.Fortran
 
 		unsafe public static void pj()
 		{
+			if (*(short *)((byte *)(IOTABLES) + (int)2 * IO->action) != 0)
+			{
+				NextInputRecord();
+				return;
+			}
 			if (IO->internal_file != 0)
 			{
 				// the next record of the internal file; past its end nothing more fits
@@ -557,6 +572,16 @@ namespace Quabeto.Fortran
 				IO->format_address = (short *)IO->format + 2;
 				IO->format_address_end = (short *)IO->format + end;
 			}
+			if (*(short *)((byte *)(IOTABLES) + (int)2 * IO->action) != 0)
+			{
+				// a read: its first record; blanks in numeric fields as the unit's BLANK= says until BN or BZ
+				if (IO->internal_file == 0 && IO->unit_file_handle == null)
+					IO_Clean_Up(94);
+				IO->ignore_blanks = IsFileUnit(IO->unit_file_handle) != 0 ? IO->unit_file_handle->status.@null : 1;
+				listSlash = 0;
+				NextInputRecord();
+				return;
+			}
 			if (*(short *)((byte *)(IOTABLES) + (int)2 * IO->action + (int)2 * (int)17) == 0)
 				return;
 			if (IO->internal_file != 0)
@@ -599,34 +624,251 @@ namespace Quabeto.Fortran
 			throw new NotImplementedException("RTLibrary1.WNML__");
 		}
 
-		unsafe public static void IO_open(int recLen, int accessAd, int accessIn, int blankAd, int blankIn, int formAd, int formIn, int statusAd, int statusIn, int treenameAd, int treenameIn, int filetypeAd, int filetypeIn, int devAd, int devIn, int shareAd, int shareIn, int positionAd, int positionIn, int actionAd, int actionIn, int delimAd, int delimIn, int padAd, int padIn, int accessLen, int blankLen, int formLen, int statusLen, int treenameLen, int filetypeLen, int shareLen, int positionLen, int actionLen, int delimLen, int padLen)
+		unsafe public static void IO_open(int recLen, sbyte *accessAd, int accessIn, sbyte *blankAd, int blankIn, sbyte *formAd, int formIn, sbyte *statusAd, int statusIn, sbyte *treenameAd, int treenameIn, sbyte *filetypeAd, int filetypeIn, FunctionType *devAd, int devIn, sbyte *shareAd, int shareIn, sbyte *positionAd, int positionIn, sbyte *actionAd, int actionIn, sbyte *delimAd, int delimIn, sbyte *padAd, int padIn, int accessLen, int blankLen, int formLen, int statusLen, int treenameLen, int filetypeLen, int shareLen, int positionLen, int actionLen, int delimLen, int padLen)
 		{
-			throw new NotImplementedException("RTLibrary1.IO_open");
+			// OPEN: FILE= (treename) on the unit with STATUS= OLD, NEW, SCRATCH, REPLACE or UNKNOWN (the
+			// default), ACCESS= SEQUENTIAL or DIRECT (which needs RECL=), FORM=, POSITION=, ACTION=, BLANK=,
+			// DELIM=, PAD=; SHARE=, FILETYPE= and DEV= are taken as they come. A unit that is open on
+			// another file is closed first; on the same file only its BLANK=, DELIM= and PAD= change.
+			string status = Specifier(statusAd, statusIn, statusLen, "UNKNOWN");
+			string access = Specifier(accessAd, accessIn, accessLen, "SEQUENTIAL");
+			string form = Specifier(formAd, formIn, formLen, access == "DIRECT" ? "UNFORMATTED" : "FORMATTED");
+			string position = Specifier(positionAd, positionIn, positionLen, "ASIS");
+			string action = Specifier(actionAd, actionIn, actionLen, "READWRITE");
+			string blank = Specifier(blankAd, blankIn, blankLen, "NULL");
+			string delim = Specifier(delimAd, delimIn, delimLen, "NONE");
+			string pad = Specifier(padAd, padIn, padLen, "YES");
+			if (Array.IndexOf(new string[] { "OLD", "NEW", "SCRATCH", "REPLACE", "UNKNOWN" }, status) < 0)
+				IO_Clean_Up(152);
+			if (access != "SEQUENTIAL" && access != "DIRECT")
+				IO_Clean_Up(80);
+			if (form != "FORMATTED" && form != "UNFORMATTED")
+				IO_Clean_Up(151);
+			if (position != "ASIS" && position != "REWIND" && position != "APPEND")
+				IO_Clean_Up(210);
+			if (action != "READ" && action != "WRITE" && action != "READWRITE")
+				IO_Clean_Up(209);
+			if (blank != "NULL" && blank != "ZERO")
+				IO_Clean_Up(153);
+			if (delim != "NONE" && delim != "APOSTROPHE" && delim != "QUOTE")
+				IO_Clean_Up(211);
+			if (pad != "YES" && pad != "NO")
+				IO_Clean_Up(212);
+			if (access == "DIRECT" && recLen <= 0)
+				IO_Clean_Up(106);
+			string name = treenameIn != 0 ? CharacterText(treenameAd, treenameLen).Trim() : "";
+			if (name.Length == 0)
+				name = status == "SCRATCH" ? Path.GetTempFileName() : UnitFileName(IO->unit_number);
+			string path = Path.GetFullPath(name);
+			if (IO->unit_number < 0)
+				IO_Clean_Up(60);
+			Unit *u = IO->current_unit;
+			if (IsFileUnit(u) == 0 || u->number != IO->unit_number)
+				u = null;
+			else if (path != new string(&u->filename))
+			{
+				CloseUnitFile(u, 0);
+				unit_main_free_unit(unit, u);
+				u = null;
+			}
+			if (u == null)
+			{
+				if (status == "OLD" && !File.Exists(path))
+					IO_Clean_Up(128);
+				if (status == "NEW" && File.Exists(path))
+					IO_Clean_Up(107);
+				FileMode mode = status == "OLD" ? FileMode.Open : status == "NEW" ? FileMode.CreateNew : status == "UNKNOWN" ? FileMode.OpenOrCreate : FileMode.Create;
+				FileAccess fa = action == "READ" ? FileAccess.Read : action == "WRITE" ? FileAccess.Write : FileAccess.ReadWrite;
+				int error = 0;
+				u = OpenUnit(IO->unit_number, path, mode, fa, ref error);
+				if (u == null)
+					IO_Clean_Up(error);
+				u->status.formatted = form == "FORMATTED" ? 1 : 0;
+				u->status.direct_access = access == "DIRECT" ? 1 : 0;
+				u->status.scratch = status == "SCRATCH" ? 1 : 0;
+				u->status.recl = recLen;
+				u->next_record = 1;
+				if (position == "APPEND")
+				{
+					u->status.append = 1;
+					u->logFilePointer = u->fileSize;
+				}
+			}
+			u->status.@null = blank == "NULL" ? 1 : 0;
+			u->status.apostrophe_delimit = delim == "APOSTROPHE" ? 1 : 0;
+			u->status.quote_delimit = delim == "QUOTE" ? 1 : 0;
+			u->status.no_pad = pad == "NO" ? 1 : 0;
+			END_RU__();
 		}
 
-		unsafe public static void IO_inquire(int unitIn, short numberIn, int numberAd, int accessAd, int blankAd, int existAd, int treenameAd, int directAd, int formAd, int formattedAd, int unformattedAd, int nameAd, int sequentialAd, int nameIn, int namedAd, int openedAd, short reclType, int reclAd, short nextrecType, int nextrecAd, int funitAd, int transparentAd, int shareAd, int positionAd, int actionAd, int delimAd, int padAd, int readwriteAd, int readeqlAd, int writeeqlAd, int accessLen, int blankLen, int treenameLen, int directLen, int formLen, int formattedLen, int unformattedLen, int nameLen, int sequentialLen, int transparentLen, int shareLen, int positionLen, int actionLen, int delimLen, int padLen, int readwriteLen, int readeqlLen, int writeeqlLen)
+		unsafe public static void IO_inquire(int unitIn, short numberIn, short *numberAd, sbyte *accessAd, sbyte *blankAd, sbyte *existAd, sbyte *treenameAd, sbyte *directAd, sbyte *formAd, sbyte *formattedAd, sbyte *unformattedAd, sbyte *nameAd, sbyte *sequentialAd, int nameIn, sbyte *namedAd, sbyte *openedAd, short reclType, short *reclAd, short nextrecType, short *nextrecAd, short *funitAd, sbyte *transparentAd, sbyte *shareAd, sbyte *positionAd, sbyte *actionAd, sbyte *delimAd, sbyte *padAd, sbyte *readwriteAd, sbyte *readeqlAd, sbyte *writeeqlAd, int accessLen, int blankLen, int treenameLen, int directLen, int formLen, int formattedLen, int unformattedLen, int nameLen, int sequentialLen, int transparentLen, int shareLen, int positionLen, int actionLen, int delimLen, int padLen, int readwriteLen, int readeqlLen, int writeeqlLen)
 		{
-			throw new NotImplementedException("RTLibrary1.IO_inquire");
+			// INQUIRE by unit (UNIT=) or by file (FILE=, as treename). The console's units are open and
+			// have no name. GUESS: EXIST=, OPENED= and NAMED= are default (4-byte) LOGICALs; NUMBER=, RECL=
+			// and NEXTREC= are INTEGERs of the kind their typecode gives; CHARACTER results blank-padded.
+			Unit *u = null;
+			string name = null;
+			int exist;
+			if (unitIn != 0)
+			{
+				u = IO->unit_file_handle;
+				exist = IO->unit_number >= 0 ? 1 : 0;
+				if (IsFileUnit(u) != 0)
+					name = new string(&u->filename);
+			}
+			else
+			{
+				name = Path.GetFullPath(CharacterText(treenameAd, treenameLen).Trim());
+				exist = File.Exists(name) ? 1 : 0;
+				for (Unit *p = unit_main_head(unit); p != null && u == null; p = p->next)
+				{
+					if (IsFileUnit(p) != 0 && new string(&p->filename) == name)
+						u = p;
+				}
+			}
+			int opened = (u != null && (u->number < 0 || u->status.open != 0)) ? 1 : 0;
+			int file = opened != 0 && u->number >= 0 ? 1 : 0;
+			if (existAd != null)
+				*(int *)existAd = exist;
+			if (openedAd != null)
+				*(int *)openedAd = opened;
+			if (namedAd != null)
+				*(int *)namedAd = name != null ? 1 : 0;
+			if (numberAd != null)
+				SetInteger((sbyte *)numberAd, ((int *)TYPE_SIZE)[numberIn], opened != 0 ? (unitIn != 0 ? IO->unit_number : u->number) : -1);
+			if (nameAd != null && name != null)
+				SetCharacter(nameAd, nameLen, name);
+			if (opened == 0)
+			{
+				SetCharacter(accessAd, accessLen, "UNDEFINED");
+				SetCharacter(formAd, formLen, "UNDEFINED");
+				SetCharacter(actionAd, actionLen, "UNDEFINED");
+				SetCharacter(blankAd, blankLen, "UNDEFINED");
+				SetCharacter(sequentialAd, sequentialLen, "UNKNOWN");
+				SetCharacter(directAd, directLen, "UNKNOWN");
+				SetCharacter(formattedAd, formattedLen, "UNKNOWN");
+				SetCharacter(unformattedAd, unformattedLen, "UNKNOWN");
+				END_RU__();
+				return;
+			}
+			// the console is a formatted sequential unit for reading and writing
+			int direct = file != 0 ? u->status.direct_access : 0;
+			int formatted = file != 0 ? u->status.formatted : 1;
+			int read = file != 0 ? u->status.read_allowed : 1;
+			int write = file != 0 ? u->status.write_allowed : 1;
+			SetCharacter(accessAd, accessLen, direct != 0 ? "DIRECT" : "SEQUENTIAL");
+			SetCharacter(formAd, formLen, formatted != 0 ? "FORMATTED" : "UNFORMATTED");
+			SetCharacter(sequentialAd, sequentialLen, direct != 0 ? "NO" : "YES");
+			SetCharacter(directAd, directLen, direct != 0 ? "YES" : "NO");
+			SetCharacter(formattedAd, formattedLen, formatted != 0 ? "YES" : "NO");
+			SetCharacter(unformattedAd, unformattedLen, formatted != 0 ? "NO" : "YES");
+			SetCharacter(actionAd, actionLen, read != 0 && write != 0 ? "READWRITE" : read != 0 ? "READ" : "WRITE");
+			SetCharacter(readeqlAd, readeqlLen, read != 0 ? "YES" : "NO");
+			SetCharacter(writeeqlAd, writeeqlLen, write != 0 ? "YES" : "NO");
+			SetCharacter(readwriteAd, readwriteLen, read != 0 && write != 0 ? "YES" : "NO");
+			SetCharacter(blankAd, blankLen, formatted == 0 ? "UNDEFINED" : file == 0 || u->status.@null != 0 ? "NULL" : "ZERO");
+			if (reclAd != null && file != 0)
+				SetInteger((sbyte *)reclAd, ((int *)TYPE_SIZE)[reclType], u->status.recl);
+			if (nextrecAd != null && direct != 0)
+				SetInteger((sbyte *)nextrecAd, ((int *)TYPE_SIZE)[nextrecType], u->next_record);
+			END_RU__();
 		}
 
-		unsafe public static void pd(int statusAd, int statusIn, int renameAd, int renameIn, int statusLen, int renameLen)
+		unsafe public static void pd(sbyte *statusAd, int statusIn, sbyte *renameAd, int renameIn, int statusLen, int renameLen)
 		{
-			throw new NotImplementedException("RTLibrary1.pd");
+			// CLOSE: STATUS= KEEP (the default, but for a scratch file) or DELETE; RENAME= gives the file a
+			// new name. The unit leaves the unit list (u_free closes a unit already out of it).
+			Unit *u = IO->unit_file_handle;
+			string status = Specifier(statusAd, statusIn, statusLen, IsFileUnit(u) != 0 && u->status.scratch != 0 ? "DELETE" : "KEEP");
+			if (status != "KEEP" && status != "DELETE")
+				IO_Clean_Up(152);
+			if (IsFileUnit(u) != 0)
+			{
+				string name = new string(&u->filename);
+				int error = CloseUnitFile(u, status == "DELETE" ? 1 : 0);
+				if (error == 0 && renameIn != 0 && status == "KEEP")
+				{
+					try
+					{
+						File.Move(name, CharacterText(renameAd, renameLen).Trim());
+					}
+					catch (Exception e)
+					{
+						error = qx(e, 7);
+					}
+				}
+				for (Unit *p = unit_main_head(unit); p != null; p = p->next)
+				{
+					if (p == u)
+					{
+						unit_main_free_unit(unit, u);
+						break;
+					}
+				}
+				if (error != 0)
+					IO_Clean_Up(error);
+			}
+			END_RU__();
 		}
 
 		unsafe public static void pg()
 		{
-			throw new NotImplementedException("RTLibrary1.pg");
+			// BACKSPACE: back to the start of the record before the position; after the end of the file,
+			// before it (the last record is read again)
+			Unit *u = IO->unit_file_handle;
+			if (IsFileUnit(u) != 0)
+			{
+				if (u->status.direct_access != 0)
+					IO_Clean_Up(96);
+				FlushUnitBuffer(u);
+				FileStream stream = UnitStream(u);
+				long at = u->logFilePointer - 1;
+				if (u->status.eof != 0)
+					u->status.eof = 0;
+				else if (at >= 0)
+				{
+					// the line end of the record before the position, then the one before that record
+					while (--at >= 0)
+					{
+						stream.Seek(at, SeekOrigin.Begin);
+						if (stream.ReadByte() == '\n')
+							break;
+					}
+					u->logFilePointer = at + 1;
+					u->physFilePointer = stream.Position;
+				}
+			}
+			END_RU__();
 		}
 
 		unsafe public static void ph()
 		{
-			throw new NotImplementedException("RTLibrary1.ph");
+			// REWIND
+			Unit *u = IO->unit_file_handle;
+			if (IsFileUnit(u) != 0)
+			{
+				if (u->status.direct_access != 0)
+					IO_Clean_Up(96);
+				FlushUnitBuffer(u);
+				u->logFilePointer = 0;
+				u->status.eof = 0;
+			}
+			END_RU__();
 		}
 
 		unsafe public static void pi()
 		{
-			throw new NotImplementedException("RTLibrary1.pi");
+			// ENDFILE: the file ends at the position
+			Unit *u = IO->unit_file_handle;
+			if (IsFileUnit(u) != 0)
+			{
+				if (u->status.direct_access != 0)
+					IO_Clean_Up(96);
+				FlushUnitBuffer(u);
+				UnitStream(u).SetLength(u->logFilePointer);
+				u->fileSize = u->logFilePointer;
+			}
+			END_RU__();
 		}
 
 		unsafe public static void I_WSF_main(sbyte *variable, int n)
@@ -655,17 +897,47 @@ namespace Quabeto.Fortran
 
 		unsafe public static void I_RSF_main(sbyte *variable, int n)
 		{
-			throw new NotImplementedException("RTLibrary1.I_RSF_main");
+			int d;
+			for (int k = 0; k < n; k++)
+			{
+				string s = InputField(0, 0, out d);
+				if (s != null)
+					SetInteger(variable + k * IO->vartype, IO->vartype, IntegerField(s));
+			}
 		}
 
 		unsafe public static void R_RSF_main(sbyte *variable, int n)
 		{
-			throw new NotImplementedException("RTLibrary1.R_RSF_main");
+			// REAL*10 (vartype 10) is a double here
+			int d;
+			for (int k = 0; k < n; k++)
+			{
+				string s = InputField(1, 0, out d);
+				if (s == null)
+					continue;
+				if (IO->vartype == 4)
+					((float *)variable)[k] = (float)RealField(s, d);
+				else
+					((double *)variable)[k] = RealField(s, d);
+			}
 		}
 
 		unsafe public static void L_RSF_main(sbyte *variable, int n)
 		{
-			throw new NotImplementedException("RTLibrary1.L_RSF_main");
+			int d;
+			for (int k = 0; k < n; k++)
+			{
+				string s = InputField(2, 0, out d);
+				if (s == null)
+					continue;
+				if (s.StartsWith("."))
+					s = s.Substring(1);
+				if (s.Length == 0)
+					IOErrorWithRoutineName(70);
+				if (s[0] != 'T' && s[0] != 't' && s[0] != 'F' && s[0] != 'f')
+					IOErrorWithRoutineName(52);
+				SetInteger(variable + k * IO->vartype, IO->vartype, s[0] == 'T' || s[0] == 't' ? 1 : 0);
+			}
 		}
 
 		unsafe public static void CH__WSF(sbyte *ch, int *n, int ch_len)
@@ -676,7 +948,19 @@ namespace Quabeto.Fortran
 
 		unsafe public static void CH__RSF(sbyte *ch, int *n, int ch_len)
 		{
-			throw new NotImplementedException("RTLibrary1.CH__RSF");
+			// Aw with w >= the length takes the field's last characters; a shorter field, or a list-directed
+			// value, is blank-padded
+			int d;
+			for (int k = 0; k < *n; k++)
+			{
+				string s = InputField(3, ch_len, out d);
+				if (s == null)
+					continue;
+				if (s.Length > ch_len)
+					s = IO->format_address != null ? s.Substring(s.Length - ch_len) : s.Substring(0, ch_len);
+				for (int i = 0; i < ch_len; i++)
+					ch[k * ch_len + i] = (sbyte)(i < s.Length ? s[i] : ' ');
+			}
 		}
 
 		unsafe public static void C8__WSF(complex *variable, int *n)
@@ -699,17 +983,38 @@ namespace Quabeto.Fortran
 
 		unsafe public static void C8__RSF(complex *variable, int *n)
 		{
-			throw new NotImplementedException("RTLibrary1.C8__RSF");
+			double re, im;
+			for (int k = 0; k < *n; k++)
+			{
+				if (ComplexValue(out re, out im) == 0)
+					continue;
+				variable[k].real = (float)re;
+				variable[k].imag = (float)im;
+			}
 		}
 
 		unsafe public static void CD__RSF(double_complex *variable, int *n)
 		{
-			throw new NotImplementedException("RTLibrary1.CD__RSF");
+			double re, im;
+			for (int k = 0; k < *n; k++)
+			{
+				if (ComplexValue(out re, out im) == 0)
+					continue;
+				variable[k].real = re;
+				variable[k].imag = im;
+			}
 		}
 
 		unsafe public static void CX__RSF(long_double_complex *variable, int *n)
 		{
-			throw new NotImplementedException("RTLibrary1.CX__RSF");
+			double re, im;
+			for (int k = 0; k < *n; k++)
+			{
+				if (ComplexValue(out re, out im) == 0)
+					continue;
+				variable[k].real = re;
+				variable[k].imag = im;
+			}
 		}
 
 		unsafe public static void XSUX__(sbyte *addr, int *count, ref short elemSize, int charLen)
@@ -729,7 +1034,7 @@ namespace Quabeto.Fortran
 				else
 				{
 					if (IO->internal_file == 0)
-						WriteConsoleTextN(IO->buffer_start_pointer, (int)(IO->blen - IO->buffer_start_pointer));
+						WriteRecord(IO->buffer_start_pointer, (int)(IO->blen - IO->buffer_start_pointer), 0);
 					pj();
 				}
 			}
@@ -738,10 +1043,9 @@ namespace Quabeto.Fortran
 
 		unsafe public static void WSF3__()
 		{
-			// an internal file's record is already in place, blank-padded; any other unit is the console
-			// here (files come with OPEN)
+			// an internal file's record is already in place, blank-padded
 			if (IO->internal_file == 0)
-				WriteConsoleLineN(IO->buffer_start_pointer, (int)(IO->blen - IO->buffer_start_pointer));
+				WriteRecord(IO->buffer_start_pointer, (int)(IO->blen - IO->buffer_start_pointer), 1);
 		}
 
 		unsafe public static void WSU2__()
@@ -786,12 +1090,48 @@ namespace Quabeto.Fortran
 
 		unsafe public static void no(sbyte *fname, int filenamelength, ref short fhandle, ref short error_code, int mode, int create)
 		{
-			throw new NotImplementedException("RTLibrary1.no");
+			// OPENR@ (mode 32), OPENRW@ (34), OPENW@ (65, create): a file of the C library's (all_fs), its
+			// slot the handle. GUESS: mode & 3 is the access (0 read, 1 write, 2 both), create makes the file
+			// afresh; error_code is 0, or the I/O error number (qx) and the handle -1.
+			__init_c_io();
+			int access = mode & 3;
+			try
+			{
+				FileStream stream = new FileStream(CharacterText(fname, filenamelength).Trim(), create != 0 ? FileMode.Create : FileMode.Open,
+					access == 0 ? FileAccess.Read : access == 1 ? FileAccess.Write : FileAccess.ReadWrite);
+				fhandle = (short)OpenFileSlot(stream);
+				error_code = 0;
+			}
+			catch (Exception e)
+			{
+				fhandle = -1;
+				error_code = (short)qx(e, access == 1 ? 5 : 6);
+			}
 		}
 
 		unsafe public static void np(ref short fhandle, ref short error_code, int flag)
 		{
-			throw new NotImplementedException("RTLibrary1.np");
+			// CLOSEF@ (flag 0) and CLOSEFD@ (flag 1). GUESS: CLOSEFD@ deletes the file once it is closed;
+			// an unknown handle is error 324 (Invalid file handle)
+			__init_c_io();
+			FileStream stream = fhandle >= 0 && fhandle < all_fs.Length ? all_fs[fhandle] : null;
+			if (stream == null)
+			{
+				error_code = 324;
+				return;
+			}
+			try
+			{
+				stream.Close();
+				CloseFileSlot(fhandle);
+				if (flag != 0)
+					File.Delete(stream.Name);
+				error_code = 0;
+			}
+			catch (Exception e)
+			{
+				error_code = (short)qx(e, 7);
+			}
 		}
 
 
@@ -831,6 +1171,14 @@ namespace Quabeto.Fortran
 				case 4: *(int *)p = value; break;
 				default: *(long *)p = value; break;
 			}
+		}
+
+		unsafe private static void SetInteger(sbyte *p, int size, long value)
+		{
+			if (size == 8)
+				*(long *)p = value;
+			else
+				SetInteger(p, size, (int)value);
 		}
 
 		unsafe private static void CharacterSpecifier(int *given, sbyte **address, int *length, sbyte *value, int valueLength)
@@ -931,6 +1279,11 @@ namespace Quabeto.Fortran
 					case 13:
 						IO->kp = f[1];
 						IO->format_address = f + 2;
+						break;
+					case 18:
+					case 19:
+						IO->ignore_blanks = *f == 18 ? 1 : 0;
+						IO->format_address = f + 1;
 						break;
 					default:
 						if (more == 0)
@@ -1093,6 +1446,444 @@ namespace Quabeto.Fortran
 			else
 				s = t.Substring(0, at) + (exponent < 0 ? "E-" : "E+") + Math.Abs(exponent).ToString("00", CultureInfo.InvariantCulture);
 			return (x < 0 ? "-" : "") + s;
+		}
+
+
+		// The unit and file layer. A unit OPENed on a file holds its FileStream in fileStreamList[handle],
+		// its full path in filename and its status (IOStatus); logFilePointer is where its next record is
+		// read or written. What is written waits in pBuffer (bufferLength bytes, which belong at bufferBase
+		// in the file; writeData while they wait) until FlushUnitBuffer writes them; physFilePointer is the
+		// FileStream's own position.
+
+		unsafe private static string Specifier(sbyte *address, int given, int length, string absent)
+		{
+			// a CHARACTER specifier's value, in capitals without blanks around it
+			if (given == 0)
+				return absent;
+			return CharacterText(address, length).Trim().ToUpperInvariant();
+		}
+
+		unsafe private static void SetCharacter(sbyte *address, int length, string s)
+		{
+			if (address == null)
+				return;
+			for (int i = 0; i < length; i++)
+				address[i] = (sbyte)(i < s.Length ? s[i] : ' ');
+		}
+
+		private static string UnitFileName(int number)
+		{
+			// GUESS: the file of a unit that no OPEN named: fort.N in the working folder
+			return "fort." + number.ToString(CultureInfo.InvariantCulture);
+		}
+
+		unsafe private static int IsFileUnit(Unit *u)
+		{
+			// the console's unit (number -1) is not one
+			return (u != null && u->number >= 0 && u->status.open != 0) ? 1 : 0;
+		}
+
+		unsafe private static FileStream UnitStream(Unit *u)
+		{
+			return (FileStream)fileStreamList[u->handle];
+		}
+
+		unsafe private static Unit *OpenUnit(int number, string path, FileMode mode, FileAccess access, ref int error)
+		{
+			// a new unit in the list, open on the file (formatted, sequential, BLANK='NULL'); null and the
+			// error number when the file cannot be opened
+			FileStream stream;
+			try
+			{
+				stream = new FileStream(path, mode, access);
+			}
+			catch (Exception e)
+			{
+				error = qx(e, 6);
+				return null;
+			}
+			Unit *u = unit_main_make_insert(unit, number, 1);
+			int k = fileStreamList.IndexOf(null);
+			if (k < 0)
+				k = fileStreamList.Add(stream);
+			else
+				fileStreamList[k] = stream;
+			u->handle = k;
+			u->desiredAccess = (int)access;
+			u->fileSize = stream.Length;
+			u->status.open = 1;
+			u->status.formatted = 1;
+			u->status.@null = 1;
+			u->status.read_allowed = (access & FileAccess.Read) != 0 ? 1 : 0;
+			u->status.write_allowed = (access & FileAccess.Write) != 0 ? 1 : 0;
+			u->next_record = 1;
+			CopyStringToCharArray(path, &u->filename, 260);
+			return u;
+		}
+
+		unsafe private static Unit *PreconnectedUnit(int number)
+		{
+			// GUESS: a unit that no OPEN took (but the console's) is connected on its first READ or WRITE
+			// to its file (UnitFileName), as STATUS='UNKNOWN', formatted or not as the statement is
+			if (number < 0)
+				return null;
+			int error = 0;
+			Unit *u = OpenUnit(number, Path.GetFullPath(UnitFileName(number)), FileMode.OpenOrCreate, FileAccess.ReadWrite, ref error);
+			if (u != null)
+				u->status.formatted = *(short *)((byte *)(IOTABLES) + (int)2 * IO->action + (int)2 * (int)34) != 0 || IO->action == 11 || IO->action == 12 || IO->action >= 15 ? 1 : 0;
+			return u;
+		}
+
+		unsafe private static int CloseUnitFile(Unit *u, int delete)
+		{
+			// writes what waits, closes the file (delete: and deletes it); the unit stays, closed
+			int error = FlushUnitBuffer(u);
+			FileStream stream = UnitStream(u);
+			try
+			{
+				stream.Close();
+				if (delete != 0)
+					File.Delete(stream.Name);
+			}
+			catch (Exception e)
+			{
+				if (error == 0)
+					error = qx(e, 7);
+			}
+			fileStreamList[u->handle] = null;
+			u->status.open = 0;
+			return error;
+		}
+
+		unsafe private static int UnitWrite(Unit *u, sbyte *p, int n)
+		{
+			// n bytes at the unit's position, through its buffer; a sequential file ends after them
+			if (u->status.write_allowed == 0)
+				return 138;
+			if (u->writeData == 0)
+			{
+				FileStream stream = UnitStream(u);
+				try
+				{
+					if (u->status.direct_access == 0 && stream.Length > u->logFilePointer)
+					{
+						stream.SetLength(u->logFilePointer);
+						u->physFilePointer = stream.Position;
+					}
+				}
+				catch (Exception e)
+				{
+					return qx(e, 5);
+				}
+				u->bufferBase = u->logFilePointer;
+				u->bufferLength = 0;
+				u->writeData = 1;
+			}
+			u->status.eof = 0;
+			while (n > 0)
+			{
+				if (u->bufferLength == byteArray.Length)
+				{
+					int error = FlushUnitBuffer(u);
+					if (error != 0)
+						return error;
+					u->bufferBase = u->logFilePointer;
+					u->bufferLength = 0;
+					u->writeData = 1;
+				}
+				int k = Math.Min(n, byteArray.Length - u->bufferLength);
+				for (int i = 0; i < k; i++)
+					u->pBuffer[u->bufferLength + i] = p[i];
+				u->bufferLength += k;
+				p += k;
+				n -= k;
+			}
+			u->logFilePointer = u->bufferBase + u->bufferLength;
+			return 0;
+		}
+
+		unsafe private static string UnitReadLine(Unit *u)
+		{
+			// the line at the unit's position, without its line end; null at the end of the file
+			if (u->writeData != 0)
+			{
+				int error = FlushUnitBuffer(u);
+				if (error != 0)
+					IO_Clean_Up(error);
+			}
+			FileStream stream = UnitStream(u);
+			if (stream.Position != u->logFilePointer)
+				stream.Seek(u->logFilePointer, SeekOrigin.Begin);
+			System.Text.StringBuilder line = new System.Text.StringBuilder();
+			int c;
+			while ((c = stream.ReadByte()) >= 0 && c != '\n')
+				line.Append((char)c);
+			u->logFilePointer = u->physFilePointer = stream.Position;
+			if (c < 0 && line.Length == 0)
+			{
+				u->status.eof = 1;
+				return null;
+			}
+			if (line.Length > 0 && line[line.Length - 1] == '\r')
+				line.Length--;
+			return line.ToString();
+		}
+
+		unsafe private static void WriteRecord(sbyte *p, int n, int lineEnd)
+		{
+			// a formatted record (lineEnd: with its line end) to the statement's file, else to the console.
+			// GUESS: a record in a file ends as a line does on this system (Environment.NewLine).
+			Unit *u = IO->unit_file_handle;
+			if (IsFileUnit(u) == 0)
+			{
+				if (lineEnd != 0)
+					WriteConsoleLineN(p, n);
+				else
+					WriteConsoleTextN(p, n);
+				return;
+			}
+			int error = UnitWrite(u, p, n);
+			if (error == 0 && lineEnd != 0)
+			{
+				string end = Environment.NewLine;
+				sbyte *e = stackalloc sbyte[end.Length];
+				for (int i = 0; i < end.Length; i++)
+					e[i] = (sbyte)end[i];
+				error = UnitWrite(u, e, end.Length);
+			}
+			if (error != 0)
+				IO_Clean_Up(error);
+		}
+
+
+		// The read path's helpers
+
+		// list-directed input: the value a repeat count (IO->repeat_count more times) gives again, and
+		// whether a slash has ended the statement's input
+		private static string listValue;
+		private static int listSlash;
+
+		unsafe private static void NextInputRecord()
+		{
+			// The next record in the record buffer: the internal file's next one, or a line of the file or of
+			// the standard input (the console); blanks stand after its end (blen). Past the last record is
+			// the END condition.
+			if (IO->internal_file != 0)
+			{
+				sbyte *start = IO->buffer_start_pointer == null ? IO->internal_file_address : IO->buffer_start_pointer + IO->internal_file_length;
+				if (start + IO->internal_file_length > IO->internal_file_end_address)
+					IO_Clean_Up(57);
+				IO->buffer_start_pointer = start;
+				IO->buffer_end_pointer = start + IO->internal_file_length;
+				IO->blen = IO->buffer_end_pointer;
+			}
+			else
+			{
+				Unit *u = IO->unit_file_handle;
+				string record;
+				if (IsFileUnit(u) != 0)
+				{
+					if (u->status.read_allowed == 0)
+						IO_Clean_Up(245);
+					record = UnitReadLine(u);
+				}
+				else
+					record = Console.In.ReadLine();
+				if (record == null)
+					IO_Clean_Up(57);
+				if (IO->buffer == null || IO->max_buffer_length <= record.Length)
+					mx(IO, Math.Max(DEFAULT_IO_BUFFER_SIZE, record.Length + 1), 0);
+				Fill(IO->buffer, IO->max_buffer_length, 32);
+				for (int i = 0; i < record.Length; i++)
+					IO->buffer[i] = (sbyte)record[i];
+				IO->buffer_start_pointer = IO->buffer;
+				IO->buffer_end_pointer = IO->buffer + IO->max_buffer_length;
+				IO->blen = IO->buffer + record.Length;
+			}
+			IO->buffer_pointer = IO->buffer_start_pointer;
+		}
+
+		unsafe private static string RecordText(sbyte *p, int w)
+		{
+			// w characters of the record from p on, blanks after its end
+			char[] text = new char[w];
+			for (int i = 0; i < w; i++)
+				text[i] = p + i < IO->blen ? (char)(byte)p[i] : ' ';
+			return new string(text);
+		}
+
+		unsafe private static string InputField(int type, int length, out int d)
+		{
+			// The text of an input item's next value, of type 0 INTEGER, 1 REAL, 2 LOGICAL or 3 CHARACTER (of
+			// length characters). Formatted: the field of the next data edit descriptor (G is I, L or A by
+			// the item's type; A without w takes length characters), d the digits after an implied decimal
+			// point, a numeric field's blanks left out (BN) or made zeros (BZ). List-directed: the next
+			// value, null for a null value (NextListValue).
+			d = 0;
+			if (IO->format_address == null)
+				return NextListValue();
+			short *f = NextDataEditDescriptor(1);
+			int code = *f;
+			if (code == 5 && type != 1)
+				code = type == 0 ? 1 : type == 2 ? 7 : 6;
+			if (type == 0 ? code != 1 : type == 1 ? (code < 2 || code > 5) : type == 2 ? code != 7 : code != 6)
+				IOErrorWithRoutineName(51);
+			int w = code == 6 && f[1] == 0 ? length : f[1];
+			if (type == 1)
+				d = f[2];
+			string s = RecordText(IO->buffer_pointer, w);
+			IO->buffer_pointer = IO->buffer_pointer + w;
+			if (type == 3)
+				return s;
+			s = s.TrimStart(' ');
+			return IO->ignore_blanks != 0 ? s.Replace(" ", "") : s.Replace(' ', '0');
+		}
+
+		unsafe private static string NextListValue()
+		{
+			// List-directed input: the next value, over as many records as it takes; null for a null value
+			// (nothing before a comma, r*) and after a slash, which ends the statement's input. Values are
+			// separated by a comma, blanks or the end of a record; r*value is the value r times.
+			if (IO->repeat_count > 0)
+			{
+				IO->repeat_count--;
+				return listValue;
+			}
+			if (listSlash != 0)
+				return null;
+			for (; ; )
+			{
+				while (IO->buffer_pointer < IO->blen && *IO->buffer_pointer == ' ')
+					IO->buffer_pointer++;
+				if (IO->buffer_pointer < IO->blen)
+					break;
+				NextInputRecord();
+			}
+			if (*IO->buffer_pointer == ',')
+			{
+				IO->buffer_pointer++;
+				return null;
+			}
+			if (*IO->buffer_pointer == '/')
+			{
+				listSlash = 1;
+				return null;
+			}
+			int r = 1;
+			sbyte *p = IO->buffer_pointer;
+			while (p < IO->blen && *p >= '0' && *p <= '9')
+				p++;
+			if (p > IO->buffer_pointer && p < IO->blen && *p == '*')
+			{
+				r = int.Parse(RecordText(IO->buffer_pointer, (int)(p - IO->buffer_pointer)), CultureInfo.InvariantCulture);
+				if (r == 0)
+					IOErrorWithRoutineName(62);
+				IO->buffer_pointer = p + 1;
+			}
+			string value = null;
+			if (IO->buffer_pointer < IO->blen && *IO->buffer_pointer != ' ' && *IO->buffer_pointer != ',' && *IO->buffer_pointer != '/')
+				value = ListToken();
+			// the separator after the value
+			while (IO->buffer_pointer < IO->blen && *IO->buffer_pointer == ' ')
+				IO->buffer_pointer++;
+			if (IO->buffer_pointer < IO->blen && *IO->buffer_pointer == ',')
+				IO->buffer_pointer++;
+			listValue = value;
+			IO->repeat_count = (short)(r - 1);
+			return value;
+		}
+
+		unsafe private static string ListToken()
+		{
+			// a value's text: a quoted string (' or ", a doubled quote for one; it may go on in the next
+			// record), a complex (re, im), or what stands up to a blank, comma, slash or the record's end
+			System.Text.StringBuilder s = new System.Text.StringBuilder();
+			char quote = (char)(byte)*IO->buffer_pointer;
+			if (quote == '\'' || quote == '"')
+			{
+				IO->buffer_pointer++;
+				for (; ; )
+				{
+					if (IO->buffer_pointer >= IO->blen)
+					{
+						NextInputRecord();
+						continue;
+					}
+					char c = (char)(byte)*IO->buffer_pointer;
+					IO->buffer_pointer++;
+					if (c == quote)
+					{
+						if (IO->buffer_pointer >= IO->blen || (char)(byte)*IO->buffer_pointer != quote)
+							break;
+						IO->buffer_pointer++;
+					}
+					s.Append(c);
+				}
+				return s.ToString();
+			}
+			int inside = quote == '(' ? 1 : 0;
+			while (IO->buffer_pointer < IO->blen)
+			{
+				char c = (char)(byte)*IO->buffer_pointer;
+				if (inside == 0 && (c == ' ' || c == ',' || c == '/'))
+					break;
+				if (c == ')')
+					inside = 0;
+				s.Append(c);
+				IO->buffer_pointer++;
+			}
+			return s.ToString();
+		}
+
+		private static long IntegerField(string s)
+		{
+			// [sign] digits; an empty field is 0
+			long v;
+			if (s.Length == 0)
+				return 0;
+			if (!long.TryParse(s, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out v))
+				IOErrorWithRoutineName(52);
+			return v;
+		}
+
+		unsafe private static double RealField(string s, int d)
+		{
+			// [sign] digits [. digits] [E, D or Q [sign] digits, or sign digits]; without a point the last d
+			// digits are the fraction, and without an exponent the scale factor (P) divides the value
+			if (s.Length == 0)
+				return 0;
+			System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(s.ToUpperInvariant(), @"^([+-]?)(\d*)(\.(\d*))?(([EDQ][+-]?|[+-])(\d+))?$");
+			if (!m.Success || m.Groups[2].Length + m.Groups[4].Length == 0)
+				IOErrorWithRoutineName(52);
+			int exponent = m.Groups[3].Success ? -m.Groups[4].Length : -d;
+			if (m.Groups[5].Success)
+				exponent += (m.Groups[6].Value.EndsWith("-") ? -1 : 1) * int.Parse(m.Groups[7].Value, CultureInfo.InvariantCulture);
+			else
+				exponent -= IO->kp;
+			double v = double.Parse(m.Groups[2].Value + m.Groups[4].Value + "E" + exponent.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
+			return m.Groups[1].Value == "-" ? -v : v;
+		}
+
+		unsafe private static int ComplexValue(out double re, out double im)
+		{
+			// a COMPLEX input item: formatted, two REAL fields; list-directed, (re, im); 0 for a null value
+			int d;
+			re = im = 0;
+			if (IO->format_address != null)
+			{
+				re = RealField(InputField(1, 0, out d), d);
+				im = RealField(InputField(1, 0, out d), d);
+				return 1;
+			}
+			string s = NextListValue();
+			if (s == null)
+				return 0;
+			string[] parts = s.TrimStart('(').TrimEnd(')').Split(',');
+			if (!s.StartsWith("(") || !s.EndsWith(")") || parts.Length != 2)
+				IOErrorWithRoutineName(52);
+			re = RealField(parts[0].Trim(), 0);
+			im = RealField(parts[1].Trim(), 0);
+			return 1;
 		}
 	}
 }
