@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using Quabeto.Fortran;
 using Xunit;
 using static Quabeto.Tests.WriteTests;
+using static Quabeto.Tests.LinkerTests;
 
 namespace Quabeto.Tests
 {
@@ -239,6 +240,27 @@ namespace Quabeto.Tests
             string missing = Path.Combine(dir, "missing.txt");
             RTLibrary1.OPENR__(S(missing), ref missingHandle, ref missingError, missing.Length);
             Assert.Equal(128, missingError);
+        }
+
+        // READ(*,*) I, J and PRINT *, I + J as compiled code does them (see LinkerTests.PrintProgram)
+        public static byte[] ReadProgram => Main(R(21, INT, INT_PTR),
+            R(24, "", 200, 4, BitConverter.GetBytes(0)), R(24, "", 201, 4, BitConverter.GetBytes(0)),
+            R(24, "", 202, 4, BitConverter.GetBytes(1)), R(24, "", 203, 4, BitConverter.GetBytes(0)),
+            R(4, ldc_i4, Last | FMT), R(4, ldc_i4, 0), R(6, conv_u), R(15, "_IniRdSeqFrm", VOID, 2, INT, INT_PTR),
+            R(5, ldsflda, 200), R(5, ldsflda, 202), R(15, "_RdSeqFrmI4", VOID, 2, INT_PTR, INT_PTR),
+            R(5, ldsflda, 201), R(5, ldsflda, 202), R(15, "_RdSeqFrmI4", VOID, 2, INT_PTR, INT_PTR),
+            R(15, "_EndRdSeqFrm", VOID, 0),
+            R(5, ldsflda, 203), R(5, ldsflda, 200), R(6, ldind_i4), R(5, ldsflda, 201), R(6, ldind_i4), R(6, (short)0x58), R(6, (short)0x54),
+            R(4, ldc_i4, Last | FMT), R(4, ldc_i4, 0), R(6, conv_u), R(15, "_IniWrSeqFrm", VOID, 2, INT, INT_PTR),
+            R(5, ldsflda, 203), R(5, ldsflda, 202), R(15, "_WrSeqFrmI4", VOID, 2, INT_PTR, INT_PTR),
+            R(15, "_EndWrSeqFrm", VOID, 0));
+
+        [Fact]
+        public void LinkedProgramReadsTwoNumbersFromStandardInputAndPrintsTheirSum()
+        {
+            var (rc, output, linkdir) = Link(new[] { ReadProgram }, "f0.dbk /OUT p.exe");
+            Assert.True(rc == 0, output);
+            Assert.Equal((0, "          12\n"), Run(linkdir, "p.exe", "", "5,\n 7\n"));
         }
     }
 }

@@ -56,14 +56,20 @@ namespace Quabeto.Tests
         internal static byte[] Sub => Cat(Routine("SUB", 1, VOID, INT), R(58, (short)1), WriteLine("System.Int32"), End);
         internal static byte[] Main(params byte[][] body) => Cat(Routine("MAIN", 2, VOID), Cat(body), End);
 
-        internal static (int, string) Run(string dir, string exe, string args)
+        internal static (int, string) Run(string dir, string exe, string args, string input = null)
         {
             var psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + args)
             {
                 WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
             };
+            psi.RedirectStandardInput = input != null;
             using (Process p = Process.Start(psi))
             {
+                if (input != null)
+                {
+                    p.StandardInput.Write(input);
+                    p.StandardInput.Close();
+                }
                 string output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
                 p.WaitForExit();
                 return (p.ExitCode, output.Replace("\r", ""));
