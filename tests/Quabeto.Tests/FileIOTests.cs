@@ -137,6 +137,19 @@ namespace Quabeto.Tests
                 Assert.Equal(value, items[0]);
         }
 
+        [Fact]
+        public void ABadValueWithoutIostatIsARuntimeErrorThatLeavesTheLibraryFreeForOtherThreads()
+        {
+            int* item = stackalloc int[2];
+            item[1] = 1;
+            RTLibrary1._IniRdSeqFrmC(UNIT, S("abc"), 3);
+            RTLibrary1._IniRdSeqFrm(Last | FMT, null);
+            RuntimeException e = Assert.Throws<RuntimeException>(() => RTLibrary1._RdSeqFrmI4(item, item + 1));
+            Assert.Equal("52: Invalid character in field (READ)", e.Message);
+            Assert.True(System.Threading.Tasks.Task.Run(() => ReadInts(0, null, item, 1, "7")).Wait(10000));
+            Assert.Equal(7, item[0]);
+        }
+
         [Theory]
         [InlineData("1,,3 4 5", "1 9 3 4 5")]
         [InlineData("2*5 7, 3*", "5 5 7 9 9")]

@@ -3383,7 +3383,10 @@ L__j:
 			{
 
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 
@@ -3400,7 +3403,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3417,7 +3423,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3434,7 +3443,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3451,7 +3463,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3468,7 +3483,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 		
@@ -3486,7 +3504,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -3505,7 +3526,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -3524,7 +3548,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -3542,7 +3569,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -3560,7 +3590,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3576,7 +3609,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3593,7 +3629,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
  
@@ -3611,7 +3650,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -3630,7 +3672,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
