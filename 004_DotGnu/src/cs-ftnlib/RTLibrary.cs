@@ -563,7 +563,7 @@ public sealed class RTLibrary {
       if (!ColourConsole.IsRedirected) {
          string title = String.Copy(
             System.Windows.Forms.Application.ExecutablePath);
-         int i = title.LastIndexOf(@"\");
+         int i = title.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
          int j = title.LastIndexOf(".");
          if (j != -1 && i != -1 && j > i) 
             title = title.Substring(i+1, j-i-1);
