@@ -157,9 +157,14 @@ class Driver {
         }
 
         [Fact]
-        public void ExitProgramCallsTheNativeExitAndEndsWithItsStatus_TheBannerShowsOnce()
+        public void ExitProgramClosesTheUnitsCallsTheNativeExitAndEndsWithItsStatus_TheBannerShowsOnce()
         {
-            string dir = LinkP(Main(R(15, "DisplayPersonalBanner", VOID, 0), R(15, "DisplayPersonalBanner", VOID, 0), Print("before"),
+            // WRITE (10, *) 42 (unit 10 is the file fort.10), left open
+            byte[] write = Cat(R(21, INT, INT_PTR), R(24, "", 201, 4, BitConverter.GetBytes(10)), R(24, "", 202, 4, BitConverter.GetBytes(42)),
+                R(24, "", 203, 4, BitConverter.GetBytes(1)), R(4, ldc_i4, 0x216), R(5, ldsflda, 201), R(15, "_IniWrSeqFrm", VOID, 2, INT, INT_PTR),
+                R(4, ldc_i4, unchecked((int)0x80000001)), R(4, ldc_i4, 0), R(6, conv_u), R(15, "_IniWrSeqFrm", VOID, 2, INT, INT_PTR),
+                R(5, ldsflda, 202), R(5, ldsflda, 203), R(15, "_WrSeqFrmI4", VOID, 2, INT_PTR, INT_PTR), R(15, "_EndWrSeqFrm", VOID, 0));
+            string dir = LinkP(Main(R(15, "DisplayPersonalBanner", VOID, 0), R(15, "DisplayPersonalBanner", VOID, 0), write, Print("before"),
                 R(4, ldc_i4, 3), R(15, "ExitProgram", VOID, 1, INT), Print("after")));
             // mono's trace shows the calls into SALFLIBC that it names
             var (rc, output, errors) = Start(dir, "mono", "p.exe", "",
@@ -168,6 +173,7 @@ class Driver {
             Assert.Single(Regex.Matches(output, "ENTER: .*__display_personal_banner"));
             Assert.Matches("before\n(.*\n)*.*ENTER: .*__dotnetexit", output);
             Assert.DoesNotContain("after", output);
+            Assert.Equal("          42\n", File.ReadAllText(Path.Combine(dir, "fort.10")));
         }
     }
 }
