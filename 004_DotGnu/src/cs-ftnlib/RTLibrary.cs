@@ -358,6 +358,7 @@ public sealed class RTLibrary {
             s = s + Sayint1(r);
             return s;
          }
+         return s;
       }
       return s + Sayint1(n);
 }
@@ -1143,7 +1144,7 @@ public sealed class RTLibrary {
    unsafe public static void* Allocate(long size, int* stat, ulong var) {
       void* addr = null;
       if (size<4) size=4;
-      if (var!=0 && var!=0x80808080) {
+      if (var!=0 && var!=0x8080808080808080) {
          if (stat != null) {
             *stat=1;
          } else {
@@ -1166,7 +1167,7 @@ public sealed class RTLibrary {
       int l;
       byte b;
       if (size<4) size=4;
-      if (var!=0 && var!=0x80808080) {
+      if (var!=0 && var!=0x8080808080808080) {
          if (stat != null) {
             *stat=1;
          } else {

@@ -724,7 +724,7 @@ namespace Quabeto.Fortran
             _ap = System.Runtime.InteropServices.Marshal.AllocHGlobal((int)*n);
             try
             {
-				*addr = _ap.ToInt32();
+				*addr = checked((int)_ap.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
             }
 			catch (Exception _ak)
 			{
@@ -753,7 +753,7 @@ namespace Quabeto.Fortran
             try
             {
 			IntPtr _aq = System.Runtime.InteropServices.Marshal.ReAllocHGlobal(new IntPtr(*addr), new IntPtr(*n));
-			*addr = _aq.ToInt32();
+			*addr = checked((int)_aq.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
             }
             catch (Exception _ar)
             {
@@ -773,7 +773,7 @@ namespace Quabeto.Fortran
             _as = System.Runtime.InteropServices.Marshal.AllocHGlobal((int)*n);
             try
             {
-				*addr = _as.ToInt32();
+				*addr = checked((int)_as.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
             }
             catch (Exception _aw)
             {
@@ -802,7 +802,7 @@ namespace Quabeto.Fortran
             try
             {
 			IntPtr _ax = System.Runtime.InteropServices.Marshal.ReAllocHGlobal(new IntPtr(*addr), new IntPtr(*n));
-			*addr = _ax.ToInt32();
+			*addr = checked((int)_ax.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
             } catch(Exception _ay){
                 RTLibrary.CleanupSystemLock();
 				Exception e = _ay;
@@ -1570,7 +1570,8 @@ L__j:
 						fp->__flag |= 2;
 						break;
 					case '+': //update
-						fm = FileMode.Create;
+						if (fm != FileMode.Open)
+							fm = FileMode.Create;
 						fa = FileAccess.ReadWrite;
 						fp->__flag |= 1;
 						fp->__flag |= 2;
@@ -1678,7 +1679,9 @@ L__j:
 		unsafe public static int puts(sbyte *s)
 		{
 			int i,j;
-			i = j = fputs (s, *stdout);
+			sbyte nl = (sbyte)'\n';
+			i = fputs (s, *stdout);
+			j = fwrite (&nl, 1, 1, *stdout) != 0 ? 0 : -1;
 			return (j >= 0 ? i : -1);
 		}
 		/* Convert the floating point value to a string and put it in the
@@ -1721,7 +1724,8 @@ L__j:
 		[QuabetoArgumentInfo("AAA")]
 		unsafe public static sbyte *u64toa(ulong value, sbyte *str, int radix)
 		{
-			string s = System.Convert.ToString((long)value,radix);
+			sbyte *start = str;
+			string s = radix == 10 ? value.ToString() : System.Convert.ToString((long)value,radix);
 				s = s.ToUpper();
 				int l = s.Length;
 				for (int i = 0; i < l; i++)
@@ -1729,7 +1733,7 @@ L__j:
 					*str++ = (sbyte)s[i];
 				}
 				*str = 0;
-			return (str);
+			return (start);
 
 		}
 		[QuabetoArgumentInfo("AAA")]
@@ -1749,6 +1753,7 @@ L__j:
 		[QuabetoArgumentInfo("AAA")]
 		unsafe public static sbyte *utoa(uint value, sbyte *str, int radix)
 		{
+			sbyte *start = str;
 			string s;
 			if (radix == 10)
 			{
@@ -1766,7 +1771,7 @@ L__j:
 				*str++ = (sbyte)s[i];
 			}
 			*str = 0;
-			return (str);
+			return (start);
 		}
 
 		[QuabetoArgumentInfo("A")]
