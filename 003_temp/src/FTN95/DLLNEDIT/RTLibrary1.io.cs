@@ -589,16 +589,6 @@ namespace Quabeto.Fortran
 			throw new NotImplementedException("RTLibrary1.RDU1__");
 		}
 
-		unsafe public static void RNML__()
-		{
-			throw new NotImplementedException("RTLibrary1.RNML__");
-		}
-
-		unsafe public static void WNML__()
-		{
-			throw new NotImplementedException("RTLibrary1.WNML__");
-		}
-
 		unsafe public static void IO_open(int recLen, int accessAd, int accessIn, int blankAd, int blankIn, int formAd, int formIn, int statusAd, int statusIn, int treenameAd, int treenameIn, int filetypeAd, int filetypeIn, int devAd, int devIn, int shareAd, int shareIn, int positionAd, int positionIn, int actionAd, int actionIn, int delimAd, int delimIn, int padAd, int padIn, int accessLen, int blankLen, int formLen, int statusLen, int treenameLen, int filetypeLen, int shareLen, int positionLen, int actionLen, int delimLen, int padLen)
 		{
 			throw new NotImplementedException("RTLibrary1.IO_open");
@@ -712,11 +702,6 @@ namespace Quabeto.Fortran
 			throw new NotImplementedException("RTLibrary1.CX__RSF");
 		}
 
-		unsafe public static void XSUX__(sbyte *addr, int *count, ref short elemSize, int charLen)
-		{
-			throw new NotImplementedException("RTLibrary1.XSUX__");
-		}
-
 		unsafe public static void WSF2__()
 		{
 			if (*(short *)((byte *)(IOTABLES) + (int)2 * IO->action + (int)2 * (int)17) != 0)
@@ -754,11 +739,6 @@ namespace Quabeto.Fortran
 			throw new NotImplementedException("RTLibrary1.WDU2__");
 		}
 
-		unsafe public static void READ_TABS__(int *stream)
-		{
-			throw new NotImplementedException("RTLibrary1.READ_TABS__");
-		}
-
 		unsafe public static void OPEN_TO_PRINTER__(int *lu)
 		{
 			throw new NotImplementedException("RTLibrary1.OPEN_TO_PRINTER__");
@@ -767,21 +747,6 @@ namespace Quabeto.Fortran
 		unsafe public static void OPEN_TO_HTML_PRINTER__(int *lu)
 		{
 			throw new NotImplementedException("RTLibrary1.OPEN_TO_HTML_PRINTER__");
-		}
-
-		unsafe public static void OPEN_TO_EDIT_BOX__(int *lu, int *edit_info)
-		{
-			throw new NotImplementedException("RTLibrary1.OPEN_TO_EDIT_BOX__");
-		}
-
-		unsafe public static void GET_CURRENT_FORTRAN_UNIT__(short *lu)
-		{
-			throw new NotImplementedException("RTLibrary1.GET_CURRENT_FORTRAN_UNIT__");
-		}
-
-		unsafe public static void GET_CURRENT_FORTRAN_IO__(short *iunit, int *recn, int *recl, short *status, int *nchs)
-		{
-			throw new NotImplementedException("RTLibrary1.GET_CURRENT_FORTRAN_IO__");
 		}
 
 		unsafe public static void no(sbyte *fname, int filenamelength, ref short fhandle, ref short error_code, int mode, int create)
