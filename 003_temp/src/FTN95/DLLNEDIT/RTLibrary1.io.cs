@@ -579,16 +579,6 @@ namespace Quabeto.Fortran
 			IO->blen = IO->buffer_start_pointer;
 		}
 
-		unsafe public static void RSU1__()
-		{
-			throw new NotImplementedException("RTLibrary1.RSU1__");
-		}
-
-		unsafe public static void RDU1__()
-		{
-			throw new NotImplementedException("RTLibrary1.RDU1__");
-		}
-
 		unsafe public static void IO_open(int recLen, int accessAd, int accessIn, int blankAd, int blankIn, int formAd, int formIn, int statusAd, int statusIn, int treenameAd, int treenameIn, int filetypeAd, int filetypeIn, int devAd, int devIn, int shareAd, int shareIn, int positionAd, int positionIn, int actionAd, int actionIn, int delimAd, int delimIn, int padAd, int padIn, int accessLen, int blankLen, int formLen, int statusLen, int treenameLen, int filetypeLen, int shareLen, int positionLen, int actionLen, int delimLen, int padLen)
 		{
 			throw new NotImplementedException("RTLibrary1.IO_open");
@@ -727,16 +717,6 @@ namespace Quabeto.Fortran
 			// here (files come with OPEN)
 			if (IO->internal_file == 0)
 				WriteConsoleLineN(IO->buffer_start_pointer, (int)(IO->blen - IO->buffer_start_pointer));
-		}
-
-		unsafe public static void WSU2__()
-		{
-			throw new NotImplementedException("RTLibrary1.WSU2__");
-		}
-
-		unsafe public static void WDU2__()
-		{
-			throw new NotImplementedException("RTLibrary1.WDU2__");
 		}
 
 		unsafe public static void OPEN_TO_PRINTER__(int *lu)

@@ -18,6 +18,52 @@ namespace Quabeto.Fortran
 		private static string namelistRecord;
 		private static int namelistColumn;
 
+		unsafe public static void RSU1__()
+		{
+			// GUESS: a sequential unformatted record is its length in bytes (INTEGER*4, little-endian), the
+			// bytes, and the length again. A READ loads the whole record; a WRITE builds it (WSU2__).
+			StartRecord();
+			if (IO->action != 9)
+				return;
+			FileStream stream = UnitStream(IO->unit_file_handle);
+			byte[] length = new byte[4];
+			int got = stream.Read(length, 0, 4);
+			if (got == 0)
+				IO_Clean_Up(57);
+			int n = got == 4 ? BitConverter.ToInt32(length, 0) : -1;
+			if (n < 0 || stream.Length - stream.Position < n + 4)
+				IO_Clean_Up(110);
+			byte[] record = new byte[n];
+			stream.Read(record, 0, n);
+			stream.Read(length, 0, 4);
+			if (BitConverter.ToInt32(length, 0) != n)
+				IO_Clean_Up(110);
+			LoadRecord(record, n);
+		}
+
+		unsafe public static void RDU1__()
+		{
+			// a direct access record is RECL bytes at (REC - 1) * RECL; a READ of a record the file does not
+			// hold is an error
+			StartRecord();
+			FileStream stream = UnitStream(IO->unit_file_handle);
+			int recl = IO->unit_file_handle->status.recl;
+			if (IO->unit_file_handle->status.direct_access == 0 || recl <= 0)
+				IO_Clean_Up(90);
+			if (IO->da_record_number <= 0)
+				IO_Clean_Up(95);
+			IO->record_length = recl;
+			if (IO->action != 13)
+				return;
+			if ((long)IO->da_record_number * recl > stream.Length)
+				IO_Clean_Up(95);
+			byte[] record = new byte[recl];
+			stream.Position = (long)(IO->da_record_number - 1) * recl;
+			stream.Read(record, 0, recl);
+			LoadRecord(record, recl);
+			IO->unit_file_handle->next_record = IO->da_record_number + 1;
+		}
+
 		unsafe public static void XSUX__(sbyte *addr, int *count, ref short elemSize, int charLen)
 		{
 			// One item of an unformatted statement: *count elements of elemSize bytes (CHARACTER: charLen;
@@ -45,6 +91,28 @@ namespace Quabeto.Fortran
 			}
 			IO->buffer_pointer = IO->buffer_pointer + n;
 			IO->bytes_transfered = IO->bytes_transfered + (int)n;
+		}
+
+		unsafe public static void WSU2__()
+		{
+			// the record built by the items, between its lengths (RSU1__)
+			int n = (int)(IO->blen - IO->buffer_start_pointer);
+			byte[] record = new byte[n + 8];
+			BitConverter.GetBytes(n).CopyTo(record, 0);
+			Marshal.Copy((IntPtr)IO->buffer_start_pointer, record, 4, n);
+			BitConverter.GetBytes(n).CopyTo(record, n + 4);
+			WriteRecord(record, -1);
+			END_RU__();
+		}
+
+		unsafe public static void WDU2__()
+		{
+			// the record built by the items, padded with zero bytes to RECL, at record REC
+			byte[] record = new byte[IO->record_length];
+			Marshal.Copy((IntPtr)IO->buffer_start_pointer, record, 0, (int)(IO->blen - IO->buffer_start_pointer));
+			WriteRecord(record, (long)(IO->da_record_number - 1) * IO->record_length);
+			IO->unit_file_handle->next_record = IO->da_record_number + 1;
+			END_RU__();
 		}
 
 		unsafe public static void WNML__()
@@ -227,6 +295,38 @@ namespace Quabeto.Fortran
 			IO->buffer_end_pointer = IO->buffer + IO->max_buffer_length;
 			IO->buffer_pointer = IO->buffer_start_pointer;
 			IO->blen = IO->buffer_start_pointer;
+		}
+
+		unsafe private static FileStream UnitStream(Unit *u)
+		{
+			return (FileStream)fileStreamList[u->handle];
+		}
+
+		unsafe private static void LoadRecord(byte[] record, int n)
+		{
+			// the record read into the record buffer, for the items to take
+			RecordRoom(n);
+			Marshal.Copy(record, 0, (IntPtr)IO->buffer_start_pointer, n);
+			IO->blen = IO->buffer_start_pointer + n;
+		}
+
+		unsafe private static void WriteRecord(byte[] record, long position)
+		{
+			// to the unit's file at position (-1: where it is)
+			FileStream stream = UnitStream(IO->unit_file_handle);
+			int error = 0;
+			try
+			{
+				if (position >= 0)
+					stream.Position = position;
+				stream.Write(record, 0, record.Length);
+			}
+			catch (Exception e)
+			{
+				error = qx(e, 5);
+			}
+			if (error != 0)
+				IO_Clean_Up(error);
 		}
 
 		unsafe private static string NamelistName(byte *length)
