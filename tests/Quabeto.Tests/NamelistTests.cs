@@ -113,7 +113,7 @@ namespace Quabeto.Tests
         [InlineData("&VALS X=1,2,3,4 /", 203)]
         [InlineData("&VALS I=abc /", 202)]
         [InlineData("&VALS I", 201)]
-        [InlineData("&OTHER I=1 /", 57)]
+        [InlineData("&OTHER I=1 /", -1)]
         public void ABadGroupIsAnError(string text, int error)
         {
             int iostat = 0;

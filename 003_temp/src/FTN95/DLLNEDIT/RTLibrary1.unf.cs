@@ -22,21 +22,22 @@ namespace Quabeto.Fortran
 		{
 			// GUESS: a sequential unformatted record is its length in bytes (INTEGER*4, little-endian), the
 			// bytes, and the length again. A READ loads the whole record; a WRITE builds it (WSU2__).
-			StartRecord();
+			Unit *u = UnformattedUnit();
 			if (IO->action != 9)
 				return;
-			FileStream stream = UnitStream(IO->unit_file_handle);
 			byte[] length = new byte[4];
-			int got = stream.Read(length, 0, 4);
+			int got = UnitRead(u, length, 4);
 			if (got == 0)
+			{
+				u->status.eof = 1;
 				IO_Clean_Up(57);
+			}
 			int n = got == 4 ? BitConverter.ToInt32(length, 0) : -1;
-			if (n < 0 || stream.Length - stream.Position < n + 4)
+			if (n < 0 || n + 4 > UnitStream(u).Length - u->logFilePointer)
 				IO_Clean_Up(110);
-			byte[] record = new byte[n];
-			stream.Read(record, 0, n);
-			stream.Read(length, 0, 4);
-			if (BitConverter.ToInt32(length, 0) != n)
+			byte[] record = new byte[n + 4];
+			UnitRead(u, record, n + 4);
+			if (BitConverter.ToInt32(record, n) != n)
 				IO_Clean_Up(110);
 			LoadRecord(record, n);
 		}
@@ -45,23 +46,17 @@ namespace Quabeto.Fortran
 		{
 			// a direct access record is RECL bytes at (REC - 1) * RECL; a READ of a record the file does not
 			// hold is an error
-			StartRecord();
-			FileStream stream = UnitStream(IO->unit_file_handle);
-			int recl = IO->unit_file_handle->status.recl;
-			if (IO->unit_file_handle->status.direct_access == 0 || recl <= 0)
-				IO_Clean_Up(90);
+			Unit *u = UnformattedUnit();
 			if (IO->da_record_number <= 0)
 				IO_Clean_Up(95);
-			IO->record_length = recl;
+			IO->record_length = u->status.recl;
+			DirectPosition(u, u->status.recl);
 			if (IO->action != 13)
 				return;
-			if ((long)IO->da_record_number * recl > stream.Length)
+			byte[] record = new byte[IO->record_length];
+			if (UnitRead(u, record, IO->record_length) < IO->record_length)
 				IO_Clean_Up(95);
-			byte[] record = new byte[recl];
-			stream.Position = (long)(IO->da_record_number - 1) * recl;
-			stream.Read(record, 0, recl);
-			LoadRecord(record, recl);
-			IO->unit_file_handle->next_record = IO->da_record_number + 1;
+			LoadRecord(record, IO->record_length);
 		}
 
 		unsafe public static void XSUX__(sbyte *addr, int *count, ref short elemSize, int charLen)
@@ -97,21 +92,24 @@ namespace Quabeto.Fortran
 		{
 			// the record built by the items, between its lengths (RSU1__)
 			int n = (int)(IO->blen - IO->buffer_start_pointer);
-			byte[] record = new byte[n + 8];
-			BitConverter.GetBytes(n).CopyTo(record, 0);
-			Marshal.Copy((IntPtr)IO->buffer_start_pointer, record, 4, n);
-			BitConverter.GetBytes(n).CopyTo(record, n + 4);
-			WriteRecord(record, -1);
+			int error = UnitWrite(IO->unit_file_handle, (sbyte *)&n, 4);
+			if (error == 0)
+				error = UnitWrite(IO->unit_file_handle, IO->buffer_start_pointer, n);
+			if (error == 0)
+				error = UnitWrite(IO->unit_file_handle, (sbyte *)&n, 4);
+			if (error != 0)
+				IO_Clean_Up(error);
 			END_RU__();
 		}
 
 		unsafe public static void WDU2__()
 		{
-			// the record built by the items, padded with zero bytes to RECL, at record REC
-			byte[] record = new byte[IO->record_length];
-			Marshal.Copy((IntPtr)IO->buffer_start_pointer, record, 0, (int)(IO->blen - IO->buffer_start_pointer));
-			WriteRecord(record, (long)(IO->da_record_number - 1) * IO->record_length);
-			IO->unit_file_handle->next_record = IO->da_record_number + 1;
+			// the record built by the items, padded with zero bytes to RECL, at record REC (RDU1__)
+			RecordRoom(IO->record_length);
+			Fill(IO->blen, IO->buffer_start_pointer + IO->record_length - IO->blen, 0);
+			int error = UnitWrite(IO->unit_file_handle, IO->buffer_start_pointer, IO->record_length);
+			if (error != 0)
+				IO_Clean_Up(error);
 			END_RU__();
 		}
 
@@ -217,6 +215,16 @@ namespace Quabeto.Fortran
 			END_RU__();
 		}
 
+		unsafe public static void OPEN_TO_PRINTER__(int *lu)
+		{
+			OpenPrinterUnit(*lu, 3);
+		}
+
+		unsafe public static void OPEN_TO_HTML_PRINTER__(int *lu)
+		{
+			OpenPrinterUnit(*lu, 4);
+		}
+
 		unsafe public static void READ_TABS__(int *stream)
 		{
 			// GUESS: formatted input on the unit reads a tab as it is, not as the blanks up to the next tab stop
@@ -244,6 +252,7 @@ namespace Quabeto.Fortran
 			try
 			{
 				mt(6);
+				IO->recursive_io = 1;
 				IO->unit_number = *lu;
 				IO_Clean_Up(132);
 			}
@@ -297,9 +306,111 @@ namespace Quabeto.Fortran
 			IO->blen = IO->buffer_start_pointer;
 		}
 
-		unsafe private static FileStream UnitStream(Unit *u)
+		unsafe private static void DirectFormattedStart()
 		{
-			return (FileStream)fileStreamList[u->handle];
+			// GUESS: a formatted direct access record is a line of RECL characters, blank-padded, and its line
+			// end (Environment.NewLine), at (REC - 1) * (RECL + the line end's length)
+			Unit *u = IO->unit_file_handle;
+			if (IO->internal_file != 0)
+				IO_Clean_Up(101);
+			if (IsFileUnit(u) == 0 || u->status.formatted == 0 || u->status.direct_access == 0)
+				IO_Clean_Up(90);
+			if (IO->format_address == null)
+				IO_Clean_Up(100);
+			if (IO->da_record_number <= 0)
+				IO_Clean_Up(95);
+			IO->record_length = u->status.recl;
+			DirectPosition(u, u->status.recl + Environment.NewLine.Length);
+		}
+
+		unsafe private static void DirectFormattedRecord()
+		{
+			// a record written by formatted direct access fills RECL (EndFormattedItem has counted it)
+			if (IO->blen - IO->buffer_start_pointer > IO->record_length)
+				IO_Clean_Up(68);
+			RecordRoom(IO->record_length);
+			IO->blen = IO->buffer_start_pointer + IO->record_length;
+			IO->unit_file_handle->next_record = IO->da_record_number;
+		}
+
+		unsafe private static void OpenPrinterUnit(int number, int device)
+		{
+			// GUESS: there is no printer here. The unit (device 3; 4 the HTML printer, as OpenToWindow's
+			// window is 2) writes to the stand-in file printerN.txt (printerN.html) in the working folder,
+			// made afresh; an HTML page is made of it when the unit is closed (HtmlPrinterPage)
+			if (STATIC_IO_INITIALISED == 0)
+				mz();
+			Monitor.Enter(criticalSection);
+			try
+			{
+				mt(6);
+				IO->recursive_io = 1;
+				IO->unit_number = number;
+				unit_main_free_unit_number(unit, number);
+				int error = 0;
+				string name = "printer" + number.ToString(CultureInfo.InvariantCulture) + (device == 4 ? ".html" : ".txt");
+				Unit *u = OpenUnit(number, Path.GetFullPath(name), FileMode.Create, FileAccess.Write, ref error);
+				if (u == null)
+					IO_Clean_Up(error);
+				u->device = device;
+				END_RU__();
+			}
+			catch (IOLibraryException)
+			{
+			}
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
+		}
+
+		private static void HtmlPrinterPage(string name)
+		{
+			// the records the HTML printer's unit wrote, as the text of a page
+			string text = File.ReadAllText(name).Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+			File.WriteAllText(name, "<html><body><pre>" + Environment.NewLine + text + "</pre></body></html>" + Environment.NewLine);
+		}
+
+		unsafe private static Unit *UnformattedUnit()
+		{
+			// the statement's unit, OPENed for unformatted I/O of its access, and an empty record buffer
+			Unit *u = IO->unit_file_handle;
+			StartRecord();
+			if (IsFileUnit(u) == 0)
+				IO_Clean_Up(63);
+			if (u->status.formatted != 0 || u->status.direct_access != (IO->action >= 13 ? 1 : 0))
+				IO_Clean_Up(90);
+			return u;
+		}
+
+		unsafe private static void DirectPosition(Unit *u, int length)
+		{
+			// the unit at record REC of records of length bytes; for a READ the file must hold it
+			int error = FlushUnitBuffer(u);
+			if (error != 0)
+				IO_Clean_Up(error);
+			u->logFilePointer = (long)(IO->da_record_number - 1) * length;
+			if (*(short *)((byte *)(IOTABLES) + (int)2 * IO->action) != 0 && u->logFilePointer + length > UnitStream(u).Length)
+				IO_Clean_Up(95);
+			u->next_record = IO->da_record_number + 1;
+		}
+
+		unsafe private static int UnitRead(Unit *u, byte[] data, int n)
+		{
+			// n bytes at the unit's position, fewer at the end of the file: how many
+			if (u->status.read_allowed == 0)
+				IO_Clean_Up(245);
+			int error = FlushUnitBuffer(u);
+			if (error != 0)
+				IO_Clean_Up(error);
+			FileStream stream = UnitStream(u);
+			if (stream.Position != u->logFilePointer)
+				stream.Seek(u->logFilePointer, SeekOrigin.Begin);
+			int got = 0, k;
+			while (got < n && (k = stream.Read(data, got, n - got)) > 0)
+				got += k;
+			u->logFilePointer = u->physFilePointer = stream.Position;
+			return got;
 		}
 
 		unsafe private static void LoadRecord(byte[] record, int n)
@@ -308,25 +419,6 @@ namespace Quabeto.Fortran
 			RecordRoom(n);
 			Marshal.Copy(record, 0, (IntPtr)IO->buffer_start_pointer, n);
 			IO->blen = IO->buffer_start_pointer + n;
-		}
-
-		unsafe private static void WriteRecord(byte[] record, long position)
-		{
-			// to the unit's file at position (-1: where it is)
-			FileStream stream = UnitStream(IO->unit_file_handle);
-			int error = 0;
-			try
-			{
-				if (position >= 0)
-					stream.Position = position;
-				stream.Write(record, 0, record.Length);
-			}
-			catch (Exception e)
-			{
-				error = qx(e, 5);
-			}
-			if (error != 0)
-				IO_Clean_Up(error);
 		}
 
 		unsafe private static string NamelistName(byte *length)
@@ -552,7 +644,15 @@ namespace Quabeto.Fortran
 		unsafe private static int NamelistRecord()
 		{
 			// the next record of the statement's unit into namelistRecord: 0 at the end of the file
-			namelistRecord = Console.In.ReadLine();
+			Unit *u = IO->unit_file_handle;
+			if (IsFileUnit(u) != 0)
+			{
+				if (u->status.read_allowed == 0)
+					IO_Clean_Up(245);
+				namelistRecord = UnitReadLine(u);
+			}
+			else
+				namelistRecord = Console.In.ReadLine();
 			namelistColumn = 0;
 			return namelistRecord != null ? 1 : 0;
 		}

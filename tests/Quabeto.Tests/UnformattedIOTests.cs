@@ -1,0 +1,202 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Text;
+using Quabeto.Fortran;
+using Xunit;
+using static Quabeto.Tests.WriteTests;
+
+namespace Quabeto.Tests
+{
+    // Unformatted sequential and direct access I/O, formatted direct access, and the routines that name the
+    // unit in use, as compiled code calls them (specifier codes as in RTLibrary1.mu), on files in a
+    // temporary folder.
+    public unsafe class UnformattedIOTests : IDisposable
+    {
+        internal const int REC = 2, FILE = 30, STATUS = 31, ACCESS = 32, FORM = 33, RECL = 34;
+        readonly string dir = Path.Combine(Path.GetTempPath(), "quabeto-unf-" + Guid.NewGuid().ToString("N"));
+        readonly string cwd = Directory.GetCurrentDirectory();
+        readonly TextWriter console = Console.Out;
+
+        public UnformattedIOTests()
+        {
+            Directory.CreateDirectory(dir);
+            Directory.SetCurrentDirectory(dir);
+            Console.SetOut(new StringWriter());
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(console);
+            Directory.SetCurrentDirectory(cwd);
+            Directory.Delete(dir, true);
+        }
+
+        delegate void Specifier(int code, sbyte* value, int length);
+
+        static void C(Specifier f, int code, string text)
+        {
+            byte[] b = Encoding.ASCII.GetBytes(text);
+            fixed (byte* p = b)
+            f(code, (sbyte*)p, b.Length);
+        }
+
+        static void Open(int unit, string file, string access, string form, int recl)
+        {
+            Specifier open = (c, v, n) => RTLibrary1._OpenC(c, v, n);
+            RTLibrary1._Open(Int4 | UNIT, &unit);
+            C(open, FILE, file);
+            C(open, ACCESS, access);
+            if (recl > 0)
+                RTLibrary1._Open(Int4 | RECL, &recl);
+            C(open, Last | FORM, form);
+        }
+
+        static void Close(int unit) => RTLibrary1._Close(Last | Int4 | UNIT, &unit);
+
+        [Fact]
+        public void SequentialRecordsReadBackAfterRewindAndThenTheEnd()
+        {
+            int three = 3, one = 1, unit = 10, iostat = 0;
+            int* a = stackalloc int[3];
+            a[0] = 1; a[1] = -2; a[2] = 300;
+            double d = 2.5, d2 = 0;
+            long n = 1L << 40, n2 = 0;
+            byte[] s = Encoding.ASCII.GetBytes("hello");
+            Open(unit, "seq.bin", "SEQUENTIAL", "UNFORMATTED", 0);
+            RTLibrary1._IniWrSeqUnf(Last | Int4 | UNIT, &unit);
+            RTLibrary1._WrSeqUnfI4(a, &three);
+            RTLibrary1._WrSeqUnfD8(&d, &one);
+            fixed (byte* p = s)
+            RTLibrary1._WrSeqUnfCH(p, &one, 5);
+            RTLibrary1._EndWrSeqUnf();
+            RTLibrary1._IniWrSeqUnf(Last | Int4 | UNIT, &unit);
+            RTLibrary1._WrSeqUnfI8(&n, &one);
+            RTLibrary1._EndWrSeqUnf();
+            RTLibrary1._Rewind(Last | Int4 | UNIT, &unit);
+            for (int k = 0; k < 3; k++) a[k] = 0;
+            byte[] s2 = new byte[5];
+            RTLibrary1._IniRdSeqUnf(Last | Int4 | UNIT, &unit);
+            RTLibrary1._RdSeqUnfI4(a, &three);
+            RTLibrary1._RdSeqUnfD8(&d2, &one);
+            fixed (byte* p = s2)
+            RTLibrary1._RdSeqUnfCH(p, &one, 5);
+            RTLibrary1._EndRdSeqUnf();
+            RTLibrary1._IniRdSeqUnf(Last | Int4 | UNIT, &unit);
+            RTLibrary1._RdSeqUnfI8(&n2, &one);
+            RTLibrary1._EndRdSeqUnf();
+            Assert.Equal(new[] { 1, -2, 300 }, new[] { a[0], a[1], a[2] });
+            Assert.Equal(2.5, d2);
+            Assert.Equal("hello", Encoding.ASCII.GetString(s2));
+            Assert.Equal(1L << 40, n2);
+            RTLibrary1._IniRdSeqUnf(ErrorSpecifier | Int4 | IOSTAT, &iostat);
+            RTLibrary1._IniRdSeqUnf(Last | Int4 | UNIT, &unit);
+            RTLibrary1._RdSeqUnfI8(&n2, &one);
+            RTLibrary1._EndRdSeqUnf();
+            Close(unit);
+            Assert.True(iostat < 0);
+            Assert.Equal(1L << 40, n2);
+        }
+
+        [Fact]
+        public void DirectAccessRecordsAreReadByNumberAndOneBeyondTheFileIsAnError()
+        {
+            int one = 1, two = 2, unit = 11, rec, iostat = 0;
+            int* v = stackalloc int[2];
+            Open(unit, "direct.bin", "DIRECT", "UNFORMATTED", 8);
+            foreach (int r in new[] { 3, 1 })
+            {
+                rec = r;
+                v[0] = 10 * r; v[1] = r;
+                RTLibrary1._IniWrDirUnf(Int4 | UNIT, &unit);
+                RTLibrary1._IniWrDirUnf(Last | Int4 | REC, &rec);
+                RTLibrary1._WrDirUnfI4(v, &two);
+                RTLibrary1._EndWrDirUnf();
+            }
+            foreach (int r in new[] { 3, 1 })
+            {
+                rec = r;
+                RTLibrary1._IniRdDirUnf(Int4 | UNIT, &unit);
+                RTLibrary1._IniRdDirUnf(Last | Int4 | REC, &rec);
+                RTLibrary1._RdDirUnfI4(v, &two);
+                RTLibrary1._EndRdDirUnf();
+                Assert.Equal(new[] { 10 * r, r }, new[] { v[0], v[1] });
+            }
+            rec = 4;
+            RTLibrary1._IniRdDirUnf(ErrorSpecifier | Int4 | IOSTAT, &iostat);
+            RTLibrary1._IniRdDirUnf(Int4 | UNIT, &unit);
+            RTLibrary1._IniRdDirUnf(Last | Int4 | REC, &rec);
+            RTLibrary1._RdDirUnfI4(v, &one);
+            RTLibrary1._EndRdDirUnf();
+            Close(unit);
+            Assert.Equal(95, iostat);
+            Assert.Equal(24, new FileInfo(Path.Combine(dir, "direct.bin")).Length);
+        }
+
+        [Fact]
+        public void FormattedDirectAccessWritesAndReadsARecordByItsNumber()
+        {
+            int one = 1, unit = 12, rec = 2, i = 42, j = 0;
+            byte[] f = Encoding.ASCII.GetBytes("(I5)");
+            Open(unit, "direct.txt", "DIRECT", "FORMATTED", 6);
+            RTLibrary1._IniWrDirFrm(Int4 | UNIT, &unit);
+            RTLibrary1._IniWrDirFrm(Int4 | REC, &rec);
+            fixed (byte* p = f)
+            RTLibrary1._IniWrDirFrmC(Last | FMT, (sbyte*)p, f.Length);
+            RTLibrary1._WrDirFrmI4(&i, &one);
+            RTLibrary1._EndWrDirFrm();
+            RTLibrary1._IniRdDirFrm(Int4 | UNIT, &unit);
+            RTLibrary1._IniRdDirFrm(Int4 | REC, &rec);
+            fixed (byte* p = f)
+            RTLibrary1._IniRdDirFrmC(Last | FMT, (sbyte*)p, f.Length);
+            RTLibrary1._RdDirFrmI4(&j, &one);
+            RTLibrary1._EndRdDirFrm();
+            Close(unit);
+            Assert.Equal(42, j);
+        }
+
+        [Fact]
+        public void CurrentFortranIONamesTheStatementInProgress()
+        {
+            int one = 1, unit = 13, rec = 2, i = 7, recn, recl, nchs;
+            short u, status;
+            Open(unit, "current.bin", "DIRECT", "UNFORMATTED", 16);
+            RTLibrary1._IniWrDirUnf(Int4 | UNIT, &unit);
+            RTLibrary1._IniWrDirUnf(Last | Int4 | REC, &rec);
+            RTLibrary1._WrDirUnfI4(&i, &one);
+            RTLibrary1.CurrentFortranIO(&u, &recn, &recl, &status, &nchs);
+            RTLibrary1._EndWrDirUnf();
+            Close(unit);
+            Assert.Equal(new[] { 13, 2, 16, 14, 4 }, new[] { u, recn, recl, status, nchs });
+            RTLibrary1.CurrentFortranUnit(&u);
+            Assert.Equal(13, u);
+        }
+
+        [Theory]
+        [InlineData(false, "printer14.txt", "          42  <&>|")]
+        [InlineData(true, "printer14.html", "<html><body><pre>|          42  &lt;&amp;&gt;|</pre></body></html>|")]
+        public void APrinterUnitLeavesItsRecordsInTheStandInFile(bool html, string file, string text)
+        {
+            int unit = 14, i = 42, one = 1;
+            if (html)
+                RTLibrary1.OpenUnitToHtmlPrinter(&unit);
+            else
+                RTLibrary1.OpenUnitToPrinter(&unit);
+            RTLibrary1._IniWrSeqFrm(Last | Int4 | UNIT, &unit);
+            RTLibrary1._WrSeqFrmI4(&i, &one);
+            Text(" <&>");
+            RTLibrary1._EndWrSeqFrm();
+            Close(unit);
+            Assert.Equal(text.Replace("|", Environment.NewLine), File.ReadAllText(Path.Combine(dir, file)));
+        }
+
+        [Fact]
+        public void AnEditBoxCannotBeOpenedHere()
+        {
+            int* unit = stackalloc int[2];
+            *unit = 15;
+            RuntimeException e = Assert.Throws<RuntimeException>(() => RTLibrary1.OpenUnitToEditBox(unit, unit + 1));
+            Assert.Equal("132: Device type not known on this installation", e.Message);
+        }
+    }
+}
