@@ -63,10 +63,12 @@ namespace Quabeto.Tests
             return t.ToArray();
         }
 
-        void Statement(int action, int* iostat)
+        void Statement(int action, int* iostat, int unit = -1)
         {
             fixed (byte* t = table)
             {
+                if (unit >= 0)
+                    Begin(action, Int4 | UNIT, &unit);
                 if (iostat != null)
                     Begin(action, ErrorSpecifier | Int4 | IOSTAT, iostat);
                 Begin(action, Last | NML, (int*)t);
@@ -84,13 +86,19 @@ namespace Quabeto.Tests
         [Fact]
         public void WriteGivesTheGroupAndReadTakesItBack()
         {
+            int unit = 20;
+            string file = Path.Combine(Path.GetTempPath(), "quabeto-nml-" + Guid.NewGuid().ToString("N") + ".txt");
             *i = 42; x[0] = 1.5f; x[1] = -2; x[2] = 0.25f;
             Marshal.Copy(Encoding.ASCII.GetBytes("it's "), 0, memory + 32, 5);
-            Statement(16, null);
-            Assert.Equal("&VALS" + NL + " I=42," + NL + " X=1.50000,-2.00000,0.250000," + NL + " S='it''s ',"  + NL + " /" + NL, output.ToString());
+            UnformattedIOTests.Open(unit, file, "SEQUENTIAL", "FORMATTED", 0);
+            Statement(16, null, unit);
             for (int k = 0; k < 40; k++) ((byte*)memory)[k] = 0;
-            Console.SetIn(new StringReader(output.ToString()));
-            Statement(15, null);
+            RTLibrary1._Rewind(Last | Int4 | UNIT, &unit);
+            Statement(15, null, unit);
+            UnformattedIOTests.Close(unit);
+            string text = File.ReadAllText(file);
+            File.Delete(file);
+            Assert.Equal("&VALS" + NL + " I=42," + NL + " X=1.50000,-2.00000,0.250000," + NL + " S='it''s ',"  + NL + " /" + NL, text);
             Assert.Equal(42, *i);
             Assert.Equal(new[] { 1.5f, -2, 0.25f }, new[] { x[0], x[1], x[2] });
             Assert.Equal("it's ", Marshal.PtrToStringAnsi(memory + 32, 5));

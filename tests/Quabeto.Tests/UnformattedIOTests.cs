@@ -41,7 +41,7 @@ namespace Quabeto.Tests
             f(code, (sbyte*)p, b.Length);
         }
 
-        static void Open(int unit, string file, string access, string form, int recl)
+        internal static void Open(int unit, string file, string access, string form, int recl)
         {
             Specifier open = (c, v, n) => RTLibrary1._OpenC(c, v, n);
             RTLibrary1._Open(Int4 | UNIT, &unit);
@@ -52,7 +52,7 @@ namespace Quabeto.Tests
             C(open, Last | FORM, form);
         }
 
-        static void Close(int unit) => RTLibrary1._Close(Last | Int4 | UNIT, &unit);
+        internal static void Close(int unit) => RTLibrary1._Close(Last | Int4 | UNIT, &unit);
 
         [Fact]
         public void SequentialRecordsReadBackAfterRewindAndThenTheEnd()
@@ -188,6 +188,27 @@ namespace Quabeto.Tests
             RTLibrary1._EndWrSeqFrm();
             Close(unit);
             Assert.Equal(text.Replace("|", Environment.NewLine), File.ReadAllText(Path.Combine(dir, file)));
+        }
+
+        [Theory]
+        [InlineData(false, "a       b ")]
+        [InlineData(true, "a\tb       ")]
+        public void ATabIsReadAsBlanksUnlessReadTabsAsksForIt(bool tabs, string text)
+        {
+            int one = 1, unit = 16;
+            byte[] f = Encoding.ASCII.GetBytes("(A10)"), s = new byte[10];
+            File.WriteAllText(Path.Combine(dir, "tabs.txt"), "a\tb\n");
+            Open(unit, "tabs.txt", "SEQUENTIAL", "FORMATTED", 0);
+            if (tabs)
+                RTLibrary1.ReadTabs(&unit);
+            RTLibrary1._IniRdSeqFrm(Int4 | UNIT, &unit);
+            fixed (byte* p = f)
+            RTLibrary1._IniRdSeqFrmC(Last | FMT, (sbyte*)p, f.Length);
+            fixed (byte* p = s)
+            RTLibrary1._RdSeqFrmCH(p, &one, 10);
+            RTLibrary1._EndRdSeqFrm();
+            Close(unit);
+            Assert.Equal(text, Encoding.ASCII.GetString(s));
         }
 
         [Fact]

@@ -1630,6 +1630,8 @@ namespace Quabeto.Fortran
 				}
 				else
 					record = Console.In.ReadLine();
+				if (record != null && u != null && u->readTabs == 0)
+					record = TabsExpanded(record);
 				if (record == null)
 					IO_Clean_Up(57);
 				if (IO->buffer == null || IO->max_buffer_length <= record.Length)

@@ -227,7 +227,7 @@ namespace Quabeto.Fortran
 
 		unsafe public static void READ_TABS__(int *stream)
 		{
-			// GUESS: formatted input on the unit reads a tab as it is, not as the blanks up to the next tab stop
+			// formatted input on the unit reads a tab as it is, not as blanks (TabsExpanded)
 			if (STATIC_IO_INITIALISED == 0)
 				mz();
 			Monitor.Enter(criticalSection);
@@ -304,6 +304,21 @@ namespace Quabeto.Fortran
 			IO->buffer_end_pointer = IO->buffer + IO->max_buffer_length;
 			IO->buffer_pointer = IO->buffer_start_pointer;
 			IO->blen = IO->buffer_start_pointer;
+		}
+
+		private static string TabsExpanded(string record)
+		{
+			// GUESS: a tab in an input record is the blanks up to the next tab stop, every 8 columns, unless
+			// READ_TABS__ asked for the unit's tabs as they are
+			System.Text.StringBuilder s = new System.Text.StringBuilder();
+			foreach (char c in record)
+			{
+				if (c == '\t')
+					s.Append(' ', 8 - s.Length % 8);
+				else
+					s.Append(c);
+			}
+			return s.ToString();
 		}
 
 		unsafe private static void DirectFormattedStart()
