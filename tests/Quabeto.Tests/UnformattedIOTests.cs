@@ -55,7 +55,7 @@ namespace Quabeto.Tests
         internal static void Close(int unit) => RTLibrary1._Close(Last | Int4 | UNIT, &unit);
 
         [Fact]
-        public void SequentialRecordsReadBackAfterRewindAndThenTheEnd()
+        public void SequentialRecordsReadBackAfterRewindAndBackspaceAndThenTheEnd()
         {
             int three = 3, one = 1, unit = 10, iostat = 0;
             int* a = stackalloc int[3];
@@ -88,6 +88,12 @@ namespace Quabeto.Tests
             Assert.Equal(new[] { 1, -2, 300 }, new[] { a[0], a[1], a[2] });
             Assert.Equal(2.5, d2);
             Assert.Equal("hello", Encoding.ASCII.GetString(s2));
+            Assert.Equal(1L << 40, n2);
+            RTLibrary1._BackSpace(Last | Int4 | UNIT, &unit);
+            n2 = 0;
+            RTLibrary1._IniRdSeqUnf(Last | Int4 | UNIT, &unit);
+            RTLibrary1._RdSeqUnfI8(&n2, &one);
+            RTLibrary1._EndRdSeqUnf();
             Assert.Equal(1L << 40, n2);
             RTLibrary1._IniRdSeqUnf(ErrorSpecifier | Int4 | IOSTAT, &iostat);
             RTLibrary1._IniRdSeqUnf(Last | Int4 | UNIT, &unit);

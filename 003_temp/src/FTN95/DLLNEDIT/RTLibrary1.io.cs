@@ -807,6 +807,8 @@ namespace Quabeto.Fortran
 				long at = u->logFilePointer - 1;
 				if (u->status.eof != 0)
 					u->status.eof = 0;
+				else if (u->status.formatted == 0 && at >= 7)
+					UnformattedBackspace(u);
 				else if (at >= 0)
 				{
 					// the line end of the record before the position, then the one before that record

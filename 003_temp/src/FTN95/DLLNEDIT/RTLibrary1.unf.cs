@@ -428,6 +428,17 @@ namespace Quabeto.Fortran
 			return got;
 		}
 
+		unsafe private static void UnformattedBackspace(Unit *u)
+		{
+			// BACKSPACE over an unformatted record: its length after it, its bytes, its length before (RSU1__)
+			FileStream stream = UnitStream(u);
+			byte[] length = new byte[4];
+			stream.Seek(u->logFilePointer - 4, SeekOrigin.Begin);
+			stream.Read(length, 0, 4);
+			u->logFilePointer = Math.Max(0, u->logFilePointer - BitConverter.ToInt32(length, 0) - 8);
+			u->physFilePointer = stream.Position;
+		}
+
 		unsafe private static void LoadRecord(byte[] record, int n)
 		{
 			// the record read into the record buffer, for the items to take
