@@ -271,8 +271,9 @@ namespace Quabeto.Fortran
 		unsafe public static void GET_CURRENT_FORTRAN_IO__(short *iunit, int *recn, int *recl, short *status, int *nchs)
 		{
 			// GUESS: status is the statement's action (IO->action: 1 formatted READ, 2 WRITE, ... 16 NAMELIST
-			// WRITE, 0 none yet); recn the next record of a direct access statement, recl the unit's RECL,
-			// nchs the characters (bytes, unformatted) transferred in the current record so far
+			// WRITE, 0 none yet); recn the record of a direct access statement (REC=, counted on by each
+			// further formatted record), recl the unit's RECL, nchs the characters (bytes, unformatted)
+			// transferred in the current record so far
 			GET_CURRENT_FORTRAN_UNIT__(iunit);
 			*recn = 0;
 			*recl = 0;
