@@ -105,6 +105,22 @@ namespace Quabeto.Tests
         }
 
         [Fact]
+        public void AShortRecordWithoutIostatIsARuntimeErrorThatLeavesTheLibraryFreeForOtherThreads()
+        {
+            int* v = stackalloc int[4];
+            v[0] = 5; v[1] = 1; v[2] = 2; v[3] = 17;
+            Open(v[3], "short.bin", "SEQUENTIAL", "UNFORMATTED", 0);
+            RTLibrary1._IniWrSeqUnf(Last | Int4 | UNIT, v + 3);
+            RTLibrary1._WrSeqUnfI4(v, v + 1);
+            RTLibrary1._EndWrSeqUnf();
+            RTLibrary1._Rewind(Last | Int4 | UNIT, v + 3);
+            RTLibrary1._IniRdSeqUnf(Last | Int4 | UNIT, v + 3);
+            RuntimeException e = Assert.Throws<RuntimeException>(() => RTLibrary1._RdSeqUnfI4(v, v + 2));
+            Assert.Equal("158: Unformatted record is too short for input list", e.Message);
+            Assert.True(System.Threading.Tasks.Task.Run(() => Close(v[3])).Wait(10000));
+        }
+
+        [Fact]
         public void DirectAccessRecordsAreReadByNumberAndOneBeyondTheFileIsAnError()
         {
             int one = 1, two = 2, unit = 11, rec, iostat = 0;

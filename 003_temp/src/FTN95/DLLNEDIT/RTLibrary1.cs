@@ -2808,7 +2808,10 @@ L__j:
 			{
 
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 
@@ -2826,7 +2829,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2843,7 +2849,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2861,7 +2870,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2879,7 +2891,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2897,7 +2912,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -2917,7 +2935,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2935,7 +2956,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2953,7 +2977,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2971,7 +2998,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2989,7 +3019,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -3008,7 +3041,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3025,7 +3061,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3043,7 +3082,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3061,7 +3103,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 // Direct Unformatted Write
@@ -3092,7 +3137,10 @@ L__j:
 			{
 
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AAA")]
@@ -3110,7 +3158,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3128,7 +3179,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3147,7 +3201,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3166,7 +3223,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3185,7 +3245,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 		
 		[QuabetoArgumentInfo("AA")]
@@ -3203,7 +3266,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3222,7 +3288,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3241,7 +3310,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3260,7 +3332,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3278,7 +3353,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -3297,7 +3375,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3315,7 +3396,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3334,7 +3418,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3352,7 +3439,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 // Sequential Formatted Read
@@ -4004,7 +4094,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AAA")]
@@ -4021,7 +4114,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -4038,7 +4134,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4056,7 +4155,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4074,7 +4176,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4092,7 +4197,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 		
@@ -4110,7 +4218,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4128,7 +4239,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4146,7 +4260,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4164,7 +4281,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4182,7 +4302,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -4199,7 +4322,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -4216,7 +4342,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4234,7 +4363,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4252,7 +4384,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 // Direct Unformatted Read
@@ -4285,7 +4420,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AAA")]
@@ -4302,7 +4440,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -4319,7 +4460,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4337,7 +4481,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4355,7 +4502,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4373,7 +4523,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 		
@@ -4391,7 +4544,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4409,7 +4565,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4427,7 +4586,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4445,7 +4607,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4463,7 +4628,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4481,7 +4649,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -4498,7 +4669,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4516,7 +4690,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -4533,7 +4710,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
