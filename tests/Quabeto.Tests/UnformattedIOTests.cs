@@ -158,23 +158,32 @@ namespace Quabeto.Tests
         [Fact]
         public void FormattedDirectAccessWritesAndReadsARecordByItsNumber()
         {
-            int one = 1, unit = 12, rec = 2, i = 42, j = 0;
-            byte[] f = Encoding.ASCII.GetBytes("(I5)");
-            Open(unit, "direct.txt", "DIRECT", "FORMATTED", 6);
-            RTLibrary1._IniWrDirFrm(Int4 | UNIT, &unit);
-            RTLibrary1._IniWrDirFrm(Int4 | REC, &rec);
-            fixed (byte* p = f)
-            RTLibrary1._IniWrDirFrmC(Last | FMT, (sbyte*)p, f.Length);
-            RTLibrary1._WrDirFrmI4(&i, &one);
+            int* v = stackalloc int[5];    // 1, the unit, REC=, the value written, the value read
+            v[0] = 1; v[1] = 12; v[2] = 2; v[3] = 42;
+            Open(v[1], "direct.txt", "DIRECT", "FORMATTED", 6);
+            RTLibrary1._IniWrDirFrm(Int4 | UNIT, v + 1);
+            RTLibrary1._IniWrDirFrm(Int4 | REC, v + 2);
+            C((c, t, n) => RTLibrary1._IniWrDirFrmC(c, t, n), Last | FMT, "(I5)");
+            RTLibrary1._WrDirFrmI4(v + 3, v);
             RTLibrary1._EndWrDirFrm();
-            RTLibrary1._IniRdDirFrm(Int4 | UNIT, &unit);
-            RTLibrary1._IniRdDirFrm(Int4 | REC, &rec);
-            fixed (byte* p = f)
-            RTLibrary1._IniRdDirFrmC(Last | FMT, (sbyte*)p, f.Length);
-            RTLibrary1._RdDirFrmI4(&j, &one);
-            RTLibrary1._EndRdDirFrm();
-            Close(unit);
-            Assert.Equal(42, j);
+            for (int k = 0; k < 2; k++)
+            {
+                RTLibrary1._IniRdDirFrm(Int4 | UNIT, v + 1);
+                RTLibrary1._IniRdDirFrm(Int4 | REC, v + 2);
+                C((c, t, n) => RTLibrary1._IniRdDirFrmC(c, t, n), Last | FMT, "(I5)");
+                if (k == 0)
+                    RTLibrary1._RdDirFrmI4(v + 4, v);
+                else
+                {
+                    // a REAL item for I5 is a run-time error that leaves the library free for other threads
+                    RuntimeException e = Assert.Throws<RuntimeException>(() => RTLibrary1._RdDirFrmR4((float*)(v + 4), v));
+                    Assert.StartsWith("51: ", e.Message);
+                }
+                RTLibrary1._EndRdDirFrm();
+                Assert.Equal(42, v[4]);
+            }
+            Assert.True(System.Threading.Tasks.Task.Run(() => Close(v[1])).Wait(10000));
+            Assert.Equal("   42 " + Environment.NewLine, File.ReadAllText(Path.Combine(dir, "direct.txt")).Substring(6 + Environment.NewLine.Length));
         }
 
         [Fact]

@@ -2528,7 +2528,10 @@ L__j:
 			{
 
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AAA")]
@@ -2544,7 +2547,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2561,7 +2567,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2578,7 +2587,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2595,7 +2607,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2612,7 +2627,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 		
@@ -2630,7 +2648,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -2649,7 +2670,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -2668,7 +2692,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -2686,7 +2713,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -2704,7 +2734,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2721,7 +2754,10 @@ L__j:
 			{
 
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2738,7 +2774,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2756,7 +2795,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -2775,7 +2817,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -3797,7 +3842,10 @@ L__j:
 			{
 
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 
@@ -3815,7 +3863,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3833,7 +3884,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3851,7 +3905,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3869,7 +3926,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3887,7 +3947,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 		
@@ -3906,7 +3969,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -3926,7 +3992,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -3946,7 +4015,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -3965,7 +4037,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -3984,7 +4059,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4001,7 +4079,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
  
 		[QuabetoArgumentInfo("AA")]
@@ -4019,7 +4100,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4038,7 +4122,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -4058,7 +4145,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
