@@ -2533,7 +2533,10 @@ L__j:
 			{
 
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AAA")]
@@ -2549,7 +2552,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2566,7 +2572,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2583,7 +2592,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2600,7 +2612,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2617,7 +2632,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 		
@@ -2635,7 +2653,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -2654,7 +2675,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -2673,7 +2697,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -2691,7 +2718,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -2709,7 +2739,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2726,7 +2759,10 @@ L__j:
 			{
 
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2743,7 +2779,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2761,7 +2800,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -2780,7 +2822,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -2813,7 +2858,10 @@ L__j:
 			{
 
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 
@@ -2831,7 +2879,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -2848,7 +2899,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2866,7 +2920,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2884,7 +2941,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2902,7 +2962,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -2922,7 +2985,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2940,7 +3006,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2958,7 +3027,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2976,7 +3048,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -2994,7 +3069,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -3013,7 +3091,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3030,7 +3111,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3048,7 +3132,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3066,7 +3153,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 // Direct Unformatted Write
@@ -3097,7 +3187,10 @@ L__j:
 			{
 
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AAA")]
@@ -3115,7 +3208,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3133,7 +3229,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3152,7 +3251,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3171,7 +3273,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3190,7 +3295,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 		
 		[QuabetoArgumentInfo("AA")]
@@ -3208,7 +3316,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3227,7 +3338,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3246,7 +3360,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3265,7 +3382,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3283,7 +3403,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -3302,7 +3425,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3320,7 +3446,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3339,7 +3468,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3357,7 +3489,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 // Sequential Formatted Read
@@ -3712,7 +3847,10 @@ L__j:
 			{
 
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 
@@ -3730,7 +3868,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3748,7 +3889,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3766,7 +3910,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3784,7 +3931,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -3802,7 +3952,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 		
@@ -3821,7 +3974,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -3841,7 +3997,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -3861,7 +4020,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -3880,7 +4042,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -3899,7 +4064,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3916,7 +4084,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
  
 		[QuabetoArgumentInfo("AA")]
@@ -3934,7 +4105,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -3953,7 +4127,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -3973,7 +4150,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 
 		}
@@ -4009,7 +4189,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AAA")]
@@ -4026,7 +4209,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -4043,7 +4229,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4061,7 +4250,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4079,7 +4271,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4097,7 +4292,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 		
@@ -4115,7 +4313,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4133,7 +4334,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4151,7 +4355,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4169,7 +4376,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4187,7 +4397,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -4204,7 +4417,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -4221,7 +4437,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4239,7 +4458,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4257,7 +4479,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 // Direct Unformatted Read
@@ -4290,7 +4515,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AAA")]
@@ -4307,7 +4535,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -4324,7 +4555,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4342,7 +4576,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4360,7 +4597,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4378,7 +4618,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 		
@@ -4396,7 +4639,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4414,7 +4660,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4432,7 +4681,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4450,7 +4702,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4468,7 +4723,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4486,7 +4744,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -4503,7 +4764,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 
 		}
 
@@ -4521,7 +4785,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]
@@ -4538,7 +4805,10 @@ L__j:
 			catch (IOLibraryException)
 			{
 			}
-			Monitor.Exit(criticalSection);
+			finally
+			{
+				Monitor.Exit(criticalSection);
+			}
 		}
 
 		[QuabetoArgumentInfo("AA")]

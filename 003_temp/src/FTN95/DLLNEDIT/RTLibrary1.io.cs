@@ -572,6 +572,8 @@ namespace Quabeto.Fortran
 				IO->format_address = (short *)IO->format + 2;
 				IO->format_address_end = (short *)IO->format + end;
 			}
+			if (*(short *)((byte *)(IOTABLES) + (int)2 * IO->action + (int)2 * (int)68) != 0)
+				DirectFormattedStart();
 			if (*(short *)((byte *)(IOTABLES) + (int)2 * IO->action) != 0)
 			{
 				// a read: its first record; blanks in numeric fields as the unit's BLANK= says until BN or BZ
@@ -602,26 +604,6 @@ namespace Quabeto.Fortran
 			}
 			IO->buffer_pointer = IO->buffer_start_pointer;
 			IO->blen = IO->buffer_start_pointer;
-		}
-
-		unsafe public static void RSU1__()
-		{
-			throw new NotImplementedException("RTLibrary1.RSU1__");
-		}
-
-		unsafe public static void RDU1__()
-		{
-			throw new NotImplementedException("RTLibrary1.RDU1__");
-		}
-
-		unsafe public static void RNML__()
-		{
-			throw new NotImplementedException("RTLibrary1.RNML__");
-		}
-
-		unsafe public static void WNML__()
-		{
-			throw new NotImplementedException("RTLibrary1.WNML__");
 		}
 
 		unsafe public static void IO_open(int recLen, sbyte *accessAd, int accessIn, sbyte *blankAd, int blankIn, sbyte *formAd, int formIn, sbyte *statusAd, int statusIn, sbyte *treenameAd, int treenameIn, sbyte *filetypeAd, int filetypeIn, FunctionType *devAd, int devIn, sbyte *shareAd, int shareIn, sbyte *positionAd, int positionIn, sbyte *actionAd, int actionIn, sbyte *delimAd, int delimIn, sbyte *padAd, int padIn, int accessLen, int blankLen, int formLen, int statusLen, int treenameLen, int filetypeLen, int shareLen, int positionLen, int actionLen, int delimLen, int padLen)
@@ -825,6 +807,8 @@ namespace Quabeto.Fortran
 				long at = u->logFilePointer - 1;
 				if (u->status.eof != 0)
 					u->status.eof = 0;
+				else if (u->status.formatted == 0 && at >= 7)
+					UnformattedBackspace(u);
 				else if (at >= 0)
 				{
 					// the line end of the record before the position, then the one before that record
@@ -1017,11 +1001,6 @@ namespace Quabeto.Fortran
 			}
 		}
 
-		unsafe public static void XSUX__(sbyte *addr, int *count, ref short elemSize, int charLen)
-		{
-			throw new NotImplementedException("RTLibrary1.XSUX__");
-		}
-
 		unsafe public static void WSF2__()
 		{
 			if (*(short *)((byte *)(IOTABLES) + (int)2 * IO->action + (int)2 * (int)17) != 0)
@@ -1044,48 +1023,10 @@ namespace Quabeto.Fortran
 		unsafe public static void WSF3__()
 		{
 			// an internal file's record is already in place, blank-padded
+			if (*(short *)((byte *)(IOTABLES) + (int)2 * IO->action + (int)2 * (int)68) != 0)
+				DirectFormattedRecord();
 			if (IO->internal_file == 0)
 				WriteRecord(IO->buffer_start_pointer, (int)(IO->blen - IO->buffer_start_pointer), 1);
-		}
-
-		unsafe public static void WSU2__()
-		{
-			throw new NotImplementedException("RTLibrary1.WSU2__");
-		}
-
-		unsafe public static void WDU2__()
-		{
-			throw new NotImplementedException("RTLibrary1.WDU2__");
-		}
-
-		unsafe public static void READ_TABS__(int *stream)
-		{
-			throw new NotImplementedException("RTLibrary1.READ_TABS__");
-		}
-
-		unsafe public static void OPEN_TO_PRINTER__(int *lu)
-		{
-			throw new NotImplementedException("RTLibrary1.OPEN_TO_PRINTER__");
-		}
-
-		unsafe public static void OPEN_TO_HTML_PRINTER__(int *lu)
-		{
-			throw new NotImplementedException("RTLibrary1.OPEN_TO_HTML_PRINTER__");
-		}
-
-		unsafe public static void OPEN_TO_EDIT_BOX__(int *lu, int *edit_info)
-		{
-			throw new NotImplementedException("RTLibrary1.OPEN_TO_EDIT_BOX__");
-		}
-
-		unsafe public static void GET_CURRENT_FORTRAN_UNIT__(short *lu)
-		{
-			throw new NotImplementedException("RTLibrary1.GET_CURRENT_FORTRAN_UNIT__");
-		}
-
-		unsafe public static void GET_CURRENT_FORTRAN_IO__(short *iunit, int *recn, int *recl, short *status, int *nchs)
-		{
-			throw new NotImplementedException("RTLibrary1.GET_CURRENT_FORTRAN_IO__");
 		}
 
 		unsafe public static void no(sbyte *fname, int filenamelength, ref short fhandle, ref short error_code, int mode, int create)
@@ -1542,6 +1483,8 @@ namespace Quabeto.Fortran
 			try
 			{
 				stream.Close();
+				if (u->device == 4)
+					HtmlPrinterPage(stream.Name);
 				if (delete != 0)
 					File.Delete(stream.Name);
 			}
@@ -1689,6 +1632,8 @@ namespace Quabeto.Fortran
 				}
 				else
 					record = Console.In.ReadLine();
+				if (record != null && u != null && u->readTabs == 0)
+					record = TabsExpanded(record);
 				if (record == null)
 					IO_Clean_Up(57);
 				if (IO->buffer == null || IO->max_buffer_length <= record.Length)
