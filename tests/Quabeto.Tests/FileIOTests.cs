@@ -23,13 +23,19 @@ namespace Quabeto.Tests
         // a CHARACTER specifier's text, kept for the test's life
         internal static sbyte* S(string s) => (sbyte*)Marshal.StringToHGlobalAnsi(s);
 
-        // OPEN(unit, FILE=file, STATUS=status, IOSTAT=iostat): gives iostat
-        internal static int Open(int unit, string file, string status)
+        // OPEN(unit, FILE=file, STATUS=status, IOSTAT=iostat [, ACCESS=, FORM=, RECL=]): gives iostat
+        internal static int Open(int unit, string file, string status, string access = null, string form = null, int recl = 0)
         {
             int iostat = 0;
             RTLibrary1._Open(Int4 | UNIT, &unit);
             RTLibrary1._Open(ErrorSpecifier | Int4 | IOSTAT, &iostat);
             RTLibrary1._OpenC(STATUS, S(status), status.Length);
+            if (access != null)
+                RTLibrary1._OpenC(UnformattedIOTests.ACCESS, S(access), access.Length);
+            if (form != null)
+                RTLibrary1._OpenC(UnformattedIOTests.FORM, S(form), form.Length);
+            if (recl > 0)
+                RTLibrary1._Open(Int4 | UnformattedIOTests.RECL, &recl);
             RTLibrary1._OpenC(Last | FILE, S(file), file.Length);
             return iostat;
         }

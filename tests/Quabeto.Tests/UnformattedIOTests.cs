@@ -41,16 +41,8 @@ namespace Quabeto.Tests
             f(code, (sbyte*)p, b.Length);
         }
 
-        internal static void Open(int unit, string file, string access, string form, int recl)
-        {
-            Specifier open = (c, v, n) => RTLibrary1._OpenC(c, v, n);
-            RTLibrary1._Open(Int4 | UNIT, &unit);
-            C(open, FILE, file);
-            C(open, ACCESS, access);
-            if (recl > 0)
-                RTLibrary1._Open(Int4 | RECL, &recl);
-            C(open, Last | FORM, form);
-        }
+        internal static void Open(int unit, string file, string access, string form, int recl) =>
+            Assert.Equal(0, FileIOTests.Open(unit, file, "UNKNOWN", access, form, recl));
 
         internal static void Close(int unit) => RTLibrary1._Close(Last | Int4 | UNIT, &unit);
 
