@@ -123,9 +123,10 @@ class Driver {
         [InlineData("Cancel", 1, "")]
         public void PauseOnATerminalAsksInAMessageBox_OkGoesOn_CancelEnds(string button, int exit, string after)
         {
-            // script gives the program a terminal: the console is not redirected
+            // script gives the program a terminal: the console is not redirected (standard error, where Mono's
+            // X11 layer may warn, goes to a file: on the terminal it would mix with the output)
             string dir = LinkP(Main(Pause, Print("after")));
-            var (rc, output, errors) = Start(dir, "script", "-qec \"mono Driver.exe on run Paused " + button + "\" /dev/null", "");
+            var (rc, output, errors) = Start(dir, "script", "-qec \"mono Driver.exe on run Paused " + button + " 2>stderr.txt\" /dev/null", "");
             Assert.Equal(exit, rc);
             Assert.Equal("[Paused: Driver]\nOK\nCancel\n" + after, output);
         }
