@@ -130,6 +130,19 @@ namespace Quabeto.Tests
         }
 
         [Fact]
+        public void ZeroWidthIAndFWriteTheValueInTheFewestCharacters()
+        {
+            int one = 1, i = 42, k = -7;
+            double d = 3.14159;
+            Format("(I0, 1X, F0.2, 1X, I0)");
+            RTLibrary1._WrSeqFrmI4(&i, &one);
+            RTLibrary1._WrSeqFrmD8(&d, &one);
+            RTLibrary1._WrSeqFrmI4(&k, &one);
+            RTLibrary1._EndWrSeqFrm();
+            Assert.Equal("42 3.14 -7" + NL, output.ToString());
+        }
+
+        [Fact]
         public void WriteToAnInternalFileFillsTheVariableBlankPadded()
         {
             int one = 1, i = 7;

@@ -490,7 +490,8 @@ namespace Quabeto.Fortran
 				f[j + 1] = (short)(w < 0 ? 0 : w);
 				return j + 2;
 			}
-			if (w <= 0)
+			// a zero width is I0 or F0.d on output only
+			if (w < 0 || (w == 0 && (code > 2 || *(short *)(IOTABLES + IO->action * 2) != 0)))
 				return w == 0 ? -75 : -77;
 			f[j + 1] = (short)w;
 			if (code == 7)
@@ -1301,6 +1302,8 @@ namespace Quabeto.Fortran
 		private static string Fit(string s, int w)
 		{
 			// a field of w characters, right-justified; asterisks when the value does not fit
+			if (w == 0) // I0, F0.d: the value in the fewest characters
+				return s;
 			if (s == null || s.Length > w)
 				return new string('*', w);
 			return s.PadLeft(w);
