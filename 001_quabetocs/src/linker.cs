@@ -694,6 +694,7 @@ namespace Quabeto
                         break;
 
                     case 19:		// EDECLARE_STATIC_BLOCK_ATOM
+                        if (processing_entry_point) break;
                         int v_id1 = utils.bytes_to_int32(file_data, ref n);
                         int base_type1 = utils.bytes_to_int32(file_data, ref n);
                         Int64 block_size1;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using Quabeto.Fortran;
 using Xunit;
 using static Quabeto.Tests.LinkerTests;
@@ -12,7 +13,7 @@ namespace Quabeto.Tests
     // address fix-ups and debug info (DBK version 0: sizes are int32).
     public class LinkerDataTests
     {
-        const short stind_i4 = 0x54, add = 0x58, ldfld = 0x7B, stfld = 0x7D, ldloca = 256 + 13, whole_block = -1;
+        const short ldind_i = 0x4D, stind_i4 = 0x54, add = 0x58, ldfld = 0x7B, stfld = 0x7D, ldloca = 256 + 13, whole_block = -1;
         const int SHORT = 2, INTPTR = 17;
 
         static byte[] Common(int id) => R(25, id, "BLK", 4);
@@ -89,6 +90,20 @@ namespace Quabeto.Tests
             byte[] main = Main(R(77, 800, "P"), R(16, 800, INTPTR), R(77, 801, "A"), R(24, "", 802, 12, data),
                 R(30, 801, 1, INT, 3, 802), R(80, 800, 0L, 801, 4L), R(5, ldsfld, 800), R(6, ldind_i4), WriteLine("System.Int32"));
             Assert.Equal("20\n", LinkAndRun(new[] { main }, "f0.dbk", 0).Item1);
+        }
+
+        [Fact]
+        public void PointerArraysTakeThePointerSize()
+        {
+            // INTEGER A = 20; static arrays P(2) of IntPtr, P(2) -> A (record 80), and Q(2) of INTEGER pointers (record 21)
+            byte[] main = Cat(R(21, INT, INT_PTR), Main(R(77, 800, "A"), R(24, "", 801, 4, BitConverter.GetBytes(20)), R(30, 800, 0, INT, 801),
+                R(77, 802, "P"), R(19, 802, INTPTR, 2), R(77, 803, "Q"), R(19, 803, INT_PTR, 2), R(80, 802, (long)IntPtr.Size, 800, 0L),
+                R(5, ldsflda, 802), R(4, ldc_i4, IntPtr.Size), R(6, add), R(6, ldind_i), R(6, ldind_i4), WriteLine("System.Int32")));
+            var (output, dir) = LinkAndRun(new[] { main }, "f0.dbk", 0);
+            Assert.Equal("20\n", output);
+            Type p = Assembly.LoadFile(Path.Combine(dir, "p.exe")).GetType("p");
+            Assert.Equal(2 * IntPtr.Size, Marshal.SizeOf(p.GetField("P").FieldType));
+            Assert.Equal(2 * IntPtr.Size, Marshal.SizeOf(p.GetField("Q").FieldType));
         }
 
         [Fact]

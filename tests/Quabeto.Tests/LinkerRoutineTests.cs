@@ -32,6 +32,18 @@ namespace Quabeto.Tests
         }
 
         [Fact]
+        public void SavedArrayIsSharedByTheRoutineAndItsEntry()
+        {
+            // SUBROUTINE BUMP: SAVE CNT(1); CNT(1) = CNT(1) + 1; PRINT CNT(1); RETURN; ENTRY PEEK: PRINT CNT(1)
+            byte[] show = Cat(R(5, ldsflda, 400), R(6, ldind_i4), WriteLine("System.Int32"));
+            byte[] sub = Cat(Routine("BUMP", 1, VOID), R(77, 400, "CNT"), R(19, 400, INT, 1),
+                R(5, ldsflda, 400), R(5, ldsflda, 400), R(6, ldind_i4), R(4, ldc_i4, 1), R(6, add), R(6, stind_i4), show, R(6, ret),
+                R(55, "PEEK", (byte)0, 0, 0, VOID, 0), R(57), show, End);
+            byte[] main = Main(Call("BUMP", 100), Call("BUMP", 101), Call("PEEK", 102), Call("BUMP", 103));
+            Assert.Equal("1\n2\n2\n3\n", LinkAndRun(new[] { main, sub }, "f0.dbk f1.dbk", 0).Item1);
+        }
+
+        [Fact]
         public void StdcallRoutineOfTheCLibraryReturnsItsResult()
         {
             byte[] main = Main(R(4, ldc_i4, -5), R(14, 100, "abs", (byte)2, INT, 1, INT, "v"), R(13, 100, 0, (byte)0),
@@ -81,6 +93,23 @@ namespace Quabeto.Tests
             var attributes = wrap.GetCustomAttributes(false).Select(a => a.GetType().Name).ToArray();
             Assert.Contains("QuabetoInterfaceMethodAttribute", attributes);
             Assert.Contains("QuabetoArgumentInOutAttribute", attributes);
+        }
+
+        [Fact]
+        public void AssemblyInterfaceWrapperOfCharacterFunctionPassesArrayAndCopiesStringBack()
+        {
+            // CHARACTER*4 FUNCTION CG(S, A), S by reference: CG = S(1:1) // CHAR(48 + SIZE(A)); S(1:1) = 'Z'
+            byte[] cg = Cat(R(21, INT, INT_PTR), R(21, CHARACTER, CHAR_PTR),
+                R(2, (byte)1, "CG", CHARACTER, 6, CHAR_PTR, INT, CHAR_PTR, INT_PTR, INT, INT, "&v"),
+                R(33, 3, 0, "s", (byte)0, (byte)0, 0), R(33, 4, 0, "a", (byte)1, (byte)0, 0),
+                Arg(1), Arg(3), R(6, ldind_u1), R(6, stind_i1),
+                Arg(1), R(4, ldc_i4, 1), R(6, add), Arg(6), R(4, ldc_i4, 48), R(6, add), R(6, stind_i1),
+                Arg(3), R(4, ldc_i4, (int)'Z'), R(6, stind_i1), Arg(1), R(6, ldind_u1), R(54, "CGWRAP", "&v", 4, 0), End);
+            var (rc, output, dir) = Link(new[] { cg }, "f0.dbk /DLL /OUT lib.dll");
+            Assert.True(rc == 0, output);
+            object[] args = { "Hi", new int[3] };
+            Assert.Equal("H3  ", Assembly.LoadFile(Path.Combine(dir, "lib.dll")).GetType("lib").GetMethod("CGWRAP").Invoke(null, args));
+            Assert.Equal("Zi", args[0]);
         }
 
         [Fact]

@@ -144,13 +144,15 @@ namespace Quabeto.Tests
         [InlineData("missing routine", "", "Routine NOSUCH not found")]
         [InlineData("unknown option", "/BOGUS", "Unknown option /BOGUS")]
         [InlineData("no input", "", "No input files")]
+        [InlineData("global without value", "", "NULL constant value for G, id 501")]
         public void LinkErrorsEndWithAMessageAndNonZeroExit(string what, string args, string message)
         {
             byte[] dbk = what == "no main" ? Sub : what == "unknown record" ? Main(R(99))
-                : what == "missing routine" ? Main(Call("NOSUCH", 100)) : Main();
+                : what == "missing routine" ? Main(Call("NOSUCH", 100))
+                : what == "global without value" ? Main(R(77, 500, "G"), R(30, 500, 0, INT, 501)) : Main();
             var (rc, output, dir) = Link(new[] { dbk }, (what == "no input" ? "" : "f0.dbk ") + args);
             Assert.NotEqual(0, rc);
-            Assert.Contains(message, output);
+            Assert.Single(output.Split('\n'), line => line == "*** " + message);
             Assert.False(File.Exists(Path.Combine(dir, "f0.exe")) || File.Exists(Path.Combine(dir, "f0.dll")));
         }
 

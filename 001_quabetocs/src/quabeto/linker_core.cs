@@ -171,7 +171,7 @@ namespace Quabeto {
 			typeof(string), typeof(object), typeof(bool), typeof(byte), typeof(char), typeof(IntPtr),
 			typeof(ushort), typeof(uint), typeof(ulong), typeof(AlternateReturnType), typeof(FunctionType),
 			typeof(Complex16), typeof(Complex8) };
-		static readonly int [] base_type_sizes = { 0, 1, 2, 4, 8, 4, 8, 1, 2, 4, 8, 1, 4, 4, 1, 1, 2, 4, 2, 4, 8, 4, 4, 16, 8 };
+		static readonly int [] base_type_sizes = { 0, 1, 2, 4, 8, 4, 8, 1, 2, 4, 8, 1, 4, 4, 1, 1, 2, IntPtr.Size, 2, 4, 8, 4, 4, 16, 8 };
 
 		// tables (ids of the DBK file -> what they stand for)
 		static Hashtable all_types, type_size, all_things, all_derived_types, all_common_blocks, all_global_things;
@@ -325,7 +325,8 @@ namespace Quabeto {
 				}
 				write_executable();
 			}
-			catch (LinkerException) {
+			catch (LinkerException e) {
+				Console.Error.WriteLine("*** " + e.Message);
 				link_status = 1;
 			}
 			Environment.ExitCode = link_status;
@@ -401,8 +402,10 @@ namespace Quabeto {
 					case 22:
 					case 36:
 						id = utils.bytes_to_int32(data, ref n);
-						all_types[utils.bytes_to_int32(data, ref n)] =
+						int pointer_type_id = utils.bytes_to_int32(data, ref n);
+						all_types[pointer_type_id] =
 							get_type(((Type)all_types[id]).FullName + (rec_type == 22 ? "&" : "*"));
+						type_size[pointer_type_id] = IntPtr.Size;
 						break;
 					case 61:
 						id = utils.bytes_to_int32(data, ref n);
@@ -516,7 +519,6 @@ namespace Quabeto {
 		}
 
 		public static void fatal_error(string message) {
-			Console.Error.WriteLine("*** " + message);
 			throw new LinkerException(message);
 		}
 

@@ -205,13 +205,13 @@ namespace Quabeto {
                 argument_description d = (argument_description)arginfo[i + array_base];
                 System.Type t = fn.argument_types[i + array_base];
                 if (d.rank == 1) {
-                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, i + array_base);
+                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, i);
                     ilg.Emit(System.Reflection.Emit.OpCodes.Callvirt,
                              arg_types[i].GetMethod("get_Length"));
                 } else if (d.rank > 1) {
                     int j;
                     for (j = d.rank; j != 0; --j) {
-                        ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, i + array_base);
+                        ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, i);
                         ilg.Emit(System.Reflection.Emit.OpCodes.Ldc_I4, j - 1);
                         ilg.Emit(System.Reflection.Emit.OpCodes.Callvirt,
                              arg_types[i].GetMethod("GetLength"));
@@ -281,7 +281,7 @@ namespace Quabeto {
                         ilg.Emit(System.Reflection.Emit.OpCodes.Stind_Ref);
                 }
                 if (d.is_character && d.by_reference) {
-                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, i + array_base);
+                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, i);
                     ilg.Emit(System.Reflection.Emit.OpCodes.Ldloc, localChar[i]);
                     ilg.Emit(System.Reflection.Emit.OpCodes.Ldloc, localCharLen[i]);
                     ilg.Emit(System.Reflection.Emit.OpCodes.Call, Linker.get_library_function("CharacterToString"));
