@@ -39,6 +39,17 @@ namespace Quabeto.Tests
         }
 
         [Fact]
+        public void ATopLevelNamespaceWithTypesOnlyInNestedOnesIsStillABaseEntry()
+        {
+            // this helper's own types are all in Quabeto.Fortran.VSHelper
+            var info = new NamespaceInfo();
+            Assert.True(info.InterrogateAssembly(typeof(NamespaceInfo).Assembly.Location));
+            var entries = Entries(info);
+            Assert.Equal(7, info.GetType(entries["!!BASE!!/Quabeto"]));
+            Assert.Equal(7, info.GetType(entries["Quabeto/Fortran"]));
+        }
+
+        [Fact]
         public void AFileThatIsNoAssemblyIsRefused()
         {
             string path = Path.GetTempFileName();

@@ -120,10 +120,8 @@ namespace Quabeto.Fortran.VSHelper
             string final;
             string start;
             point = name.LastIndexOf(".");
-            if (point < 1) 
-                return;
             final = name.Substring(point + 1);
-            start = name.Substring(0, point);
+            start = (point < 1) ? STR_BASETYPE : name.Substring(0, point);  // the top-level segment is a base entry
 
             if (InNamespaceList(name))
                 return;
@@ -135,7 +133,8 @@ namespace Quabeto.Fortran.VSHelper
             cinf.nType = ENTITYTYPE_NAMESPACE;
             AddToNamespaceList(name);
             wholeArrayList.Add(cinf);
-            ParseNamespace(start);
+            if (point >= 1)
+                ParseNamespace(start);
         }
 
         private bool ProcessAssembly()
