@@ -220,6 +220,7 @@ namespace Quabeto.Tests
                 Assert.Equal("abcab", File(path, "w", "abc"));
                 Assert.Equal("abcabxyxy", File(path, "ab", "xy"));
                 Assert.Equal("QRQRbxyxy", File(path, "r+", "QR"));
+                Assert.Equal("QRQRbxyxyabab", File(path, "a+", "ab"));
                 Assert.Equal("zzzz", File(path, "w+", "zz"));
                 sbyte* name = C(path + ".missing"), r = C("r");
                 Assert.True(RTLibrary1.fopen(name, r) == null);

@@ -330,6 +330,7 @@ namespace Quabeto.Tests
             Assert.Equal(-2.5f, RTLibrary1.r_sign(&f1, &f2));
             Assert.Equal(2.5, RTLibrary1.d_sign(&d1, &d2));
             Assert.Equal(-1, RTLibrary1.i_mod(&i1, &i2));
+            Assert.Equal(0.5, RTLibrary1.r_mod(&f1, &f2));
             Assert.Equal(0.5f, RTLibrary1.MOD_(&f1, &f2));
             Assert.Equal(-2.5, RTLibrary1.DMOD_(&d1, &d2));
             Assert.Equal(3, RTLibrary1.Nint_(&f1));

@@ -113,6 +113,10 @@ namespace Quabeto.Tests
             Assert.Equal(new[] { 9, 7.5f, 7.5f }, new[] { x[0], x[1], x[2] });
             Assert.Equal(-3, *i);
             Assert.Equal("ab   ", Marshal.PtrToStringAnsi(memory + 32, 5));
+            // two commas in a row: an empty value, element 1 stays
+            Console.SetIn(new StringReader("&VALS X=1,,3 /"));
+            Statement(15, null);
+            Assert.Equal(new[] { 1, 7.5f, 3 }, new[] { x[0], x[1], x[2] });
         }
 
         [Theory]

@@ -68,7 +68,7 @@ namespace Quabeto.Fortran
 					if (*format == '-') left = 1;
 					else if (*format == '0') zero = 1;
 					else if (*format == '+') sign = '+';
-					else if (*format == ' ' && sign == '\0') sign = ' ';
+					else if (*format == ' ') sign = sign == '\0' ? ' ' : sign;
 					else if (*format == '#') alt = 1;
 					else break;
 				}

@@ -203,7 +203,7 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("AA")]
         unsafe public static double r_mod(float* r1, float* r2)
         {
-            return (double)(*r2 * *r1);
+            return (double)(*r1 % *r2);
         }
         [QuabetoArgumentInfo("AA")]
         unsafe public static sbyte i1_sign(sbyte* ia, sbyte* ib)
@@ -1501,6 +1501,7 @@ L__j:
 			va->na = 0;
 			va->args = a;
 			int ret_sprintf = mi(buffer,format,va);
+			__Delete(va);
 			return ret_sprintf;
 		}
 
@@ -1570,9 +1571,9 @@ L__j:
 						fp->__flag |= 2;
 						break;
 					case '+': //update
-						if (fm != FileMode.Open)
+						if (fm != FileMode.Open && fm != FileMode.Append)
 							fm = FileMode.Create;
-						fa = FileAccess.ReadWrite;
+						fa = fm == FileMode.Append ? FileAccess.Write : FileAccess.ReadWrite;   // .NET appends write-only
 						fp->__flag |= 1;
 						fp->__flag |= 2;
 						break;

@@ -196,7 +196,7 @@ namespace Quabeto.Fortran
 				long elements = NamelistElements(var);
 				for (; ; )
 				{
-					c = NamelistSkipBlanks(1);
+					c = NamelistSkipBlanks(0);
 					if (c == '/' || c == '&' || (IsNameCharacter((char)c) && NamelistNameFollows()))
 						break;
 					int repeat = 1;
