@@ -445,6 +445,7 @@ namespace Quabeto.Fortran {
 				    ans+=Sayint1(q);
 				    return ans;
 			    }
+			    return ans;
 		    }
 		    return ans + Sayint1(n);
 	    }
@@ -1192,7 +1193,7 @@ namespace Quabeto.Fortran {
 	 byte *ptr = (byte *)src;
 	 long dest_part;
     
-	 while (*ptr == ' ') ++ptr;
+	 while (ptr < (byte *)src + src_len && *ptr == ' ') ++ptr;
 
 	 dest_part = (long)ptr - (long)src;
 	 src_len -= dest_part;
@@ -1206,7 +1207,7 @@ namespace Quabeto.Fortran {
 	 byte *ptr = (byte *)src;
 	 int dest_part;
     
-	 while (*ptr == ' ') ++ptr;
+	 while (ptr < (byte *)src + src_len && *ptr == ' ') ++ptr;
 
 	 dest_part = (int)ptr - (int)src;
 	 src_len -= dest_part;
@@ -1219,7 +1220,7 @@ namespace Quabeto.Fortran {
 	 byte *ptr = (byte *)src + src_len - 1;
 	 long no_of_blanks;
 
-	 while (*ptr == ' ' || *ptr == 0) --ptr;
+	 while (ptr >= (byte *)src && (*ptr == ' ' || *ptr == 0)) --ptr;
 
 	 long new_dest_len = (long)ptr - (long)src + 1;
 
@@ -1234,7 +1235,7 @@ namespace Quabeto.Fortran {
 	 byte *ptr = (byte *)src + src_len - 1;
 	 int no_of_blanks;
 
-	 while (*ptr == ' ' || *ptr == 0) --ptr;
+	 while (ptr >= (byte *)src && (*ptr == ' ' || *ptr == 0)) --ptr;
 
 	 int new_dest_len = (int)ptr - (int)src + 1;
 
@@ -1405,7 +1406,10 @@ namespace Quabeto.Fortran {
 	 if (var != 0 && var != 0x80808080) 
 	 {
 	    if (stat != null) 
+	    {
 	       (*stat) = 1;
+	       return (void *)var;
+	    }
 	    else
 	       throw NewRuntimeException(432); 
 	 }	       
@@ -1428,10 +1432,13 @@ namespace Quabeto.Fortran {
       {
 	 void *res = null;
 	 if (size < 4) size = 4; // should not happen
-	 if (var != 0 && var != 0x80808080) 
+	 if (var != 0 && var != 0x8080808080808080) 
 	 {
 	    if (stat != null) 
+	    {
 	       (*stat) = 1;
+	       return (void *)var;
+	    }
 	    else
 	       throw NewRuntimeException(432); 
 	 }	       
@@ -2218,7 +2225,7 @@ namespace Quabeto.Fortran {
             int l = CommandLine[number].Length;
 	    	if (arg_present(value))
 	    	{
-		        fixed (byte *q1 = &System.Text.Encoding.Default.GetBytes(CommandLine[number])[0])
+		        fixed (byte *q1 = System.Text.Encoding.Default.GetBytes(CommandLine[number]))
 		            CopyCharacter(q1, value, l, _length_of_value); 
 	    	}
 
@@ -2795,7 +2802,9 @@ public unsafe static void RandomI8Array(long *harvest, int size)
 
     public static void SetRandomSeed(int seed)
     {
+     EnterRandomLock();
         RandomNumber.Seed = (uint)seed;
+     ExitRandomLock();
     }
 
 
@@ -2937,9 +2946,9 @@ public unsafe static void RandomI8Array(long *harvest, int size)
    {
       TimeSpan tz = System.TimeZone.CurrentTimeZone.GetUtcOffset(now);
 
-      // return offset from GMT in hours 
+      // return offset from GMT in minutes 
           
-      return (int)(tz.Ticks/ 36000000000L);
+      return (int)(tz.Ticks/ 600000000L);
    }
 
    private unsafe static void dateAndTimeC(byte *date, byte *ctime, byte *zone, int ldate, int ltime, int lzone, 
@@ -2955,7 +2964,7 @@ public unsafe static void RandomI8Array(long *harvest, int size)
       }
       if (arg_present(zone))
       {
-	     StringToCharacter(now.ToString("zz00"), zone, lzone);
+	     StringToCharacter(now.ToString("zzz").Replace(":", ""), zone, lzone);
       }
    }
 

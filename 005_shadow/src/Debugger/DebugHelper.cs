@@ -52,7 +52,7 @@ namespace Quabeto.Debug
 			if(!type.IsPublic) return -4;
 
 			System.Reflection.FieldInfo fi = type.GetField(FieldName);
-			if(fi == null) return -3;
+			if(fi == null || !fi.IsStatic || fi.IsLiteral) return -3;
 
 			System.Reflection.AssemblyName an;
 			System.Reflection.Emit.AssemblyBuilder ab;
@@ -147,7 +147,7 @@ namespace Quabeto.Debug
 			fieldNames = new System.Collections.Specialized.StringCollection();
 			foreach(System.Reflection.FieldInfo fi in fields)
 			{
-				if(!fi.IsStatic) continue;
+				if(!fi.IsStatic || fi.IsLiteral) continue;
 
 				fieldNames.Add(fi.Name);
 

@@ -349,8 +349,16 @@ namespace BrasaTro
 			{
 				return;
 			}
-			Type t = Type.GetType(_name.Substring(0, dot_pos));
+			Type t = get_type(_name.Substring(0, dot_pos));
+			if(t==null)
+			{
+				return;
+			}
 			FieldInfo fi = t.GetField(_name.Substring(dot_pos+1));
+			if(fi==null)
+			{
+				return;
+			}
 			val = (int)fi.GetValue(null);
 			flag = 1;
 		}

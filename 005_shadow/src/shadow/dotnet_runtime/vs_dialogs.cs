@@ -124,5 +124,9 @@ public static void DisplayErrorReport(String exception_type, String message, Str
 	
 	// Display the window - we don't need the result.
 	form.ShowDialog();
+	Font title_font = form.Controls[0].Font, form_font = form.Font;
+	form.Dispose();
+	title_font.Dispose();
+	form_font.Dispose();
 }
 }}

@@ -309,7 +309,7 @@ namespace Quabeto.Fortran
 
 				if (randomTable == null)
 					Seed = initialSeed;
-				else if (randomPos == tableSize)
+				if (randomPos == tableSize)
 				{
 					int i = randomPos = 0;
 
@@ -360,7 +360,7 @@ namespace Quabeto.Fortran
 				for (int i = 1; i < tableSize; i++)
 					randomTable[i] = 1812433253 * (randomTable[i - 1] ^ (randomTable[i - 1] >> 30)) + (uint) i;
 
-				randomPos = 0;
+				randomPos = tableSize;
 			}
 		}
 
