@@ -519,16 +519,16 @@ namespace Quabeto
                                     case 1: il_gen.Emit(OpCodes.Ldarg_1); break;
                                     case 2: il_gen.Emit(OpCodes.Ldarg_2); break;
                                     case 3: il_gen.Emit(OpCodes.Ldarg_3); break;
-                                    default: il_gen.Emit(OpCodes.Ldarg, arg_in); break;
+                                    default: il_gen.Emit(OpCodes.Ldarg, (short)arg_in); break;
                                 }
                                 break;
 
                             case 1:		// LDARGADDR
-                                il_gen.Emit(OpCodes.Ldarga, arg_in);
+                                il_gen.Emit(OpCodes.Ldarga, (short)arg_in);
                                 break;
 
                             case 2:		// STARGADDR
-                                il_gen.Emit(OpCodes.Starg, arg_in);
+                                il_gen.Emit(OpCodes.Starg, (short)arg_in);
                                 break;
                         }
                         break;

@@ -112,6 +112,30 @@ namespace Quabeto.Tests
             Assert.Equal("Zi", args[0]);
         }
 
+        delegate void Integer8AndLogical(ref long n, ref bool l);
+
+        [Fact]
+        public void AssemblyInterfaceWrapperCopiesInteger8AndLogicalReferencesInAndOut()
+        {
+            // LSUB(N, L), INTEGER*8 N and LOGICAL*1 L by reference: N = N + 1; L = .TRUE.
+            const int LONG = 4, LOGICAL1 = 7, LONG_PTR = 33, LOGICAL1_PTR = 34;
+            const short ldind_i8 = 0x4C, stind_i8 = 0x55, conv_i8 = 0x6A;
+            byte[] lsub = Cat(R(21, LONG, LONG_PTR), R(21, LOGICAL1, LOGICAL1_PTR), Routine("LSUB", 1, VOID, LONG_PTR, LOGICAL1_PTR),
+                R(33, 1, 0, "n", (byte)0, (byte)0, 0), R(33, 2, 0, "l", (byte)0, (byte)0, 0),
+                Arg(1), Arg(1), R(6, ldind_i8), R(4, ldc_i4, 1), R(6, conv_i8), R(6, add), R(6, stind_i8),
+                Arg(2), R(4, ldc_i4, 1), R(6, stind_i1), R(54, "LWRAP", "&&", 0, 0), End);
+            var (rc, output, dir) = Link(new[] { lsub }, "f0.dbk /DLL /OUT lib.dll");
+            Assert.True(rc == 0, output);
+            MethodInfo wrap = Assembly.LoadFile(Path.Combine(dir, "lib.dll")).GetType("lib").GetMethod("LWRAP");
+            long n = 41;
+            bool[] flags = { false, true, true, true };
+            ((Integer8AndLogical)Delegate.CreateDelegate(typeof(Integer8AndLogical), wrap))(ref n, ref flags[0]);
+            Assert.Equal(42, n);
+            Assert.Equal(new[] { true, true, true, true }, flags);
+            // ldarg 0 (a 2-byte operand), ldind.i8
+            Assert.StartsWith("FE-09-00-00-4C-", BitConverter.ToString(wrap.GetMethodBody().GetILAsByteArray()));
+        }
+
         [Fact]
         public void TryBlockCatchesARuntimeExceptionAndRunsFinally()
         {

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using Quabeto.Fortran;
 using Xunit;
 
 namespace Quabeto.Tests
@@ -108,6 +109,47 @@ namespace Quabeto.Tests
                 R(21, BYTE, BYTE_PTR), R(24, "", 200, 4, Encoding.ASCII.GetBytes("done")), R(5, ldsflda, 200),
                 R(4, ldc_i4, 4), R(15, "Stop", VOID, 2, BYTE_PTR, INT));
             Assert.Equal("42\n7\n**** STOP: done\n", LinkAndRun(new[] { main, Sub }, "f0.dbk f1.dbk", 0).Item1);
+        }
+
+        [Fact]
+        public void FifthArgumentIsStoredAddressedAndLoadedWithTwoByteOperands()
+        {
+            // SUB5(A, B, C, D, E): E = 9; PRINT E through its address; PRINT E (record 58: starg, ldarga, ldarg 4)
+            byte[] sub5 = Cat(Routine("SUB5", 1, VOID, INT, INT, INT, INT, INT), R(4, ldc_i4, 9), R(58, unchecked((short)0x8005)),
+                R(58, (short)0x4005), R(6, ldind_i4), WriteLine("System.Int32"), R(58, (short)5), WriteLine("System.Int32"), End);
+            byte[] main = Main(R(4, ldc_i4, 1), R(4, ldc_i4, 2), R(4, ldc_i4, 3), R(4, ldc_i4, 4), R(4, ldc_i4, 5),
+                R(14, 100, "SUB5", (byte)0, VOID, 5, INT, INT, INT, INT, INT, "vvvvv"), R(13, 100, 0, (byte)0));
+            var (output, dir) = LinkAndRun(new[] { main, sub5 }, "f0.dbk f1.dbk", 0);
+            Assert.Equal("9\n9\n", output);
+            byte[] il = Assembly.LoadFile(Path.Combine(dir, "p.exe")).GetType("p").GetMethod("SUB5").GetMethodBody().GetILAsByteArray();
+            Assert.Matches("20-09-00-00-00-FE-0B-04-00-FE-0A-04-00-4A-28(-..){4}-FE-09-04-00-28", BitConverter.ToString(il));
+        }
+
+        delegate Integer DbkLinkRoutine(ref Character version, ref Character layout, ref Character obj, ref Character exe, int[] routines,
+            ref Character mode, ref Character c7, ref Character c8, ref Character c9, ref Character c10, ref Character c11, ref Character c12,
+            ref Character c13, ref Character c14, ref Character c15, ref Character c16, ref Character c17, ref Character c18, ref Character c19,
+            ref Logical trace, ref Logical unique);
+
+        [Fact]
+        public unsafe void DbkLinkRoutineLinksTheFileItIsGivenIntoTheProgramItNames_AndReturnsTheLinkStatus()
+        {
+            var (rc, output, dir) = Link(new[] { Main(R(4, ldc_i4, 5), WriteLine("System.Int32")) }, "");   // writes f0.dbk only
+            var dbk_link = (DbkLinkRoutine)Delegate.CreateDelegate(typeof(DbkLinkRoutine),
+                typeof(Linker).Assembly.GetType("Quabeto.Program").GetMethod("DBK_LINK"));
+            Logical no = Logical.FALSE;
+            Integer LinkWith(string dbk)
+            {
+                fixed (byte* none = new byte[1], obj = Encoding.ASCII.GetBytes(Path.Combine(dir, dbk) + "\0"),
+                       exe = Encoding.ASCII.GetBytes(Path.Combine(dir, "p.exe") + "\0"), mode = Encoding.ASCII.GetBytes("/SILENT\0"))
+                {
+                    ref Character n = ref *(Character*)none;
+                    return dbk_link(ref n, ref n, ref *(Character*)obj, ref *(Character*)exe, null, ref *(Character*)mode,
+                        ref n, ref n, ref n, ref n, ref n, ref n, ref n, ref n, ref n, ref n, ref n, ref n, ref n, ref no, ref no);
+                }
+            }
+            Assert.Equal(1, (int)LinkWith("missing.dbk"));
+            Assert.Equal(0, (int)LinkWith("f0.dbk"));
+            Assert.Equal((0, "5\n"), Run(dir, "p.exe", ""));
         }
 
         [Fact]

@@ -261,8 +261,7 @@ namespace Quabeto {
 			}
 		}
 
-		public static void run_link() {
-			string [] args = Environment.GetCommandLineArgs();
+		public static void run_link(string [] args) {
 			ArrayList dbk_files = new ArrayList();
 			string out_file = null;
 			error_count = 0;
@@ -276,7 +275,8 @@ namespace Quabeto {
 						case "/DLL": building_dll = true; break;
 						case "/WINDOWS": windows_application = true; break;
 						case "/STACK":
-							hardware_stack_size = int.Parse(option_value(args, ref i));
+							if (!int.TryParse(option_value(args, ref i), out hardware_stack_size))
+								fatal_error("Option /STACK needs a number of bytes\n" + usage);
 							user_hardware_stack_size = true;
 							break;
 						case "/SILENT": Silent = true; break;

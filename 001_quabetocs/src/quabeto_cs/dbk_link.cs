@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using Quabeto.Fortran;
 
 namespace Quabeto {
@@ -9,7 +10,7 @@ namespace Quabeto {
 
 		public static void Main() {
 			Linker.setup("dbk_link.11.xml", typeof(Quabeto.Program));
-			Linker.run_link();
+			Linker.run_link(Environment.GetCommandLineArgs());
 		}
 		[QuabetoExport("DBK_LINK", "(stdcall)" )]
 		static public Integer DBK_LINK(ref Character quabeto_version_file, ref Character layout_file, ref Character obj_file_path, ref Character exe_file_path,
@@ -27,8 +28,15 @@ namespace Quabeto {
 			Linker.assembly_interface_compile_method = 0;			Linker.assembly_interface_compile_is_mixed = false;
 
 			Linker.setup("dbk_link.11.xml", typeof(Quabeto.Program));
-			Linker.run_link();
-                                               return 0;
+			// the DBK file, the program to write, and the link mode as options of the command line (e.g. "/DLL")
+			ArrayList args = new ArrayList(new string [] { "DBK_LINK", text(ref obj_file_path), "/OUT", text(ref exe_file_path) });
+			args.AddRange(text(ref link_mode).Split(new char [] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+			Linker.run_link((string [])args.ToArray(typeof(string)));
+                                               return (Integer)Linker.link_status;
+		}
+		// a CHARACTER argument that comes without its length: the text up to its NUL, less trailing blanks (GUESS)
+		static unsafe string text(ref Character c) {
+			fixed (Character* p = &c) return new string((sbyte*)p).TrimEnd();
 		}
 		[QuabetoResolve("FRTSUP", "(stdcall)")]
 		static void FRTSUP() {

@@ -86,7 +86,7 @@ namespace Quabeto {
             Linker.attach_string_attribute(mb, typeof(Quabeto.Fortran.QuabetoInterfaceMethodAttribute), fn.name);
             System.Reflection.Emit.ILGenerator ilg = mb.GetILGenerator();
             if (Linker.assembly_interface_return_rank > 0) {
-                localResultLength = ilg.DeclareLocal(System.Type.GetType("System.Int32"));
+                localResultLength = ilg.DeclareLocal(System.Type.GetType("System.IntPtr"));
                 localResultArray = ilg.DeclareLocal(returntype);
                 langlib_c_string_size = (5 * Linker.assembly_interface_return_rank + 1) * 4;
                 ilg.Emit(System.Reflection.Emit.OpCodes.Ldc_I4, langlib_c_string_size);
@@ -94,7 +94,7 @@ namespace Quabeto {
                 ilg.Emit(System.Reflection.Emit.OpCodes.Stloc, localResultLength);
             }
             if (returning_string) {
-                localResultLength = ilg.DeclareLocal(System.Type.GetType("System.Int32"));
+                localResultLength = ilg.DeclareLocal(System.Type.GetType("System.IntPtr"));
                 if (Linker.assembly_interface_return_size > 0)
                     langlib_c_string_size = Linker.assembly_interface_return_size;
                 else langlib_c_string_size = 1000;
@@ -113,9 +113,13 @@ namespace Quabeto {
                 if (d.copied_reference) {
                     localCopy[i] = ilg.DeclareLocal(basic_types[i]);
 
-                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, i);
-                    if (basic_types[i] == typeof(int) || basic_types[i] == typeof(bool))
+                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, (short)i);
+                    if (basic_types[i] == typeof(int))
                         ilg.Emit(System.Reflection.Emit.OpCodes.Ldind_I4);
+                    if (basic_types[i] == typeof(bool))
+                        ilg.Emit(System.Reflection.Emit.OpCodes.Ldind_U1);
+                    if (basic_types[i] == typeof(long))
+                        ilg.Emit(System.Reflection.Emit.OpCodes.Ldind_I8);
                     if (basic_types[i] == typeof(float))
                         ilg.Emit(System.Reflection.Emit.OpCodes.Ldind_R4);
                     if (basic_types[i] == typeof(double))
@@ -129,7 +133,7 @@ namespace Quabeto {
                     System.Type[] argtypes = new System.Type[] {typeof(Object), gchandletype} ;
 					System.Type gch = typeof(System.Runtime.InteropServices.GCHandle);
                     localFixed[i] = ilg.DeclareLocal(gch);
-                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, i);
+                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, (short)i);
                     int pin = (int) System.Runtime.InteropServices.GCHandleType.Pinned;
                     ilg.Emit(System.Reflection.Emit.OpCodes.Ldc_I4, pin);
                     ilg.Emit(System.Reflection.Emit.OpCodes.Call, gch.GetMethod("Alloc", argtypes));
@@ -141,7 +145,7 @@ namespace Quabeto {
                     if (d.character_length > 0)
                         ilg.Emit(System.Reflection.Emit.OpCodes.Ldc_I4, d.character_length);
                     else {
-                        ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, i);
+                        ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, (short)i);
                         if (d.by_reference)
                             ilg.Emit(System.Reflection.Emit.OpCodes.Ldind_Ref);
                         ilg.Emit(System.Reflection.Emit.OpCodes.Callvirt,
@@ -154,6 +158,7 @@ namespace Quabeto {
                 }
             }
 
+            ilg.BeginExceptionBlock();
             if (Linker.assembly_interface_return_rank > 0) {
                 ilg.Emit(System.Reflection.Emit.OpCodes.Ldloc, localResultLength);
             }
@@ -166,7 +171,7 @@ namespace Quabeto {
                 argument_description d = (argument_description)arginfo[i + array_base];
                 System.Type t = fn.argument_types[i + array_base];
                 if (d.is_character) {
-                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, i);
+                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, (short)i);
                     if (d.by_reference)
                         ilg.Emit(System.Reflection.Emit.OpCodes.Ldind_Ref);
                     ilg.Emit(System.Reflection.Emit.OpCodes.Ldloc, localChar[i]);
@@ -178,20 +183,20 @@ namespace Quabeto {
 					ilg.Emit(System.Reflection.Emit.OpCodes.Ldloca, localCopy[i]);
 				}
                 else if (d.by_reference) {
-                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, i);
+                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, (short)i);
                 }
                 else if (d.rank == 1) {
-                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, i);
+                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, (short)i);
                     ilg.Emit(System.Reflection.Emit.OpCodes.Ldc_I4, 0);
                     ilg.Emit(System.Reflection.Emit.OpCodes.Ldelema, fn.argument_types[i + array_base].GetElementType());
                 }
                 else if (d.rank > 1) {
-                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, i);
+                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, (short)i);
                     load_base_address(d.rank, arg_types[i], ilg);
 
                 }
                 else {
-                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarga, i);
+                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarga, (short)i);
                 }
             }
             for (i = 0; i < nargs; ++i) {
@@ -205,13 +210,13 @@ namespace Quabeto {
                 argument_description d = (argument_description)arginfo[i + array_base];
                 System.Type t = fn.argument_types[i + array_base];
                 if (d.rank == 1) {
-                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, i);
+                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, (short)i);
                     ilg.Emit(System.Reflection.Emit.OpCodes.Callvirt,
                              arg_types[i].GetMethod("get_Length"));
                 } else if (d.rank > 1) {
                     int j;
                     for (j = d.rank; j != 0; --j) {
-                        ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, i);
+                        ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, (short)i);
                         ilg.Emit(System.Reflection.Emit.OpCodes.Ldc_I4, j - 1);
                         ilg.Emit(System.Reflection.Emit.OpCodes.Callvirt,
                              arg_types[i].GetMethod("GetLength"));
@@ -269,10 +274,14 @@ namespace Quabeto {
                 System.Type t = fn.argument_types[i + array_base];
                 if(d.copied_reference)
                 {
-                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, i);
+                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, (short)i);
                     ilg.Emit(System.Reflection.Emit.OpCodes.Ldloc, localCopy[i]);
-                    if (basic_types[i] == typeof(int) || basic_types[i] == typeof(bool))
+                    if (basic_types[i] == typeof(int))
                         ilg.Emit(System.Reflection.Emit.OpCodes.Stind_I4);
+                    if (basic_types[i] == typeof(bool))
+                        ilg.Emit(System.Reflection.Emit.OpCodes.Stind_I1);
+                    if (basic_types[i] == typeof(long))
+                        ilg.Emit(System.Reflection.Emit.OpCodes.Stind_I8);
                     if (basic_types[i] == typeof(float))
                         ilg.Emit(System.Reflection.Emit.OpCodes.Stind_R4);
                     if (basic_types[i] == typeof(double))
@@ -281,13 +290,17 @@ namespace Quabeto {
                         ilg.Emit(System.Reflection.Emit.OpCodes.Stind_Ref);
                 }
                 if (d.is_character && d.by_reference) {
-                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, i);
+                    ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, (short)i);
                     ilg.Emit(System.Reflection.Emit.OpCodes.Ldloc, localChar[i]);
                     ilg.Emit(System.Reflection.Emit.OpCodes.Ldloc, localCharLen[i]);
                     ilg.Emit(System.Reflection.Emit.OpCodes.Call, Linker.get_library_function("CharacterToString"));
                     ilg.Emit(System.Reflection.Emit.OpCodes.Stind_Ref);
                 }
             }
+            System.Reflection.Emit.LocalBuilder localResult = (returntype == typeof(void)) ? null : ilg.DeclareLocal(returntype);
+            if (localResult != null)
+                ilg.Emit(System.Reflection.Emit.OpCodes.Stloc, localResult);
+            ilg.BeginFinallyBlock();
             for (i = 0; i < nargs; ++i) {
                 argument_description d = (argument_description)arginfo[i + array_base];
                 if (d.rank > 0) {
@@ -295,6 +308,9 @@ namespace Quabeto {
                     ilg.Emit(System.Reflection.Emit.OpCodes.Callvirt, gchandle.GetMethod("Free"));
                 }
             }
+            ilg.EndExceptionBlock();
+            if (localResult != null)
+                ilg.Emit(System.Reflection.Emit.OpCodes.Ldloc, localResult);
             ilg.Emit(System.Reflection.Emit.OpCodes.Ret);
             Linker.attach_string_attribute(mb, typeof(Quabeto.Fortran.QuabetoArgumentInOutAttribute), arginfo1.Substring(0, nargs));
             return mb;

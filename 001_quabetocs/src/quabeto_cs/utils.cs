@@ -83,6 +83,9 @@ namespace Quabeto {
             catch (System.IO.IOException) {
                 return false;
             }
+            catch (System.UnauthorizedAccessException) {
+                return false;
+            }
             return true;
         }
 
