@@ -149,6 +149,8 @@ namespace Quabeto.Tests
         [InlineData("ValidateTypeConversion", "no.such.Type", "System.Object", 0, -1)]
         [InlineData("GetEnum", "System.Reflection.FieldAttributes.Static", "", 1, 16)]
         [InlineData("GetEnum", "System.Reflection.FieldAttributes.Nope", "", 0, -1)]
+        [InlineData("GetEnum", "Quabeto.Fortran.Logical1.TRUE", "", 1, 1)]   // enums on byte and long
+        [InlineData("GetEnum", "Quabeto.Fortran.Logical4.TRUE", "", 1, 1)]
         [InlineData("GetEnum", "FieldAttributes", "", 0, -1)]
         public void CompilerServerValidatesTypesConversionsAndEnums(string call, string name, string other, int expected_flags, int expected_value)
         {
@@ -179,6 +181,7 @@ namespace Quabeto.Tests
             Assert.Equal(helpers, Helpers);   // from the cache: no new helper assembly
             Assert.Equal(address, DebugHelper.LookupStaticAddress("compiler_test.TestClass.q1,ftn95lib"));
             Assert.Equal("1:{q1}=" + address.ToString("X") + "\0\0", DebugHelper.ReturnStaticAddresses("compiler_test.TestClass"));
+            Assert.Equal("0:\0\0", DebugHelper.ReturnStaticAddresses("Quabeto.Fortran.Logical"));   // constants have no address
         }
 
         [Theory]

@@ -469,6 +469,17 @@ namespace Quabeto.Tests
             Fails("406", () => Seed(5));
         }
 
+        [Fact]
+        public void RandomSeedStartsTheStandardMersenneTwister()
+        {
+            // MT19937's reference output for the seed 5489 (init_genrand(5489), then genrand_int32 twice)
+            int action = 3, seed = 5489;
+            int* v = stackalloc int[2];
+            RTLibrary.RandomSeed32(&action, &seed);
+            RTLibrary.RandomI4Array(v, 2);
+            Assert.Equal(new[] { 3499211612u, 581869302u }, new[] { (uint)v[0], (uint)v[1] });
+        }
+
         [Theory]
         [InlineData(2)]
         [InlineData(4)]
@@ -484,7 +495,23 @@ namespace Quabeto.Tests
             Assert.InRange((DateTime.Now - t).TotalSeconds, 0, 5);
             Assert.Equal(t.ToString("yyyyMMdd") + "#", S(date, 9));
             Assert.Equal(t.ToString("HHmmss.fff") + "#", S(time, 11));
-            Assert.Equal(v[3] * 100, int.Parse(S(zone, 5)));   // +hh00, the hours in VALUES(4)
+            Assert.Equal(v[3] / 60 * 100 + v[3] % 60, int.Parse(S(zone, 5)));   // +hhmm, the minutes in VALUES(4)
+        }
+
+        [Fact]
+        public void DateAndTimeGivesTheZoneInMinutes()
+        {
+            // DATE_AND_TIME(DATE, TIME, ZONE, VALUES) in a program run at UTC+05:30 prints VALUES(4) and ZONE
+            // (in COMMON /BUF/, id 300: VALUES at 0, ZONE at 32, DATE at 48, TIME at 64)
+            byte[] main = Main(R(21, INT, INT_PTR), R(21, BYTE, BYTE_PTR), R(25, 300, "BUF", 256L),
+                At(48), At(64), At(32), At(0), R(4, ldc_i4, 8), R(4, ldc_i4, 10), R(4, ldc_i4, 5),
+                R(15, "DateAndTime", VOID, 7, BYTE_PTR, BYTE_PTR, BYTE_PTR, INT_PTR, INT, INT, INT), Int(12), Text(5));
+            var (rc, output, dir) = Link(new[] { main }, "f0.dbk /OUT p.exe");
+            Assert.True(rc == 0, output);
+            string tz = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Kolkata");
+            try { Assert.Equal((0, "330\n+0530\n"), Run(dir, "p.exe", "")); }
+            finally { Environment.SetEnvironmentVariable("TZ", tz); }
         }
 
         [Theory]

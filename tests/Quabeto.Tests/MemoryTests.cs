@@ -36,12 +36,10 @@ namespace Quabeto.Tests
             void* p = wide ? RTLibrary.Allocate(16L, null, 0x8080808080808080UL) : RTLibrary.Allocate(16, null, 0x80808080u);
             *(long*)p = 5;
             RuntimeException e = null;
+            void* q = null;
             try
             {
-                if (wide)
-                    RTLibrary.DeAllocate(RTLibrary.Allocate(16L, s, (ulong)p), null);
-                else
-                    RTLibrary.DeAllocate(RTLibrary.AllocateC(16, s, 0x1000u), null);
+                q = wide ? RTLibrary.Allocate(16L, s, (ulong)p) : RTLibrary.AllocateC(16, s, 0x1000u);
             }
             catch (RuntimeException x)
             {
@@ -49,6 +47,7 @@ namespace Quabeto.Tests
             }
             Assert.Equal(withStat ? null : "432: ALLOCATABLE object has already been ALLOCATEd", e?.Message);
             Assert.Equal(withStat ? 1 : 0, stat);
+            Assert.True(q == (withStat ? (wide ? p : (void*)0x1000) : null));   // with STAT= the variable keeps its block
             RTLibrary.DeAllocate(p, s);
         }
 

@@ -239,6 +239,7 @@ namespace Quabeto.Tests
             Assert.Equal(unchecked((short)0x8080), shorts[0]);
             var bytes = (byte[])RTLibrary.UndefArrayInit(new byte[] { 7 });
             Assert.Equal(7, bytes[0]);
+            Assert.Empty((double[,])RTLibrary.UndefArrayInit(new double[2, 0]));
         }
     }
 }

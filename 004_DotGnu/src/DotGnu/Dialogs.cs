@@ -121,6 +121,9 @@ namespace Quabeto.Fortran
             f.MinimumSize = f.Size;
             f.ResumeLayout(false);
             f.ShowDialog();
+            f.Controls[0].Font.Dispose();
+            f.Font.Dispose();
+            f.Dispose();
         }
 
 	}

@@ -24,7 +24,7 @@ namespace Quabeto.Fortran {
                 if (randomTable == null) {
                     Seed = initialSeed;
                 }
-                else if (randomPos == tableSize) {
+                if (randomPos == tableSize) {
                     int pos = randomPos = 0;
                     for (int z = 228; --z != 0; ) {
                         randomTable[pos] = randomTable[pos + tableOffset] ^ mergeInt(randomTable[pos],
@@ -71,7 +71,7 @@ namespace Quabeto.Fortran {
                     randomTable[i] = (1812433253 * (randomTable[i - 1] ^ (randomTable[i - 1] >> 30)) + ((uint)i));
                 }
 
-                randomPos = 0;
+                randomPos = tableSize;
             }
         }
 

@@ -167,6 +167,7 @@ namespace BrasaTro {
 				MemberInfo [] members = logtype.GetMembers();
 				byte* ldata = (byte *)xbuffer;
 				foreach (MemberInfo ml in members) {
+					if (ml.MemberType != MemberTypes.Field && ml.MemberType != MemberTypes.Property) continue;
 					if ((ml.Name == member) ||
 						(icase && (ml.Name.ToLower() == member.ToLower()))) {
 						if (flags!=0) flags |= 2;
@@ -283,7 +284,7 @@ namespace BrasaTro {
 
 			FieldInfo fs = t.GetField(name.Substring(ls+1));
 			if (fs == null) return;
-			val = (int)fs.GetValue(null);
+			val = unchecked((int)Convert.ToInt64(fs.GetValue(null)));
 
 			flag = mm_found;
 		}

@@ -14,7 +14,7 @@ public sealed class RTLibrary {
 
    [DllImport("SALFLIBC.dll", CallingConvention=CallingConvention.Cdecl, EntryPoint="__com_plus_initialise"),
     SuppressUnmanagedCodeSecurity]
-   private static extern void __com_plus_initialise(int hin);
+   private static extern void __com_plus_initialise(IntPtr hin);
 
    [DllImport("SALFLIBC.dll", CallingConvention=CallingConvention.Cdecl, EntryPoint="__FTN95INIT2_"),
     SuppressUnmanagedCodeSecurity]
@@ -95,24 +95,24 @@ public sealed class RTLibrary {
 
       if (Options.allowSalflibc)
       {
-         int hi = 0;
+         IntPtr hi = IntPtr.Zero;
          Assembly a;
          a = Assembly.GetEntryAssembly();
          if (a != null) {
             Module m;
             m = a.GetModules()[0];
             if (m != null)
-               hi = (int) Marshal.GetHINSTANCE(m);
+               hi = Marshal.GetHINSTANCE(m);
          }
 
          __com_plus_initialise(hi);
          __FTN95INIT2_();
          __setup_error_handler(
-            new runtime_error_callback(RuntimeError));
+            error_callback = new runtime_error_callback(RuntimeError));
          __setup_open_to_window_handler(
-            new open_to_window_handler(open_to_window));
+            window_handler = new open_to_window_handler(open_to_window));
          __setup_clearwin_callback_handler(
-            new clearwin_callback(handle_clearwin_callback));
+            clearwin_handler = new clearwin_callback(handle_clearwin_callback));
       }
       Quabeto.Fortran.RTLibrary1.__init_c_io();
    }
@@ -262,6 +262,10 @@ public sealed class RTLibrary {
    public delegate int clearwin_callback(int fptr);
    public unsafe delegate void open_to_window_handler(short* lu, int* window);
    public unsafe delegate void runtime_error_callback(int x, sbyte* ei);
+   // the delegates handed to SALFLIBC, kept alive for as long as native code may call them
+   private static runtime_error_callback error_callback;
+   private static open_to_window_handler window_handler;
+   private static clearwin_callback clearwin_handler;
    
    public unsafe static int handle_clearwin_callback(int n) {
       return Quabeto.Fortran.RTLibrary1.CALL_CALLBACK(&n);
@@ -277,6 +281,7 @@ public sealed class RTLibrary {
       object o;
       key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"software\microsoft\.NETFramework");
       o = key == null ? null : key.GetValue("DbgJITDebugLaunchSetting");
+      if (key != null) key.Close();
       if (o==null || ((int) o)==1)
          if (Options.allowSalflibc)
             quabeto_error_report(e.GetType().ToString(), e.Message, e.StackTrace);
@@ -689,7 +694,7 @@ public sealed class RTLibrary {
       Type t;
       Assembly a = Assembly.GetEntryAssembly();
       t = a.GetType(name);
-      Console.WriteLine(t);
+      System.Diagnostics.Debug.WriteLine(t);
       if (t!=null) return t;
       AssemblyName[] names=a.GetReferencedAssemblies();
       foreach (AssemblyName n in names) {
@@ -967,7 +972,7 @@ public sealed class RTLibrary {
    
    public unsafe static byte AdjustL(Character* dest, long dest_len, Character* src, long src_len) {
       byte* b = (byte*) src;
-      while (*b == ' ') b++;
+      while (b < (byte*) src + src_len && *b == ' ') b++;
       long offset = ((long) b) - (long) src;
       long a_len = src_len - offset;
       CopyCharacter(b, (byte*) dest, a_len, dest_len);
@@ -976,7 +981,7 @@ public sealed class RTLibrary {
 
    public unsafe static byte AdjustL(Character* dest, int dest_len, Character* src, int src_len) {
       byte* b = (byte*) src;
-      while (*b == ' ') b++;
+      while (b < (byte*) src + src_len && *b == ' ') b++;
       int offset = (int) (b-(byte*)src);
       int a_len = src_len - offset;
       CopyCharacter(b, (byte*) dest, a_len, dest_len);
@@ -1097,6 +1102,7 @@ public sealed class RTLibrary {
       if (var!=0 && var!=0x80808080) {
          if (stat != null) {
             *stat=1;
+            return (void*) var;   // the variable keeps the block it has
          } else {
             throw NewRuntimeException(432);    // show RuntimeError "Illegal storage allocation attempt (memory already allocated)";
          }
@@ -1120,6 +1126,7 @@ public sealed class RTLibrary {
       if (var!=0 && var!=0x80808080) {
          if (stat != null) {
             *stat=1;
+            return (void*) var;   // the variable keeps the block it has
          } else {
             throw NewRuntimeException(432);   // show RuntimeError "Illegal storage allocation attempt (memory already allocated)"
          }
@@ -1148,6 +1155,7 @@ public sealed class RTLibrary {
       if (var!=0 && var!=0x8080808080808080) {
          if (stat != null) {
             *stat=1;
+            return (void*) var;   // the variable keeps the block it has
          } else {
             throw NewRuntimeException(432);   // show RuntimeError "Illegal storage allocation attempt (memory already allocated)"
          }
@@ -1171,6 +1179,7 @@ public sealed class RTLibrary {
       if (var!=0 && var!=0x8080808080808080) {
          if (stat != null) {
             *stat=1;
+            return (void*) var;   // the variable keeps the block it has
          } else {
             throw NewRuntimeException(432);   // show RuntimeError "Illegal storage allocation attempt (memory already allocated)"
          }
@@ -2331,7 +2340,7 @@ public sealed class RTLibrary {
     }
 
     private static int getTimeZone(DateTime now) {
-       return (int) (TimeZone.CurrentTimeZone.GetUtcOffset(now).Ticks/36000000000L);
+       return (int) (TimeZone.CurrentTimeZone.GetUtcOffset(now).Ticks/600000000L);
     }
     
     unsafe private static void dateAndTimeC(byte* date, byte* ctime, byte* zone,
@@ -2343,7 +2352,7 @@ public sealed class RTLibrary {
           StringToCharacter(now.ToString("HHmmss.fff"), ctime, ltime);
        }
        if (arg_present(zone)) {
-          StringToCharacter(now.ToString("zz00"), zone, lzone);
+          StringToCharacter(now.ToString("zzz").Replace(":", ""), zone, lzone);
        }
     }
 
@@ -2452,7 +2461,7 @@ public sealed class RTLibrary {
       ta[0] = p[0].GetType();
       ta[1] = p[1].GetType();
       MethodInfo mSetValue=t.GetMethod("SetValue", ta);
-      for (int i=0;;i++) {
+      for (int i=0; i<size; i++) {
          mSetValue.Invoke(foo, p);
          if (i+1==size) break;
          for (int j=0; j<rank; j++) {

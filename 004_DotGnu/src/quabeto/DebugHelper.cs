@@ -91,7 +91,7 @@ public sealed class DebugHelper
 
 
 		FieldInfo field = type.GetField(fieldName);
-		if(field == null) {
+		if(field == null || !field.IsStatic || field.IsLiteral) {
 			return -3;
 		}
 
@@ -202,7 +202,7 @@ public sealed class DebugHelper
 
 
 		foreach(FieldInfo nfield in type.GetFields()) {
-			if(nfield.IsStatic) {
+			if(nfield.IsStatic && !nfield.IsLiteral) {
 				names.Add(nfield.Name);
                 ilgen.Emit(OpCodes.Dup);
                 ilgen.Emit(OpCodes.Ldc_I4, i);
