@@ -17,6 +17,10 @@ namespace Quabeto.Fortran {
     public unsafe delegate void runtime_error_callback(int x, sbyte* ei);
     public unsafe delegate void open_to_window_handler(short* lu, int* window);
     public delegate int clearwin_callback(int fptr);
+    // the delegates handed to SALFLIBC, kept alive for as long as native code may call them
+    private static runtime_error_callback error_callback;
+    private static open_to_window_handler window_handler;
+    private static clearwin_callback clearwin_handler;
 
     public static bool libInitialised = false;
     private static bool traceback_option = false;
@@ -37,7 +41,7 @@ namespace Quabeto.Fortran {
 // Standard methods  
         [SuppressUnmanagedCodeSecurity]
 	    [DllImport("SALFLIBC.dll", CallingConvention = CallingConvention.Cdecl)]
-	    private static extern void __com_plus_initialise(int hin);
+	    private static extern void __com_plus_initialise(IntPtr hin);
 
         [SuppressUnmanagedCodeSecurity]
 	    [DllImport("SALFLIBC.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -144,23 +148,23 @@ namespace Quabeto.Fortran {
     		
                 if (RTLibrary.Options.allowSalflibc == true)
                 {
-			        int hinstance = 0;
+			        IntPtr hinstance = IntPtr.Zero;
 			        Assembly me = Assembly.GetEntryAssembly();
 			        if (me != null)
 			        {
 				        Module m = me.GetModules()[0];
 				        if (m != null)
 				        {
-                            hinstance = (int)Marshal.GetHINSTANCE(m);
+                            hinstance = Marshal.GetHINSTANCE(m);
 				        }
 			        }
     			
 			        __com_plus_initialise(hinstance);
                     __FTN95INIT2_();
     			
-    			    __setup_error_handler(new runtime_error_callback(RuntimeError));
-    			    __setup_open_to_window_handler(new open_to_window_handler(open_to_window));
-                    __setup_clearwin_callback_handler(new clearwin_callback(handle_clearwin_callback));
+    			    __setup_error_handler(error_callback = new runtime_error_callback(RuntimeError));
+    			    __setup_open_to_window_handler(window_handler = new open_to_window_handler(open_to_window));
+                    __setup_clearwin_callback_handler(clearwin_handler = new clearwin_callback(handle_clearwin_callback));
                 }
             }
 

@@ -14,14 +14,14 @@ typedef void (*error_handler)(int, char *);
 typedef void (*open_to_window_handler)(short *, int *);
 typedef int (*clearwin_callback_handler)(int);
 
-static int hinstance;
+static void *hinstance;
 static error_handler the_error_handler;
 static open_to_window_handler the_open_to_window_handler;
 static clearwin_callback_handler the_clearwin_callback_handler;
 static int foreground = 7, background = 0; /* TextColour: LtGrey on Black */
 static int cursor_x, cursor_y, pause_mode, buffer_mode;
 
-void __com_plus_initialise(int h) { hinstance = h; }
+void __com_plus_initialise(void *h) { hinstance = h; }
 void __FTN95INIT2_(void) { foreground = 7; background = 0; }
 void __setup_error_handler(error_handler h) { the_error_handler = h; }
 void __setup_open_to_window_handler(open_to_window_handler h) { the_open_to_window_handler = h; }

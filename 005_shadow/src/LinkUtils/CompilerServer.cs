@@ -359,7 +359,7 @@ namespace BrasaTro
 			{
 				return;
 			}
-			val = (int)fi.GetValue(null);
+			val = unchecked((int)Convert.ToInt64(fi.GetValue(null)));
 			flag = 1;
 		}
 
