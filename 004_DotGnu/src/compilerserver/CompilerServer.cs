@@ -190,7 +190,7 @@ namespace BrasaTro {
 								if (!propertyInfo.CanWrite) flags |= mm_no_write;
 								flags |= mm_property;
 							} else *ldata = 0;
-						} else break;
+						}
 
 						sbyte *ptr = (sbyte*)xbuffer;
 						ptr = (sbyte*)((SByte*)LinkUtils.stpcpy(ptr, ml.Name)+1);
