@@ -147,7 +147,7 @@ namespace Quabeto.Fortran.VSHelper
 
                 if (type.Namespace != null)
                 {
-					string nsp = type.Namespace.ToString();
+					string nsp = type.Namespace;
 					if (!InNamespaceList(nsp))
 					{
 						if (nsp.IndexOf(".") < 1)
@@ -167,9 +167,9 @@ namespace Quabeto.Fortran.VSHelper
                 }
 
                 // Do the real work
-                classMethodInfo.strClassName = type.Name.ToString();
+                classMethodInfo.strClassName = type.Name;
                 if (type.Namespace != null) 
-                    classMethodInfo.strNamespace = type.Namespace.ToString();
+                    classMethodInfo.strNamespace = type.Namespace;
                 else
                     classMethodInfo.strNamespace = STR_UNKNOWN;
 
