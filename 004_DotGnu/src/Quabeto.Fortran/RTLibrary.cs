@@ -129,8 +129,8 @@ public sealed class RTLibrary {
       return z;
    }
 
-   public static double[] unbox_complex16(object xx) {
-      Complex16 c = (Complex16)xx;
+   public static double[] unbox_complex16(object boxed) {
+      Complex16 c = (Complex16)boxed;
       double[] res;
        double[] parts = {c.Real, c.Imaginary};;
       res = parts;
@@ -176,13 +176,13 @@ public sealed class RTLibrary {
 
    // If I knew how to cast array to a Complex16[], then this function and the
    // two above along with the rank would not be necessary.
-   public static double[] unbox_complex16_array(object xx) {
+   public static double[] unbox_complex16_array(object boxed) {
       double[] res = null;
-      Array temp = (Array)xx;
-      // Just to check only that xx is an array. 
+      Array temp = (Array)boxed;
+      // Just to check only that boxed is an array. 
       switch (temp.Rank) {
          case 1: {
-            Complex16[] x1 = (Complex16[])xx;
+            Complex16[] x1 = (Complex16[])boxed;
             int n1 = x1.Length;
             res = new double[n1*2];
             int i1;
@@ -193,7 +193,7 @@ public sealed class RTLibrary {
             }
             break; }
          case 2: {
-            Complex16[,] x2 = (Complex16[,])xx;
+            Complex16[,] x2 = (Complex16[,])boxed;
             int n1 = x2.GetUpperBound(0)+1;
             int n2 = x2.GetUpperBound(1)+1;
             res = new double[n1*n2*2];
@@ -206,7 +206,7 @@ public sealed class RTLibrary {
                }
             break; }
          case 3: {
-            Complex16[,,] x3 = (Complex16[,,])xx;
+            Complex16[,,] x3 = (Complex16[,,])boxed;
             int n1 = x3.GetUpperBound(0)+1;
             int n2 = x3.GetUpperBound(1)+1;
             int n3 = x3.GetUpperBound(2)+1;
@@ -278,11 +278,11 @@ public sealed class RTLibrary {
    public static void ReportUnhandledException(Exception e)
    {
       Microsoft.Win32.RegistryKey key;
-      object o;
+      object launch_setting;
       key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"software\microsoft\.NETFramework");
-      o = key == null ? null : key.GetValue("DbgJITDebugLaunchSetting");
+      launch_setting = key == null ? null : key.GetValue("DbgJITDebugLaunchSetting");
       if (key != null) key.Close();
-      if (o==null || ((int) o)==1)
+      if (launch_setting==null || ((int) launch_setting)==1)
          if (Options.allowSalflibc)
             quabeto_error_report(e.GetType().ToString(), e.Message, e.StackTrace);
          else
@@ -508,21 +508,21 @@ public sealed class RTLibrary {
    public static void PrintArray(object obj, bool show_indices) {
       Type t = obj.GetType();
       MethodInfo mGetLength = t.GetMethod("GetLength");
-      MethodInfo mGetLength0 = t.GetMethod("get_Length");
+      MethodInfo mGetTotalLength = t.GetMethod("get_Length");
       MethodInfo mGetRank = t.GetMethod("get_Rank");
       int rank = (int) mGetRank.Invoke(obj, null);
-      int size = (int) mGetLength0.Invoke(obj, null);
-      int[] ab = new int[rank];
-      object[] p1 = new object[1];
-      Type[] p2 = new Type[rank];
+      int size = (int) mGetTotalLength.Invoke(obj, null);
+      int[] lengths = new int[rank];
+      object[] dim_arg = new object[1];
+      Type[] index_types = new Type[rank];
       int i = 0;
       while (i<rank) {
-         p1[0] = i;
-         ab[i] = (int) mGetLength.Invoke(obj, p1);
-         p2[i] = typeof(int);
+         dim_arg[0] = i;
+         lengths[i] = (int) mGetLength.Invoke(obj, dim_arg);
+         index_types[i] = typeof(int);
          i++;
       }
-      MethodInfo mGetValue=t.GetMethod("GetValue", p2);
+      MethodInfo mGetValue=t.GetMethod("GetValue", index_types);
       object[] subscripts = new object[rank];
       i = 0;
       while (i<size) {
@@ -530,8 +530,8 @@ public sealed class RTLibrary {
          k = i;
          for (j=0; j<rank; j++) {
             if (j<rank-1) {
-               subscripts[j] = k % ab[j];
-               k = k / ab[j];
+               subscripts[j] = k % lengths[j];
+               k = k / lengths[j];
             } else
                subscripts[j] = k;
          }
@@ -660,7 +660,7 @@ public sealed class RTLibrary {
             MethodInfo m=c.GetMethod(fun);
             if (m != null) {
                object[] os = m.GetCustomAttributes(true);
-               bool first = false;
+               bool after_first = false;
                foreach (object o in os) {
                   string name=o.ToString();
                   if (name=="Quabeto.Fortran.QuabetoUserInfoAttribute") {
@@ -678,11 +678,11 @@ public sealed class RTLibrary {
                         name += "(" + oi + ")";   // can't have multidim arrays here so treat as non-array
                      }
                   }
-                  if (first)
+                  if (after_first)
                      res = res + ";" + name;
                   else
                      res = res + name;
-                  first = true;
+                  after_first = true;
                }
             }
          }
@@ -816,7 +816,7 @@ public sealed class RTLibrary {
    private static long concat_length;
    public unsafe static void Concat(byte* dest, long d_len, byte* a, long a_len,
          byte* b, long b_len, int pad) {
-      long my_a_len;
+      long copy_len;
       if (dest == null) {
          if (isMultiThreaded) {
             dest = mt_concat_ptr;
@@ -827,20 +827,20 @@ public sealed class RTLibrary {
          }
       }
       
-      my_a_len = d_len;
-      if(my_a_len > a_len) my_a_len = a_len;
-      d_len -= my_a_len;
-      while (my_a_len>0) {
+      copy_len = d_len;
+      if(copy_len > a_len) copy_len = a_len;
+      d_len -= copy_len;
+      while (copy_len>0) {
          *dest++ = *a++;
-         my_a_len--;
+         copy_len--;
       }
       if (b != null) {
-         my_a_len = d_len;
-         if(my_a_len > b_len) my_a_len = b_len;
-         d_len -= my_a_len;
-         while (my_a_len>0) {
+         copy_len = d_len;
+         if(copy_len > b_len) copy_len = b_len;
+         d_len -= copy_len;
+         while (copy_len>0) {
             *dest++ = *b++;
-            my_a_len--;
+            copy_len--;
          }
       }
       if (pad != 0)
@@ -859,7 +859,7 @@ public sealed class RTLibrary {
    
    public unsafe static void Concat(byte* dest, int d_len, byte* a, int a_len,
          byte* b, int b_len, int pad) {
-      int my_a_len;
+      int copy_len;
       if (dest == null) {
          if (isMultiThreaded) {
             dest = mt_concat_ptr;
@@ -870,20 +870,20 @@ public sealed class RTLibrary {
          }
       }
       
-      my_a_len = d_len;
-      if(my_a_len > a_len) my_a_len = a_len;
-      d_len -= my_a_len;
-      while (my_a_len>0) {
+      copy_len = d_len;
+      if(copy_len > a_len) copy_len = a_len;
+      d_len -= copy_len;
+      while (copy_len>0) {
          *dest++ = *a++;
-         my_a_len--;
+         copy_len--;
       }
       if (b != null) {
-         my_a_len = d_len;
-         if(my_a_len > b_len) my_a_len = b_len;
-         d_len -= my_a_len;
-         while (my_a_len>0) {
+         copy_len = d_len;
+         if(copy_len > b_len) copy_len = b_len;
+         d_len -= copy_len;
+         while (copy_len>0) {
             *dest++ = *b++;
-            my_a_len--;
+            copy_len--;
          }
       }
       if (pad != 0)
@@ -1720,12 +1720,12 @@ public sealed class RTLibrary {
       while(i < n)
       {
             bool needsQuotes;
-            string arg2=CommandLine[i];
-            needsQuotes = arg2.IndexOf(' ') != -1;
+            string arg=CommandLine[i];
+            needsQuotes = arg.IndexOf(' ') != -1;
             if (needsQuotes)
-               sb.AppendFormat("\"{0}\"", arg2);
+               sb.AppendFormat("\"{0}\"", arg);
             else
-               sb.Append(arg2);
+               sb.Append(arg);
             if (i < n-1) sb.Append(' ');
             i++;
       }
@@ -1804,16 +1804,16 @@ public sealed class RTLibrary {
    }
 
    unsafe public static void CopyCharacter(byte* src, byte* dest, int src_len, int dest_len) {
-      byte[] xx;
+      byte[] copy;
       int k;
       if ((uint) src < (uint) dest && ((uint)src+src_len) > (uint) dest) {
          // Make a copy of the source array that does not alias the
          // destination
-         xx = new byte[src_len];
+         copy = new byte[src_len];
          for (k=0; k<src_len; k++) 
-            xx[k]=src[k];
+            copy[k]=src[k];
          for (k=0; k<src_len && dest_len>0; k++, dest_len--) 
-            *dest++ = xx[k];
+            *dest++ = copy[k];
       } else
          while (src_len>0 && dest_len>0) {
             *dest++ = *src++;
@@ -1824,16 +1824,16 @@ public sealed class RTLibrary {
    }
 
    unsafe public static void CopyCharacter(byte* src, byte* dest, long src_len, long dest_len) {
-      byte[] xx;
+      byte[] copy;
       long k;
       if ((uint) src < (uint) dest && ((uint)src+src_len) > (uint) dest) {
          // Make a copy of the source array that does not alias the
          // destination
-         xx = new byte[src_len];
+         copy = new byte[src_len];
          for (k=0; k<src_len; k++) 
-            xx[k]=src[k];
+            copy[k]=src[k];
          for (k=0; k<src_len && dest_len>0; k++, dest_len--) 
-            *dest++ = xx[k];
+            *dest++ = copy[k];
       } else
          while (src_len>0 && dest_len>0) {
             *dest++ = *src++;
@@ -2050,27 +2050,27 @@ public sealed class RTLibrary {
    
    public static int CheckStrBounds(int i, int ubound, int len) {
       bool low=false, high=false;
-      string s1, s2;
-      int s3;
+      string fault, point;
+      int error_number;
       if (len>-1) {
          if (i>ubound || i<1)
             high=true;
          else if (i+len>ubound) low=true;
          if (high || low) {
-            s1 = "too high";
+            fault = "too high";
             if (low) {
                i=i+len;
-               s3 = 17;
-               s2 = "ending point";
+               error_number = 17;
+               point = "ending point";
             } else {
-               s3 = 12;
-               s2 = "starting point";
-               if (i<1) s1 = "too low";
+               error_number = 12;
+               point = "starting point";
+               if (i<1) fault = "too low";
             }
             throw
                new BoundsException (
                      String.Format("{2}: Substring {3}, {0}, is {4} (valid range is 1..{1})",
-                     i, ubound, s3, s2, s1));
+                     i, ubound, error_number, point, fault));
          }
       }
       return i;
@@ -2423,10 +2423,10 @@ public sealed class RTLibrary {
       public float x;
    }
       
-   public static Object UndefArrayInit(Object foo) {
-      Type t = foo.GetType();
+   public static Object UndefArrayInit(Object array) {
+      Type t = array.GetType();
       if (!t.IsArray || !t.GetElementType().IsValueType) 
-         return foo;   // Not a suitable case
+         return array;   // Not a suitable case
       string s = t.GetElementType().ToString();
       Object64 o64 = new Object64();
       o64.i = unchecked((long) 0x8080808080808080L);
@@ -2445,12 +2445,12 @@ public sealed class RTLibrary {
       else if (s == "System.Int16")
          p[0] = unchecked((short) 0x8080);
       else
-         return foo;   // Not a suitable case
+         return array;   // Not a suitable case
 
       int rank = t.GetArrayRank();
       int[] indices = new int[rank];
       int[] ub = new int[rank];
-      Array x = (Array) foo;
+      Array x = (Array) array;
       for (int i=0; i<rank; i++) {
          ub[i] = x.GetLength(i)-1;
          indices[i] = 0;
@@ -2462,7 +2462,7 @@ public sealed class RTLibrary {
       ta[1] = p[1].GetType();
       MethodInfo mSetValue=t.GetMethod("SetValue", ta);
       for (int i=0; i<size; i++) {
-         mSetValue.Invoke(foo, p);
+         mSetValue.Invoke(array, p);
          if (i+1==size) break;
          for (int j=0; j<rank; j++) {
             if (indices[j] < ub[j]) {
@@ -2473,24 +2473,24 @@ public sealed class RTLibrary {
             }
          }
       }
-      return foo;
+      return array;
    }
 
-   public static int ArrayGetLength(Object foo, int dim) {
-      Type t=foo.GetType();
+   public static int ArrayGetLength(Object array, int dim) {
+      Type t=array.GetType();
       if (!t.IsArray) return 1;
-      Array x=(Array) foo;
+      Array x=(Array) array;
       if (dim == -0x0f0f0f10) return x.Length;
       return x.GetLength(dim-1);
    }
    
-   public static int ArrayGetLowerBound(Object foo, int dim) {
-      Array x=(Array) foo;
+   public static int ArrayGetLowerBound(Object array, int dim) {
+      Array x=(Array) array;
       return x.GetLowerBound(dim-1);
    }
    
-   public static int ArrayGetUpperBound(Object foo, int dim) {
-      Array x=(Array) foo;
+   public static int ArrayGetUpperBound(Object array, int dim) {
+      Array x=(Array) array;
       return x.GetUpperBound(dim-1);
    }
 }
