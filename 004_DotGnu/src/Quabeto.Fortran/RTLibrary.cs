@@ -62,7 +62,7 @@ public sealed class RTLibrary {
       {
          if (allowSalflibcSet == false)
          {
-            allowSalflibc = (val != 0) ? true : false;
+            allowSalflibc = val != 0;
             allowSalflibcSet = true;
          }
       }
@@ -131,10 +131,7 @@ public sealed class RTLibrary {
 
    public static double[] unbox_complex16(object boxed) {
       Complex16 c = (Complex16)boxed;
-      double[] res;
-       double[] parts = {c.Real, c.Imaginary};;
-      res = parts;
-      return res;
+      return new double[] {c.Real, c.Imaginary};
    }
 
    // GUESS: compiled code hands over the array's address as a 64-bit integer (an int loses its high half here).
@@ -549,8 +546,7 @@ public sealed class RTLibrary {
    }
 
    unsafe private static bool arg_present(void* p) {
-      bool res = (p != (void*) 0xF0F0F0F0u) && (p != (void*)0);
-      return res;
+      return (p != (void*) 0xF0F0F0F0u) && (p != (void*)0);
    }
 
    unsafe public static void Stop(byte* mess, int len) {
@@ -593,7 +589,7 @@ public sealed class RTLibrary {
       } else {
          System.Console.WriteLine("***Pause: {0}", s);
          System.Console.Write("Press ENTER to continue: ");
-         string answer = System.Console.ReadLine();
+         System.Console.ReadLine();
       }
    }
 
@@ -1219,8 +1215,7 @@ public sealed class RTLibrary {
    }
    
    unsafe public static string CharacterToString(byte* ptr, int len) {
-      string s = new string((sbyte*) ptr, 0, len);
-      return s;
+      return new string((sbyte*) ptr, 0, len);
    }
    
    unsafe public static void StringToCharacter(string str, byte* res, int len) {
@@ -1272,9 +1267,9 @@ public sealed class RTLibrary {
 
    public static Complex16 dcdiv(ref Complex16 A, ref Complex16 B) {
       Complex16 ans;
-      double dr=((double) B.Real) * ((double) B.Real) + ((double) B.Imaginary) * ((double) B.Imaginary);
-      ans.Real =  (((double) A.Real) * ((double) B.Real) + ((double)A.Imaginary) * ((double)B.Imaginary))/dr;
-      ans.Imaginary = ((-(double)A.Real) * ((double)B.Imaginary) + ((double)A.Imaginary) * ((double)B.Real))/dr;
+      double dr=B.Real * B.Real + B.Imaginary * B.Imaginary;
+      ans.Real =  (A.Real * B.Real + A.Imaginary * B.Imaginary)/dr;
+      ans.Imaginary = (-A.Real * B.Imaginary + A.Imaginary * B.Real)/dr;
       return ans;
    }
 
@@ -1330,7 +1325,7 @@ public sealed class RTLibrary {
       if (k<=0 || j==0) return i;
       if (k>64) k=64;
       if (k==64)
-         n = unchecked((ulong) 0xffffffffffffffffUL);
+         n = 0xffffffffffffffffUL;
       else
          n = (((ulong)1)<<(int)k)-1;
       m = ~n;
@@ -1650,13 +1645,13 @@ public sealed class RTLibrary {
       }
       for (k=lt; k<len1; k++)
          if (str1[k] != 32) {
-            if (((byte) str1[k]) < 32)
+            if (str1[k] < 32)
                return -1;
             return 1;
          }
       for (k=lt; k<len2; k++)
          if (str2[k] != 32) {
-            if (((byte) str2[k]) < 32)
+            if (str2[k] < 32)
                return 1;
             return -1;
          }
@@ -1676,13 +1671,13 @@ public sealed class RTLibrary {
       }
       for (k=lt; k<len1; k++)
          if (str1[k] != 32) {
-            if (((byte) str1[k]) < 32)
+            if (str1[k] < 32)
                return -1;
             return 1;
          }
       for (k=lt; k<len2; k++)
          if (str2[k] != 32) {
-            if (((byte) str2[k]) < 32)
+            if (str2[k] < 32)
                return 1;
             return -1;
          }
@@ -1738,8 +1733,7 @@ public sealed class RTLibrary {
    }
 
    public static int COMMAND_ARGUMENT_COUNT() {
-      int res = (CommandLine.Length-1);
-      return res;
+      return CommandLine.Length-1;
    }
 
    unsafe public static void GET_COMMAND(byte* command, int* length, int* status, int _length_of_command) {
@@ -2361,14 +2355,14 @@ public sealed class RTLibrary {
        DateTime now=DateTime.Now;
 
        if (arg_present(values)) {
-          *(short*)values = (short) now.Year;
-          *(short*)(values+1) = (short) now.Month;
-          *(short*)(values+2) = (short) now.Day;
-          *(short*)(values+3) = (short) getTimeZone(now);
-          *(short*)(values+4) = (short) now.Hour;
-          *(short*)(values+5) = (short) now.Minute;
-          *(short*)(values+6) = (short) now.Second;
-          *(short*)(values+7) = (short) now.Millisecond;
+          *values = (short) now.Year;
+          *(values+1) = (short) now.Month;
+          *(values+2) = (short) now.Day;
+          *(values+3) = (short) getTimeZone(now);
+          *(values+4) = (short) now.Hour;
+          *(values+5) = (short) now.Minute;
+          *(values+6) = (short) now.Second;
+          *(values+7) = (short) now.Millisecond;
        }
        dateAndTimeC(date, time, zone, ldate, ltime, lzone, now);
     }
