@@ -71,7 +71,7 @@ namespace BrasaTro {
 				MethodInfo [] methodInfo = logtype.GetMethods(flags);
 				string match = " "+method+"(";
 				foreach (MethodInfo ml in methodInfo) {
-					string name = ml.ReturnType.ToString()+" "+ml.Name.ToString()+"(";
+					string name = ml.ReturnType.ToString()+" "+ml.Name+"(";
 					ParameterInfo [] pm = ml.GetParameters();
 					for (int jj=0; jj<pm.Length; jj++) {
 						name += pm[jj].ParameterType.ToString();
@@ -84,7 +84,7 @@ namespace BrasaTro {
 						else *buffer = (sbyte)'+';
 
 						buffer++;
-						buffer = (sbyte *)((SByte*)LinkUtils.stpcpy(buffer, name)+1);
+						buffer = LinkUtils.stpcpy(buffer, name)+1;
 					}
 				}
 				buffer[0] = 0;
@@ -126,7 +126,7 @@ namespace BrasaTro {
 
 			ConstructorInfo [] ci = t.GetConstructors();
 			foreach (ConstructorInfo c in ci) {
-				string name = c.MemberType.ToString()+" "+c.Name.ToString()+"(";
+				string name = c.MemberType.ToString()+" "+c.Name+"(";
 				ParameterInfo [] pm = c.GetParameters();
 				for (int jj=0; jj<pm.Length; jj++) {
 					name += pm[jj].ParameterType.ToString();
@@ -136,7 +136,7 @@ namespace BrasaTro {
 
 				*buffer = (sbyte)'-';
 				buffer++;
-				buffer=(sbyte*)((SByte*)LinkUtils.stpcpy(buffer, name)+1);
+				buffer=LinkUtils.stpcpy(buffer, name)+1;
 			}
 			buffer[0] = 0;
 		}
@@ -170,14 +170,14 @@ namespace BrasaTro {
 					if (ml.MemberType != MemberTypes.Field && ml.MemberType != MemberTypes.Property) continue;
 					if ((ml.Name == member) ||
 						(icase && (ml.Name.ToLower() == member.ToLower()))) {
-						if (flags!=0) flags |= 2;
-						flags |= 1;
+						if (flags!=0) flags |= mm_ambiguous;
+						flags |= mm_found;
 						String ltype = null;
 						if (ml.MemberType == MemberTypes.Field) {
 							FieldInfo fieldInfo = logtype.GetField(ml.Name);
 							if (!fieldInfo.IsStatic) {
 								ltype = fieldInfo.FieldType.ToString();
-								flags |= 4;
+								flags |= mm_simple_field;
 							} else {
 								*ldata = 0;
 							}
@@ -193,8 +193,8 @@ namespace BrasaTro {
 						}
 
 						sbyte *ptr = (sbyte*)xbuffer;
-						ptr = (sbyte*)((SByte*)LinkUtils.stpcpy(ptr, ml.Name)+1);
-						ptr = (sbyte*)((SByte*)LinkUtils.stpcpy(ptr, ltype+" "+ml.Name)+1);
+						ptr = LinkUtils.stpcpy(ptr, ml.Name)+1;
+						ptr = LinkUtils.stpcpy(ptr, ltype+" "+ml.Name)+1;
 						*ptr = 0;
 					}
 				}
@@ -238,13 +238,13 @@ namespace BrasaTro {
 							flags |= mm_property | mm_found;
 		
 							ldata = (sbyte*)xbuffer;
-							ldata = (sbyte*)((SByte*)LinkUtils.stpcpy(ldata, ltype.ToString()+" "+propdata.Name)+1);
+							ldata = LinkUtils.stpcpy(ldata, ltype+" "+propdata.Name)+1;
 						}
 					}
 				} else if (fieldInfo.IsStatic) {
 					ldata = (sbyte*)xbuffer;
 					flags = mm_found;
-					ldata = (sbyte*)((SByte*)LinkUtils.stpcpy(ldata, fieldInfo.FieldType.ToString()+ " "+fieldInfo.Name)+1);
+					ldata = LinkUtils.stpcpy(ldata, fieldInfo.FieldType.ToString()+ " "+fieldInfo.Name)+1;
 				}
 			}
 		}
