@@ -30,10 +30,8 @@ namespace Quabeto.Fortran
                 *block = 0x00;
                 block++;
 
-                string arg;
-                foreach (string _arg in args)
+                foreach (string arg in args)
                 {
-                    arg = _arg;
                     n = arg.Length;
                     *(av + ac) = block;
                     ac++;

@@ -17,11 +17,11 @@ namespace Quabeto.Fortran
             if (exception_type.Substring(0,7) == "Quabeto")
                 header="Ftn95 Exception"; else header="Common Language Runtime Exception";
 
-            string message1="";
+            string shown_message="";
             if (message.Length > 0 && message[0] >= '0' && message[0] <= '9')
-                message1="Error ";
+                shown_message="Error ";
 
-            message1 += message;
+            shown_message += message;
 
             Form f=new Form();
 
@@ -49,7 +49,7 @@ namespace Quabeto.Fortran
 
             l = new Label();
             l.Location = new System.Drawing.Point(20,top);
-            l.Text = message1;
+            l.Text = shown_message;
             l.Size = new System.Drawing.Size(1024,18);
             f.Controls.Add(l);
             top += l.Size.Height+14;
@@ -67,7 +67,6 @@ namespace Quabeto.Fortran
             f.Controls.Add(t);
             top += t.Size.Height+16;
 
-            int n = stacktrace.Length;
             string traceline = stacktrace;
 
             string rest = stacktrace;
@@ -100,7 +99,7 @@ namespace Quabeto.Fortran
                 }
                 al.Add(traceline);
             }
-            t.Lines = (string[])al.ToArray(System.Type.GetType("System.String"));
+            t.Lines = (string[])al.ToArray(typeof(string));
             t.Select(0,0);
 
             Button b = new Button();
