@@ -297,7 +297,7 @@ public sealed class RTLibrary {
    //--------------------------- SAY INTRINSIC ---------------------------
    //
    
-   private static string Sayint3(int n) {
+   private static string SayintUnder100(int n) {
       string[] ones = 
       {
          "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine",
@@ -315,28 +315,28 @@ public sealed class RTLibrary {
       return tens[n/10-2]+ " " + ones[r];
    }
 
-   private static string Sayint2(int n) {
+   private static string SayintUnder1000(int n) {
       if (n >= 100) {
-         string s = Sayint3(n/100) + " hundred";
+         string s = SayintUnder100(n/100) + " hundred";
          int r = n%100;
-         if (r != 0) s = s + " and " + Sayint3(n%100);
+         if (r != 0) s = s + " and " + SayintUnder100(n%100);
          return s;
       }
-      return Sayint3(n);
+      return SayintUnder100(n);
    }
    
-   private static string Sayint1(int n) {
+   private static string SayintUnder1000000(int n) {
       if (n >= 1000) {
-         string s = Sayint2(n/1000) + " thousand";
+         string s = SayintUnder1000(n/1000) + " thousand";
          int r = n%1000;
          if (r > 0) {
             s = s + " ";
             if (r < 100) s = s + "and ";
-            s = s + Sayint2(r);
+            s = s + SayintUnder1000(r);
          }
          return s;
       }
-      return Sayint2(n);
+      return SayintUnder1000(n);
    }
    
    public static string Sayint(int n) {
@@ -346,24 +346,24 @@ public sealed class RTLibrary {
          s = "minus ";
       }
       if (n >= 1000000000) {
-         s = s + Sayint1(n/1000000000) + " billion";
+         s = s + SayintUnder1000000(n/1000000000) + " billion";
          n=n%1000000000;
          if (n == 0) return s;
          s = s + " ";
          if (n < 100) s = s + "and ";
       }
       if (n >= 1000000) {
-         s = s + Sayint1(n/1000000) + " million";
+         s = s + SayintUnder1000000(n/1000000) + " million";
          int r = n%1000000;
          if (r > 0) {
             s = s + " ";
             if (r < 100) s = s + "and ";
-            s = s + Sayint1(r);
+            s = s + SayintUnder1000000(r);
             return s;
          }
          return s;
       }
-      return s + Sayint1(n);
+      return s + SayintUnder1000000(n);
 }
 
    //
