@@ -105,8 +105,8 @@ namespace Quabeto.Fortran
         {
             unsafe
             {
-                while ( *q != (sbyte)0 ) *p++ = *q++;
-                *p = (sbyte)0;
+                while ( *q != 0 ) *p++ = *q++;
+                *p = 0;
             }
         }
 
@@ -121,7 +121,7 @@ namespace Quabeto.Fortran
                     *p++ = (sbyte)q[i];
                     i++;
                 }
-                *p = (sbyte)0;
+                *p = 0;
             }
         }
 
@@ -129,8 +129,8 @@ namespace Quabeto.Fortran
         {
             unsafe
             {
-                while ( *q != (sbyte)0 ) *p++ = *q++;
-                *p = (sbyte)0;
+                while ( *q != 0 ) *p++ = *q++;
+                *p = 0;
                 return p;
             }
         }
@@ -146,7 +146,7 @@ namespace Quabeto.Fortran
                     *p++ = (sbyte)q[i];
                     i++;
                 }
-                *p = (sbyte)0;
+                *p = 0;
                 return p;
             }
         }
@@ -155,7 +155,7 @@ namespace Quabeto.Fortran
         {
             unsafe
             {
-                while ( *p != (sbyte)0 ) p = p + 1;
+                while ( *p != 0 ) p = p + 1;
                 return p;
             }
         }

@@ -41,7 +41,7 @@ namespace compiler_test
             q1 = 173;
 			System.Console.WriteLine("TestClass constructor ("+k1+","+k2+","+s+")");
 			deeper=new TestClass1();
-			deeper.key=(int)1024;
+			deeper.key=1024;
         }
 
         public int tcf0()
@@ -99,14 +99,14 @@ namespace compiler_test
 		{
 			string something="Version 1";
 			System.Console.WriteLine("Test function: value is "+something);
-			return (float)42.0;
+			return 42.0f;
 		}
 
 		public static double MyTestFunction2()
 		{
 			string something="Version 1";
 			System.Console.WriteLine("Test function: value is "+something);
-			return (double)42.0;
+			return 42.0;
 		}
 
 		public static bool MyTestFunction3()
@@ -159,7 +159,7 @@ namespace compiler_test
 
 		public static void MyTestSubroutine(object k)
 		{
-			System.Console.WriteLine("Test subroutine: value is "+(object)k);
+			System.Console.WriteLine("Test subroutine: value is "+k);
 		}
 
 	}
