@@ -62,7 +62,7 @@ public sealed class RTLibrary {
       {
          if (allowSalflibcSet == false)
          {
-            allowSalflibc = (val != 0) ? true : false;
+            allowSalflibc = val != 0;
             allowSalflibcSet = true;
          }
       }
@@ -129,12 +129,9 @@ public sealed class RTLibrary {
       return z;
    }
 
-   public static double[] unbox_complex16(object xx) {
-      Complex16 c = (Complex16)xx;
-      double[] res;
-       double[] parts = {c.Real, c.Imaginary};;
-      res = parts;
-      return res;
+   public static double[] unbox_complex16(object boxed) {
+      Complex16 c = (Complex16)boxed;
+      return new double[] {c.Real, c.Imaginary};
    }
 
    // GUESS: compiled code hands over the array's address as a 64-bit integer (an int loses its high half here).
@@ -176,13 +173,13 @@ public sealed class RTLibrary {
 
    // If I knew how to cast array to a Complex16[], then this function and the
    // two above along with the rank would not be necessary.
-   public static double[] unbox_complex16_array(object xx) {
+   public static double[] unbox_complex16_array(object boxed) {
       double[] res = null;
-      Array temp = (Array)xx;
-      // Just to check only that xx is an array. 
+      Array temp = (Array)boxed;
+      // Just to check only that boxed is an array. 
       switch (temp.Rank) {
          case 1: {
-            Complex16[] x1 = (Complex16[])xx;
+            Complex16[] x1 = (Complex16[])boxed;
             int n1 = x1.Length;
             res = new double[n1*2];
             int i1;
@@ -193,7 +190,7 @@ public sealed class RTLibrary {
             }
             break; }
          case 2: {
-            Complex16[,] x2 = (Complex16[,])xx;
+            Complex16[,] x2 = (Complex16[,])boxed;
             int n1 = x2.GetUpperBound(0)+1;
             int n2 = x2.GetUpperBound(1)+1;
             res = new double[n1*n2*2];
@@ -206,7 +203,7 @@ public sealed class RTLibrary {
                }
             break; }
          case 3: {
-            Complex16[,,] x3 = (Complex16[,,])xx;
+            Complex16[,,] x3 = (Complex16[,,])boxed;
             int n1 = x3.GetUpperBound(0)+1;
             int n2 = x3.GetUpperBound(1)+1;
             int n3 = x3.GetUpperBound(2)+1;
@@ -278,11 +275,11 @@ public sealed class RTLibrary {
    public static void ReportUnhandledException(Exception e)
    {
       Microsoft.Win32.RegistryKey key;
-      object o;
+      object launch_setting;
       key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"software\microsoft\.NETFramework");
-      o = key == null ? null : key.GetValue("DbgJITDebugLaunchSetting");
+      launch_setting = key == null ? null : key.GetValue("DbgJITDebugLaunchSetting");
       if (key != null) key.Close();
-      if (o==null || ((int) o)==1)
+      if (launch_setting==null || ((int) launch_setting)==1)
          if (Options.allowSalflibc)
             quabeto_error_report(e.GetType().ToString(), e.Message, e.StackTrace);
          else
@@ -300,7 +297,7 @@ public sealed class RTLibrary {
    //--------------------------- SAY INTRINSIC ---------------------------
    //
    
-   private static string Sayint3(int n) {
+   private static string SayintUnder100(int n) {
       string[] ones = 
       {
          "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine",
@@ -318,28 +315,28 @@ public sealed class RTLibrary {
       return tens[n/10-2]+ " " + ones[r];
    }
 
-   private static string Sayint2(int n) {
+   private static string SayintUnder1000(int n) {
       if (n >= 100) {
-         string s = Sayint3(n/100) + " hundred";
+         string s = SayintUnder100(n/100) + " hundred";
          int r = n%100;
-         if (r != 0) s = s + " and " + Sayint3(n%100);
+         if (r != 0) s = s + " and " + SayintUnder100(n%100);
          return s;
       }
-      return Sayint3(n);
+      return SayintUnder100(n);
    }
    
-   private static string Sayint1(int n) {
+   private static string SayintUnder1000000(int n) {
       if (n >= 1000) {
-         string s = Sayint2(n/1000) + " thousand";
+         string s = SayintUnder1000(n/1000) + " thousand";
          int r = n%1000;
          if (r > 0) {
             s = s + " ";
             if (r < 100) s = s + "and ";
-            s = s + Sayint2(r);
+            s = s + SayintUnder1000(r);
          }
          return s;
       }
-      return Sayint2(n);
+      return SayintUnder1000(n);
    }
    
    public static string Sayint(int n) {
@@ -349,24 +346,24 @@ public sealed class RTLibrary {
          s = "minus ";
       }
       if (n >= 1000000000) {
-         s = s + Sayint1(n/1000000000) + " billion";
+         s = s + SayintUnder1000000(n/1000000000) + " billion";
          n=n%1000000000;
          if (n == 0) return s;
          s = s + " ";
          if (n < 100) s = s + "and ";
       }
       if (n >= 1000000) {
-         s = s + Sayint1(n/1000000) + " million";
+         s = s + SayintUnder1000000(n/1000000) + " million";
          int r = n%1000000;
          if (r > 0) {
             s = s + " ";
             if (r < 100) s = s + "and ";
-            s = s + Sayint1(r);
+            s = s + SayintUnder1000000(r);
             return s;
          }
          return s;
       }
-      return s + Sayint1(n);
+      return s + SayintUnder1000000(n);
 }
 
    //
@@ -508,21 +505,21 @@ public sealed class RTLibrary {
    public static void PrintArray(object obj, bool show_indices) {
       Type t = obj.GetType();
       MethodInfo mGetLength = t.GetMethod("GetLength");
-      MethodInfo mGetLength0 = t.GetMethod("get_Length");
+      MethodInfo mGetTotalLength = t.GetMethod("get_Length");
       MethodInfo mGetRank = t.GetMethod("get_Rank");
       int rank = (int) mGetRank.Invoke(obj, null);
-      int size = (int) mGetLength0.Invoke(obj, null);
-      int[] ab = new int[rank];
-      object[] p1 = new object[1];
-      Type[] p2 = new Type[rank];
+      int size = (int) mGetTotalLength.Invoke(obj, null);
+      int[] lengths = new int[rank];
+      object[] dim_arg = new object[1];
+      Type[] index_types = new Type[rank];
       int i = 0;
       while (i<rank) {
-         p1[0] = i;
-         ab[i] = (int) mGetLength.Invoke(obj, p1);
-         p2[i] = typeof(int);
+         dim_arg[0] = i;
+         lengths[i] = (int) mGetLength.Invoke(obj, dim_arg);
+         index_types[i] = typeof(int);
          i++;
       }
-      MethodInfo mGetValue=t.GetMethod("GetValue", p2);
+      MethodInfo mGetValue=t.GetMethod("GetValue", index_types);
       object[] subscripts = new object[rank];
       i = 0;
       while (i<size) {
@@ -530,8 +527,8 @@ public sealed class RTLibrary {
          k = i;
          for (j=0; j<rank; j++) {
             if (j<rank-1) {
-               subscripts[j] = k % ab[j];
-               k = k / ab[j];
+               subscripts[j] = k % lengths[j];
+               k = k / lengths[j];
             } else
                subscripts[j] = k;
          }
@@ -549,8 +546,7 @@ public sealed class RTLibrary {
    }
 
    unsafe private static bool arg_present(void* p) {
-      bool res = (p != (void*) 0xF0F0F0F0u) && (p != (void*)0);
-      return res;
+      return (p != (void*) 0xF0F0F0F0u) && (p != (void*)0);
    }
 
    unsafe public static void Stop(byte* mess, int len) {
@@ -593,7 +589,7 @@ public sealed class RTLibrary {
       } else {
          System.Console.WriteLine("***Pause: {0}", s);
          System.Console.Write("Press ENTER to continue: ");
-         string answer = System.Console.ReadLine();
+         System.Console.ReadLine();
       }
    }
 
@@ -660,7 +656,7 @@ public sealed class RTLibrary {
             MethodInfo m=c.GetMethod(fun);
             if (m != null) {
                object[] os = m.GetCustomAttributes(true);
-               bool first = false;
+               bool after_first = false;
                foreach (object o in os) {
                   string name=o.ToString();
                   if (name=="Quabeto.Fortran.QuabetoUserInfoAttribute") {
@@ -678,11 +674,11 @@ public sealed class RTLibrary {
                         name += "(" + oi + ")";   // can't have multidim arrays here so treat as non-array
                      }
                   }
-                  if (first)
+                  if (after_first)
                      res = res + ";" + name;
                   else
                      res = res + name;
-                  first = true;
+                  after_first = true;
                }
             }
          }
@@ -816,7 +812,7 @@ public sealed class RTLibrary {
    private static long concat_length;
    public unsafe static void Concat(byte* dest, long d_len, byte* a, long a_len,
          byte* b, long b_len, int pad) {
-      long my_a_len;
+      long copy_len;
       if (dest == null) {
          if (isMultiThreaded) {
             dest = mt_concat_ptr;
@@ -827,20 +823,20 @@ public sealed class RTLibrary {
          }
       }
       
-      my_a_len = d_len;
-      if(my_a_len > a_len) my_a_len = a_len;
-      d_len -= my_a_len;
-      while (my_a_len>0) {
+      copy_len = d_len;
+      if(copy_len > a_len) copy_len = a_len;
+      d_len -= copy_len;
+      while (copy_len>0) {
          *dest++ = *a++;
-         my_a_len--;
+         copy_len--;
       }
       if (b != null) {
-         my_a_len = d_len;
-         if(my_a_len > b_len) my_a_len = b_len;
-         d_len -= my_a_len;
-         while (my_a_len>0) {
+         copy_len = d_len;
+         if(copy_len > b_len) copy_len = b_len;
+         d_len -= copy_len;
+         while (copy_len>0) {
             *dest++ = *b++;
-            my_a_len--;
+            copy_len--;
          }
       }
       if (pad != 0)
@@ -859,7 +855,7 @@ public sealed class RTLibrary {
    
    public unsafe static void Concat(byte* dest, int d_len, byte* a, int a_len,
          byte* b, int b_len, int pad) {
-      int my_a_len;
+      int copy_len;
       if (dest == null) {
          if (isMultiThreaded) {
             dest = mt_concat_ptr;
@@ -870,20 +866,20 @@ public sealed class RTLibrary {
          }
       }
       
-      my_a_len = d_len;
-      if(my_a_len > a_len) my_a_len = a_len;
-      d_len -= my_a_len;
-      while (my_a_len>0) {
+      copy_len = d_len;
+      if(copy_len > a_len) copy_len = a_len;
+      d_len -= copy_len;
+      while (copy_len>0) {
          *dest++ = *a++;
-         my_a_len--;
+         copy_len--;
       }
       if (b != null) {
-         my_a_len = d_len;
-         if(my_a_len > b_len) my_a_len = b_len;
-         d_len -= my_a_len;
-         while (my_a_len>0) {
+         copy_len = d_len;
+         if(copy_len > b_len) copy_len = b_len;
+         d_len -= copy_len;
+         while (copy_len>0) {
             *dest++ = *b++;
-            my_a_len--;
+            copy_len--;
          }
       }
       if (pad != 0)
@@ -1219,8 +1215,7 @@ public sealed class RTLibrary {
    }
    
    unsafe public static string CharacterToString(byte* ptr, int len) {
-      string s = new string((sbyte*) ptr, 0, len);
-      return s;
+      return new string((sbyte*) ptr, 0, len);
    }
    
    unsafe public static void StringToCharacter(string str, byte* res, int len) {
@@ -1272,9 +1267,9 @@ public sealed class RTLibrary {
 
    public static Complex16 dcdiv(ref Complex16 A, ref Complex16 B) {
       Complex16 ans;
-      double dr=((double) B.Real) * ((double) B.Real) + ((double) B.Imaginary) * ((double) B.Imaginary);
-      ans.Real =  (((double) A.Real) * ((double) B.Real) + ((double)A.Imaginary) * ((double)B.Imaginary))/dr;
-      ans.Imaginary = ((-(double)A.Real) * ((double)B.Imaginary) + ((double)A.Imaginary) * ((double)B.Real))/dr;
+      double dr=B.Real * B.Real + B.Imaginary * B.Imaginary;
+      ans.Real =  (A.Real * B.Real + A.Imaginary * B.Imaginary)/dr;
+      ans.Imaginary = (-A.Real * B.Imaginary + A.Imaginary * B.Real)/dr;
       return ans;
    }
 
@@ -1330,7 +1325,7 @@ public sealed class RTLibrary {
       if (k<=0 || j==0) return i;
       if (k>64) k=64;
       if (k==64)
-         n = unchecked((ulong) 0xffffffffffffffffUL);
+         n = 0xffffffffffffffffUL;
       else
          n = (((ulong)1)<<(int)k)-1;
       m = ~n;
@@ -1650,13 +1645,13 @@ public sealed class RTLibrary {
       }
       for (k=lt; k<len1; k++)
          if (str1[k] != 32) {
-            if (((byte) str1[k]) < 32)
+            if (str1[k] < 32)
                return -1;
             return 1;
          }
       for (k=lt; k<len2; k++)
          if (str2[k] != 32) {
-            if (((byte) str2[k]) < 32)
+            if (str2[k] < 32)
                return 1;
             return -1;
          }
@@ -1676,13 +1671,13 @@ public sealed class RTLibrary {
       }
       for (k=lt; k<len1; k++)
          if (str1[k] != 32) {
-            if (((byte) str1[k]) < 32)
+            if (str1[k] < 32)
                return -1;
             return 1;
          }
       for (k=lt; k<len2; k++)
          if (str2[k] != 32) {
-            if (((byte) str2[k]) < 32)
+            if (str2[k] < 32)
                return 1;
             return -1;
          }
@@ -1720,12 +1715,12 @@ public sealed class RTLibrary {
       while(i < n)
       {
             bool needsQuotes;
-            string arg2=CommandLine[i];
-            needsQuotes = arg2.IndexOf(' ') != -1;
+            string arg=CommandLine[i];
+            needsQuotes = arg.IndexOf(' ') != -1;
             if (needsQuotes)
-               sb.AppendFormat("\"{0}\"", arg2);
+               sb.AppendFormat("\"{0}\"", arg);
             else
-               sb.Append(arg2);
+               sb.Append(arg);
             if (i < n-1) sb.Append(' ');
             i++;
       }
@@ -1738,8 +1733,7 @@ public sealed class RTLibrary {
    }
 
    public static int COMMAND_ARGUMENT_COUNT() {
-      int res = (CommandLine.Length-1);
-      return res;
+      return CommandLine.Length-1;
    }
 
    unsafe public static void GET_COMMAND(byte* command, int* length, int* status, int _length_of_command) {
@@ -1804,16 +1798,16 @@ public sealed class RTLibrary {
    }
 
    unsafe public static void CopyCharacter(byte* src, byte* dest, int src_len, int dest_len) {
-      byte[] xx;
+      byte[] copy;
       int k;
       if ((uint) src < (uint) dest && ((uint)src+src_len) > (uint) dest) {
          // Make a copy of the source array that does not alias the
          // destination
-         xx = new byte[src_len];
+         copy = new byte[src_len];
          for (k=0; k<src_len; k++) 
-            xx[k]=src[k];
+            copy[k]=src[k];
          for (k=0; k<src_len && dest_len>0; k++, dest_len--) 
-            *dest++ = xx[k];
+            *dest++ = copy[k];
       } else
          while (src_len>0 && dest_len>0) {
             *dest++ = *src++;
@@ -1824,16 +1818,16 @@ public sealed class RTLibrary {
    }
 
    unsafe public static void CopyCharacter(byte* src, byte* dest, long src_len, long dest_len) {
-      byte[] xx;
+      byte[] copy;
       long k;
       if ((uint) src < (uint) dest && ((uint)src+src_len) > (uint) dest) {
          // Make a copy of the source array that does not alias the
          // destination
-         xx = new byte[src_len];
+         copy = new byte[src_len];
          for (k=0; k<src_len; k++) 
-            xx[k]=src[k];
+            copy[k]=src[k];
          for (k=0; k<src_len && dest_len>0; k++, dest_len--) 
-            *dest++ = xx[k];
+            *dest++ = copy[k];
       } else
          while (src_len>0 && dest_len>0) {
             *dest++ = *src++;
@@ -2050,27 +2044,27 @@ public sealed class RTLibrary {
    
    public static int CheckStrBounds(int i, int ubound, int len) {
       bool low=false, high=false;
-      string s1, s2;
-      int s3;
+      string fault, point;
+      int error_number;
       if (len>-1) {
          if (i>ubound || i<1)
             high=true;
          else if (i+len>ubound) low=true;
          if (high || low) {
-            s1 = "too high";
+            fault = "too high";
             if (low) {
                i=i+len;
-               s3 = 17;
-               s2 = "ending point";
+               error_number = 17;
+               point = "ending point";
             } else {
-               s3 = 12;
-               s2 = "starting point";
-               if (i<1) s1 = "too low";
+               error_number = 12;
+               point = "starting point";
+               if (i<1) fault = "too low";
             }
             throw
                new BoundsException (
                      String.Format("{2}: Substring {3}, {0}, is {4} (valid range is 1..{1})",
-                     i, ubound, s3, s2, s1));
+                     i, ubound, error_number, point, fault));
          }
       }
       return i;
@@ -2361,14 +2355,14 @@ public sealed class RTLibrary {
        DateTime now=DateTime.Now;
 
        if (arg_present(values)) {
-          *(short*)values = (short) now.Year;
-          *(short*)(values+1) = (short) now.Month;
-          *(short*)(values+2) = (short) now.Day;
-          *(short*)(values+3) = (short) getTimeZone(now);
-          *(short*)(values+4) = (short) now.Hour;
-          *(short*)(values+5) = (short) now.Minute;
-          *(short*)(values+6) = (short) now.Second;
-          *(short*)(values+7) = (short) now.Millisecond;
+          *values = (short) now.Year;
+          *(values+1) = (short) now.Month;
+          *(values+2) = (short) now.Day;
+          *(values+3) = (short) getTimeZone(now);
+          *(values+4) = (short) now.Hour;
+          *(values+5) = (short) now.Minute;
+          *(values+6) = (short) now.Second;
+          *(values+7) = (short) now.Millisecond;
        }
        dateAndTimeC(date, time, zone, ldate, ltime, lzone, now);
     }
@@ -2423,10 +2417,10 @@ public sealed class RTLibrary {
       public float x;
    }
       
-   public static Object UndefArrayInit(Object foo) {
-      Type t = foo.GetType();
+   public static Object UndefArrayInit(Object array) {
+      Type t = array.GetType();
       if (!t.IsArray || !t.GetElementType().IsValueType) 
-         return foo;   // Not a suitable case
+         return array;   // Not a suitable case
       string s = t.GetElementType().ToString();
       Object64 o64 = new Object64();
       o64.i = unchecked((long) 0x8080808080808080L);
@@ -2445,12 +2439,12 @@ public sealed class RTLibrary {
       else if (s == "System.Int16")
          p[0] = unchecked((short) 0x8080);
       else
-         return foo;   // Not a suitable case
+         return array;   // Not a suitable case
 
       int rank = t.GetArrayRank();
       int[] indices = new int[rank];
       int[] ub = new int[rank];
-      Array x = (Array) foo;
+      Array x = (Array) array;
       for (int i=0; i<rank; i++) {
          ub[i] = x.GetLength(i)-1;
          indices[i] = 0;
@@ -2462,7 +2456,7 @@ public sealed class RTLibrary {
       ta[1] = p[1].GetType();
       MethodInfo mSetValue=t.GetMethod("SetValue", ta);
       for (int i=0; i<size; i++) {
-         mSetValue.Invoke(foo, p);
+         mSetValue.Invoke(array, p);
          if (i+1==size) break;
          for (int j=0; j<rank; j++) {
             if (indices[j] < ub[j]) {
@@ -2473,24 +2467,24 @@ public sealed class RTLibrary {
             }
          }
       }
-      return foo;
+      return array;
    }
 
-   public static int ArrayGetLength(Object foo, int dim) {
-      Type t=foo.GetType();
+   public static int ArrayGetLength(Object array, int dim) {
+      Type t=array.GetType();
       if (!t.IsArray) return 1;
-      Array x=(Array) foo;
+      Array x=(Array) array;
       if (dim == -0x0f0f0f10) return x.Length;
       return x.GetLength(dim-1);
    }
    
-   public static int ArrayGetLowerBound(Object foo, int dim) {
-      Array x=(Array) foo;
+   public static int ArrayGetLowerBound(Object array, int dim) {
+      Array x=(Array) array;
       return x.GetLowerBound(dim-1);
    }
    
-   public static int ArrayGetUpperBound(Object foo, int dim) {
-      Array x=(Array) foo;
+   public static int ArrayGetUpperBound(Object array, int dim) {
+      Array x=(Array) array;
       return x.GetUpperBound(dim-1);
    }
 }
