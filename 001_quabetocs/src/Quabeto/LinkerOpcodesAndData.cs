@@ -189,7 +189,7 @@ namespace Quabeto {
 			op_info [ms_op_stfld] = new opcode_info (OpCodes.Stfld, 2, 0);
 			op_info [ms_op_ldsfld] = new opcode_info (OpCodes.Ldsfld, 0, 1);
 			op_info [ms_op_ldsflda] = new opcode_info (OpCodes.Ldsflda, 0, 1);
-			op_info [128] = new opcode_info (OpCodes.Stsfld, 1, 0);
+			op_info [OpCodes.Stsfld.Value] = new opcode_info (OpCodes.Stsfld, 1, 0);
 			op_info [ms_op_stobj] = new opcode_info (OpCodes.Stobj, 2, 0);
 			op_info [ms_op_conv_ovf_i1_un] = new opcode_info (OpCodes.Conv_Ovf_I1_Un, 1, 1);
 			op_info [ms_op_conv_ovf_i2_un] = new opcode_info (OpCodes.Conv_Ovf_I2_Un, 1, 1);

@@ -425,7 +425,7 @@ namespace Quabeto
                         if ((symDoc != null) && (source_file == CurrentSourceFileName) &&
                             (il_gen != null))
                         {
-                            il_gen.MarkSequencePoint(symDoc, line_number, 0, line_number, ms_op_conv_ovf_i4_un);
+                            il_gen.MarkSequencePoint(symDoc, line_number, 0, line_number, 132);   // to the end of a free-form line
                         }
                         if (!contains_line_number_info)
                         {
@@ -1055,7 +1055,7 @@ namespace Quabeto
                                 il_gen.Emit(OpCodes.Call, get_type(static_type).GetMethod("get_" + static_field));
                                 break;
                             }
-                            else if (opn_id12 == 128)
+                            else if (opn_id12 == OpCodes.Stsfld.Value)
                             {
                                 il_gen.Emit(OpCodes.Call, get_type(static_type).GetMethod("set_" + static_field));
                                 break;
