@@ -24,7 +24,7 @@ namespace Quabeto
             int rec_start;
             int rec_type_pos;
             int rec_type;
-            int i, i2, i3;
+            int i, i2;
             int int_in;
             int int_in1;                             // input integer operand from dbk
             int int_in2;
@@ -45,7 +45,7 @@ namespace Quabeto
             {
                 // extract the length and the type of the next DBK record
                 rec_start = n;
-                rec_length = (int)file_data[n];
+                rec_length = file_data[n];
                 n++;
                 // see if the record length is a simple byte or an extended truly-signed int32
                 if (rec_length == 0)
@@ -55,7 +55,7 @@ namespace Quabeto
                 // calculate start of next DBK record
                 rec_type_pos = n;
                 end_of_record = n + rec_length;
-                rec_type = (int)file_data[n];
+                rec_type = file_data[n];
                 n++;
                 if (show_records)
                 {
@@ -80,7 +80,7 @@ namespace Quabeto
                     case 78: // EATTACH_ATTRIBUTE
                         int_in1 = utils.bytes_to_int32(file_data, ref n);
                         int_in = utils.bytes_to_int32(file_data, ref n);
-                        grade = (int)file_data[n];
+                        grade = file_data[n];
                         n++;
                         object[] constructor_args_obj = new object[int_in];
                         Type[] constructor_args_type = new Type[int_in];
@@ -209,7 +209,7 @@ namespace Quabeto
                         break;
 
                     case 65: // EPRINT_ILTOS
-                        int_in = (int)file_data[n];
+                        int_in = file_data[n];
                         n++;
                         print_il_top_of_stack(il_gen, int_in);
                         break;
@@ -220,7 +220,7 @@ namespace Quabeto
                         break;
 
                     case 62:	// EDECLARE_EQUIVALENCE
-                        int_in = (int)file_data[n];
+                        int_in = file_data[n];
                         n++;
                         if (int_in == 2)
                         {
@@ -253,8 +253,7 @@ namespace Quabeto
                         }
                         else
                         {
-                            i3 = all_equivalence_blocks.Count;
-                            block = (equivalence_block)all_equivalence_blocks[i3 - 1];
+                            block = (equivalence_block)all_equivalence_blocks[all_equivalence_blocks.Count - 1];
                         }
                         if ((int_in & 4) != 0) block.is_static = true;
 
@@ -381,7 +380,7 @@ namespace Quabeto
                         break;
 
                     case 42:		// ETYPE_COMPLEX
-                        int use_single = (int)file_data[n];
+                        int use_single = file_data[n];
                         n++;
                         String component = "Real";
                         if ((use_single & 2) != 0) component = "Imaginary";
@@ -444,7 +443,7 @@ namespace Quabeto
                         if (target_arg_no < 0) break;       // alternate return
                         grade = utils.bytes_to_int32(file_data, ref n);
                         str = utils.bytes_to_string(file_data, ref n).ToLower();
-                        int arg_rank = (int)file_data[n];
+                        int arg_rank = file_data[n];
                         n++;
                         bool uses_extents = (file_data[n] != 0);
                         n++;
@@ -561,7 +560,7 @@ namespace Quabeto
                     case 25: 	// ECOMMON_HANDLE
                         int common_id = utils.bytes_to_int32(file_data, ref n);
                         bool com_blk_with_lit_arg_ps = ((common_id & 0x80000000) != 0x0);
-                        common_id = (int)(common_id & 0x7FFFFFFF);
+                        common_id = common_id & 0x7FFFFFFF;
                         if (com_blk_with_lit_arg_ps)
                             str = utils.bytes_to_string(file_data, ref n);
                         else
@@ -643,7 +642,7 @@ namespace Quabeto
                         str = utils.bytes_to_string(file_data, ref n);
                         fixLocalName(ref str, false);
                         bool gl_variable_exists_elsewhere = (gl_variable_id & 0x80000000) != 0;
-                        gl_variable_id = (int)(gl_variable_id & 0x7FFFFFFF);
+                        gl_variable_id = gl_variable_id & 0x7FFFFFFF;
 
                         if (gl_variable_exists_elsewhere)
                         {                // the global already exists in another routine
@@ -943,7 +942,6 @@ namespace Quabeto
 
                     case 2:
                         //DECLARE_SUBROUTINE }
-                        int public_routine = file_data[n];
                         processing_entry_point = ((file_data[n] & 4) != 0);
                         start_of_routine = rec_start;
                         n++;
@@ -1102,7 +1100,7 @@ namespace Quabeto
                             equivalence_item item = v2.equivalence_block.first_item;
                             while (item.name != v2.name) item = item.next;
                             // mode is ignored here.
-                            il_gen.Emit(op_info[opn_id5].op, (FieldInfo)item.field);
+                            il_gen.Emit(op_info[opn_id5].op, item.field);
                             break;
                         }
 
@@ -1145,7 +1143,7 @@ namespace Quabeto
                         break;
 
                     case 69: // ETRY_END
-                        Label old_try_block = (Label)all_try_blocks.Pop();
+                        all_try_blocks.Pop();
                         il_gen.EndExceptionBlock();
                         break;
                     case 8: // DT_ILTEST
@@ -1222,7 +1220,7 @@ namespace Quabeto
 
                     case 23: // EMATHFN
                         str = utils.bytes_to_string(file_data, ref n);
-                        int nargs = (int)file_data[n];
+                        int nargs = file_data[n];
                         n++;
                         Type maths_class = typeof(System.Math);
                         MethodInfo mm;
@@ -1288,14 +1286,14 @@ namespace Quabeto
                         int side = utils.bytes_to_int32(file_data, ref n);
                         if (side == -1)
                         {
-                            debuginfo_stream.WriteByte((int)0);
+                            debuginfo_stream.WriteByte(0);
                             byte[] blob = debuginfo_stream.ToArray();
                             if (blob.Length > 4)	// 4 is just a guess as to how short it can be.
                             {
                                 Type dbg_info_attr = typeof(Quabeto.Fortran.DebugInfoAttribute);
                                 Type[] dbg_info_attr_arg = new Type[1];
                                 object[] dbg_info_attr_val = new object[1];
-                                dbg_info_attr_val[0] = (object)blob;
+                                dbg_info_attr_val[0] = blob;
                                 dbg_info_attr_arg[0] = typeof(byte[]);
                                 ConstructorInfo dbg_info_attr_constructor = dbg_info_attr.GetConstructor(dbg_info_attr_arg);
                                 CustomAttributeBuilder dbg_info_attr_cb = new
@@ -1311,7 +1309,7 @@ namespace Quabeto
                         MemoryStream debuginfo_stream1 = new MemoryStream();
                         int dbg_var_id = utils.bytes_to_int32(file_data, ref n);
                         if (dbg_var_id == -1) break;        // Otherwise, ignore, the common block will sort it out.
-                        string dummy = debuginfo_to_stream(dbg_var_id, ref debuginfo_stream1, ref n, file_data);
+                        debuginfo_to_stream(dbg_var_id, ref debuginfo_stream1, ref n, file_data);
                         variable dblock = (variable)all_things[dbg_var_id];
                         if (dblock == null) break;
                         attach_dbg_attribute((FieldBuilder)dblock.builder, debuginfo_stream1);
