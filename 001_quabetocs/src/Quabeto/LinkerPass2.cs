@@ -24,10 +24,8 @@ namespace Quabeto
             int rec_start;
             int rec_type_pos;
             int rec_type;
-            int i, i2;
-            int int_in;
-            int int_in1;                             // input integer operand from dbk
-            int int_in2;
+            int i;
+            int int_in;                              // input integer operand from dbk
             int target_arg_no;
             int grade;                               // requested side-effect type of dup'd function
             string str;
@@ -78,7 +76,7 @@ namespace Quabeto
                         break;
 
                     case 78: // EATTACH_ATTRIBUTE
-                        int_in1 = utils.bytes_to_int32(file_data, ref n);
+                        int attribute_type_id = utils.bytes_to_int32(file_data, ref n);
                         int_in = utils.bytes_to_int32(file_data, ref n);
                         grade = file_data[n];
                         n++;
@@ -86,8 +84,8 @@ namespace Quabeto
                         Type[] constructor_args_type = new Type[int_in];
                         for (i = 0; i < int_in; i++)
                         {
-                            int_in2 = utils.bytes_to_int32(file_data, ref n);
-                            constructor_args_type[i] = (Type)all_types[int_in2];
+                            int arg_type_id = utils.bytes_to_int32(file_data, ref n);
+                            constructor_args_type[i] = (Type)all_types[arg_type_id];
                             int rank = utils.bytes_to_int32(file_data, ref n);
                             if (constructor_args_type[i] == typeof(string))
                             {
@@ -173,7 +171,7 @@ namespace Quabeto
                                 error("Can't handle attribute type");
                             }
                         }
-                        attach_user_attribute((Type)all_types[int_in1], constructor_args_type,
+                        attach_user_attribute((Type)all_types[attribute_type_id], constructor_args_type,
                                           constructor_args_obj, grade);
                         break;
 
@@ -186,11 +184,11 @@ namespace Quabeto
                         byte[] resource_array = new byte[rec_length - 1];
                         System.Array.Copy(file_data, n, resource_array, 0, rec_length - 1);
                         if (TempResourceFile == null) TempResourceFile = Path.GetTempFileName();
-                        FileStream f1 = new FileStream(TempResourceFile, FileMode.Create);
-                        BinaryWriter w = new BinaryWriter(f1);
-                        w.Write(resource_array);
-                        w.Close();
-                        f1.Close();
+                        FileStream resource_stream = new FileStream(TempResourceFile, FileMode.Create);
+                        BinaryWriter resource_writer = new BinaryWriter(resource_stream);
+                        resource_writer.Write(resource_array);
+                        resource_writer.Close();
+                        resource_stream.Close();
                         // the XP manifest is appended in run_link: a call of FRTSUP makes a Windows application later
                         resource_file = TempResourceFile;
                         break;
@@ -202,10 +200,10 @@ namespace Quabeto
 
                     // Implement DT_ANON_TASK;
                     case 66: // EANON_TASK
-                        ConstructorInfo[] bi1 = typeof(System.Threading.ThreadStart).GetConstructors();
-                        il_gen.Emit(OpCodes.Newobj, bi1[0]);
-                        bi1 = (typeof(System.Threading.Thread)).GetConstructors();
-                        il_gen.Emit(OpCodes.Newobj, bi1[0]);
+                        ConstructorInfo[] constructors = typeof(System.Threading.ThreadStart).GetConstructors();
+                        il_gen.Emit(OpCodes.Newobj, constructors[0]);
+                        constructors = (typeof(System.Threading.Thread)).GetConstructors();
+                        il_gen.Emit(OpCodes.Newobj, constructors[0]);
                         break;
 
                     case 65: // EPRINT_ILTOS
@@ -324,8 +322,8 @@ namespace Quabeto
                         }
                         else if (rec_type == 81)
                         {
-                            MethodInfo m1 = find_type.GetMethod(method_string, argument_types);
-                            il_gen.Emit(OpCodes.Call, m1);
+                            MethodInfo overload = find_type.GetMethod(method_string, argument_types);
+                            il_gen.Emit(OpCodes.Call, overload);
                             break;
                         }
                         else
@@ -585,10 +583,10 @@ namespace Quabeto
                     case 14:
                         int return_id = utils.bytes_to_int32(file_data, ref n);
                         str = utils.bytes_to_string(file_data, ref n);
-                        target_arg_no = file_data[n];
+                        int call_flags = file_data[n];
                         n++;
-                        bool define_subr_if_needed = ((target_arg_no & 1) != 0x0);
-                        bool stdcallp = ((target_arg_no & 2) == 0x2);
+                        bool define_subr_if_needed = ((call_flags & 1) != 0x0);
+                        bool stdcallp = ((call_flags & 2) == 0x2);
 
                         if (stdcallp)
                         {
@@ -629,7 +627,7 @@ namespace Quabeto
                         all_things[return_id] = this_function.function;
                         called_functions[return_id] = this_function;
                         Type func_type = (Type)all_types[frt];
-                        if ((target_arg_no & 8) != 0) func_type = the_void_type;
+                        if ((call_flags & 8) != 0) func_type = the_void_type;
 
                         if (this_function != null && !define_subr_if_needed)
                             validate_function_arguments(func_type, the_types,
@@ -660,14 +658,14 @@ namespace Quabeto
                     case 1: 		// EDECLARE_LOCAL
                         int id = utils.bytes_to_int32(file_data, ref n);
                         int id_type = utils.bytes_to_int32(file_data, ref n);
-                        variable v1 = (variable)all_things[id];
-                        v1.type = (Type)all_types[id_type];
-                        if (v1.equivalence_block == null)
+                        variable local_var = (variable)all_things[id];
+                        local_var.type = (Type)all_types[id_type];
+                        if (local_var.equivalence_block == null)
                         {
-                            v1.builder = il_gen.DeclareLocal(v1.type);
-                            ((LocalBuilder)v1.builder).SetLocalSymInfo(v1.name);
+                            local_var.builder = il_gen.DeclareLocal(local_var.type);
+                            ((LocalBuilder)local_var.builder).SetLocalSymInfo(local_var.name);
                         }
-                        v1.v_mode = 1;
+                        local_var.v_mode = 1;
                         break;
 
                     case 17:		// EDECLARE_BLOCK_ATOM
@@ -682,14 +680,14 @@ namespace Quabeto
                         {
                             block_size = utils.bytes_to_int32(file_data, ref n);
                         }
-                        v1 = (variable)all_things[v_id];
-                        v1.type = find_block_type(base_type, block_size);
-                        if (v1.equivalence_block == null)
+                        local_var = (variable)all_things[v_id];
+                        local_var.type = find_block_type(base_type, block_size);
+                        if (local_var.equivalence_block == null)
                         {
-                            v1.builder = il_gen.DeclareLocal(v1.type);
-                            ((LocalBuilder)v1.builder).SetLocalSymInfo(v1.name, 0, 9999);
+                            local_var.builder = il_gen.DeclareLocal(local_var.type);
+                            ((LocalBuilder)local_var.builder).SetLocalSymInfo(local_var.name, 0, 9999);
                         }
-                        v1.v_mode = 1;
+                        local_var.v_mode = 1;
                         break;
 
                     case 19:		// EDECLARE_STATIC_BLOCK_ATOM
@@ -1000,8 +998,8 @@ namespace Quabeto
 
                     case 74:
                         int opn_id1 = utils.bytes_to_int16(file_data, ref n);
-                        i2 = utils.bytes_to_int32(file_data, ref n);
-                        il_gen.Emit(op_info[opn_id1].op, (Type)all_types[i2]);
+                        int operand_type_id = utils.bytes_to_int32(file_data, ref n);
+                        il_gen.Emit(op_info[opn_id1].op, (Type)all_types[operand_type_id]);
                         break;
 
                     case 6: 		// UNARY MSIL INSTRUCTION
@@ -1078,39 +1076,39 @@ namespace Quabeto
                         {
                             fatal_error("Bad DBK - msil_handle " + int_in + " is not defined");
                         }
-                        variable v2 = (variable)all_things[int_in];
+                        variable operand_var = (variable)all_things[int_in];
                         if (opn_id5 == -1)
                         {
-                            if (v2.equivalence_block == null)
+                            if (operand_var.equivalence_block == null)
                             {
-                                fatal_error("Missing EQUIVALENCE block for " + v2.name);
+                                fatal_error("Missing EQUIVALENCE block for " + operand_var.name);
                             }
-                            if (v2.v_mode == 2)
+                            if (operand_var.v_mode == 2)
                             {
-                                il_gen.Emit(OpCodes.Ldsflda, (FieldBuilder)v2.equivalence_block.container);
+                                il_gen.Emit(OpCodes.Ldsflda, (FieldBuilder)operand_var.equivalence_block.container);
                             }
                             else
                             {
-                                il_gen.Emit(OpCodes.Ldloca, (LocalBuilder)v2.equivalence_block.container);
+                                il_gen.Emit(OpCodes.Ldloca, (LocalBuilder)operand_var.equivalence_block.container);
                             }
                             break;
                         }
-                        if (v2.equivalence_block != null)
+                        if (operand_var.equivalence_block != null)
                         {
-                            equivalence_item item = v2.equivalence_block.first_item;
-                            while (item.name != v2.name) item = item.next;
+                            equivalence_item item = operand_var.equivalence_block.first_item;
+                            while (item.name != operand_var.name) item = item.next;
                             // mode is ignored here.
                             il_gen.Emit(op_info[opn_id5].op, item.field);
                             break;
                         }
 
-                        if (v2.v_mode == 1)
+                        if (operand_var.v_mode == 1)
                         {
-                            il_gen.Emit(op_info[opn_id5].op, (LocalBuilder)v2.builder);
+                            il_gen.Emit(op_info[opn_id5].op, (LocalBuilder)operand_var.builder);
                         }
-                        else if (v2.v_mode == 2)
+                        else if (operand_var.v_mode == 2)
                         {
-                            il_gen.Emit(op_info[opn_id5].op, (FieldBuilder)v2.builder);
+                            il_gen.Emit(op_info[opn_id5].op, (FieldBuilder)operand_var.builder);
                         }
                         break;
 
@@ -1223,11 +1221,11 @@ namespace Quabeto
                         int nargs = file_data[n];
                         n++;
                         Type maths_class = typeof(System.Math);
-                        MethodInfo mm;
-                        if (nargs != 0) mm = maths_class.GetMethod(str, two_double_arguments);
-                        else mm = (maths_class.GetMethod(str, one_double_argument));
-                        if (mm == null) error("Math function " + str + " does not exist");
-                        il_gen.Emit(OpCodes.Call, mm);
+                        MethodInfo math_function;
+                        if (nargs != 0) math_function = maths_class.GetMethod(str, two_double_arguments);
+                        else math_function = (maths_class.GetMethod(str, one_double_argument));
+                        if (math_function == null) error("Math function " + str + " does not exist");
+                        il_gen.Emit(OpCodes.Call, math_function);
                         break;
 
                     case 29: 	//EFIND_FUNCTION
@@ -1235,11 +1233,11 @@ namespace Quabeto
                         MethodInfo mi = null;
                         str = utils.bytes_to_string(file_data, ref n);
                         String libname = utils.bytes_to_string(file_data, ref n);
-                        Type[] jj = get_arguments(end_of_record, n, file_data, false);
-                        Type tt = Type.GetType(libname);
-                        if (tt == null)
+                        Type[] lib_arg_types = get_arguments(end_of_record, n, file_data, false);
+                        Type lib_class = Type.GetType(libname);
+                        if (lib_class == null)
                             fatal_error("Could not open class " + libname);
-                        mi = tt.GetMethod(str, jj);
+                        mi = lib_class.GetMethod(str, lib_arg_types);
                         if (mi == null)
                             fatal_error("System function " + libname + "::" + str + " does not exist");
                         il_gen.Emit(OpCodes.Call, mi);
@@ -1247,11 +1245,11 @@ namespace Quabeto
 
                     case 38:
                         // 	DT_PUSHSTRING:
-                        i2 = utils.bytes_to_int32(file_data, ref n);
+                        int string_length = utils.bytes_to_int32(file_data, ref n);
                         // Use const_array to hold the id:
-                        byte[] const_array = new byte[i2];
-                        if (i2 > 0) System.Array.Copy(file_data, n, const_array, 0, i2);
-                        if (i2 == 0)
+                        byte[] const_array = new byte[string_length];
+                        if (string_length > 0) System.Array.Copy(file_data, n, const_array, 0, string_length);
+                        if (string_length == 0)
                         {
                             str = "";
                         }
@@ -1259,7 +1257,7 @@ namespace Quabeto
                         {
                             fixed (byte* p = &const_array[0])
                             {
-                                str = new string((sbyte*)p, 0, i2);
+                                str = new string((sbyte*)p, 0, string_length);
                             }
                         }
                         il_gen.Emit(OpCodes.Ldstr, str);
