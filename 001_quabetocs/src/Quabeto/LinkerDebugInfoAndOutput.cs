@@ -16,7 +16,7 @@ namespace Quabeto
 			ref int k, 
 			byte[] data)
 		{
-			string s2=utils.bytes_to_string(data, ref k);
+			string name=utils.bytes_to_string(data, ref k);
 			int mangle_dbg_flags=utils.bytes_to_int32(data,ref k); // flags
 			if ((mangle_dbg_flags & mdf_equivalenced) == mdf_equivalenced)
 			{
@@ -36,7 +36,7 @@ namespace Quabeto
 
 					if (item!=null)
 					{
-						s2="{"+vname+",+"+item.offset+"}"+s2;					
+						name="{"+vname+",+"+item.offset+"}"+name;					
 					}
 				}
 			}
@@ -47,14 +47,14 @@ namespace Quabeto
 				variable tvar=(variable)all_things[id];
 				if (tvar!=null && tvar.builder!=null)
 				{
-					s2 = "{"+((FieldBuilder)tvar.builder).Name +
-							"}" + s2;
+					name = "{"+((FieldBuilder)tvar.builder).Name +
+							"}" + name;
 				}
 			}
 			if ((mangle_dbg_flags & mdf_premangled) == mdf_premangled)
 				mangle_dbg_flags = mangle_dbg_flags | mdf_mangled;
 
-			string_to_stream(s2, s);
+			string_to_stream(name, s);
 	
 			int_to_stream(mangle_dbg_flags, s);
 
@@ -70,23 +70,23 @@ namespace Quabeto
 
 			if ((mangle_dbg_flags & 1) == 1) // these debuginfo entires have array bound challenges
 			{
-				int i1, l1, m, v2, v3;
-				i1 = utils.bytes_to_int32 (data, ref k);
-				l1 = 1;
-				int_to_stream(i1, s);
-				v3 = utils.bytes_to_int32 (data, ref k);
-				int_to_stream(v3, s);
-				for (m=0;m<i1;m++)
+				int dimension_count, bit, m, bound_flags, value;
+				dimension_count = utils.bytes_to_int32 (data, ref k);
+				bit = 1;
+				int_to_stream(dimension_count, s);
+				value = utils.bytes_to_int32 (data, ref k);
+				int_to_stream(value, s);
+				for (m=0;m<dimension_count;m++)
 				{
-					v2 = utils.bytes_to_int32 (data, ref k);
-					int_to_stream(v2, s);
-					l1 = 1;
+					bound_flags = utils.bytes_to_int32 (data, ref k);
+					int_to_stream(bound_flags, s);
+					bit = 1;
 					for (int j=0;j<5;j++)
 					{
-						v3 = utils.bytes_to_int32 (data, ref k);
-						if ((v2 & l1) == l1 && v3 > 0) 
+						value = utils.bytes_to_int32 (data, ref k);
+						if ((bound_flags & bit) == bit && value > 0) 
 						{
-							variable tvar=(variable)all_things[v3];
+							variable tvar=(variable)all_things[value];
 							if (tvar!=null)
 							{
 								string_to_stream (tvar.name, s);
@@ -98,9 +98,9 @@ namespace Quabeto
 						}
 						else
 						{	
-							int_to_stream(v3, s);
+							int_to_stream(value, s);
 						}
-						l1 <<= 1;
+						bit <<= 1;
 					}
 				}
 			}
@@ -108,15 +108,15 @@ namespace Quabeto
 
 			if ((mangle_dbg_flags & 0x80) == 0x80)
 			{
-				int i1;
+				int byte_count;
 				// here is the same kind of treatment for dimen_buffers and
 				// the existence of buffer types line 999999
-				i1 = utils.bytes_to_int32(data, ref k);
-				int_to_stream(i1, s);
-				while (i1>0)
+				byte_count = utils.bytes_to_int32(data, ref k);
+				int_to_stream(byte_count, s);
+				while (byte_count>0)
 				{	
 					int_to_stream(utils.bytes_to_int32(data, ref k), s);
-					i1 = i1 - 4;
+					byte_count = byte_count - 4;
 				}
 			}
 		
@@ -136,7 +136,7 @@ namespace Quabeto
 				else
 					int_to_stream(j, s);
 			}
-			return s2;
+			return name;
 		}
 
 		public static void attach_user_attribute ( Type att_type,
@@ -145,8 +145,7 @@ namespace Quabeto
                                               int target )
 		{
 			CustomAttributeBuilder userattr;
-			Type utype = att_type;
-			ConstructorInfo userinfo = utype.GetConstructor ( arg_type );
+			ConstructorInfo userinfo = att_type.GetConstructor ( arg_type );
 			userattr = new CustomAttributeBuilder(userinfo, args);
 			switch (target)
 			{
@@ -166,11 +165,9 @@ namespace Quabeto
 		/// File-scope fields corresponding to quabeto debug info e.g. common blocks
 		/// and module variables
 		/// </summary>
-		public static void attach_dbg_attribute(FieldBuilder bld, byte[] Strip) 
+		public static void attach_dbg_attribute(FieldBuilder bld, byte[] attrBlob) 
 			//at the file scope level like Common blocks for example.
 		{
-			byte[] attrBlob = Strip;
-
 			if (attrBlob.Length > 4)
 			{
 				//create an object as a blob to attach as a CustomAttribute
@@ -352,10 +349,10 @@ namespace Quabeto
 				{
 					fatal_error("Main program not permitted in DLL");
 				}
-				assembly_bldr.SetEntryPoint((MethodInfo)main_method.function_builder);
+				assembly_bldr.SetEntryPoint(main_method.function_builder);
 				try
 				{
-					module_bldr.SetUserEntryPoint((MethodInfo)main_method.function_builder);
+					module_bldr.SetUserEntryPoint(main_method.function_builder);
 				}
 				catch (NotImplementedException) { }	// Mono: no user entry point in the symbols
 			}
@@ -385,7 +382,7 @@ namespace Quabeto
 				{
 					fixed (byte* firstVal = &writeArray[0])
 					{
-						*((int*)firstVal) = (int)hardware_stack_size;
+						*((int*)firstVal) = hardware_stack_size;
 					}
 				}
 				FileStream exeFile = new FileStream ( executable_name, FileMode.Open, FileAccess.ReadWrite );
