@@ -5,7 +5,7 @@ namespace Quabeto {
 
         public static System.Reflection.Emit.MethodBuilder build(salf_function fn,
                                                                     string interface_name, System.Collections.Hashtable arginfo,
-                                                                    string arginfo1) {
+                                                                    string arg_inout) {
             int nargs = Linker.no_actual_arguments(fn.argument_signature);
             int i;
             bool returning_string = false;
@@ -59,7 +59,7 @@ namespace Quabeto {
                     t = array_of(t, d.rank);
                 }
                 else {
-                    if ((arginfo1[i] == '&') || (arginfo1[i] == '*') || (arginfo1[i] == 'o')) {
+                    if ((arg_inout[i] == '&') || (arg_inout[i] == '*') || (arg_inout[i] == 'o')) {
                         d.by_reference = true;
                         if ( (t == typeof(int)) || (t == typeof(float)) || (t == typeof(double)) ||
                              (t == typeof(bool)) || (t == typeof(long)) || !t.IsValueType )
@@ -75,8 +75,7 @@ namespace Quabeto {
                                                             returntype, arg_types);
             for (i = 0; i < nargs; ++i)
             {
-                System.Type t = fn.argument_types[i + array_base];
-                switch (arginfo1[i]) {
+                switch (arg_inout[i]) {
                     case 'o':
                         mb.DefineParameter(i + 1, System.Reflection.ParameterAttributes.Out, null);
                         break;
@@ -109,7 +108,6 @@ namespace Quabeto {
 
             for (i = 0; i < nargs; ++i) {
                 argument_description d = (argument_description)arginfo[i + array_base];
-                System.Type t = fn.argument_types[i + array_base];
                 if (d.copied_reference) {
                     localCopy[i] = ilg.DeclareLocal(basic_types[i]);
 
@@ -169,7 +167,6 @@ namespace Quabeto {
 
             for (i = 0; i < nargs; ++i) {
                 argument_description d = (argument_description)arginfo[i + array_base];
-                System.Type t = fn.argument_types[i + array_base];
                 if (d.is_character) {
                     ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, (short)i);
                     if (d.by_reference)
@@ -201,14 +198,12 @@ namespace Quabeto {
             }
             for (i = 0; i < nargs; ++i) {
                 argument_description d = (argument_description)arginfo[i + array_base];
-                System.Type t = fn.argument_types[i + array_base];
                 if (d.is_character) {
                     ilg.Emit(System.Reflection.Emit.OpCodes.Ldloc, localCharLen[i]);
                 }
             }
             for (i = 0; i < nargs; ++i) {
                 argument_description d = (argument_description)arginfo[i + array_base];
-                System.Type t = fn.argument_types[i + array_base];
                 if (d.rank == 1) {
                     ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, (short)i);
                     ilg.Emit(System.Reflection.Emit.OpCodes.Callvirt,
@@ -271,7 +266,6 @@ namespace Quabeto {
             for (i = 0; i < nargs; ++i)
             {
                 argument_description d = (argument_description)arginfo[i + array_base];
-                System.Type t = fn.argument_types[i + array_base];
                 if(d.copied_reference)
                 {
                     ilg.Emit(System.Reflection.Emit.OpCodes.Ldarg, (short)i);
@@ -312,7 +306,7 @@ namespace Quabeto {
             if (localResult != null)
                 ilg.Emit(System.Reflection.Emit.OpCodes.Ldloc, localResult);
             ilg.Emit(System.Reflection.Emit.OpCodes.Ret);
-            Linker.attach_string_attribute(mb, typeof(Quabeto.Fortran.QuabetoArgumentInOutAttribute), arginfo1.Substring(0, nargs));
+            Linker.attach_string_attribute(mb, typeof(Quabeto.Fortran.QuabetoArgumentInOutAttribute), arg_inout.Substring(0, nargs));
             return mb;
         }
 
