@@ -30,15 +30,15 @@ namespace Quabeto {
 			if (!(x is hashable_array)) {
 				return false;
 			}
-			hashable_array hsh = (hashable_array) x;
+			hashable_array other = (hashable_array) x;
 
-			int num = size;
-			if (num != hsh.size) {
+			int i = size;
+			if (i != other.size) {
 				return false;
 			} else {
-				for (; num > 0; ){
-					--num;
-					if (! ((things[num].Equals(hsh.things[num])))) {
+				for (; i > 0; ){
+					--i;
+					if (! ((things[i].Equals(other.things[i])))) {
 						return false;
 					}
 				}
@@ -47,12 +47,12 @@ namespace Quabeto {
 		}
 
 		public override int GetHashCode() {
-			int num = 0;
+			int hash = 0;
 			for (int i = size; i > 0; ) {	
 				--i;
-				num += i * (things[i].GetHashCode());
+				hash += i * (things[i].GetHashCode());
 			}
-			return num;
+			return hash;
 		}
 
 	}
