@@ -378,12 +378,12 @@ namespace Quabeto
                         break;
 
                     case 42:		// ETYPE_COMPLEX
-                        int use_single = file_data[n];
+                        int complex_flags = file_data[n];
                         n++;
                         String component = "Real";
-                        if ((use_single & 2) != 0) component = "Imaginary";
+                        if ((complex_flags & 2) != 0) component = "Imaginary";
                         Type complex_type;
-                        if ((use_single & 1) == 0)
+                        if ((complex_flags & 1) == 0)
                         {
                             complex_type = (Type)all_types[23];
                         }
@@ -392,7 +392,7 @@ namespace Quabeto
                             complex_type = (Type)all_types[24];
                         }
                         FieldInfo complex_field = complex_type.GetField(component);
-                        if ((use_single & 4) == 0)
+                        if ((complex_flags & 4) == 0)
                         {
                             il_gen.Emit(OpCodes.Ldfld, complex_field);
                         }
@@ -532,9 +532,9 @@ namespace Quabeto
 
                     case 28:		// ECALLVAR
                         int fn_type = utils.bytes_to_int32(file_data, ref n);
-                        Type ct = (Type)all_types[fn_type];
+                        Type callee_ret_type = (Type)all_types[fn_type];
                         Type[] types = get_arguments(end_of_record, n, file_data, false);
-                        il_gen.EmitCalli(OpCodes.Calli, CallingConventions.Standard, ct, types, null);
+                        il_gen.EmitCalli(OpCodes.Calli, CallingConventions.Standard, callee_ret_type, types, null);
                         break;
 
                     case 27:		// EGETFN
@@ -703,15 +703,15 @@ namespace Quabeto
                         {
                             block_size1 = utils.bytes_to_int32(file_data, ref n);
                         }
-                        variable v_mc = (variable)all_things[v_id1];
-                        v_mc.type = find_block_type(base_type1, block_size1);         // doesn't need to make new ArrayType if not an array.
-                        v_mc.size = block_size1 * (int)type_size[base_type1];
-                        if (v_mc.equivalence_block == null)
+                        variable block_var = (variable)all_things[v_id1];
+                        block_var.type = find_block_type(base_type1, block_size1);         // doesn't need to make new ArrayType if not an array.
+                        block_var.size = block_size1 * (int)type_size[base_type1];
+                        if (block_var.equivalence_block == null)
                         {		// if it is not in an EQUIVALENCE block then create it
-                            v_mc.builder = global_memory(unique_prefix + v_mc.name,
-                                                         v_mc.size);
+                            block_var.builder = global_memory(unique_prefix + block_var.name,
+                                                         block_var.size);
                         }
-                        v_mc.v_mode = 2;
+                        block_var.v_mode = 2;
                         break;
 
                     case 24: 	// EPUSHCOMPILECONSTANT
