@@ -488,7 +488,7 @@ namespace Quabeto
 
                     case 58:
                         int arg_in = utils.bytes_to_int16(file_data, ref n);
-                        int hi = (arg_in >> 14) & 3;
+                        int arg_mode = (arg_in >> 14) & 3;
                         arg_in = translate_argument_no(arg_in & 16383);
                         if (current_function.main_program && !current_function.is_CPP)
                             throw new LinkerException("Illegal main program structure");
@@ -496,7 +496,7 @@ namespace Quabeto
                         {			// alternate return argument
                             il_gen.Emit(OpCodes.Ldc_I4, 15);
                             il_gen.Emit(OpCodes.Call, ftn95lib_type.GetMethod("RuntimeError", one_int_argument));
-                            if (hi == 2)
+                            if (arg_mode == 2)
                             {		// standard requirements; store anyway.
                                 il_gen.Emit(OpCodes.Pop);
                             }
@@ -507,7 +507,7 @@ namespace Quabeto
                             break;
                         }
 
-                        switch (hi)
+                        switch (arg_mode)
                         {
                             case 0:		// LDARG
                                 switch (arg_in)
@@ -1146,8 +1146,8 @@ namespace Quabeto
                         break;
                     case 8: // DT_ILTEST
                         il_gen.Emit(OpCodes.Ldstr, "Just testing");
-                        Type[] argument_types4 = { typeof(string) };
-                        il_gen.Emit(OpCodes.Call, typeof(System.Console).GetMethod("WriteLine", argument_types4));
+                        Type[] writeline_args = { typeof(string) };
+                        il_gen.Emit(OpCodes.Call, typeof(System.Console).GetMethod("WriteLine", writeline_args));
                         break;
 
                     case 73: // ILLDFLD_TO_STACK & ILSTFLD_FROM_STACK
@@ -1281,8 +1281,8 @@ namespace Quabeto
                         deferred_dbs = new ArrayList();
                         break;
                     case 50: // EDEBUGINFO
-                        int side = utils.bytes_to_int32(file_data, ref n);
-                        if (side == -1)
+                        int var_id = utils.bytes_to_int32(file_data, ref n);
+                        if (var_id == -1)
                         {
                             debuginfo_stream.WriteByte(0);
                             byte[] blob = debuginfo_stream.ToArray();
@@ -1300,7 +1300,7 @@ namespace Quabeto
                             }
                             debuginfo_stream = new MemoryStream();
                         }
-                        else debuginfo_to_stream(side, ref debuginfo_stream, ref n, file_data);
+                        else debuginfo_to_stream(var_id, ref debuginfo_stream, ref n, file_data);
                         break;
 
                     case 51: // EVARDEBUGINFO
