@@ -7,11 +7,11 @@ namespace Quabeto
         public System.Reflection.Emit.OpCode op;
         public int stack_pop;
         public int stack_push;
-        public opcode_info(System.Reflection.Emit.OpCode op1, int s1, int s2)
+        public opcode_info(System.Reflection.Emit.OpCode op1, int pop, int push)
         {
             op = op1;
-            stack_pop = s1;
-            stack_push = s2;
+            stack_pop = pop;
+            stack_push = push;
         }
     }
 }
