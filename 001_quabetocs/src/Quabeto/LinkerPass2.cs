@@ -24,10 +24,8 @@ namespace Quabeto
             int rec_start;
             int rec_type_pos;
             int rec_type;
-            int i, i2, i3;
-            int int_in;
-            int int_in1;                             // input integer operand from dbk
-            int int_in2;
+            int i;
+            int int_in;                              // input integer operand from dbk
             int target_arg_no;
             int grade;                               // requested side-effect type of dup'd function
             string str;
@@ -45,7 +43,7 @@ namespace Quabeto
             {
                 // extract the length and the type of the next DBK record
                 rec_start = n;
-                rec_length = (int)file_data[n];
+                rec_length = file_data[n];
                 n++;
                 // see if the record length is a simple byte or an extended truly-signed int32
                 if (rec_length == 0)
@@ -55,7 +53,7 @@ namespace Quabeto
                 // calculate start of next DBK record
                 rec_type_pos = n;
                 end_of_record = n + rec_length;
-                rec_type = (int)file_data[n];
+                rec_type = file_data[n];
                 n++;
                 if (show_records)
                 {
@@ -78,16 +76,16 @@ namespace Quabeto
                         break;
 
                     case 78: // EATTACH_ATTRIBUTE
-                        int_in1 = utils.bytes_to_int32(file_data, ref n);
+                        int attribute_type_id = utils.bytes_to_int32(file_data, ref n);
                         int_in = utils.bytes_to_int32(file_data, ref n);
-                        grade = (int)file_data[n];
+                        grade = file_data[n];
                         n++;
                         object[] constructor_args_obj = new object[int_in];
                         Type[] constructor_args_type = new Type[int_in];
                         for (i = 0; i < int_in; i++)
                         {
-                            int_in2 = utils.bytes_to_int32(file_data, ref n);
-                            constructor_args_type[i] = (Type)all_types[int_in2];
+                            int arg_type_id = utils.bytes_to_int32(file_data, ref n);
+                            constructor_args_type[i] = (Type)all_types[arg_type_id];
                             int rank = utils.bytes_to_int32(file_data, ref n);
                             if (constructor_args_type[i] == typeof(string))
                             {
@@ -173,7 +171,7 @@ namespace Quabeto
                                 error("Can't handle attribute type");
                             }
                         }
-                        attach_user_attribute((Type)all_types[int_in1], constructor_args_type,
+                        attach_user_attribute((Type)all_types[attribute_type_id], constructor_args_type,
                                           constructor_args_obj, grade);
                         break;
 
@@ -186,11 +184,11 @@ namespace Quabeto
                         byte[] resource_array = new byte[rec_length - 1];
                         System.Array.Copy(file_data, n, resource_array, 0, rec_length - 1);
                         if (TempResourceFile == null) TempResourceFile = Path.GetTempFileName();
-                        FileStream f1 = new FileStream(TempResourceFile, FileMode.Create);
-                        BinaryWriter w = new BinaryWriter(f1);
-                        w.Write(resource_array);
-                        w.Close();
-                        f1.Close();
+                        FileStream resource_stream = new FileStream(TempResourceFile, FileMode.Create);
+                        BinaryWriter resource_writer = new BinaryWriter(resource_stream);
+                        resource_writer.Write(resource_array);
+                        resource_writer.Close();
+                        resource_stream.Close();
                         // the XP manifest is appended in run_link: a call of FRTSUP makes a Windows application later
                         resource_file = TempResourceFile;
                         break;
@@ -202,14 +200,14 @@ namespace Quabeto
 
                     // Implement DT_ANON_TASK;
                     case 66: // EANON_TASK
-                        ConstructorInfo[] bi1 = typeof(System.Threading.ThreadStart).GetConstructors();
-                        il_gen.Emit(OpCodes.Newobj, bi1[0]);
-                        bi1 = (typeof(System.Threading.Thread)).GetConstructors();
-                        il_gen.Emit(OpCodes.Newobj, bi1[0]);
+                        ConstructorInfo[] constructors = typeof(System.Threading.ThreadStart).GetConstructors();
+                        il_gen.Emit(OpCodes.Newobj, constructors[0]);
+                        constructors = (typeof(System.Threading.Thread)).GetConstructors();
+                        il_gen.Emit(OpCodes.Newobj, constructors[0]);
                         break;
 
                     case 65: // EPRINT_ILTOS
-                        int_in = (int)file_data[n];
+                        int_in = file_data[n];
                         n++;
                         print_il_top_of_stack(il_gen, int_in);
                         break;
@@ -220,7 +218,7 @@ namespace Quabeto
                         break;
 
                     case 62:	// EDECLARE_EQUIVALENCE
-                        int_in = (int)file_data[n];
+                        int_in = file_data[n];
                         n++;
                         if (int_in == 2)
                         {
@@ -253,8 +251,7 @@ namespace Quabeto
                         }
                         else
                         {
-                            i3 = all_equivalence_blocks.Count;
-                            block = (equivalence_block)all_equivalence_blocks[i3 - 1];
+                            block = (equivalence_block)all_equivalence_blocks[all_equivalence_blocks.Count - 1];
                         }
                         if ((int_in & 4) != 0) block.is_static = true;
 
@@ -325,8 +322,8 @@ namespace Quabeto
                         }
                         else if (rec_type == 81)
                         {
-                            MethodInfo m1 = find_type.GetMethod(method_string, argument_types);
-                            il_gen.Emit(OpCodes.Call, m1);
+                            MethodInfo overload = find_type.GetMethod(method_string, argument_types);
+                            il_gen.Emit(OpCodes.Call, overload);
                             break;
                         }
                         else
@@ -381,12 +378,12 @@ namespace Quabeto
                         break;
 
                     case 42:		// ETYPE_COMPLEX
-                        int use_single = (int)file_data[n];
+                        int complex_flags = file_data[n];
                         n++;
                         String component = "Real";
-                        if ((use_single & 2) != 0) component = "Imaginary";
+                        if ((complex_flags & 2) != 0) component = "Imaginary";
                         Type complex_type;
-                        if ((use_single & 1) == 0)
+                        if ((complex_flags & 1) == 0)
                         {
                             complex_type = (Type)all_types[23];
                         }
@@ -395,7 +392,7 @@ namespace Quabeto
                             complex_type = (Type)all_types[24];
                         }
                         FieldInfo complex_field = complex_type.GetField(component);
-                        if ((use_single & 4) == 0)
+                        if ((complex_flags & 4) == 0)
                         {
                             il_gen.Emit(OpCodes.Ldfld, complex_field);
                         }
@@ -425,7 +422,7 @@ namespace Quabeto
                         if ((symDoc != null) && (source_file == CurrentSourceFileName) &&
                             (il_gen != null))
                         {
-                            il_gen.MarkSequencePoint(symDoc, line_number, 0, line_number, ms_op_conv_ovf_i4_un);
+                            il_gen.MarkSequencePoint(symDoc, line_number, 0, line_number, 132);   // to the end of a free-form line
                         }
                         if (!contains_line_number_info)
                         {
@@ -444,7 +441,7 @@ namespace Quabeto
                         if (target_arg_no < 0) break;       // alternate return
                         grade = utils.bytes_to_int32(file_data, ref n);
                         str = utils.bytes_to_string(file_data, ref n).ToLower();
-                        int arg_rank = (int)file_data[n];
+                        int arg_rank = file_data[n];
                         n++;
                         bool uses_extents = (file_data[n] != 0);
                         n++;
@@ -491,7 +488,7 @@ namespace Quabeto
 
                     case 58:
                         int arg_in = utils.bytes_to_int16(file_data, ref n);
-                        int hi = (arg_in >> 14) & 3;
+                        int arg_mode = (arg_in >> 14) & 3;
                         arg_in = translate_argument_no(arg_in & 16383);
                         if (current_function.main_program && !current_function.is_CPP)
                             throw new LinkerException("Illegal main program structure");
@@ -499,7 +496,7 @@ namespace Quabeto
                         {			// alternate return argument
                             il_gen.Emit(OpCodes.Ldc_I4, 15);
                             il_gen.Emit(OpCodes.Call, ftn95lib_type.GetMethod("RuntimeError", one_int_argument));
-                            if (hi == 2)
+                            if (arg_mode == 2)
                             {		// standard requirements; store anyway.
                                 il_gen.Emit(OpCodes.Pop);
                             }
@@ -510,7 +507,7 @@ namespace Quabeto
                             break;
                         }
 
-                        switch (hi)
+                        switch (arg_mode)
                         {
                             case 0:		// LDARG
                                 switch (arg_in)
@@ -535,9 +532,9 @@ namespace Quabeto
 
                     case 28:		// ECALLVAR
                         int fn_type = utils.bytes_to_int32(file_data, ref n);
-                        Type ct = (Type)all_types[fn_type];
+                        Type callee_ret_type = (Type)all_types[fn_type];
                         Type[] types = get_arguments(end_of_record, n, file_data, false);
-                        il_gen.EmitCalli(OpCodes.Calli, CallingConventions.Standard, ct, types, null);
+                        il_gen.EmitCalli(OpCodes.Calli, CallingConventions.Standard, callee_ret_type, types, null);
                         break;
 
                     case 27:		// EGETFN
@@ -561,7 +558,7 @@ namespace Quabeto
                     case 25: 	// ECOMMON_HANDLE
                         int common_id = utils.bytes_to_int32(file_data, ref n);
                         bool com_blk_with_lit_arg_ps = ((common_id & 0x80000000) != 0x0);
-                        common_id = (int)(common_id & 0x7FFFFFFF);
+                        common_id = common_id & 0x7FFFFFFF;
                         if (com_blk_with_lit_arg_ps)
                             str = utils.bytes_to_string(file_data, ref n);
                         else
@@ -586,10 +583,10 @@ namespace Quabeto
                     case 14:
                         int return_id = utils.bytes_to_int32(file_data, ref n);
                         str = utils.bytes_to_string(file_data, ref n);
-                        target_arg_no = file_data[n];
+                        int call_flags = file_data[n];
                         n++;
-                        bool define_subr_if_needed = ((target_arg_no & 1) != 0x0);
-                        bool stdcallp = ((target_arg_no & 2) == 0x2);
+                        bool define_subr_if_needed = ((call_flags & 1) != 0x0);
+                        bool stdcallp = ((call_flags & 2) == 0x2);
 
                         if (stdcallp)
                         {
@@ -630,7 +627,7 @@ namespace Quabeto
                         all_things[return_id] = this_function.function;
                         called_functions[return_id] = this_function;
                         Type func_type = (Type)all_types[frt];
-                        if ((target_arg_no & 8) != 0) func_type = the_void_type;
+                        if ((call_flags & 8) != 0) func_type = the_void_type;
 
                         if (this_function != null && !define_subr_if_needed)
                             validate_function_arguments(func_type, the_types,
@@ -643,7 +640,7 @@ namespace Quabeto
                         str = utils.bytes_to_string(file_data, ref n);
                         fixLocalName(ref str, false);
                         bool gl_variable_exists_elsewhere = (gl_variable_id & 0x80000000) != 0;
-                        gl_variable_id = (int)(gl_variable_id & 0x7FFFFFFF);
+                        gl_variable_id = gl_variable_id & 0x7FFFFFFF;
 
                         if (gl_variable_exists_elsewhere)
                         {                // the global already exists in another routine
@@ -661,14 +658,14 @@ namespace Quabeto
                     case 1: 		// EDECLARE_LOCAL
                         int id = utils.bytes_to_int32(file_data, ref n);
                         int id_type = utils.bytes_to_int32(file_data, ref n);
-                        variable v1 = (variable)all_things[id];
-                        v1.type = (Type)all_types[id_type];
-                        if (v1.equivalence_block == null)
+                        variable local_var = (variable)all_things[id];
+                        local_var.type = (Type)all_types[id_type];
+                        if (local_var.equivalence_block == null)
                         {
-                            v1.builder = il_gen.DeclareLocal(v1.type);
-                            ((LocalBuilder)v1.builder).SetLocalSymInfo(v1.name);
+                            local_var.builder = il_gen.DeclareLocal(local_var.type);
+                            ((LocalBuilder)local_var.builder).SetLocalSymInfo(local_var.name);
                         }
-                        v1.v_mode = 1;
+                        local_var.v_mode = 1;
                         break;
 
                     case 17:		// EDECLARE_BLOCK_ATOM
@@ -683,14 +680,14 @@ namespace Quabeto
                         {
                             block_size = utils.bytes_to_int32(file_data, ref n);
                         }
-                        v1 = (variable)all_things[v_id];
-                        v1.type = find_block_type(base_type, block_size);
-                        if (v1.equivalence_block == null)
+                        local_var = (variable)all_things[v_id];
+                        local_var.type = find_block_type(base_type, block_size);
+                        if (local_var.equivalence_block == null)
                         {
-                            v1.builder = il_gen.DeclareLocal(v1.type);
-                            ((LocalBuilder)v1.builder).SetLocalSymInfo(v1.name, 0, 9999);
+                            local_var.builder = il_gen.DeclareLocal(local_var.type);
+                            ((LocalBuilder)local_var.builder).SetLocalSymInfo(local_var.name, 0, 9999);
                         }
-                        v1.v_mode = 1;
+                        local_var.v_mode = 1;
                         break;
 
                     case 19:		// EDECLARE_STATIC_BLOCK_ATOM
@@ -706,15 +703,15 @@ namespace Quabeto
                         {
                             block_size1 = utils.bytes_to_int32(file_data, ref n);
                         }
-                        variable v_mc = (variable)all_things[v_id1];
-                        v_mc.type = find_block_type(base_type1, block_size1);         // doesn't need to make new ArrayType if not an array.
-                        v_mc.size = block_size1 * (int)type_size[base_type1];
-                        if (v_mc.equivalence_block == null)
+                        variable block_var = (variable)all_things[v_id1];
+                        block_var.type = find_block_type(base_type1, block_size1);         // doesn't need to make new ArrayType if not an array.
+                        block_var.size = block_size1 * (int)type_size[base_type1];
+                        if (block_var.equivalence_block == null)
                         {		// if it is not in an EQUIVALENCE block then create it
-                            v_mc.builder = global_memory(unique_prefix + v_mc.name,
-                                                         v_mc.size);
+                            block_var.builder = global_memory(unique_prefix + block_var.name,
+                                                         block_var.size);
                         }
-                        v_mc.v_mode = 2;
+                        block_var.v_mode = 2;
                         break;
 
                     case 24: 	// EPUSHCOMPILECONSTANT
@@ -943,7 +940,6 @@ namespace Quabeto
 
                     case 2:
                         //DECLARE_SUBROUTINE }
-                        int public_routine = file_data[n];
                         processing_entry_point = ((file_data[n] & 4) != 0);
                         start_of_routine = rec_start;
                         n++;
@@ -1002,8 +998,8 @@ namespace Quabeto
 
                     case 74:
                         int opn_id1 = utils.bytes_to_int16(file_data, ref n);
-                        i2 = utils.bytes_to_int32(file_data, ref n);
-                        il_gen.Emit(op_info[opn_id1].op, (Type)all_types[i2]);
+                        int operand_type_id = utils.bytes_to_int32(file_data, ref n);
+                        il_gen.Emit(op_info[opn_id1].op, (Type)all_types[operand_type_id]);
                         break;
 
                     case 6: 		// UNARY MSIL INSTRUCTION
@@ -1055,7 +1051,7 @@ namespace Quabeto
                                 il_gen.Emit(OpCodes.Call, get_type(static_type).GetMethod("get_" + static_field));
                                 break;
                             }
-                            else if (opn_id12 == 128)
+                            else if (opn_id12 == OpCodes.Stsfld.Value)
                             {
                                 il_gen.Emit(OpCodes.Call, get_type(static_type).GetMethod("set_" + static_field));
                                 break;
@@ -1080,39 +1076,39 @@ namespace Quabeto
                         {
                             fatal_error("Bad DBK - msil_handle " + int_in + " is not defined");
                         }
-                        variable v2 = (variable)all_things[int_in];
+                        variable operand_var = (variable)all_things[int_in];
                         if (opn_id5 == -1)
                         {
-                            if (v2.equivalence_block == null)
+                            if (operand_var.equivalence_block == null)
                             {
-                                fatal_error("Missing EQUIVALENCE block for " + v2.name);
+                                fatal_error("Missing EQUIVALENCE block for " + operand_var.name);
                             }
-                            if (v2.v_mode == 2)
+                            if (operand_var.v_mode == 2)
                             {
-                                il_gen.Emit(OpCodes.Ldsflda, (FieldBuilder)v2.equivalence_block.container);
+                                il_gen.Emit(OpCodes.Ldsflda, (FieldBuilder)operand_var.equivalence_block.container);
                             }
                             else
                             {
-                                il_gen.Emit(OpCodes.Ldloca, (LocalBuilder)v2.equivalence_block.container);
+                                il_gen.Emit(OpCodes.Ldloca, (LocalBuilder)operand_var.equivalence_block.container);
                             }
                             break;
                         }
-                        if (v2.equivalence_block != null)
+                        if (operand_var.equivalence_block != null)
                         {
-                            equivalence_item item = v2.equivalence_block.first_item;
-                            while (item.name != v2.name) item = item.next;
+                            equivalence_item item = operand_var.equivalence_block.first_item;
+                            while (item.name != operand_var.name) item = item.next;
                             // mode is ignored here.
-                            il_gen.Emit(op_info[opn_id5].op, (FieldInfo)item.field);
+                            il_gen.Emit(op_info[opn_id5].op, item.field);
                             break;
                         }
 
-                        if (v2.v_mode == 1)
+                        if (operand_var.v_mode == 1)
                         {
-                            il_gen.Emit(op_info[opn_id5].op, (LocalBuilder)v2.builder);
+                            il_gen.Emit(op_info[opn_id5].op, (LocalBuilder)operand_var.builder);
                         }
-                        else if (v2.v_mode == 2)
+                        else if (operand_var.v_mode == 2)
                         {
-                            il_gen.Emit(op_info[opn_id5].op, (FieldBuilder)v2.builder);
+                            il_gen.Emit(op_info[opn_id5].op, (FieldBuilder)operand_var.builder);
                         }
                         break;
 
@@ -1145,13 +1141,13 @@ namespace Quabeto
                         break;
 
                     case 69: // ETRY_END
-                        Label old_try_block = (Label)all_try_blocks.Pop();
+                        all_try_blocks.Pop();
                         il_gen.EndExceptionBlock();
                         break;
                     case 8: // DT_ILTEST
                         il_gen.Emit(OpCodes.Ldstr, "Just testing");
-                        Type[] argument_types4 = { typeof(string) };
-                        il_gen.Emit(OpCodes.Call, typeof(System.Console).GetMethod("WriteLine", argument_types4));
+                        Type[] writeline_args = { typeof(string) };
+                        il_gen.Emit(OpCodes.Call, typeof(System.Console).GetMethod("WriteLine", writeline_args));
                         break;
 
                     case 73: // ILLDFLD_TO_STACK & ILSTFLD_FROM_STACK
@@ -1222,14 +1218,14 @@ namespace Quabeto
 
                     case 23: // EMATHFN
                         str = utils.bytes_to_string(file_data, ref n);
-                        int nargs = (int)file_data[n];
+                        int nargs = file_data[n];
                         n++;
                         Type maths_class = typeof(System.Math);
-                        MethodInfo mm;
-                        if (nargs != 0) mm = maths_class.GetMethod(str, two_double_arguments);
-                        else mm = (maths_class.GetMethod(str, one_double_argument));
-                        if (mm == null) error("Math function " + str + " does not exist");
-                        il_gen.Emit(OpCodes.Call, mm);
+                        MethodInfo math_function;
+                        if (nargs != 0) math_function = maths_class.GetMethod(str, two_double_arguments);
+                        else math_function = (maths_class.GetMethod(str, one_double_argument));
+                        if (math_function == null) error("Math function " + str + " does not exist");
+                        il_gen.Emit(OpCodes.Call, math_function);
                         break;
 
                     case 29: 	//EFIND_FUNCTION
@@ -1237,11 +1233,11 @@ namespace Quabeto
                         MethodInfo mi = null;
                         str = utils.bytes_to_string(file_data, ref n);
                         String libname = utils.bytes_to_string(file_data, ref n);
-                        Type[] jj = get_arguments(end_of_record, n, file_data, false);
-                        Type tt = Type.GetType(libname);
-                        if (tt == null)
+                        Type[] lib_arg_types = get_arguments(end_of_record, n, file_data, false);
+                        Type lib_class = Type.GetType(libname);
+                        if (lib_class == null)
                             fatal_error("Could not open class " + libname);
-                        mi = tt.GetMethod(str, jj);
+                        mi = lib_class.GetMethod(str, lib_arg_types);
                         if (mi == null)
                             fatal_error("System function " + libname + "::" + str + " does not exist");
                         il_gen.Emit(OpCodes.Call, mi);
@@ -1249,11 +1245,11 @@ namespace Quabeto
 
                     case 38:
                         // 	DT_PUSHSTRING:
-                        i2 = utils.bytes_to_int32(file_data, ref n);
+                        int string_length = utils.bytes_to_int32(file_data, ref n);
                         // Use const_array to hold the id:
-                        byte[] const_array = new byte[i2];
-                        if (i2 > 0) System.Array.Copy(file_data, n, const_array, 0, i2);
-                        if (i2 == 0)
+                        byte[] const_array = new byte[string_length];
+                        if (string_length > 0) System.Array.Copy(file_data, n, const_array, 0, string_length);
+                        if (string_length == 0)
                         {
                             str = "";
                         }
@@ -1261,7 +1257,7 @@ namespace Quabeto
                         {
                             fixed (byte* p = &const_array[0])
                             {
-                                str = new string((sbyte*)p, 0, i2);
+                                str = new string((sbyte*)p, 0, string_length);
                             }
                         }
                         il_gen.Emit(OpCodes.Ldstr, str);
@@ -1285,17 +1281,17 @@ namespace Quabeto
                         deferred_dbs = new ArrayList();
                         break;
                     case 50: // EDEBUGINFO
-                        int side = utils.bytes_to_int32(file_data, ref n);
-                        if (side == -1)
+                        int var_id = utils.bytes_to_int32(file_data, ref n);
+                        if (var_id == -1)
                         {
-                            debuginfo_stream.WriteByte((int)0);
+                            debuginfo_stream.WriteByte(0);
                             byte[] blob = debuginfo_stream.ToArray();
                             if (blob.Length > 4)	// 4 is just a guess as to how short it can be.
                             {
                                 Type dbg_info_attr = typeof(Quabeto.Fortran.DebugInfoAttribute);
                                 Type[] dbg_info_attr_arg = new Type[1];
                                 object[] dbg_info_attr_val = new object[1];
-                                dbg_info_attr_val[0] = (object)blob;
+                                dbg_info_attr_val[0] = blob;
                                 dbg_info_attr_arg[0] = typeof(byte[]);
                                 ConstructorInfo dbg_info_attr_constructor = dbg_info_attr.GetConstructor(dbg_info_attr_arg);
                                 CustomAttributeBuilder dbg_info_attr_cb = new
@@ -1304,14 +1300,14 @@ namespace Quabeto
                             }
                             debuginfo_stream = new MemoryStream();
                         }
-                        else debuginfo_to_stream(side, ref debuginfo_stream, ref n, file_data);
+                        else debuginfo_to_stream(var_id, ref debuginfo_stream, ref n, file_data);
                         break;
 
                     case 51: // EVARDEBUGINFO
                         MemoryStream debuginfo_stream1 = new MemoryStream();
                         int dbg_var_id = utils.bytes_to_int32(file_data, ref n);
                         if (dbg_var_id == -1) break;        // Otherwise, ignore, the common block will sort it out.
-                        string dummy = debuginfo_to_stream(dbg_var_id, ref debuginfo_stream1, ref n, file_data);
+                        debuginfo_to_stream(dbg_var_id, ref debuginfo_stream1, ref n, file_data);
                         variable dblock = (variable)all_things[dbg_var_id];
                         if (dblock == null) break;
                         attach_dbg_attribute((FieldBuilder)dblock.builder, debuginfo_stream1);

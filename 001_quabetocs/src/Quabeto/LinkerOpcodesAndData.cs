@@ -30,15 +30,15 @@ namespace Quabeto {
 			if (!(x is hashable_array)) {
 				return false;
 			}
-			hashable_array hsh = (hashable_array) x;
+			hashable_array other = (hashable_array) x;
 
-			int num = size;
-			if (num != hsh.size) {
+			int i = size;
+			if (i != other.size) {
 				return false;
 			} else {
-				for (; num > 0; ){
-					--num;
-					if (! ((things[num].Equals(hsh.things[num])))) {
+				for (; i > 0; ){
+					--i;
+					if (! ((things[i].Equals(other.things[i])))) {
 						return false;
 					}
 				}
@@ -47,12 +47,12 @@ namespace Quabeto {
 		}
 
 		public override int GetHashCode() {
-			int num = 0;
+			int hash = 0;
 			for (int i = size; i > 0; ) {	
 				--i;
-				num += i * (things[i].GetHashCode());
+				hash += i * (things[i].GetHashCode());
 			}
-			return num;
+			return hash;
 		}
 
 	}
@@ -189,7 +189,7 @@ namespace Quabeto {
 			op_info [ms_op_stfld] = new opcode_info (OpCodes.Stfld, 2, 0);
 			op_info [ms_op_ldsfld] = new opcode_info (OpCodes.Ldsfld, 0, 1);
 			op_info [ms_op_ldsflda] = new opcode_info (OpCodes.Ldsflda, 0, 1);
-			op_info [128] = new opcode_info (OpCodes.Stsfld, 1, 0);
+			op_info [OpCodes.Stsfld.Value] = new opcode_info (OpCodes.Stsfld, 1, 0);
 			op_info [ms_op_stobj] = new opcode_info (OpCodes.Stobj, 2, 0);
 			op_info [ms_op_conv_ovf_i1_un] = new opcode_info (OpCodes.Conv_Ovf_I1_Un, 1, 1);
 			op_info [ms_op_conv_ovf_i2_un] = new opcode_info (OpCodes.Conv_Ovf_I2_Un, 1, 1);
