@@ -9,7 +9,7 @@ using static Quabeto.Tests.WriteTests;
 namespace Quabeto.Tests
 {
     // Unformatted sequential and direct access I/O, formatted direct access, and the routines that name the
-    // unit in use, as compiled code calls them (specifier codes as in RTLibrary1.mu), on files in a
+    // unit in use, as compiled code calls them (specifier codes as in RTLibrary1.SetSpecifier), on files in a
     // temporary folder.
     public unsafe class UnformattedIOTests : IDisposable
     {

@@ -31,11 +31,11 @@ namespace Quabeto.Fortran
 			all_fs = new FileStream[256];
 			stdin = (_file **)__New((uint)sizeof(_file *));
 			stdout = (_file **)__New((uint)sizeof(_file *));
-			*stdin = mj();
+			*stdin = NewFile();
 			(*stdin)->__flag = 1 | 4;
 			// Mono (the runtime this library runs on here) hands the standard streams on as FileStreams.
 			(*stdin)->fd = OpenFileSlot((FileStream)Console.OpenStandardInput(1));
-			*stdout = mj();
+			*stdout = NewFile();
 			(*stdout)->__flag = 2 | 4;
 			(*stdout)->fd = OpenFileSlot((FileStream)Console.OpenStandardOutput(1));
 		}
@@ -50,7 +50,7 @@ namespace Quabeto.Fortran
 		// The vsprintf engine: %[-+ #0][width|*][.precision|*][h|l|L|I64]c with c one of d i u o x X c s
 		// f e E g G %. The arguments come boxed in va->args, taken from va->na on; an integer argument
 		// is 64-bit when it is boxed as a long, else 32-bit.
-		unsafe public static int mi(sbyte *buffer, sbyte *format, __varargs *va)
+		unsafe public static int FormatPrintf(sbyte *buffer, sbyte *format, __varargs *va)
 		{
 			sbyte *dest = buffer;
 			while (*format != 0)
@@ -127,7 +127,7 @@ namespace Quabeto.Fortran
 						ulong u = (arg is long || arg is ulong) ? (ulong)v : (uint)v;
 						if (prec == 0 && v == 0)
 						{
-							dest = mh(dest, width, left, sign == '+' ? 1 : 0);
+							dest = PadSignField(dest, width, left, sign == '+' ? 1 : 0);
 							continue;
 						}
 						if (conv == 'd' || conv == 'i')
@@ -152,7 +152,7 @@ namespace Quabeto.Fortran
 						else
 						{
 							sbyte *p = arg is IntPtr ? (sbyte *)(IntPtr)arg : (sbyte *)System.Reflection.Pointer.Unbox(arg);
-							dest = mg(p, dest, width, left, 0, prec < 0 ? int.MaxValue : prec);
+							dest = PadTextField(p, dest, width, left, 0, prec < 0 ? int.MaxValue : prec);
 							continue;
 						}
 						break;
@@ -184,7 +184,7 @@ namespace Quabeto.Fortran
 					fixed (sbyte *p = new sbyte[text.Length + 1])
 					{
 						CopyStringToCharArray(text, p, int.MaxValue);
-						dest = mg(p, dest, width, left, 0, prec < 0 || conv == 'c' ? int.MaxValue : prec);
+						dest = PadTextField(p, dest, width, left, 0, prec < 0 || conv == 'c' ? int.MaxValue : prec);
 					}
 				else
 				{
@@ -194,8 +194,8 @@ namespace Quabeto.Fortran
 					fixed (sbyte *p = new sbyte[text.Length + 1])
 					{
 						CopyStringToCharArray(text, p, int.MaxValue);
-						// mf counts the sign among the digits that precision asks for
-						dest = mf(p, dest, width, left, zero, signed, prec < 0 ? 0 : prec + signed);
+						// PadNumberField counts the sign among the digits that precision asks for
+						dest = PadNumberField(p, dest, width, left, zero, signed, prec < 0 ? 0 : prec + signed);
 					}
 				}
 			}
@@ -203,7 +203,7 @@ namespace Quabeto.Fortran
 			return (int)(dest - buffer);
 		}
 
-		unsafe public static _file *mj()
+		unsafe public static _file *NewFile()
 		{
 			_file *fp = (_file *)__New((uint)sizeof(_file));
 			fp->__flag = 0;
@@ -354,7 +354,7 @@ namespace Quabeto.Fortran
 
 		// Writes value into d in fixed form, [-]ddd.ddd. pt nonzero (%f): prec digits after the point;
 		// pt zero (__gcvt, %g): prec significant digits. flag as for __ecvt.
-		// GUESS: width (the field width of %g) is not needed here: mi lays the field out (mf).
+		// GUESS: width (the field width of %g) is not needed here: FormatPrintf lays the field out (PadNumberField).
 		unsafe public static void __fcvt(double value, sbyte *d, int prec, int flag, int width, short pt)
 		{
 			if (double.IsNaN(value) || double.IsInfinity(value))
@@ -376,7 +376,7 @@ namespace Quabeto.Fortran
 
 		// h_it_query_ (action 2) hands on the first length characters of its buffer.
 		// GUESS: they are shown as a line on the console.
-		unsafe public static void hr(Character *buffer, int length)
+		unsafe public static void ShowQueryBuffer(Character *buffer, int length)
 		{
 			WriteConsoleLineN((sbyte *)buffer, length);
 		}

@@ -1000,7 +1000,7 @@ L__j:
 				if (c < 0)
 				  c = 0;
 				int a = c;
-				hr((Character *)b, a);
+				ShowQueryBuffer((Character *)b, a);
 			}
 			*ifail = 0;
 		}
@@ -1367,7 +1367,7 @@ L__j:
 
 
         [QuabetoArgumentInfo("AAAAAAA")]
-		unsafe public static sbyte *mf(sbyte *src, sbyte *dest, int minwidth, int leftjustify, int zero_pad, int explicit_sign,int precision)
+		unsafe public static sbyte *PadNumberField(sbyte *src, sbyte *dest, int minwidth, int leftjustify, int zero_pad, int explicit_sign,int precision)
 		{
 			// returns a pointer to the end of the whole string it's managed to print
 			int datalen=( int) strlen(src);
@@ -1418,9 +1418,9 @@ L__j:
 			// maintain compatibility by returning the ending pointer
 			return dest;
 		}
-		//this is a modified version of mf for fixed format REALS
+		//this is a modified version of PadNumberField for fixed format REALS
 		[QuabetoArgumentInfo("AAAAAA")]
-		unsafe public static sbyte *mg(sbyte *src, sbyte *dest, int minwidth, int leftjustify, int zero_pad,int fix_source_len)
+		unsafe public static sbyte *PadTextField(sbyte *src, sbyte *dest, int minwidth, int leftjustify, int zero_pad,int fix_source_len)
 		{
 			// returns a pointer to the end of the whole string it's managed to print
 			int datalen=( int) strlen(src);
@@ -1460,7 +1460,7 @@ L__j:
 		/// <param name="sign_given">Is a sign given in the variable</param>
 		/// <returns>returns a pointer to src + whatever is written(i.e. the original pointer + the number written</returns>
 		[QuabetoArgumentInfo("AAAA")]
-		unsafe public static sbyte* mh(sbyte* dest, int width, int leftjustify,
+		unsafe public static sbyte* PadSignField(sbyte* dest, int width, int leftjustify,
 			int sign_given)
 		{
 			// returns a pointer to the end of the whole string it's managed to print
@@ -1500,7 +1500,7 @@ L__j:
 			__varargs *va = (__varargs *)__New(12);
 			va->na = 0;
 			va->args = a;
-			int ret_sprintf = mi(buffer,format,va);
+			int ret_sprintf = FormatPrintf(buffer,format,va);
 			__Delete(va);
 			return ret_sprintf;
 		}
@@ -1508,7 +1508,7 @@ L__j:
 		[QuabetoArgumentInfo("AAA")]
 		unsafe public static int vsprintf(sbyte *s, sbyte *format, __varargs * args)
 		{
-			return mi (s, format, args);
+			return FormatPrintf (s, format, args);
 		}
 
 		[QuabetoArgumentInfo("A")]
@@ -1545,7 +1545,7 @@ L__j:
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static _file *fopen(sbyte* filename, sbyte* mode)
 		{
-			_file *fp = mj();
+			_file *fp = NewFile();
 			fp->__flag &= ~8;
 			fp->__flag &= ~1;
 			fp->__flag &= ~2;
@@ -1842,7 +1842,7 @@ L__j:
 			if (*(int *)((byte *)(IO) + 1676) == 0 && *(int *)((byte *)(IO) + 492) == 0)
 			{
 				*(int *)((byte *)(IO) + 16) = -1;
-				IO->current_unit = oz(unit, -1);
+				IO->current_unit = FindUnit(unit, -1);
 			}
 			if (*(int *)((byte *)(IO) + 1680) != 0 && IO->action > 2)
 				IO_Clean_Up(214);
@@ -1869,13 +1869,13 @@ L__j:
 					RSF1__(IO->initialOptions.advanceAd, IO->initialOptions.advanceIn, IO->initialOptions.advanceLen);
 					break;
 				case 3:
-					pi();
+					IO_endfile();
 					break;
 				case 4:
-					ph();
+					IO_rewind();
 					break;
 				case 5:
-					pg();
+					IO_backspace();
 					break;
 				case 6:
 					IO_open(o->recLen, o->accessAd, o->accessIn, o->blankAd,
@@ -1889,7 +1889,7 @@ L__j:
 						o->positionLen, o->actionLen, o->delimLen, o->padLen);
 					break;
 				case 7:
-					pd(o->statusAd, o->statusIn, o->renameAd, o->renameIn,
+					IO_close(o->statusAd, o->statusIn, o->renameAd, o->renameIn,
 						o->statusLen, o->renameLen);
 					break;
 				case 8:
@@ -1926,7 +1926,7 @@ L__j:
 		[QuabetoArgumentInfo("A")]
 		unsafe public static void InitIOBuffer(IO_type *io)
 		{
-			mx(io, DEFAULT_IO_BUFFER_SIZE, 0);
+			AllocateIOBuffer(io, DEFAULT_IO_BUFFER_SIZE, 0);
 			io->mem_not_used_yet = 1;
 		}
 
@@ -1952,7 +1952,7 @@ L__j:
 		unsafe public static void OpenToWindow(short *lu, int *window)
 		{
 			if (STATIC_IO_INITIALISED == 0)
-			  mz();
+			  InitStaticIO();
 			Monitor.Enter(criticalSection);
 
 			unit_main_free_unit_number(unit, *lu);
@@ -1980,7 +1980,7 @@ L__j:
 		unsafe public static void CloseAllFortranUnits()
 		{
 			if (STATIC_IO_INITIALISED != 0)
-			  os(unit);
+			  FreeAllUnits(unit);
 		}
 
 
@@ -1993,13 +1993,13 @@ L__j:
 		[QuabetoArgumentInfo("A")]
 		unsafe public static void IO_Clean_Up(int ierr)
 		{
-			 nk(ierr, null, 0);
+			 RaiseIOError(ierr, null, 0);
 		}
 
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static void IO_Clean_Up(int ierr, sbyte *srname)
 		{
-			 nk(ierr, srname, 1);
+			 RaiseIOError(ierr, srname, 1);
 		}
 		[QuabetoArgumentInfo("A")]
 		public static void __SetMaximumIOBufferSize(int size)
@@ -2012,14 +2012,14 @@ L__j:
 						 int stringlength, int action)
         {
             if (STATIC_IO_INITIALISED == 0)
-                mz();
+                InitStaticIO();
             Monitor.Enter(criticalSection);
             try
             {
                 if(IO == null ||
                   IO->recursive_io != 0)
                 {
-                    mt (action);
+                    StartIOStatement (action);
                     IO->recursive_io = 0;
                 }
                 int fcode = (int)(code & 0xff);
@@ -2028,19 +2028,19 @@ L__j:
                 if((code & 0x20000000) != 0)
                     errorSpecifierFlag = 1;
 
-                mu(fcode, typecode, (sbyte *)value,stringlength);
+                SetSpecifier(fcode, typecode, (sbyte *)value,stringlength);
 
                 if(errorSpecifierFlag != 0)
                 {
                     int errorFlag = 1;
                     if(fcode == 11)
-                        mu(5, 2, errorFlag, -1);
+                        SetSpecifier(5, 2, errorFlag, -1);
                     if(fcode == 59)
-                        mu(5, 2, errorFlag, -1);
+                        SetSpecifier(5, 2, errorFlag, -1);
                     else if(fcode == 57)
-                        mu(4, 2, errorFlag, -1);
+                        SetSpecifier(4, 2, errorFlag, -1);
                     else if(fcode == 58)
-                        mu(50, 2, errorFlag, -1);
+                        SetSpecifier(50, 2, errorFlag, -1);
                 }
                 if((code & 0x80000000) != 0)
                 {
@@ -2105,27 +2105,27 @@ L__j:
         [QuabetoArgumentInfo("AAAA")]
         unsafe public static void OPENW__(sbyte *fname, ref short fhandle, ref short error_code, int filenamelength)
         {
-            no(fname, filenamelength, ref fhandle, ref error_code, 65, 1);
+            OpenFileHandle(fname, filenamelength, ref fhandle, ref error_code, 65, 1);
         }
         [QuabetoArgumentInfo("AAAA")]
         unsafe public static void OPENRW__(sbyte *fname, ref short fhandle, ref short error_code, int filenamelength)
         {
-            no(fname, filenamelength, ref fhandle, ref error_code, 34, 0);
+            OpenFileHandle(fname, filenamelength, ref fhandle, ref error_code, 34, 0);
         }
         [QuabetoArgumentInfo("AAAA")]
         unsafe public static void OPENR__(sbyte *fname, ref short fhandle, ref short error_code, int filenamelength)
         {
-            no(fname, filenamelength, ref fhandle, ref error_code, 32, 0);
+            OpenFileHandle(fname, filenamelength, ref fhandle, ref error_code, 32, 0);
         }
         [QuabetoArgumentInfo("AA")]
         public static void CLOSEF__(ref short fhandle, ref short error_code)
         {
-            np(ref fhandle, ref error_code, 0);
+            CloseFileHandle(ref fhandle, ref error_code, 0);
         }
         [QuabetoArgumentInfo("AA")]
         public static void CLOSEFD__(ref short fhandle, ref short error_code)
         {
-            np(ref fhandle, ref error_code, 1);
+            CloseFileHandle(ref fhandle, ref error_code, 1);
         }
 
 		[QuabetoArgumentInfo("AA")]
@@ -4900,10 +4900,10 @@ L__j:
 		{
 			if (*(int *)((byte *)(unit) + 4 * 2) > (int)-1 && *(int *)((byte *)(unit) + 4 * 15) != (int)0)
 			{
-				 mt((int)7);
+				 StartIOStatement((int)7);
 				*(int *)((byte *)(IO) + (int)4 * 119) = (int)0;
-				 mu((int)22, 2, (sbyte *)((byte *)(unit) + 4 * 2), 0);
-				// the unit is already out of the list, where oz looks for it
+				 SetSpecifier((int)22, 2, (sbyte *)((byte *)(unit) + 4 * 2), 0);
+				// the unit is already out of the list, where FindUnit looks for it
 				IO->current_unit = unit;
 				 DO_ERROR_CHECK();
 			}
@@ -4968,7 +4968,7 @@ L__j:
 		[QuabetoArgumentInfo("AAA")]
 		unsafe public static Unit *unit_main_make_insert(UnitList *unitlist, int unit_number, int wantbuffer)
 		{
-			Unit *unit = ol (unit_number, wantbuffer);
+			Unit *unit = AllocateUnit (unit_number, wantbuffer);
 			unit_main_insert(unitlist, unit);
 			return unit;
 		}
@@ -5064,7 +5064,7 @@ L__j:
 				*(short *)((byte *)(IO) + (int)2 * 178) = (short)0;
 				WSF3__();
 			}
-			 pj();
+			 NextRecord();
 		}
 
 		[QuabetoArgumentInfo("A")]
@@ -5097,7 +5097,7 @@ L__j:
 		unsafe public static int IO_parse_format_string(sbyte *line, short *new_format_array)
 		{
 			format_array = new_format_array;
-			return sd(ref line, (int)1, (int)0);
+			return ParseFormatGroup(ref line, (int)1, (int)0);
 		}
 		[QuabetoArgumentInfo("")]
 		unsafe public static void END_RU__()
@@ -5241,7 +5241,7 @@ L__j:
 					}
 					catch(Exception e)
 					{
-						ret_code = qx(e, 5);
+						ret_code = ExceptionToIOError(e, 5);
 					}
 
 					if(ret_code != 0)
@@ -5267,7 +5267,7 @@ L__j:
 				}
 				catch(Exception e)
 				{
-					ret_code = qx(e,5);
+					ret_code = ExceptionToIOError(e,5);
 				}
 				if(ret_code != 0)
 					return ret_code;
@@ -5295,7 +5295,7 @@ L__j:
 				st = new string(@string);
 				Console.Write(st);
 			}
-			 rt();
+			 WriteConsoleLineEnd();
 		}
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static void WriteConsoleLineN(sbyte *@string, int length)
@@ -5310,7 +5310,7 @@ L__j:
 				st = new string(@string, 0, length);
 				Console.Write(st);
 			}
-			 rt();
+			 WriteConsoleLineEnd();
 		}
 		[QuabetoArgumentInfo("A")]
 		unsafe public static void WriteConsoleText(sbyte *@string)

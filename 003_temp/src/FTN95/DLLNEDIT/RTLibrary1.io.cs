@@ -12,7 +12,7 @@ namespace Quabeto.Fortran
 
 	public sealed partial class RTLibrary1
 	{
-		unsafe public static void mz()
+		unsafe public static void InitStaticIO()
 		{
 			if (STATIC_IO_INITIALISED != 0)
 				return;
@@ -50,7 +50,7 @@ namespace Quabeto.Fortran
 				((long *)routineNameTable)[i] = (long)Marshal.StringToHGlobalAnsi(names[i]);
 			unit = (UnitList *)__New((uint)sizeof(UnitList));
 			unit->list = null;
-			// the console: unit *, and 5 and 6 while they are not OPENed (oz)
+			// the console: unit *, and 5 and 6 while they are not OPENed (FindUnit)
 			unit_main_make_insert(unit, -1, 0);
 			// the FileStreams of the units OPENed on files (Unit.handle), and FlushUnitBuffer's copy of a buffer
 			fileStreamList = new ArrayList();
@@ -60,7 +60,7 @@ namespace Quabeto.Fortran
 			STATIC_IO_INITIALISED = 1;
 		}
 
-		unsafe public static void mt(int action)
+		unsafe public static void StartIOStatement(int action)
 		{
 			if (IO != null && IO->inIOStatement != 0)
 			{
@@ -93,7 +93,7 @@ namespace Quabeto.Fortran
 			errorSpecifierFlag = 0;
 		}
 
-		unsafe public static void mu(int fcode, int typecode, sbyte *value, int length)
+		unsafe public static void SetSpecifier(int fcode, int typecode, sbyte *value, int length)
 		{
 			// The compiler's specifier codes: fcode = code & 0xff, and typecode = (code >> 8) & 0xf gives the
 			// kind of an INTEGER specifier (TYPE_SIZE; 2 = INTEGER*4). 22 (UNIT) and the error specifiers
@@ -153,7 +153,7 @@ namespace Quabeto.Fortran
 					{
 						o->unitIn = 1;
 						IO->unit_number = (int)IntegerValue(value, ((int *)TYPE_SIZE)[typecode]);
-						IO->current_unit = oz(unit, IO->unit_number);
+						IO->current_unit = FindUnit(unit, IO->unit_number);
 					}
 					break;
 				case 57:
@@ -206,7 +206,7 @@ namespace Quabeto.Fortran
 			}
 		}
 
-		unsafe public static void mu(int fcode, int typecode, int value, int length)
+		unsafe public static void SetSpecifier(int fcode, int typecode, int value, int length)
 		{
 			// the flags BeginIO adds after an error specifier: the program itself handles an error
 			// (5: ERR= or IOSTAT=), the end of the file (4: END=) or of a record (50: EOR=)
@@ -218,7 +218,7 @@ namespace Quabeto.Fortran
 				IO->EOR_label = (void *)value;
 		}
 
-		unsafe public static void nk(int ierr, sbyte *srname, int flag)
+		unsafe public static void RaiseIOError(int ierr, sbyte *srname, int flag)
 		{
 			IO_type *io = IO;
 			last_io_error_num = ierr;
@@ -241,7 +241,7 @@ namespace Quabeto.Fortran
 			RTLibrary.RuntimeError(ierr);
 		}
 
-		unsafe public static Unit *oz(UnitList *list, int unit_number)
+		unsafe public static Unit *FindUnit(UnitList *list, int unit_number)
 		{
 			for (Unit *u = list->list; u != null; u = u->next)
 			{
@@ -250,11 +250,11 @@ namespace Quabeto.Fortran
 			}
 			// GUESS: units 5 and 6 are preconnected to the console while no OPEN has taken them
 			if (unit_number == 5 || unit_number == 6)
-				return oz(list, -1);
+				return FindUnit(list, -1);
 			return null;
 		}
 
-		unsafe public static Unit *ol(int unit_number, int wantbuffer)
+		unsafe public static Unit *AllocateUnit(int unit_number, int wantbuffer)
 		{
 			Unit *u = (Unit *)__New((uint)sizeof(Unit));
 			Fill((sbyte *)u, sizeof(Unit), 0);
@@ -268,19 +268,19 @@ namespace Quabeto.Fortran
 			return u;
 		}
 
-		unsafe public static void os(UnitList *list)
+		unsafe public static void FreeAllUnits(UnitList *list)
 		{
 			while (unit_main_head(list) != null)
 				unit_main_free_unit(list, unit_main_head(list));
 		}
 
-		unsafe public static void mx(IO_type *io, int size, int flag)
+		unsafe public static void AllocateIOBuffer(IO_type *io, int size, int keep)
 		{
-			// a blank record buffer of size bytes; flag != 0: a larger one that keeps the record being built
+			// a blank record buffer of size bytes; keep != 0: a larger one that keeps the record being built
 			sbyte *old = io->buffer;
 			sbyte *b = (sbyte *)__New((uint)size);
 			Fill(b, size, 32);
-			if (flag != 0 && old != null)
+			if (keep != 0 && old != null)
 			{
 				for (int i = 0; i < io->max_buffer_length; i++)
 					b[i] = old[i];
@@ -294,7 +294,7 @@ namespace Quabeto.Fortran
 			io->max_buffer_length = size;
 		}
 
-		unsafe public static int qx(Exception e, int operation)
+		unsafe public static int ExceptionToIOError(Exception e, int operation)
 		{
 			// GUESS: the I/O error number for a .NET exception met during an operation (5: a write)
 			if (e is FileNotFoundException)
@@ -306,7 +306,7 @@ namespace Quabeto.Fortran
 			return 168;
 		}
 
-		unsafe public static void rt()
+		unsafe public static void WriteConsoleLineEnd()
 		{
 			if (NT_WINDOWS_MODE != 0)
 			{
@@ -318,9 +318,9 @@ namespace Quabeto.Fortran
 				Console.WriteLine();
 		}
 
-		unsafe public static int sd(ref sbyte *line, int level, int flag)
+		unsafe public static int ParseFormatGroup(ref sbyte *line, int level, int start)
 		{
-			// Parses the parenthesised group at line into format_array from index flag on; level 1 is the
+			// Parses the parenthesised group at line into format_array from index start on; level 1 is the
 			// whole format, which begins with a header: [0] the index format reversion goes back to (the
 			// last group at level 2, else the first item), [1] 1 when there is a data edit descriptor.
 			// Returns the index after the group's entries (level 1: of the end entry), or -(error number).
@@ -329,11 +329,11 @@ namespace Quabeto.Fortran
 			// 15 a literal: n, then n characters; 16 a group: repeat, count left, index of its 17; 17 the
 			// group's end: index of its 16; 18 BN, 19 BZ. A repeated edit descriptor (3I5, 2/) is a group of one.
 			short *f = format_array;
-			int j = flag;
+			int j = start;
 			if (level == 1)
 			{
-				j = flag + 2;
-				f[flag + 1] = 0;
+				j = start + 2;
+				f[start + 1] = 0;
 				rtf_lastr = (short)j;
 			}
 			if (level > 20)
@@ -394,7 +394,7 @@ namespace Quabeto.Fortran
 				{
 					if (level == 1)
 						rtf_lastr = (short)g;
-					j = sd(ref line, level + 1, g + 4);
+					j = ParseFormatGroup(ref line, level + 1, g + 4);
 				}
 				else if (c == '\'' || c == '"' || c == 'T' || c == ':')
 					return -76;
@@ -409,7 +409,7 @@ namespace Quabeto.Fortran
 			if (level == 1)
 			{
 				f[j] = 0;
-				f[flag] = rtf_lastr;
+				f[start] = rtf_lastr;
 			}
 			return j;
 		}
@@ -433,7 +433,7 @@ namespace Quabeto.Fortran
 
 		unsafe private static int FormatEditDescriptor(ref sbyte *line, int j)
 		{
-			// one edit descriptor or literal of sd's group, at format_array[j]; returns the index after it
+			// one edit descriptor or literal of ParseFormatGroup's group, at format_array[j]; returns the index after it
 			short *f = format_array;
 			sbyte c = toupper(*line);
 			line++;
@@ -520,7 +520,7 @@ namespace Quabeto.Fortran
 			return j + 4;
 		}
 
-		unsafe public static void pj()
+		unsafe public static void NextRecord()
 		{
 			if (*(short *)((byte *)(IOTABLES) + (int)2 * IO->action) != 0)
 			{
@@ -757,7 +757,7 @@ namespace Quabeto.Fortran
 			END_RU__();
 		}
 
-		unsafe public static void pd(sbyte *statusAd, int statusIn, sbyte *renameAd, int renameIn, int statusLen, int renameLen)
+		unsafe public static void IO_close(sbyte *statusAd, int statusIn, sbyte *renameAd, int renameIn, int statusLen, int renameLen)
 		{
 			// CLOSE: STATUS= KEEP (the default, but for a scratch file) or DELETE; RENAME= gives the file a
 			// new name. The unit leaves the unit list (u_free closes a unit already out of it).
@@ -777,7 +777,7 @@ namespace Quabeto.Fortran
 					}
 					catch (Exception e)
 					{
-						error = qx(e, 7);
+						error = ExceptionToIOError(e, 7);
 					}
 				}
 				for (Unit *p = unit_main_head(unit); p != null; p = p->next)
@@ -794,7 +794,7 @@ namespace Quabeto.Fortran
 			END_RU__();
 		}
 
-		unsafe public static void pg()
+		unsafe public static void IO_backspace()
 		{
 			// BACKSPACE: back to the start of the record before the position; after the end of the file,
 			// before it (the last record is read again)
@@ -826,7 +826,7 @@ namespace Quabeto.Fortran
 			END_RU__();
 		}
 
-		unsafe public static void ph()
+		unsafe public static void IO_rewind()
 		{
 			// REWIND
 			Unit *u = IO->unit_file_handle;
@@ -841,7 +841,7 @@ namespace Quabeto.Fortran
 			END_RU__();
 		}
 
-		unsafe public static void pi()
+		unsafe public static void IO_endfile()
 		{
 			// ENDFILE: the file ends at the position
 			Unit *u = IO->unit_file_handle;
@@ -1015,7 +1015,7 @@ namespace Quabeto.Fortran
 				{
 					if (IO->internal_file == 0)
 						WriteRecord(IO->buffer_start_pointer, (int)(IO->blen - IO->buffer_start_pointer), 0);
-					pj();
+					NextRecord();
 				}
 			}
 			END_RU__();
@@ -1030,11 +1030,11 @@ namespace Quabeto.Fortran
 				WriteRecord(IO->buffer_start_pointer, (int)(IO->blen - IO->buffer_start_pointer), 1);
 		}
 
-		unsafe public static void no(sbyte *fname, int filenamelength, ref short fhandle, ref short error_code, int mode, int create)
+		unsafe public static void OpenFileHandle(sbyte *fname, int filenamelength, ref short fhandle, ref short error_code, int mode, int create)
 		{
 			// OPENR@ (mode 32), OPENRW@ (34), OPENW@ (65, create): a file of the C library's (all_fs), its
 			// slot the handle. GUESS: mode & 3 is the access (0 read, 1 write, 2 both), create makes the file
-			// afresh; error_code is 0, or the I/O error number (qx) and the handle -1.
+			// afresh; error_code is 0, or the I/O error number (ExceptionToIOError) and the handle -1.
 			__init_c_io();
 			int access = mode & 3;
 			try
@@ -1047,11 +1047,11 @@ namespace Quabeto.Fortran
 			catch (Exception e)
 			{
 				fhandle = -1;
-				error_code = (short)qx(e, access == 1 ? 5 : 6);
+				error_code = (short)ExceptionToIOError(e, access == 1 ? 5 : 6);
 			}
 		}
 
-		unsafe public static void np(ref short fhandle, ref short error_code, int flag)
+		unsafe public static void CloseFileHandle(ref short fhandle, ref short error_code, int flag)
 		{
 			// CLOSEF@ (flag 0) and CLOSEFD@ (flag 1). GUESS: CLOSEFD@ deletes the file once it is closed;
 			// an unknown handle is error 324 (Invalid file handle)
@@ -1072,7 +1072,7 @@ namespace Quabeto.Fortran
 			}
 			catch (Exception e)
 			{
-				error_code = (short)qx(e, 7);
+				error_code = (short)ExceptionToIOError(e, 7);
 			}
 		}
 
@@ -1138,7 +1138,7 @@ namespace Quabeto.Fortran
 				return;
 			if (IO->internal_file != 0)
 				IO_Clean_Up(89);
-			mx(IO, (int)column + IO->max_buffer_length, 1);
+			AllocateIOBuffer(IO, (int)column + IO->max_buffer_length, 1);
 		}
 
 		unsafe private static void SetColumn(long column)
@@ -1443,7 +1443,7 @@ namespace Quabeto.Fortran
 			}
 			catch (Exception e)
 			{
-				error = qx(e, 6);
+				error = ExceptionToIOError(e, 6);
 				return null;
 			}
 			Unit *u = unit_main_make_insert(unit, number, 1);
@@ -1494,7 +1494,7 @@ namespace Quabeto.Fortran
 			catch (Exception e)
 			{
 				if (error == 0)
-					error = qx(e, 7);
+					error = ExceptionToIOError(e, 7);
 			}
 			fileStreamList[u->handle] = null;
 			u->status.open = 0;
@@ -1519,7 +1519,7 @@ namespace Quabeto.Fortran
 				}
 				catch (Exception e)
 				{
-					return qx(e, 5);
+					return ExceptionToIOError(e, 5);
 				}
 				u->bufferBase = u->logFilePointer;
 				u->bufferLength = 0;
@@ -1640,7 +1640,7 @@ namespace Quabeto.Fortran
 				if (record == null)
 					IO_Clean_Up(57);
 				if (IO->buffer == null || IO->max_buffer_length <= record.Length)
-					mx(IO, Math.Max(DEFAULT_IO_BUFFER_SIZE, record.Length + 1), 0);
+					AllocateIOBuffer(IO, Math.Max(DEFAULT_IO_BUFFER_SIZE, record.Length + 1), 0);
 				Fill(IO->buffer, IO->max_buffer_length, 32);
 				for (int i = 0; i < record.Length; i++)
 					IO->buffer[i] = (sbyte)record[i];

@@ -118,7 +118,7 @@ namespace Quabeto.Fortran
 			// GUESS: the namelist table that NML= passes (fcode 13), decided here once. A Namelist
 			// (INTEGER*4 entries, the group's name as a length byte and its characters) is followed by one
 			// NamelistEntryID per variable (total_size, the name as a length byte and its characters), each
-			// followed by its NamelistEntry (type as in mz, value_pointer, size: a CHARACTER's length,
+			// followed by its NamelistEntry (type as in InitStaticIO, value_pointer, size: a CHARACTER's length,
 			// dimensions, and the lower and upper bound of each); total_size is the length of both, so
 			// that NextNamelistEntryID reaches the next. A derived type (14) is not written or read.
 			// The group goes out as the records "&NAME", " VAR=value,value,..." for each variable (a
@@ -229,11 +229,11 @@ namespace Quabeto.Fortran
 		{
 			// formatted input on the unit reads a tab as it is, not as blanks (TabsExpanded)
 			if (STATIC_IO_INITIALISED == 0)
-				mz();
+				InitStaticIO();
 			Monitor.Enter(criticalSection);
 			try
 			{
-				Unit *u = oz(unit, *stream);
+				Unit *u = FindUnit(unit, *stream);
 				if (u != null)
 					u->readTabs = 1;
 			}
@@ -247,11 +247,11 @@ namespace Quabeto.Fortran
 		{
 			// a ClearWin edit box is a window, and the SALFLIBC stand-in has none: an I/O error on the unit
 			if (STATIC_IO_INITIALISED == 0)
-				mz();
+				InitStaticIO();
 			Monitor.Enter(criticalSection);
 			try
 			{
-				mt(6);
+				StartIOStatement(6);
 				IO->recursive_io = 1;
 				IO->unit_number = *lu;
 				IO_Clean_Up(132);
@@ -355,11 +355,11 @@ namespace Quabeto.Fortran
 			// window is 2) writes to the stand-in file printerN.txt (printerN.html) in the working folder,
 			// made afresh; an HTML page is made of it when the unit is closed (HtmlPrinterPage)
 			if (STATIC_IO_INITIALISED == 0)
-				mz();
+				InitStaticIO();
 			Monitor.Enter(criticalSection);
 			try
 			{
-				mt(6);
+				StartIOStatement(6);
 				IO->recursive_io = 1;
 				IO->unit_number = number;
 				unit_main_free_unit_number(unit, number);
