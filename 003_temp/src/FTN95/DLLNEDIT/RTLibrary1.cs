@@ -1062,8 +1062,7 @@ L__j:
 		[QuabetoArgumentInfo("")]
 		unsafe public static int LastIOError()
 		{
-			int unit = (int)GET_LAST_IO_ERROR__();
-			return unit;
+			return GET_LAST_IO_ERROR__();
 		}
 		[QuabetoArgumentInfo("A")]
 		unsafe public static void CurrentFortranUnit(short* i)
@@ -1080,14 +1079,12 @@ L__j:
 		[QuabetoArgumentInfo("")]
 		unsafe public static int CurrentFortranIOLF()
 		{
-			int f = (int)CURRENT_FORTRAN_IO_LF__();
-			return f;
+			return CURRENT_FORTRAN_IO_LF__();
 		}
 		[QuabetoArgumentInfo("")]
 		unsafe public static int GetCurrentIOLF()
 		{
-			int f = (int)GET_CURRENT_FORTRAN_IO_LF__();
-			return f;
+			return GET_CURRENT_FORTRAN_IO_LF__();
 		}
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static void OpenUnitToWindow(short* lu, int* window)
@@ -4865,7 +4862,7 @@ L__j:
 		[QuabetoArgumentInfo("")]
 		public static void ClearInIOStatement()
 		{
-			__InIOStatement = (int)0;
+			__InIOStatement = 0;
 		}
 
 		[QuabetoArgumentInfo("A")]
@@ -4898,11 +4895,11 @@ L__j:
 		[QuabetoArgumentInfo("A")]
 		unsafe public static void u_free(Unit *unit)
 		{
-			if (*(int *)((byte *)(unit) + 4 * 2) > (int)-1 && *(int *)((byte *)(unit) + 4 * 15) != (int)0)
+			if (*(int *)((byte *)(unit) + 4 * 2) > -1 && *(int *)((byte *)(unit) + 4 * 15) != 0)
 			{
-				 StartIOStatement((int)7);
-				*(int *)((byte *)(IO) + (int)4 * 119) = (int)0;
-				 SetSpecifier((int)22, 2, (sbyte *)((byte *)(unit) + 4 * 2), 0);
+				 StartIOStatement(7);
+				*(int *)((byte *)(IO) + 4 * 119) = 0;
+				 SetSpecifier(22, 2, (sbyte *)((byte *)(unit) + 4 * 2), 0);
 				// the unit is already out of the list, where FindUnit looks for it
 				IO->current_unit = unit;
 				 DO_ERROR_CHECK();
@@ -4919,30 +4916,30 @@ L__j:
 		[QuabetoArgumentInfo("A")]
 		unsafe public static void u_new(Unit *unit)
 		{
-			ClearIOStatus((IOStatus *)((byte *)(unit) + (int)4 * (int)12));
-			*(int *)((byte *)(unit) + (int)4 * (int)11) = (int)0;
+			ClearIOStatus((IOStatus *)((byte *)(unit) + 4 * 12));
+			*(int *)((byte *)(unit) + 4 * 11) = 0;
 		}
         [QuabetoArgumentInfo("A")]
         unsafe public static uint u_status_bits(Unit *unit)
         {
             uint dummy = (uint)(
-            (*(int *)((byte *)(unit) + (int)4*(int)27))<<8|
-            (*(int *)((byte *)(unit) + (int)4*(int)26))<<9|
-            (*(int *)((byte *)(unit) + (int)4*(int)25))<<10|
-            (*(int *)((byte *)(unit) + (int)4*(int)24))<<11|
-            (*(int *)((byte *)(unit) + (int)4*(int)23))<<12|
-            (*(int *)((byte *)(unit) + (int)4*(int)22))<<13|
-            (*(int *)((byte *)(unit) + (int)4*(int)10))<<19|
-            (*(int *)((byte *)(unit) + (int)4*(int)21))<<21|
-            (*(int *)((byte *)(unit) + (int)4*(int)19))<<22|
-            (*(int *)((byte *)(unit) + (int)4*(int)20))<<23|
-            (*(int *)((byte *)(unit) + (int)4*(int)18))<<24|
-            (*(int *)((byte *)(unit) + (int)4*(int)17))<<25|
-            (*(int *)((byte *)(unit) + (int)4*(int)14))<<28|
-            (*(int *)((byte *)(unit) + (int)4*(int)16))<<26|
-            (*(int *)((byte *)(unit) + (int)4*(int)15))<<27|
-            (*(int *)((byte *)(unit) + (int)4*(int)13))<<29|
-            (*(int *)((byte *)(unit) + (int)4*(int)12))<<30|
+            (*(int *)((byte *)(unit) + 4*27))<<8|
+            (*(int *)((byte *)(unit) + 4*26))<<9|
+            (*(int *)((byte *)(unit) + 4*25))<<10|
+            (*(int *)((byte *)(unit) + 4*24))<<11|
+            (*(int *)((byte *)(unit) + 4*23))<<12|
+            (*(int *)((byte *)(unit) + 4*22))<<13|
+            (*(int *)((byte *)(unit) + 4*10))<<19|
+            (*(int *)((byte *)(unit) + 4*21))<<21|
+            (*(int *)((byte *)(unit) + 4*19))<<22|
+            (*(int *)((byte *)(unit) + 4*20))<<23|
+            (*(int *)((byte *)(unit) + 4*18))<<24|
+            (*(int *)((byte *)(unit) + 4*17))<<25|
+            (*(int *)((byte *)(unit) + 4*14))<<28|
+            (*(int *)((byte *)(unit) + 4*16))<<26|
+            (*(int *)((byte *)(unit) + 4*15))<<27|
+            (*(int *)((byte *)(unit) + 4*13))<<29|
+            (*(int *)((byte *)(unit) + 4*12))<<30|
             int.MinValue
             );
             return dummy;
@@ -4951,12 +4948,12 @@ L__j:
         unsafe public static uint u_mode_bits(Unit *unit)
         {
             uint dummy2 = (uint)(
-            (*(int *)((byte *)(unit) + (int)4*(int)31))<<3|
-            (*(int *)((byte *)(unit) + (int)4*(int)11))&7|
-            (*(int *)((byte *)(unit) + (int)4*(int)28))<<7|
-            (*(int *)((byte *)(unit) + (int)4*(int)29))<<6|
-            (*(int *)((byte *)(unit) + (int)4*(int)30))<<5|
-            (*(int *)((byte *)(unit) + (int)4*(int)32))<<4);
+            (*(int *)((byte *)(unit) + 4*31))<<3|
+            (*(int *)((byte *)(unit) + 4*11))&7|
+            (*(int *)((byte *)(unit) + 4*28))<<7|
+            (*(int *)((byte *)(unit) + 4*29))<<6|
+            (*(int *)((byte *)(unit) + 4*30))<<5|
+            (*(int *)((byte *)(unit) + 4*32))<<4);
             return dummy2;
         }
 		[QuabetoArgumentInfo("AA")]
@@ -4978,12 +4975,12 @@ L__j:
 		{
 			Unit *ptr;
 			Unit *previous;
-			ptr = *((Unit **)((byte *)(unitlist) + (int)4 * (int)0));
+			ptr = *((Unit **)((byte *)(unitlist) + 4 * 0));
 			previous = null;
 			while ((ptr != null) && (ptr != unit))
 			{
 				previous = ptr;
-				ptr = *((Unit **)((byte *)(ptr) + (int)4 * (int)0));
+				ptr = *((Unit **)((byte *)(ptr) + 4 * 0));
 			}
 			if (ptr != null)
 			{
@@ -4991,12 +4988,12 @@ L__j:
 				if (previous != null)
 				//middle or end of list
 				{
-					*((Unit **)((byte *)(previous) + (int)4 * 0)) = *((Unit **)((byte *)(ptr) + (int)4 * 0));
+					*((Unit **)((byte *)(previous) + 4 * 0)) = *((Unit **)((byte *)(ptr) + 4 * 0));
 				}
 				else
 				{
 					//beginning of list
-					*((Unit **)((byte *)(unitlist) + (int)4 * (int)0)) = *((Unit **)((byte *)(ptr) + (int)4 * (int)0));
+					*((Unit **)((byte *)(unitlist) + 4 * 0)) = *((Unit **)((byte *)(ptr) + 4 * 0));
 				}
 			}
 		}
@@ -5047,21 +5044,21 @@ L__j:
 		[QuabetoArgumentInfo("A")]
 		unsafe public static Unit *unit_main_head(UnitList *unitlist)
 		{
-			Unit *temp = *((Unit **)((byte *)(unitlist) + (int)4 * (int)0));
+			Unit *temp = *((Unit **)((byte *)(unitlist) + 4 * 0));
 			return temp;
 		}
 		[QuabetoArgumentInfo("")]
 		unsafe public static void EndFormattedItem()
 		{
-			if (*(short *)((byte *)(IOTABLES) + (int)2 * (int)((*(int *)((byte *)(IO) + (int)4 * (int)15))) + (int)2 * (int)68) != (int)0)
+			if (*(short *)((byte *)(IOTABLES) + 2 * IO->action + 2 * 68) != 0)
 			{
 				*((int *)((byte *)(IO) + 4 * 90)) = *((int *)((byte *)(IO) + 4 * 90)) + 1;
 			}
-			if (*(short *)((byte *)(IOTABLES) + (int)2 * (int)((*(int *)((byte *)(IO) + (int)4 * (int)15))) + (int)2 * (int)17) != (int)0)
+			if (*(short *)((byte *)(IOTABLES) + 2 * IO->action + 2 * 17) != 0)
 			{
 				if (IO->format_address == null)IO->blen = IO->buffer_pointer;
 				else IO->blen = IO->blen <= IO->buffer_pointer ? IO->buffer_pointer : IO->blen;
-				*(short *)((byte *)(IO) + (int)2 * 178) = (short)0;
+				*(short *)((byte *)(IO) + 2 * 178) = (short)0;
 				WSF3__();
 			}
 			 NextRecord();
@@ -5071,10 +5068,10 @@ L__j:
 		unsafe public static int AdjustTabPosition(int field_width)
 		{
 			int temp;
-			if (IO->buffer_upto != IO->buffer_end_pointer)temp = (int)0;else
+			if (IO->buffer_upto != IO->buffer_end_pointer)temp = 0;else
 			{
 				IO->buffer_end_pointer = IO->buffer_pointer - IO->buffer_upto + field_width - 1 + IO->buffer_end_pointer;
-				temp = (int)1;
+				temp = 1;
 			}
 			return temp;
 		}
@@ -5083,11 +5080,11 @@ L__j:
 		unsafe public static void IOErrorWithRoutineName(int error_number)
 		{
 			int what_to_do = 0;
-			if (*(short *)((byte *)(IOTABLES) + (int)2 * (int)((*(int *)((byte *)(IO) + (int)4 * (int)15))) + (int)2 * (int)51) != (int)0)
+			if (*(short *)((byte *)(IOTABLES) + 2 * IO->action + 2 * 51) != 0)
 			{
 				what_to_do = 2;
 			}
-			if (*(short *)((byte *)(IOTABLES) + (int)2 * (int)((*(int *)((byte *)(IO) + (int)4 * (int)15))) + (int)2 * (int)17) != (int)0)
+			if (*(short *)((byte *)(IOTABLES) + 2 * IO->action + 2 * 17) != 0)
 			{
 				what_to_do = what_to_do + 1;
 			}
@@ -5097,7 +5094,7 @@ L__j:
 		unsafe public static int IO_parse_format_string(sbyte *line, short *new_format_array)
 		{
 			format_array = new_format_array;
-			return ParseFormatGroup(ref line, (int)1, (int)0);
+			return ParseFormatGroup(ref line, 1, 0);
 		}
 		[QuabetoArgumentInfo("")]
 		unsafe public static void END_RU__()
@@ -5125,12 +5122,12 @@ L__j:
 		{
 			int nameid;
 			int offset = *((sbyte *)var + 13);
-			int off1 = *((int *)subs) - *((int *)((byte *)var + (int)14));
-			int off2 = *((int *)((byte *)var + (int)18)) - *((int *)((byte *)var + (int)14)) + 1;
+			int off1 = *((int *)subs) - *((int *)((byte *)var + 14));
+			int off2 = *((int *)((byte *)var + 18)) - *((int *)((byte *)var + 14)) + 1;
 			for (nameid = 1; nameid < offset; nameid++)
 			{
-				off1 = (*((int *)(((byte *)subs + (int)nameid * (int)12))) - *((int *)((byte *)var + 8 * nameid + (int)14))) * off2 + off1;
-				off2 = (*((int *)((byte *)var + 8 * nameid + (int)18)) - *((int *)((byte *)var + 8 * nameid + (int)14)) + 1) * off2;
+				off1 = (*((int *)(((byte *)subs + nameid * 12))) - *((int *)((byte *)var + 8 * nameid + 14))) * off2 + off1;
+				off2 = (*((int *)((byte *)var + 8 * nameid + 18)) - *((int *)((byte *)var + 8 * nameid + 14)) + 1) * off2;
 			}
 			return off1;
 		}
@@ -5138,35 +5135,35 @@ L__j:
 		unsafe public static void SetupNamelistSubscripts(NamelistEntry *var, subscript *subs)
 		{
 			int nameid = 0;
-			while (*(sbyte *)((byte *)var + (int)13) > nameid)
+			while (*(sbyte *)((byte *)var + 13) > nameid)
 			{
-				*((int *)((byte *)subs + (int)12 * nameid)) = *((int *)((byte *)var + (int)8 * nameid + (int)14));
-				*((int *)((byte *)subs + (int)12 * nameid + (int)4)) = *((int *)((byte *)var + (int)8 * nameid + (int)18));
+				*((int *)((byte *)subs + 12 * nameid)) = *((int *)((byte *)var + 8 * nameid + 14));
+				*((int *)((byte *)subs + 12 * nameid + 4)) = *((int *)((byte *)var + 8 * nameid + 18));
 				if (nameid == 0)
 				{
-					*((int *)((byte *)subs + (int)12 * nameid + (int)8)) = 1;
+					*((int *)((byte *)subs + 12 * nameid + 8)) = 1;
 				}
 				else
 				{
-					*((int *)((byte *)subs + (int)12 * nameid + (int)8)) = (*((int *)((byte *)var + (int)8 * nameid + (int)6 + (int)4)) - *((int *)((byte *)var + (int)8 * nameid + (int)6)) + 1) * *((int *)((byte *)(subs) + (int)12 * (nameid - 1) + (int)8));
+					*((int *)((byte *)subs + 12 * nameid + 8)) = (*((int *)((byte *)var + 8 * nameid + 6 + 4)) - *((int *)((byte *)var + 8 * nameid + 6)) + 1) * *((int *)((byte *)(subs) + 12 * (nameid - 1) + 8));
 				}
 				nameid = nameid + 1;
 			}
 			if ((*((sbyte *)var)) == 9)
 			{
-				*((int *)((byte *)subs + (int)12 * nameid)) = 1;
-				*((int *)((byte *)subs + (int)12 * nameid + (int)4)) = *((int *)((byte *)var + (int)9));
-				*((int *)((byte *)subs + (int)12 * nameid + (int)8)) = 0;
+				*((int *)((byte *)subs + 12 * nameid)) = 1;
+				*((int *)((byte *)subs + 12 * nameid + 4)) = *((int *)((byte *)var + 9));
+				*((int *)((byte *)subs + 12 * nameid + 8)) = 0;
 			}
 			int size;
 			if ((*((sbyte *)((byte *)var)) == 9) || (*((sbyte *)((byte *)var)) == 14))
 			{
-				size = *(int *)((byte *)var + (int)4 * (int)2 + (int)1);
+				size = *(int *)((byte *)var + 4 * 2 + 1);
 			} else size = *((int *)((byte *)TYPE_SIZE + *((sbyte *)var) * 4));
-			nameid = (int)0;
-			while ((*((sbyte *)((byte *)var + (int)13))) > nameid)
+			nameid = 0;
+			while ((*((sbyte *)((byte *)var + 13))) > nameid)
 			{
-				*((int *)((byte *)subs + (int)12 * nameid + (int)8)) = *((int *)((byte *)(subs) + (int)12 * nameid + (int)8)) * size;
+				*((int *)((byte *)subs + 12 * nameid + 8)) = *((int *)((byte *)(subs) + 12 * nameid + 8)) * size;
 				nameid = nameid + 1;
 			}
 		}
@@ -5197,17 +5194,17 @@ L__j:
 					*(long *)((byte *)(unit) + 428),
 					origin);
 			}
-			*(int *)((byte *)(unit) + 460) = (int)0;
-			*(int *)((byte *)(unit) + 456) = (int)0;
-			*(int *)((byte *)(unit) + 452) = (int)0;
+			*(int *)((byte *)(unit) + 460) = 0;
+			*(int *)((byte *)(unit) + 456) = 0;
+			*(int *)((byte *)(unit) + 452) = 0;
 			*(long *)((byte *)(unit) + 436) = *(long *)((byte *)(unit) + 420);
-			*(int *)((byte *)(unit) + 480) = (int)3;
+			*(int *)((byte *)(unit) + 480) = 3;
 		}
 		[QuabetoArgumentInfo("A")]
 		unsafe public static void FlushAndReleaseUnitBuffer(Unit *unit)
 		{
 			 FlushUnitBuffer(unit);
-			*(int *)((byte *)(unit) + 468) = (int)0;
+			*(int *)((byte *)(unit) + 468) = 0;
 		}
 		[QuabetoArgumentInfo("A")]
 		unsafe public static int FlushUnitBuffer(Unit *unit)
@@ -5217,9 +5214,9 @@ L__j:
 			uint length;
 			length = (uint)*((int *)((byte *)(unit) + 460));
 
-			if (*(int *)((byte *)(unit) + 468) != (int)0)
+			if (*(int *)((byte *)(unit) + 468) != 0)
 			{
-				if ((*(int *)((byte *)(unit) + 464)) != (int)0)
+				if ((*(int *)((byte *)(unit) + 464)) != 0)
 				{
 					if (*(long *)((byte *)(unit) + 428) != *(long *)((byte *)(unit) + 436))
 					{
@@ -5302,7 +5299,7 @@ L__j:
 		{
 			if (NT_WINDOWS_MODE != 0)
 			{
-				FTN95.Clib.c_coua_atv11(@string,(int)length);
+				FTN95.Clib.c_coua_atv11(@string,length);
 			}
 			else
 			{
@@ -5331,7 +5328,7 @@ L__j:
 		{
 			if (NT_WINDOWS_MODE != 0)
 			{
-				FTN95.Clib.c_coua_atv11(@string,(int)length);
+				FTN95.Clib.c_coua_atv11(@string,length);
 			}
 			else
 			{

@@ -522,7 +522,7 @@ namespace Quabeto.Fortran
 
 		unsafe public static void NextRecord()
 		{
-			if (*(short *)((byte *)(IOTABLES) + (int)2 * IO->action) != 0)
+			if (*(short *)((byte *)(IOTABLES) + 2 * IO->action) != 0)
 			{
 				NextInputRecord();
 				return;
@@ -573,9 +573,9 @@ namespace Quabeto.Fortran
 				IO->format_address = (short *)IO->format + 2;
 				IO->format_address_end = (short *)IO->format + end;
 			}
-			if (*(short *)((byte *)(IOTABLES) + (int)2 * IO->action + (int)2 * (int)68) != 0)
+			if (*(short *)((byte *)(IOTABLES) + 2 * IO->action + 2 * 68) != 0)
 				DirectFormattedStart();
-			if (*(short *)((byte *)(IOTABLES) + (int)2 * IO->action) != 0)
+			if (*(short *)((byte *)(IOTABLES) + 2 * IO->action) != 0)
 			{
 				// a read: its first record; blanks in numeric fields as the unit's BLANK= says until BN or BZ
 				if (IO->internal_file == 0 && IO->unit_file_handle == null)
@@ -585,7 +585,7 @@ namespace Quabeto.Fortran
 				NextInputRecord();
 				return;
 			}
-			if (*(short *)((byte *)(IOTABLES) + (int)2 * IO->action + (int)2 * (int)17) == 0)
+			if (*(short *)((byte *)(IOTABLES) + 2 * IO->action + 2 * 17) == 0)
 				return;
 			if (IO->internal_file != 0)
 			{
@@ -1004,7 +1004,7 @@ namespace Quabeto.Fortran
 
 		unsafe public static void WSF2__()
 		{
-			if (*(short *)((byte *)(IOTABLES) + (int)2 * IO->action + (int)2 * (int)17) != 0)
+			if (*(short *)((byte *)(IOTABLES) + 2 * IO->action + 2 * 17) != 0)
 			{
 				// the edit descriptors after the last item, up to a data one, a colon or the end
 				if (IO->format_address != null)
@@ -1024,7 +1024,7 @@ namespace Quabeto.Fortran
 		unsafe public static void WSF3__()
 		{
 			// an internal file's record is already in place, blank-padded
-			if (*(short *)((byte *)(IOTABLES) + (int)2 * IO->action + (int)2 * (int)68) != 0)
+			if (*(short *)((byte *)(IOTABLES) + 2 * IO->action + 2 * 68) != 0)
 				DirectFormattedRecord();
 			if (IO->internal_file == 0)
 				WriteRecord(IO->buffer_start_pointer, (int)(IO->blen - IO->buffer_start_pointer), 1);
@@ -1474,7 +1474,7 @@ namespace Quabeto.Fortran
 			int error = 0;
 			Unit *u = OpenUnit(number, Path.GetFullPath(UnitFileName(number)), FileMode.OpenOrCreate, FileAccess.ReadWrite, ref error);
 			if (u != null)
-				u->status.formatted = *(short *)((byte *)(IOTABLES) + (int)2 * IO->action + (int)2 * (int)34) != 0 || IO->action == 11 || IO->action == 12 || IO->action >= 15 ? 1 : 0;
+				u->status.formatted = *(short *)((byte *)(IOTABLES) + 2 * IO->action + 2 * 34) != 0 || IO->action == 11 || IO->action == 12 || IO->action >= 15 ? 1 : 0;
 			return u;
 		}
 

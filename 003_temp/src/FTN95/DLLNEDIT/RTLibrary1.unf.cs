@@ -68,7 +68,7 @@ namespace Quabeto.Fortran
 			if (size == 10 || size == 20)
 				size = size / 10 * 8;
 			long n = (long)*count * size;
-			if (*(short *)((byte *)(IOTABLES) + (int)2 * IO->action) != 0)
+			if (*(short *)((byte *)(IOTABLES) + 2 * IO->action) != 0)
 			{
 				if (IO->buffer_pointer + n > IO->blen)
 					IO_Clean_Up(158);
@@ -406,7 +406,7 @@ namespace Quabeto.Fortran
 			if (error != 0)
 				IO_Clean_Up(error);
 			u->logFilePointer = (long)(IO->da_record_number - 1) * length;
-			if (*(short *)((byte *)(IOTABLES) + (int)2 * IO->action) != 0 && u->logFilePointer + length > UnitStream(u).Length)
+			if (*(short *)((byte *)(IOTABLES) + 2 * IO->action) != 0 && u->logFilePointer + length > UnitStream(u).Length)
 				IO_Clean_Up(95);
 			u->next_record = IO->da_record_number + 1;
 		}
