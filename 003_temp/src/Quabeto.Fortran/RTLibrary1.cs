@@ -109,21 +109,17 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("AAAAxx")]
         unsafe public static void SearchSortedList(Character* item, Character* list, int* n, int* ires, int _length_of_item_, int _length_of_list_)
         {
-            int _c = *n - 1;
-            if (_c < 0)
-              _c = -1;
-            int _d = _c;
             int i, j, port = 0, compare;
-            int _e;
+            int twice;
             *ires = 0;
             if (*n <= 0)
               goto L__e;
             for (j = 1; ; )
             {
-              _e = j + j;
-              if (*n < _e)
+              twice = j + j;
+              if (*n < twice)
                 goto L___c;
-              j = _e;
+              j = twice;
             }
         L___c:
             i = j;
@@ -157,43 +153,42 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("AA")]
         unsafe public static float r_max(float* r1, float* r2)
         {
-            float _f = *r1 - *r2;
-            if (!(_f >= 0f))
-             _f = 0f;
-            float _g = _f;
-            return _g;
+            float diff = *r1 - *r2;
+            if (!(diff >= 0f))
+             diff = 0f;
+            return diff;
         }
         [QuabetoArgumentInfo("AA")]
         unsafe public static sbyte i_max(sbyte* i1, sbyte* i2)
         {
-            int _h = *i1 - *i2;
-            if (_h < 0)
-             _h = 0;
-            return (sbyte)_h;
+            int diff = *i1 - *i2;
+            if (diff < 0)
+             diff = 0;
+            return (sbyte)diff;
         }
         [QuabetoArgumentInfo("AA")]
         unsafe public static short i2_max(short* i1, short* i2)
         {
-            int _i = *i1 - *i2;
-            if (_i < 0)
-             _i = 0;
-            return (short)_i;
+            int diff = *i1 - *i2;
+            if (diff < 0)
+             diff = 0;
+            return (short)diff;
         }
         [QuabetoArgumentInfo("AA")]
         unsafe public static int i4_max(int* i1, int* i2)
         {
-            int _j = *i1 - *i2;
-            if (_j < 0)
-              _j = 0;
-            return _j;
+            int diff = *i1 - *i2;
+            if (diff < 0)
+              diff = 0;
+            return diff;
         }
         [QuabetoArgumentInfo("AA")]
         unsafe public static double d_max(double* d1, double* d2)
         {
-            double _k = *d1 - *d2;
-            if (!(_k >= 0))
-              _k = 0;
-            return _k;
+            double diff = *d1 - *d2;
+            if (!(diff >= 0))
+              diff = 0;
+            return diff;
         }
         [QuabetoArgumentInfo("AA")]
         unsafe public static int i_mod(int* i1, int* i2)
@@ -208,42 +203,42 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("AA")]
         unsafe public static sbyte i1_sign(sbyte* ia, sbyte* ib)
         {
-            sbyte _l = *ia;
-            if ((*ib < 0) != (_l < 0))
-              _l = (sbyte)-_l;
-            return _l;
+            sbyte value = *ia;
+            if ((*ib < 0) != (value < 0))
+              value = (sbyte)-value;
+            return value;
         }
         [QuabetoArgumentInfo("AA")]
         unsafe public static short i2_sign(short* ia, short* ib)
         {
-            short _m = *ia;
-            if ((*ib < 0) != (_m < 0))
-              _m = (short)-_m;
-            return _m;
+            short value = *ia;
+            if ((*ib < 0) != (value < 0))
+              value = (short)-value;
+            return value;
         }
         [QuabetoArgumentInfo("AA")]
         unsafe public static int i4_sign(int* ia, int* ib)
         {
-            int _n = *ia;
-            if ((*ib < 0) != (_n < 0))
-              _n = -_n;
-            return _n;
+            int value = *ia;
+            if ((*ib < 0) != (value < 0))
+              value = -value;
+            return value;
         }
         [QuabetoArgumentInfo("AA")]
         unsafe public static double d_sign(double* d1, double* d2)
         {
-            double _o = *d1;
-            if ((*d2 < 0) != (_o < 0))
-              _o = -_o;
-            return _o;
+            double value = *d1;
+            if ((*d2 < 0) != (value < 0))
+              value = -value;
+            return value;
         }
         [QuabetoArgumentInfo("AA")]
         unsafe public static float r_sign(float* d1, float* d2)
         {
-            float _p = *d1;
-            if ((*d2 < 0) != (_p < 0))
-              _p = -_p;
-            return _p;
+            float value = *d1;
+            if ((*d2 < 0) != (value < 0))
+              value = -value;
+            return value;
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static float alog_(float *x)
@@ -340,8 +335,8 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("A")]
         unsafe public static float Cabs_(Complex8 *x)
         {//moduli
-            float _q = (*x).Real;
-            return (float)Math.Sqrt(_q * _q + ((*x).Imaginary) * ((*x).Imaginary));
+            float re = (*x).Real;
+            return (float)Math.Sqrt(re * re + ((*x).Imaginary) * ((*x).Imaginary));
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static double Dasin_(double *x)
@@ -427,21 +422,21 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("A")]
         unsafe public static double CDABS_(Complex16* x)
         {//moduli
-            double _r = (*x).Real;
-            return Math.Sqrt(_r * _r + ((*x).Imaginary) * ((*x).Imaginary));
+            double re = (*x).Real;
+            return Math.Sqrt(re * re + ((*x).Imaginary) * ((*x).Imaginary));
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static double double_(double *x)
         {
-          double _s = *x;
-          return (_s < 0) ? Math.Ceiling (_s) : Math.Floor (_s);
+          double value = *x;
+          return (value < 0) ? Math.Ceiling (value) : Math.Floor (value);
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static float float_(float* a)
         {
-            float _t = *a;
-            float _u = (float)((_t < 0) ? Math.Ceiling((double)_t) : Math.Floor((double)_t));
-            return _u;
+            float value = *a;
+            float whole = (float)((value < 0) ? Math.Ceiling((double)value) : Math.Floor((double)value));
+            return whole;
         }
 
         [QuabetoArgumentInfo("A")]
@@ -896,22 +891,22 @@ L__d:
 		{
 			int la = _length_of_a_;
 			int lb = _length_of_b_;
-			int _bh;
+			int result;
 			if (lb > la)
 			{
-				_bh = 0;
+				result = 0;
 				goto L__j;
 			}
 			if (lb == 0)
 			{
 				if (*((int *)(back))==(0))
 				{
-					_bh = 1;
+					result = 1;
 					goto L__j;
 				}
 				else
 				{
-					_bh = la + 1;
+					result = la + 1;
 					goto L__j;
 				}
 			}
@@ -927,7 +922,7 @@ L__d:
 					{
 						if ((*((sbyte*)(((j) + (-1)) + ((sbyte*)a)))) == ((*((sbyte*)((sbyte*)b)))))
 						{
-							_bh = j;
+							result = j;
 							goto L__j;
 						}
 					}
@@ -939,7 +934,7 @@ L__d:
 					{
 						if ((*((sbyte*)(((j) + (-1)) + ((sbyte*)a)))) == ((*((sbyte*)((sbyte*)b)))))
 						{
-							_bh = j;
+							result = j;
 							goto L__j;
 						}
 					}
@@ -962,7 +957,7 @@ L__d:
 							if ((*((sbyte*)(((r) + (-2)) + ((sbyte*)a)))) != ((*((sbyte*)(((n) + (-1)) + ((sbyte*)b))))))
 								goto L__k;
 						}
-						_bh = j;
+						result = j;
 						goto L__j;
 L__k:
 						;
@@ -979,28 +974,26 @@ L__k:
 							if ((*((sbyte*)(((x) + (-2)) + ((sbyte*)a)))) != ((*((sbyte*)(((n) + (-1)) + ((sbyte*)b))))))
 								goto L__l;
 						}
-						_bh = j;
+						result = j;
 						goto L__j;
 L__l:
 						;
 					}
 				}
 			}
-			_bh = 0;
+			result = 0;
 L__j:
-			return _bh;
+			return result;
 		}
 		[QuabetoArgumentInfo("AAAAAx")]
 		unsafe public static void h_it_query_(Character* buffer, short* bsize, short* blen, short* action, short* ifail, int _length_of_buffer_)
 		{
 			if (*action == 2)
 			{
-				nint b = (nint)buffer;
-				int c = *blen;
-				if (c < 0)
-				  c = 0;
-				int a = c;
-				ShowQueryBuffer((Character *)b, a);
+				int length = *blen;
+				if (length < 0)
+				  length = 0;
+				ShowQueryBuffer(buffer, length);
 			}
 			*ifail = 0;
 		}
@@ -1022,29 +1015,29 @@ L__j:
 			else
 			{
 				int l = (int)(*j);
-				int _bk = *k;
-				if (_bk > 64)
-				  _bk = 64;
+				int size = *k;
+				if (size > 64)
+				  size = 64;
 				long n;
-				if (_bk == 64)
+				if (size == 64)
 					n = -1;
 				else
-					n = (1L << _bk) + (-1);
+					n = (1L << size) + (-1);
 				long r = n ^ -1;
-				long _bl = (*i) & n;
-				long _bm;
-				long _bj;
+				long bits = (*i) & n;
+				long wrapped;
+				long shifted;
 				if (l < 0)
 				{
-					_bj = (long)((ulong)_bl >> -l);
-					_bm = _bl << _bk + l;
+					shifted = (long)((ulong)bits >> -l);
+					wrapped = bits << size + l;
 				}
 				else
 				{
-					_bj = _bl << l;
-					_bm = (long)((ulong)_bl >> _bk - l);
+					shifted = bits << l;
+					wrapped = (long)((ulong)bits >> size - l);
 				}
-				result = ((_bm | _bj) & n) | ((*i) & r);
+				result = ((wrapped | shifted) & n) | ((*i) & r);
 			}
 			return result;
 		}
@@ -5120,51 +5113,51 @@ L__j:
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static int NamelistElementOffset(NamelistEntry *var, subscript *subs)
 		{
-			int nameid;
-			int offset = *((sbyte *)var + 13);
+			int dim;
+			int dimensions = *((sbyte *)var + 13);
 			int off1 = *((int *)subs) - *((int *)((byte *)var + 14));
 			int off2 = *((int *)((byte *)var + 18)) - *((int *)((byte *)var + 14)) + 1;
-			for (nameid = 1; nameid < offset; nameid++)
+			for (dim = 1; dim < dimensions; dim++)
 			{
-				off1 = (*((int *)(((byte *)subs + nameid * 12))) - *((int *)((byte *)var + 8 * nameid + 14))) * off2 + off1;
-				off2 = (*((int *)((byte *)var + 8 * nameid + 18)) - *((int *)((byte *)var + 8 * nameid + 14)) + 1) * off2;
+				off1 = (*((int *)(((byte *)subs + dim * 12))) - *((int *)((byte *)var + 8 * dim + 14))) * off2 + off1;
+				off2 = (*((int *)((byte *)var + 8 * dim + 18)) - *((int *)((byte *)var + 8 * dim + 14)) + 1) * off2;
 			}
 			return off1;
 		}
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static void SetupNamelistSubscripts(NamelistEntry *var, subscript *subs)
 		{
-			int nameid = 0;
-			while (*(sbyte *)((byte *)var + 13) > nameid)
+			int dim = 0;
+			while (*(sbyte *)((byte *)var + 13) > dim)
 			{
-				*((int *)((byte *)subs + 12 * nameid)) = *((int *)((byte *)var + 8 * nameid + 14));
-				*((int *)((byte *)subs + 12 * nameid + 4)) = *((int *)((byte *)var + 8 * nameid + 18));
-				if (nameid == 0)
+				*((int *)((byte *)subs + 12 * dim)) = *((int *)((byte *)var + 8 * dim + 14));
+				*((int *)((byte *)subs + 12 * dim + 4)) = *((int *)((byte *)var + 8 * dim + 18));
+				if (dim == 0)
 				{
-					*((int *)((byte *)subs + 12 * nameid + 8)) = 1;
+					*((int *)((byte *)subs + 12 * dim + 8)) = 1;
 				}
 				else
 				{
-					*((int *)((byte *)subs + 12 * nameid + 8)) = (*((int *)((byte *)var + 8 * nameid + 6 + 4)) - *((int *)((byte *)var + 8 * nameid + 6)) + 1) * *((int *)((byte *)(subs) + 12 * (nameid - 1) + 8));
+					*((int *)((byte *)subs + 12 * dim + 8)) = (*((int *)((byte *)var + 8 * dim + 6 + 4)) - *((int *)((byte *)var + 8 * dim + 6)) + 1) * *((int *)((byte *)(subs) + 12 * (dim - 1) + 8));
 				}
-				nameid = nameid + 1;
+				dim = dim + 1;
 			}
 			if ((*((sbyte *)var)) == 9)
 			{
-				*((int *)((byte *)subs + 12 * nameid)) = 1;
-				*((int *)((byte *)subs + 12 * nameid + 4)) = *((int *)((byte *)var + 9));
-				*((int *)((byte *)subs + 12 * nameid + 8)) = 0;
+				*((int *)((byte *)subs + 12 * dim)) = 1;
+				*((int *)((byte *)subs + 12 * dim + 4)) = *((int *)((byte *)var + 9));
+				*((int *)((byte *)subs + 12 * dim + 8)) = 0;
 			}
 			int size;
 			if ((*((sbyte *)((byte *)var)) == 9) || (*((sbyte *)((byte *)var)) == 14))
 			{
 				size = *(int *)((byte *)var + 4 * 2 + 1);
 			} else size = *((int *)((byte *)TYPE_SIZE + *((sbyte *)var) * 4));
-			nameid = 0;
-			while ((*((sbyte *)((byte *)var + 13))) > nameid)
+			dim = 0;
+			while ((*((sbyte *)((byte *)var + 13))) > dim)
 			{
-				*((int *)((byte *)subs + 12 * nameid + 8)) = *((int *)((byte *)(subs) + 12 * nameid + 8)) * size;
-				nameid = nameid + 1;
+				*((int *)((byte *)subs + 12 * dim + 8)) = *((int *)((byte *)(subs) + 12 * dim + 8)) * size;
+				dim = dim + 1;
 			}
 		}
 		[QuabetoArgumentInfo("AAA")]
