@@ -109,21 +109,17 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("AAAAxx")]
         unsafe public static void SearchSortedList(Character* item, Character* list, int* n, int* ires, int _length_of_item_, int _length_of_list_)
         {
-            int _c = *n - 1;
-            if (_c < 0)
-              _c = -1;
-            int _d = _c;
             int i, j, port = 0, compare;
-            int _e;
+            int twice;
             *ires = 0;
             if (*n <= 0)
               goto L__e;
             for (j = 1; ; )
             {
-              _e = j + j;
-              if (*n < _e)
+              twice = j + j;
+              if (*n < twice)
                 goto L___c;
-              j = _e;
+              j = twice;
             }
         L___c:
             i = j;
@@ -157,43 +153,42 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("AA")]
         unsafe public static float r_max(float* r1, float* r2)
         {
-            float _f = *r1 - *r2;
-            if (!(_f >= 0f))
-             _f = 0f;
-            float _g = _f;
-            return _g;
+            float diff = *r1 - *r2;
+            if (!(diff >= 0f))
+             diff = 0f;
+            return diff;
         }
         [QuabetoArgumentInfo("AA")]
         unsafe public static sbyte i_max(sbyte* i1, sbyte* i2)
         {
-            int _h = *i1 - *i2;
-            if (_h < 0)
-             _h = 0;
-            return (sbyte)_h;
+            int diff = *i1 - *i2;
+            if (diff < 0)
+             diff = 0;
+            return (sbyte)diff;
         }
         [QuabetoArgumentInfo("AA")]
         unsafe public static short i2_max(short* i1, short* i2)
         {
-            int _i = *i1 - *i2;
-            if (_i < 0)
-             _i = 0;
-            return (short)_i;
+            int diff = *i1 - *i2;
+            if (diff < 0)
+             diff = 0;
+            return (short)diff;
         }
         [QuabetoArgumentInfo("AA")]
         unsafe public static int i4_max(int* i1, int* i2)
         {
-            int _j = *i1 - *i2;
-            if (_j < 0)
-              _j = 0;
-            return _j;
+            int diff = *i1 - *i2;
+            if (diff < 0)
+              diff = 0;
+            return diff;
         }
         [QuabetoArgumentInfo("AA")]
         unsafe public static double d_max(double* d1, double* d2)
         {
-            double _k = *d1 - *d2;
-            if (!(_k >= 0))
-              _k = 0;
-            return _k;
+            double diff = *d1 - *d2;
+            if (!(diff >= 0))
+              diff = 0;
+            return diff;
         }
         [QuabetoArgumentInfo("AA")]
         unsafe public static int i_mod(int* i1, int* i2)
@@ -208,42 +203,42 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("AA")]
         unsafe public static sbyte i1_sign(sbyte* ia, sbyte* ib)
         {
-            sbyte _l = *ia;
-            if ((*ib < 0) != (_l < 0))
-              _l = (sbyte)-_l;
-            return _l;
+            sbyte value = *ia;
+            if ((*ib < 0) != (value < 0))
+              value = (sbyte)-value;
+            return value;
         }
         [QuabetoArgumentInfo("AA")]
         unsafe public static short i2_sign(short* ia, short* ib)
         {
-            short _m = *ia;
-            if ((*ib < 0) != (_m < 0))
-              _m = (short)-_m;
-            return _m;
+            short value = *ia;
+            if ((*ib < 0) != (value < 0))
+              value = (short)-value;
+            return value;
         }
         [QuabetoArgumentInfo("AA")]
         unsafe public static int i4_sign(int* ia, int* ib)
         {
-            int _n = *ia;
-            if ((*ib < 0) != (_n < 0))
-              _n = -_n;
-            return _n;
+            int value = *ia;
+            if ((*ib < 0) != (value < 0))
+              value = -value;
+            return value;
         }
         [QuabetoArgumentInfo("AA")]
         unsafe public static double d_sign(double* d1, double* d2)
         {
-            double _o = *d1;
-            if ((*d2 < 0) != (_o < 0))
-              _o = -_o;
-            return _o;
+            double value = *d1;
+            if ((*d2 < 0) != (value < 0))
+              value = -value;
+            return value;
         }
         [QuabetoArgumentInfo("AA")]
         unsafe public static float r_sign(float* d1, float* d2)
         {
-            float _p = *d1;
-            if ((*d2 < 0) != (_p < 0))
-              _p = -_p;
-            return _p;
+            float value = *d1;
+            if ((*d2 < 0) != (value < 0))
+              value = -value;
+            return value;
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static float alog_(float *x)
@@ -340,8 +335,8 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("A")]
         unsafe public static float Cabs_(Complex8 *x)
         {//moduli
-            float _q = (*x).Real;
-            return (float)Math.Sqrt(_q * _q + ((*x).Imaginary) * ((*x).Imaginary));
+            float re = (*x).Real;
+            return (float)Math.Sqrt(re * re + ((*x).Imaginary) * ((*x).Imaginary));
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static double Dasin_(double *x)
@@ -427,21 +422,21 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("A")]
         unsafe public static double CDABS_(Complex16* x)
         {//moduli
-            double _r = (*x).Real;
-            return Math.Sqrt(_r * _r + ((*x).Imaginary) * ((*x).Imaginary));
+            double re = (*x).Real;
+            return Math.Sqrt(re * re + ((*x).Imaginary) * ((*x).Imaginary));
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static double double_(double *x)
         {
-          double _s = *x;
-          return (_s < 0) ? Math.Ceiling (_s) : Math.Floor (_s);
+          double value = *x;
+          return (value < 0) ? Math.Ceiling (value) : Math.Floor (value);
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static float float_(float* a)
         {
-            float _t = *a;
-            float _u = (float)((_t < 0) ? Math.Ceiling((double)_t) : Math.Floor((double)_t));
-            return _u;
+            float value = *a;
+            float whole = (float)((value < 0) ? Math.Ceiling((double)value) : Math.Floor((double)value));
+            return whole;
         }
 
         [QuabetoArgumentInfo("A")]
@@ -896,22 +891,22 @@ L__d:
 		{
 			int la = _length_of_a_;
 			int lb = _length_of_b_;
-			int _bh;
+			int result;
 			if (lb > la)
 			{
-				_bh = 0;
+				result = 0;
 				goto L__j;
 			}
 			if (lb == 0)
 			{
 				if (*((int *)(back))==(0))
 				{
-					_bh = 1;
+					result = 1;
 					goto L__j;
 				}
 				else
 				{
-					_bh = la + 1;
+					result = la + 1;
 					goto L__j;
 				}
 			}
@@ -927,7 +922,7 @@ L__d:
 					{
 						if ((*((sbyte*)(((j) + (-1)) + ((sbyte*)a)))) == ((*((sbyte*)((sbyte*)b)))))
 						{
-							_bh = j;
+							result = j;
 							goto L__j;
 						}
 					}
@@ -939,7 +934,7 @@ L__d:
 					{
 						if ((*((sbyte*)(((j) + (-1)) + ((sbyte*)a)))) == ((*((sbyte*)((sbyte*)b)))))
 						{
-							_bh = j;
+							result = j;
 							goto L__j;
 						}
 					}
@@ -962,7 +957,7 @@ L__d:
 							if ((*((sbyte*)(((r) + (-2)) + ((sbyte*)a)))) != ((*((sbyte*)(((n) + (-1)) + ((sbyte*)b))))))
 								goto L__k;
 						}
-						_bh = j;
+						result = j;
 						goto L__j;
 L__k:
 						;
@@ -979,28 +974,26 @@ L__k:
 							if ((*((sbyte*)(((x) + (-2)) + ((sbyte*)a)))) != ((*((sbyte*)(((n) + (-1)) + ((sbyte*)b))))))
 								goto L__l;
 						}
-						_bh = j;
+						result = j;
 						goto L__j;
 L__l:
 						;
 					}
 				}
 			}
-			_bh = 0;
+			result = 0;
 L__j:
-			return _bh;
+			return result;
 		}
 		[QuabetoArgumentInfo("AAAAAx")]
 		unsafe public static void h_it_query_(Character* buffer, short* bsize, short* blen, short* action, short* ifail, int _length_of_buffer_)
 		{
 			if (*action == 2)
 			{
-				nint b = (nint)buffer;
-				int c = *blen;
-				if (c < 0)
-				  c = 0;
-				int a = c;
-				hr((Character *)b, a);
+				int length = *blen;
+				if (length < 0)
+				  length = 0;
+				ShowQueryBuffer(buffer, length);
 			}
 			*ifail = 0;
 		}
@@ -1022,29 +1015,29 @@ L__j:
 			else
 			{
 				int l = (int)(*j);
-				int _bk = *k;
-				if (_bk > 64)
-				  _bk = 64;
+				int size = *k;
+				if (size > 64)
+				  size = 64;
 				long n;
-				if (_bk == 64)
+				if (size == 64)
 					n = -1;
 				else
-					n = (1L << _bk) + (-1);
+					n = (1L << size) + (-1);
 				long r = n ^ -1;
-				long _bl = (*i) & n;
-				long _bm;
-				long _bj;
+				long bits = (*i) & n;
+				long wrapped;
+				long shifted;
 				if (l < 0)
 				{
-					_bj = (long)((ulong)_bl >> -l);
-					_bm = _bl << _bk + l;
+					shifted = (long)((ulong)bits >> -l);
+					wrapped = bits << size + l;
 				}
 				else
 				{
-					_bj = _bl << l;
-					_bm = (long)((ulong)_bl >> _bk - l);
+					shifted = bits << l;
+					wrapped = (long)((ulong)bits >> size - l);
 				}
-				result = ((_bm | _bj) & n) | ((*i) & r);
+				result = ((wrapped | shifted) & n) | ((*i) & r);
 			}
 			return result;
 		}
@@ -1062,8 +1055,7 @@ L__j:
 		[QuabetoArgumentInfo("")]
 		unsafe public static int LastIOError()
 		{
-			int unit = (int)GET_LAST_IO_ERROR__();
-			return unit;
+			return GET_LAST_IO_ERROR__();
 		}
 		[QuabetoArgumentInfo("A")]
 		unsafe public static void CurrentFortranUnit(short* i)
@@ -1080,14 +1072,12 @@ L__j:
 		[QuabetoArgumentInfo("")]
 		unsafe public static int CurrentFortranIOLF()
 		{
-			int f = (int)CURRENT_FORTRAN_IO_LF__();
-			return f;
+			return CURRENT_FORTRAN_IO_LF__();
 		}
 		[QuabetoArgumentInfo("")]
 		unsafe public static int GetCurrentIOLF()
 		{
-			int f = (int)GET_CURRENT_FORTRAN_IO_LF__();
-			return f;
+			return GET_CURRENT_FORTRAN_IO_LF__();
 		}
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static void OpenUnitToWindow(short* lu, int* window)
@@ -1367,7 +1357,7 @@ L__j:
 
 
         [QuabetoArgumentInfo("AAAAAAA")]
-		unsafe public static sbyte *mf(sbyte *src, sbyte *dest, int minwidth, int leftjustify, int zero_pad, int explicit_sign,int precision)
+		unsafe public static sbyte *PadNumberField(sbyte *src, sbyte *dest, int minwidth, int leftjustify, int zero_pad, int explicit_sign,int precision)
 		{
 			// returns a pointer to the end of the whole string it's managed to print
 			int datalen=( int) strlen(src);
@@ -1418,9 +1408,9 @@ L__j:
 			// maintain compatibility by returning the ending pointer
 			return dest;
 		}
-		//this is a modified version of mf for fixed format REALS
+		//this is a modified version of PadNumberField for fixed format REALS
 		[QuabetoArgumentInfo("AAAAAA")]
-		unsafe public static sbyte *mg(sbyte *src, sbyte *dest, int minwidth, int leftjustify, int zero_pad,int fix_source_len)
+		unsafe public static sbyte *PadTextField(sbyte *src, sbyte *dest, int minwidth, int leftjustify, int zero_pad,int fix_source_len)
 		{
 			// returns a pointer to the end of the whole string it's managed to print
 			int datalen=( int) strlen(src);
@@ -1460,7 +1450,7 @@ L__j:
 		/// <param name="sign_given">Is a sign given in the variable</param>
 		/// <returns>returns a pointer to src + whatever is written(i.e. the original pointer + the number written</returns>
 		[QuabetoArgumentInfo("AAAA")]
-		unsafe public static sbyte* mh(sbyte* dest, int width, int leftjustify,
+		unsafe public static sbyte* PadSignField(sbyte* dest, int width, int leftjustify,
 			int sign_given)
 		{
 			// returns a pointer to the end of the whole string it's managed to print
@@ -1500,7 +1490,7 @@ L__j:
 			__varargs *va = (__varargs *)__New(12);
 			va->na = 0;
 			va->args = a;
-			int ret_sprintf = mi(buffer,format,va);
+			int ret_sprintf = FormatPrintf(buffer,format,va);
 			__Delete(va);
 			return ret_sprintf;
 		}
@@ -1508,7 +1498,7 @@ L__j:
 		[QuabetoArgumentInfo("AAA")]
 		unsafe public static int vsprintf(sbyte *s, sbyte *format, __varargs * args)
 		{
-			return mi (s, format, args);
+			return FormatPrintf (s, format, args);
 		}
 
 		[QuabetoArgumentInfo("A")]
@@ -1545,7 +1535,7 @@ L__j:
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static _file *fopen(sbyte* filename, sbyte* mode)
 		{
-			_file *fp = mj();
+			_file *fp = NewFile();
 			fp->__flag &= ~8;
 			fp->__flag &= ~1;
 			fp->__flag &= ~2;
@@ -1842,7 +1832,7 @@ L__j:
 			if (*(int *)((byte *)(IO) + 1676) == 0 && *(int *)((byte *)(IO) + 492) == 0)
 			{
 				*(int *)((byte *)(IO) + 16) = -1;
-				IO->current_unit = oz(unit, -1);
+				IO->current_unit = FindUnit(unit, -1);
 			}
 			if (*(int *)((byte *)(IO) + 1680) != 0 && IO->action > 2)
 				IO_Clean_Up(214);
@@ -1869,13 +1859,13 @@ L__j:
 					RSF1__(IO->initialOptions.advanceAd, IO->initialOptions.advanceIn, IO->initialOptions.advanceLen);
 					break;
 				case 3:
-					pi();
+					IO_endfile();
 					break;
 				case 4:
-					ph();
+					IO_rewind();
 					break;
 				case 5:
-					pg();
+					IO_backspace();
 					break;
 				case 6:
 					IO_open(o->recLen, o->accessAd, o->accessIn, o->blankAd,
@@ -1889,7 +1879,7 @@ L__j:
 						o->positionLen, o->actionLen, o->delimLen, o->padLen);
 					break;
 				case 7:
-					pd(o->statusAd, o->statusIn, o->renameAd, o->renameIn,
+					IO_close(o->statusAd, o->statusIn, o->renameAd, o->renameIn,
 						o->statusLen, o->renameLen);
 					break;
 				case 8:
@@ -1926,7 +1916,7 @@ L__j:
 		[QuabetoArgumentInfo("A")]
 		unsafe public static void InitIOBuffer(IO_type *io)
 		{
-			mx(io, DEFAULT_IO_BUFFER_SIZE, 0);
+			AllocateIOBuffer(io, DEFAULT_IO_BUFFER_SIZE, 0);
 			io->mem_not_used_yet = 1;
 		}
 
@@ -1952,7 +1942,7 @@ L__j:
 		unsafe public static void OpenToWindow(short *lu, int *window)
 		{
 			if (STATIC_IO_INITIALISED == 0)
-			  mz();
+			  InitStaticIO();
 			Monitor.Enter(criticalSection);
 
 			unit_main_free_unit_number(unit, *lu);
@@ -1980,7 +1970,7 @@ L__j:
 		unsafe public static void CloseAllFortranUnits()
 		{
 			if (STATIC_IO_INITIALISED != 0)
-			  os(unit);
+			  FreeAllUnits(unit);
 		}
 
 
@@ -1993,13 +1983,13 @@ L__j:
 		[QuabetoArgumentInfo("A")]
 		unsafe public static void IO_Clean_Up(int ierr)
 		{
-			 nk(ierr, null, 0);
+			 RaiseIOError(ierr, null, 0);
 		}
 
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static void IO_Clean_Up(int ierr, sbyte *srname)
 		{
-			 nk(ierr, srname, 1);
+			 RaiseIOError(ierr, srname, 1);
 		}
 		[QuabetoArgumentInfo("A")]
 		public static void __SetMaximumIOBufferSize(int size)
@@ -2012,14 +2002,14 @@ L__j:
 						 int stringlength, int action)
         {
             if (STATIC_IO_INITIALISED == 0)
-                mz();
+                InitStaticIO();
             Monitor.Enter(criticalSection);
             try
             {
                 if(IO == null ||
                   IO->recursive_io != 0)
                 {
-                    mt (action);
+                    StartIOStatement (action);
                     IO->recursive_io = 0;
                 }
                 int fcode = (int)(code & 0xff);
@@ -2028,19 +2018,19 @@ L__j:
                 if((code & 0x20000000) != 0)
                     errorSpecifierFlag = 1;
 
-                mu(fcode, typecode, (sbyte *)value,stringlength);
+                SetSpecifier(fcode, typecode, (sbyte *)value,stringlength);
 
                 if(errorSpecifierFlag != 0)
                 {
                     int errorFlag = 1;
                     if(fcode == 11)
-                        mu(5, 2, errorFlag, -1);
+                        SetSpecifier(5, 2, errorFlag, -1);
                     if(fcode == 59)
-                        mu(5, 2, errorFlag, -1);
+                        SetSpecifier(5, 2, errorFlag, -1);
                     else if(fcode == 57)
-                        mu(4, 2, errorFlag, -1);
+                        SetSpecifier(4, 2, errorFlag, -1);
                     else if(fcode == 58)
-                        mu(50, 2, errorFlag, -1);
+                        SetSpecifier(50, 2, errorFlag, -1);
                 }
                 if((code & 0x80000000) != 0)
                 {
@@ -2105,27 +2095,27 @@ L__j:
         [QuabetoArgumentInfo("AAAA")]
         unsafe public static void OPENW__(sbyte *fname, ref short fhandle, ref short error_code, int filenamelength)
         {
-            no(fname, filenamelength, ref fhandle, ref error_code, 65, 1);
+            OpenFileHandle(fname, filenamelength, ref fhandle, ref error_code, 65, 1);
         }
         [QuabetoArgumentInfo("AAAA")]
         unsafe public static void OPENRW__(sbyte *fname, ref short fhandle, ref short error_code, int filenamelength)
         {
-            no(fname, filenamelength, ref fhandle, ref error_code, 34, 0);
+            OpenFileHandle(fname, filenamelength, ref fhandle, ref error_code, 34, 0);
         }
         [QuabetoArgumentInfo("AAAA")]
         unsafe public static void OPENR__(sbyte *fname, ref short fhandle, ref short error_code, int filenamelength)
         {
-            no(fname, filenamelength, ref fhandle, ref error_code, 32, 0);
+            OpenFileHandle(fname, filenamelength, ref fhandle, ref error_code, 32, 0);
         }
         [QuabetoArgumentInfo("AA")]
         public static void CLOSEF__(ref short fhandle, ref short error_code)
         {
-            np(ref fhandle, ref error_code, 0);
+            CloseFileHandle(ref fhandle, ref error_code, 0);
         }
         [QuabetoArgumentInfo("AA")]
         public static void CLOSEFD__(ref short fhandle, ref short error_code)
         {
-            np(ref fhandle, ref error_code, 1);
+            CloseFileHandle(ref fhandle, ref error_code, 1);
         }
 
 		[QuabetoArgumentInfo("AA")]
@@ -4865,7 +4855,7 @@ L__j:
 		[QuabetoArgumentInfo("")]
 		public static void ClearInIOStatement()
 		{
-			__InIOStatement = (int)0;
+			__InIOStatement = 0;
 		}
 
 		[QuabetoArgumentInfo("A")]
@@ -4898,12 +4888,12 @@ L__j:
 		[QuabetoArgumentInfo("A")]
 		unsafe public static void u_free(Unit *unit)
 		{
-			if (*(int *)((byte *)(unit) + 4 * 2) > (int)-1 && *(int *)((byte *)(unit) + 4 * 15) != (int)0)
+			if (*(int *)((byte *)(unit) + 4 * 2) > -1 && *(int *)((byte *)(unit) + 4 * 15) != 0)
 			{
-				 mt((int)7);
-				*(int *)((byte *)(IO) + (int)4 * 119) = (int)0;
-				 mu((int)22, 2, (sbyte *)((byte *)(unit) + 4 * 2), 0);
-				// the unit is already out of the list, where oz looks for it
+				 StartIOStatement(7);
+				*(int *)((byte *)(IO) + 4 * 119) = 0;
+				 SetSpecifier(22, 2, (sbyte *)((byte *)(unit) + 4 * 2), 0);
+				// the unit is already out of the list, where FindUnit looks for it
 				IO->current_unit = unit;
 				 DO_ERROR_CHECK();
 			}
@@ -4919,30 +4909,30 @@ L__j:
 		[QuabetoArgumentInfo("A")]
 		unsafe public static void u_new(Unit *unit)
 		{
-			ClearIOStatus((IOStatus *)((byte *)(unit) + (int)4 * (int)12));
-			*(int *)((byte *)(unit) + (int)4 * (int)11) = (int)0;
+			ClearIOStatus((IOStatus *)((byte *)(unit) + 4 * 12));
+			*(int *)((byte *)(unit) + 4 * 11) = 0;
 		}
         [QuabetoArgumentInfo("A")]
         unsafe public static uint u_status_bits(Unit *unit)
         {
             uint dummy = (uint)(
-            (*(int *)((byte *)(unit) + (int)4*(int)27))<<8|
-            (*(int *)((byte *)(unit) + (int)4*(int)26))<<9|
-            (*(int *)((byte *)(unit) + (int)4*(int)25))<<10|
-            (*(int *)((byte *)(unit) + (int)4*(int)24))<<11|
-            (*(int *)((byte *)(unit) + (int)4*(int)23))<<12|
-            (*(int *)((byte *)(unit) + (int)4*(int)22))<<13|
-            (*(int *)((byte *)(unit) + (int)4*(int)10))<<19|
-            (*(int *)((byte *)(unit) + (int)4*(int)21))<<21|
-            (*(int *)((byte *)(unit) + (int)4*(int)19))<<22|
-            (*(int *)((byte *)(unit) + (int)4*(int)20))<<23|
-            (*(int *)((byte *)(unit) + (int)4*(int)18))<<24|
-            (*(int *)((byte *)(unit) + (int)4*(int)17))<<25|
-            (*(int *)((byte *)(unit) + (int)4*(int)14))<<28|
-            (*(int *)((byte *)(unit) + (int)4*(int)16))<<26|
-            (*(int *)((byte *)(unit) + (int)4*(int)15))<<27|
-            (*(int *)((byte *)(unit) + (int)4*(int)13))<<29|
-            (*(int *)((byte *)(unit) + (int)4*(int)12))<<30|
+            (*(int *)((byte *)(unit) + 4*27))<<8|
+            (*(int *)((byte *)(unit) + 4*26))<<9|
+            (*(int *)((byte *)(unit) + 4*25))<<10|
+            (*(int *)((byte *)(unit) + 4*24))<<11|
+            (*(int *)((byte *)(unit) + 4*23))<<12|
+            (*(int *)((byte *)(unit) + 4*22))<<13|
+            (*(int *)((byte *)(unit) + 4*10))<<19|
+            (*(int *)((byte *)(unit) + 4*21))<<21|
+            (*(int *)((byte *)(unit) + 4*19))<<22|
+            (*(int *)((byte *)(unit) + 4*20))<<23|
+            (*(int *)((byte *)(unit) + 4*18))<<24|
+            (*(int *)((byte *)(unit) + 4*17))<<25|
+            (*(int *)((byte *)(unit) + 4*14))<<28|
+            (*(int *)((byte *)(unit) + 4*16))<<26|
+            (*(int *)((byte *)(unit) + 4*15))<<27|
+            (*(int *)((byte *)(unit) + 4*13))<<29|
+            (*(int *)((byte *)(unit) + 4*12))<<30|
             int.MinValue
             );
             return dummy;
@@ -4951,12 +4941,12 @@ L__j:
         unsafe public static uint u_mode_bits(Unit *unit)
         {
             uint dummy2 = (uint)(
-            (*(int *)((byte *)(unit) + (int)4*(int)31))<<3|
-            (*(int *)((byte *)(unit) + (int)4*(int)11))&7|
-            (*(int *)((byte *)(unit) + (int)4*(int)28))<<7|
-            (*(int *)((byte *)(unit) + (int)4*(int)29))<<6|
-            (*(int *)((byte *)(unit) + (int)4*(int)30))<<5|
-            (*(int *)((byte *)(unit) + (int)4*(int)32))<<4);
+            (*(int *)((byte *)(unit) + 4*31))<<3|
+            (*(int *)((byte *)(unit) + 4*11))&7|
+            (*(int *)((byte *)(unit) + 4*28))<<7|
+            (*(int *)((byte *)(unit) + 4*29))<<6|
+            (*(int *)((byte *)(unit) + 4*30))<<5|
+            (*(int *)((byte *)(unit) + 4*32))<<4);
             return dummy2;
         }
 		[QuabetoArgumentInfo("AA")]
@@ -4968,7 +4958,7 @@ L__j:
 		[QuabetoArgumentInfo("AAA")]
 		unsafe public static Unit *unit_main_make_insert(UnitList *unitlist, int unit_number, int wantbuffer)
 		{
-			Unit *unit = ol (unit_number, wantbuffer);
+			Unit *unit = AllocateUnit (unit_number, wantbuffer);
 			unit_main_insert(unitlist, unit);
 			return unit;
 		}
@@ -4978,12 +4968,12 @@ L__j:
 		{
 			Unit *ptr;
 			Unit *previous;
-			ptr = *((Unit **)((byte *)(unitlist) + (int)4 * (int)0));
+			ptr = *((Unit **)((byte *)(unitlist) + 4 * 0));
 			previous = null;
 			while ((ptr != null) && (ptr != unit))
 			{
 				previous = ptr;
-				ptr = *((Unit **)((byte *)(ptr) + (int)4 * (int)0));
+				ptr = *((Unit **)((byte *)(ptr) + 4 * 0));
 			}
 			if (ptr != null)
 			{
@@ -4991,12 +4981,12 @@ L__j:
 				if (previous != null)
 				//middle or end of list
 				{
-					*((Unit **)((byte *)(previous) + (int)4 * 0)) = *((Unit **)((byte *)(ptr) + (int)4 * 0));
+					*((Unit **)((byte *)(previous) + 4 * 0)) = *((Unit **)((byte *)(ptr) + 4 * 0));
 				}
 				else
 				{
 					//beginning of list
-					*((Unit **)((byte *)(unitlist) + (int)4 * (int)0)) = *((Unit **)((byte *)(ptr) + (int)4 * (int)0));
+					*((Unit **)((byte *)(unitlist) + 4 * 0)) = *((Unit **)((byte *)(ptr) + 4 * 0));
 				}
 			}
 		}
@@ -5047,34 +5037,34 @@ L__j:
 		[QuabetoArgumentInfo("A")]
 		unsafe public static Unit *unit_main_head(UnitList *unitlist)
 		{
-			Unit *temp = *((Unit **)((byte *)(unitlist) + (int)4 * (int)0));
+			Unit *temp = *((Unit **)((byte *)(unitlist) + 4 * 0));
 			return temp;
 		}
 		[QuabetoArgumentInfo("")]
 		unsafe public static void EndFormattedItem()
 		{
-			if (*(short *)((byte *)(IOTABLES) + (int)2 * (int)((*(int *)((byte *)(IO) + (int)4 * (int)15))) + (int)2 * (int)68) != (int)0)
+			if (*(short *)((byte *)(IOTABLES) + 2 * IO->action + 2 * 68) != 0)
 			{
 				*((int *)((byte *)(IO) + 4 * 90)) = *((int *)((byte *)(IO) + 4 * 90)) + 1;
 			}
-			if (*(short *)((byte *)(IOTABLES) + (int)2 * (int)((*(int *)((byte *)(IO) + (int)4 * (int)15))) + (int)2 * (int)17) != (int)0)
+			if (*(short *)((byte *)(IOTABLES) + 2 * IO->action + 2 * 17) != 0)
 			{
 				if (IO->format_address == null)IO->blen = IO->buffer_pointer;
 				else IO->blen = IO->blen <= IO->buffer_pointer ? IO->buffer_pointer : IO->blen;
-				*(short *)((byte *)(IO) + (int)2 * 178) = (short)0;
+				*(short *)((byte *)(IO) + 2 * 178) = (short)0;
 				WSF3__();
 			}
-			 pj();
+			 NextRecord();
 		}
 
 		[QuabetoArgumentInfo("A")]
 		unsafe public static int AdjustTabPosition(int field_width)
 		{
 			int temp;
-			if (IO->buffer_upto != IO->buffer_end_pointer)temp = (int)0;else
+			if (IO->buffer_upto != IO->buffer_end_pointer)temp = 0;else
 			{
 				IO->buffer_end_pointer = IO->buffer_pointer - IO->buffer_upto + field_width - 1 + IO->buffer_end_pointer;
-				temp = (int)1;
+				temp = 1;
 			}
 			return temp;
 		}
@@ -5083,11 +5073,11 @@ L__j:
 		unsafe public static void IOErrorWithRoutineName(int error_number)
 		{
 			int what_to_do = 0;
-			if (*(short *)((byte *)(IOTABLES) + (int)2 * (int)((*(int *)((byte *)(IO) + (int)4 * (int)15))) + (int)2 * (int)51) != (int)0)
+			if (*(short *)((byte *)(IOTABLES) + 2 * IO->action + 2 * 51) != 0)
 			{
 				what_to_do = 2;
 			}
-			if (*(short *)((byte *)(IOTABLES) + (int)2 * (int)((*(int *)((byte *)(IO) + (int)4 * (int)15))) + (int)2 * (int)17) != (int)0)
+			if (*(short *)((byte *)(IOTABLES) + 2 * IO->action + 2 * 17) != 0)
 			{
 				what_to_do = what_to_do + 1;
 			}
@@ -5097,7 +5087,7 @@ L__j:
 		unsafe public static int IO_parse_format_string(sbyte *line, short *new_format_array)
 		{
 			format_array = new_format_array;
-			return sd(ref line, (int)1, (int)0);
+			return ParseFormatGroup(ref line, 1, 0);
 		}
 		[QuabetoArgumentInfo("")]
 		unsafe public static void END_RU__()
@@ -5123,51 +5113,51 @@ L__j:
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static int NamelistElementOffset(NamelistEntry *var, subscript *subs)
 		{
-			int nameid;
-			int offset = *((sbyte *)var + 13);
-			int off1 = *((int *)subs) - *((int *)((byte *)var + (int)14));
-			int off2 = *((int *)((byte *)var + (int)18)) - *((int *)((byte *)var + (int)14)) + 1;
-			for (nameid = 1; nameid < offset; nameid++)
+			int dim;
+			int dimensions = *((sbyte *)var + 13);
+			int off1 = *((int *)subs) - *((int *)((byte *)var + 14));
+			int off2 = *((int *)((byte *)var + 18)) - *((int *)((byte *)var + 14)) + 1;
+			for (dim = 1; dim < dimensions; dim++)
 			{
-				off1 = (*((int *)(((byte *)subs + (int)nameid * (int)12))) - *((int *)((byte *)var + 8 * nameid + (int)14))) * off2 + off1;
-				off2 = (*((int *)((byte *)var + 8 * nameid + (int)18)) - *((int *)((byte *)var + 8 * nameid + (int)14)) + 1) * off2;
+				off1 = (*((int *)(((byte *)subs + dim * 12))) - *((int *)((byte *)var + 8 * dim + 14))) * off2 + off1;
+				off2 = (*((int *)((byte *)var + 8 * dim + 18)) - *((int *)((byte *)var + 8 * dim + 14)) + 1) * off2;
 			}
 			return off1;
 		}
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static void SetupNamelistSubscripts(NamelistEntry *var, subscript *subs)
 		{
-			int nameid = 0;
-			while (*(sbyte *)((byte *)var + (int)13) > nameid)
+			int dim = 0;
+			while (*(sbyte *)((byte *)var + 13) > dim)
 			{
-				*((int *)((byte *)subs + (int)12 * nameid)) = *((int *)((byte *)var + (int)8 * nameid + (int)14));
-				*((int *)((byte *)subs + (int)12 * nameid + (int)4)) = *((int *)((byte *)var + (int)8 * nameid + (int)18));
-				if (nameid == 0)
+				*((int *)((byte *)subs + 12 * dim)) = *((int *)((byte *)var + 8 * dim + 14));
+				*((int *)((byte *)subs + 12 * dim + 4)) = *((int *)((byte *)var + 8 * dim + 18));
+				if (dim == 0)
 				{
-					*((int *)((byte *)subs + (int)12 * nameid + (int)8)) = 1;
+					*((int *)((byte *)subs + 12 * dim + 8)) = 1;
 				}
 				else
 				{
-					*((int *)((byte *)subs + (int)12 * nameid + (int)8)) = (*((int *)((byte *)var + (int)8 * nameid + (int)6 + (int)4)) - *((int *)((byte *)var + (int)8 * nameid + (int)6)) + 1) * *((int *)((byte *)(subs) + (int)12 * (nameid - 1) + (int)8));
+					*((int *)((byte *)subs + 12 * dim + 8)) = (*((int *)((byte *)var + 8 * dim + 6 + 4)) - *((int *)((byte *)var + 8 * dim + 6)) + 1) * *((int *)((byte *)(subs) + 12 * (dim - 1) + 8));
 				}
-				nameid = nameid + 1;
+				dim = dim + 1;
 			}
 			if ((*((sbyte *)var)) == 9)
 			{
-				*((int *)((byte *)subs + (int)12 * nameid)) = 1;
-				*((int *)((byte *)subs + (int)12 * nameid + (int)4)) = *((int *)((byte *)var + (int)9));
-				*((int *)((byte *)subs + (int)12 * nameid + (int)8)) = 0;
+				*((int *)((byte *)subs + 12 * dim)) = 1;
+				*((int *)((byte *)subs + 12 * dim + 4)) = *((int *)((byte *)var + 9));
+				*((int *)((byte *)subs + 12 * dim + 8)) = 0;
 			}
 			int size;
 			if ((*((sbyte *)((byte *)var)) == 9) || (*((sbyte *)((byte *)var)) == 14))
 			{
-				size = *(int *)((byte *)var + (int)4 * (int)2 + (int)1);
+				size = *(int *)((byte *)var + 4 * 2 + 1);
 			} else size = *((int *)((byte *)TYPE_SIZE + *((sbyte *)var) * 4));
-			nameid = (int)0;
-			while ((*((sbyte *)((byte *)var + (int)13))) > nameid)
+			dim = 0;
+			while ((*((sbyte *)((byte *)var + 13))) > dim)
 			{
-				*((int *)((byte *)subs + (int)12 * nameid + (int)8)) = *((int *)((byte *)(subs) + (int)12 * nameid + (int)8)) * size;
-				nameid = nameid + 1;
+				*((int *)((byte *)subs + 12 * dim + 8)) = *((int *)((byte *)(subs) + 12 * dim + 8)) * size;
+				dim = dim + 1;
 			}
 		}
 		[QuabetoArgumentInfo("AAA")]
@@ -5197,17 +5187,17 @@ L__j:
 					*(long *)((byte *)(unit) + 428),
 					origin);
 			}
-			*(int *)((byte *)(unit) + 460) = (int)0;
-			*(int *)((byte *)(unit) + 456) = (int)0;
-			*(int *)((byte *)(unit) + 452) = (int)0;
+			*(int *)((byte *)(unit) + 460) = 0;
+			*(int *)((byte *)(unit) + 456) = 0;
+			*(int *)((byte *)(unit) + 452) = 0;
 			*(long *)((byte *)(unit) + 436) = *(long *)((byte *)(unit) + 420);
-			*(int *)((byte *)(unit) + 480) = (int)3;
+			*(int *)((byte *)(unit) + 480) = 3;
 		}
 		[QuabetoArgumentInfo("A")]
 		unsafe public static void FlushAndReleaseUnitBuffer(Unit *unit)
 		{
 			 FlushUnitBuffer(unit);
-			*(int *)((byte *)(unit) + 468) = (int)0;
+			*(int *)((byte *)(unit) + 468) = 0;
 		}
 		[QuabetoArgumentInfo("A")]
 		unsafe public static int FlushUnitBuffer(Unit *unit)
@@ -5217,9 +5207,9 @@ L__j:
 			uint length;
 			length = (uint)*((int *)((byte *)(unit) + 460));
 
-			if (*(int *)((byte *)(unit) + 468) != (int)0)
+			if (*(int *)((byte *)(unit) + 468) != 0)
 			{
-				if ((*(int *)((byte *)(unit) + 464)) != (int)0)
+				if ((*(int *)((byte *)(unit) + 464)) != 0)
 				{
 					if (*(long *)((byte *)(unit) + 428) != *(long *)((byte *)(unit) + 436))
 					{
@@ -5241,7 +5231,7 @@ L__j:
 					}
 					catch(Exception e)
 					{
-						ret_code = qx(e, 5);
+						ret_code = ExceptionToIOError(e, 5);
 					}
 
 					if(ret_code != 0)
@@ -5267,7 +5257,7 @@ L__j:
 				}
 				catch(Exception e)
 				{
-					ret_code = qx(e,5);
+					ret_code = ExceptionToIOError(e,5);
 				}
 				if(ret_code != 0)
 					return ret_code;
@@ -5295,14 +5285,14 @@ L__j:
 				st = new string(@string);
 				Console.Write(st);
 			}
-			 rt();
+			 WriteConsoleLineEnd();
 		}
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static void WriteConsoleLineN(sbyte *@string, int length)
 		{
 			if (NT_WINDOWS_MODE != 0)
 			{
-				FTN95.Clib.c_coua_atv11(@string,(int)length);
+				FTN95.Clib.c_coua_atv11(@string,length);
 			}
 			else
 			{
@@ -5310,7 +5300,7 @@ L__j:
 				st = new string(@string, 0, length);
 				Console.Write(st);
 			}
-			 rt();
+			 WriteConsoleLineEnd();
 		}
 		[QuabetoArgumentInfo("A")]
 		unsafe public static void WriteConsoleText(sbyte *@string)
@@ -5331,7 +5321,7 @@ L__j:
 		{
 			if (NT_WINDOWS_MODE != 0)
 			{
-				FTN95.Clib.c_coua_atv11(@string,(int)length);
+				FTN95.Clib.c_coua_atv11(@string,length);
 			}
 			else
 			{
