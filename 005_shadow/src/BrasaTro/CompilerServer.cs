@@ -207,10 +207,10 @@ namespace BrasaTro
 					{
 						if(flags!=0)
 						{
-							flags |= 0x02;
+							flags |= mm_ambiguous;
 						}
 						/* member is found */
-						flags |= 0x01;
+						flags |= mm_found;
 						string type_name = null;
 						if(member.MemberType==MemberTypes.Field)
 						{
@@ -218,7 +218,7 @@ namespace BrasaTro
 							if(!fi.IsStatic)
 							{
 								type_name = fi.FieldType.ToString();
-								flags |= 0x04;
+								flags |= mm_simple_field;
 							}
 							else
 							{
@@ -240,7 +240,7 @@ namespace BrasaTro
 								{
 									flags|=mm_no_write;
 								}
-								flags |= 0x08;
+								flags |= mm_property;
 							}
 							else
 							{
@@ -315,7 +315,7 @@ namespace BrasaTro
 					if(fi.IsStatic)
 					{
 						buffer = (sbyte*)(xbuffer);
-						flags = 0x01;
+						flags = mm_found;
 						buffer = (sbyte*)(LinkUtils.stpcpy(buffer, 
 							fi.FieldType.ToString() + " " + fi.Name)+1);
 					}

@@ -182,10 +182,8 @@ namespace Quabeto.Fortran {
 
         public static double[] unbox_complex16(object xx)
         {
-            double[] ret = null;
             Complex16 c16 = (Complex16)xx;
-            ret = new double[2] { c16.Real, c16.Imaginary };
-            return ret;
+            return new double[2] { c16.Real, c16.Imaginary };
 
         }
 
@@ -1565,7 +1563,7 @@ namespace Quabeto.Fortran {
 	       return 0;
 	     if (amt < 0)
 	       return (int)((uint)val >> -amt);
-	     return (int)(val << amt);
+	     return val << amt;
 	  }
 
 	  public static long Ishft(long val, long amt)
@@ -1574,7 +1572,7 @@ namespace Quabeto.Fortran {
 	       return 0;
 	     if (amt < 0)
 	       return (long)((ulong)val >> (int)-amt);
-	     return (long)(val << (int)amt);
+	     return val << (int)amt;
 	  }
 
       public static int IshftC(int i, int j, int k)
@@ -1603,11 +1601,11 @@ namespace Quabeto.Fortran {
           if (j < 0)
           {
             j = -j;
-            tmp = ((uint)tmp >> j) | ((uint)tmp << (k-j));
+            tmp = (tmp >> j) | (tmp << (k-j));
           }
           else
           {
-            tmp = ((uint)tmp << j) | ((uint)tmp >> (k-j));
+            tmp = (tmp << j) | (tmp >> (k-j));
           }
           res = i & (int)alllbits | (int)(tmp&onebits);
         }
@@ -1640,11 +1638,11 @@ namespace Quabeto.Fortran {
           if (j < 0)
           {
             j = -j;
-            tmp = ((ulong)tmp >> (int)j) | ((ulong)tmp << (int)(k-j));
+            tmp = (tmp >> (int)j) | (tmp << (int)(k-j));
           }
           else
           {
-            tmp = ((ulong)tmp << (int)j) | ((ulong)tmp >> (int)(k-j));
+            tmp = (tmp << (int)j) | (tmp >> (int)(k-j));
           }
           res = i & (long)alllbits | (long)(tmp&onebits);
         }
@@ -2156,8 +2154,7 @@ namespace Quabeto.Fortran {
        AssemblyInformationalVersionAttribute aa = my_attribute as AssemblyInformationalVersionAttribute;
        if (aa != null)
        {
-           int i = Convert.ToInt32(aa.InformationalVersion);
-           return i;
+           return Convert.ToInt32(aa.InformationalVersion);
        }
    }
    return 0;
@@ -2544,8 +2541,7 @@ namespace Quabeto.Fortran {
     {
         try
         {
-            void *buffer = (void *)Marshal.AllocHGlobal(size); 
-            return (buffer);
+            return (void *)Marshal.AllocHGlobal(size); 
         }   
         catch
         {
@@ -2898,12 +2894,12 @@ public unsafe static void RandomI8Array(long *harvest, int size)
 
    public unsafe static void CpuTime(float *r)
    {
-     *r = ((float)Environment.TickCount)/1000.0F;
+     *r = Environment.TickCount/1000.0F;
    }
 
    public unsafe static void CpuTime(double *r)
    {
-     *r = ((double)Environment.TickCount)/1000.0;
+     *r = Environment.TickCount/1000.0;
    }
 
    public unsafe static void SystemClock(byte *count, byte *count_rate, byte *count_max)
@@ -2911,9 +2907,9 @@ public unsafe static void RandomI8Array(long *harvest, int size)
      if (arg_present(count))
         *count = (byte)((System.DateTime.Now.Ticks/1000000) % 255); 
      if (arg_present(count_rate))
-        *count_rate = (byte)10; 
+        *count_rate = 10; 
      if (arg_present(count_max))
-        *count_max = (byte)255; 
+        *count_max = 255; 
    }
 
    public unsafe static void SystemClock(short *count, short *count_rate, short *count_max)
@@ -2921,9 +2917,9 @@ public unsafe static void RandomI8Array(long *harvest, int size)
      if (arg_present(count))
         *count = (short)((System.DateTime.Now.Ticks/100000) % 32767); 
      if (arg_present(count_rate))
-        *count_rate = (short)100; 
+        *count_rate = 100; 
      if (arg_present(count_max))
-        *count_max = (short)32767; 
+        *count_max = 32767; 
    }
 
    public unsafe static void SystemClock(int *count, int *count_rate, int *count_max)
@@ -2931,7 +2927,7 @@ public unsafe static void RandomI8Array(long *harvest, int size)
      if (arg_present(count))
         *count = (int)((System.DateTime.Now.Ticks/10000) % 0x7fffffff); 
      if (arg_present(count_rate))
-        *count_rate = (int)1000; 
+        *count_rate = 1000; 
      if (arg_present(count_max))
         *count_max = 0x7fffffff; 
    }
@@ -2941,7 +2937,7 @@ public unsafe static void RandomI8Array(long *harvest, int size)
      if (arg_present(count))
         *count = System.DateTime.Now.Ticks; 
      if (arg_present(count_rate))
-        *count_rate = (long)10000000; 
+        *count_rate = 10000000; 
      if (arg_present(count_max))
         *count_max = System.DateTime.MaxValue.Ticks;
    }
@@ -2996,14 +2992,14 @@ public unsafe static void RandomI8Array(long *harvest, int size)
 	System.DateTime now = DateTime.Now;
 	if (arg_present(values))
 	{
-		*values = (int)now.Year;
-		*(values+1) = (int)now.Month;
-		*(values+2) = (int)now.Day;
-		*(values+3) = (int)getTimeZone(now);
-		*(values+4) = (int)now.Hour;
-		*(values+5) = (int)now.Minute;
-		*(values+6) = (int)now.Second;
-		*(values+7) = (int)now.Millisecond;
+		*values = now.Year;
+		*(values+1) = now.Month;
+		*(values+2) = now.Day;
+		*(values+3) = getTimeZone(now);
+		*(values+4) = now.Hour;
+		*(values+5) = now.Minute;
+		*(values+6) = now.Second;
+		*(values+7) = now.Millisecond;
 	}
 	dateAndTimeC(date,time,zone,ldate,ltime,lzone,now);
    }
@@ -3014,14 +3010,14 @@ public unsafe static void RandomI8Array(long *harvest, int size)
 	System.DateTime now = DateTime.Now;
 	if (arg_present(values))
 	{
-		*values = (long)now.Year;
-		*(values+1) = (long)now.Month;
-		*(values+2) = (long)now.Day;
-		*(values+3) = (long)getTimeZone(now);
-		*(values+4) = (long)now.Hour;
-		*(values+5) = (long)now.Minute;
-		*(values+6) = (long)now.Second;
-		*(values+7) = (long)now.Millisecond;
+		*values = now.Year;
+		*(values+1) = now.Month;
+		*(values+2) = now.Day;
+		*(values+3) = getTimeZone(now);
+		*(values+4) = now.Hour;
+		*(values+5) = now.Minute;
+		*(values+6) = now.Second;
+		*(values+7) = now.Millisecond;
 	}
 	dateAndTimeC(date,time,zone,ldate,ltime,lzone,now);
    }
@@ -3044,13 +3040,13 @@ public unsafe static void RandomI8Array(long *harvest, int size)
     {
 
            Array t = (Array)foo; 
-           return (int)t.GetLowerBound(dim-1);
+           return t.GetLowerBound(dim-1);
     }
 
     public static int ArrayGetUpperBound(object foo, int dim)
     {
            Array t = (Array)foo; 
-           return (int)t.GetUpperBound(dim-1);
+           return t.GetUpperBound(dim-1);
     }
 
 	}
