@@ -85,7 +85,7 @@ namespace BrasaTro
 				foreach(MethodInfo method in methods)
 				{
 					string temp = method.ReturnType.ToString() + " " +
-						method.Name.ToString() + "(";
+						method.Name + "(";
 					ParameterInfo[] _params = method.GetParameters();
 					for(int i=0;i<_params.Length;i++)
 					{
@@ -107,7 +107,7 @@ namespace BrasaTro
 							*buffer=(sbyte)'+';
 						}
 						buffer++;
-						buffer=(sbyte*)(LinkUtils.stpcpy(buffer, temp)+1);
+						buffer=LinkUtils.stpcpy(buffer, temp)+1;
 					}
 
                 }
@@ -167,7 +167,7 @@ namespace BrasaTro
 				foreach(ConstructorInfo ci in cis)
 				{				
 					string temp = ci.MemberType.ToString() + " " +
-						ci.Name.ToString() + "(";
+						ci.Name + "(";
 					ParameterInfo[] _params = ci.GetParameters();
 					for(int i=0;i<_params.Length;i++)
 					{
@@ -180,7 +180,7 @@ namespace BrasaTro
 					temp+=")";
 					*buffer=(sbyte)'-';
 					buffer++;
-					buffer=(sbyte*)(LinkUtils.stpcpy(buffer, temp)+1);
+					buffer=LinkUtils.stpcpy(buffer, temp)+1;
 
 				}
 				*buffer=(sbyte)0;
@@ -252,9 +252,9 @@ namespace BrasaTro
 							break;
 						}
 						sbyte* buffer = (sbyte *)xbuffer;
-						buffer = (sbyte*)(LinkUtils.stpcpy(buffer, member.Name)+1);
-						buffer = (sbyte*)(LinkUtils.stpcpy(buffer, 
-							type_name + " " + member.Name)+1);
+						buffer = LinkUtils.stpcpy(buffer, member.Name)+1;
+						buffer = LinkUtils.stpcpy(buffer, 
+							type_name + " " + member.Name)+1;
 						*buffer=(sbyte)0;
 					}
 				}
@@ -297,8 +297,8 @@ namespace BrasaTro
 							}
 							flags |= (mm_property|mm_found);
 							buffer = (sbyte*)(xbuffer);
-							buffer = (sbyte*)(LinkUtils.stpcpy(buffer, 
-								type_name + " " + mi.Name)+1);
+							buffer = LinkUtils.stpcpy(buffer, 
+								type_name + " " + mi.Name)+1;
 						}
 						else
 						{
@@ -316,8 +316,8 @@ namespace BrasaTro
 					{
 						buffer = (sbyte*)(xbuffer);
 						flags = mm_found;
-						buffer = (sbyte*)(LinkUtils.stpcpy(buffer, 
-							fi.FieldType.ToString() + " " + fi.Name)+1);
+						buffer = LinkUtils.stpcpy(buffer, 
+							fi.FieldType.ToString() + " " + fi.Name)+1;
 					}
 				}
 			}

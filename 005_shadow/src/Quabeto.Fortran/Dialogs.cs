@@ -14,10 +14,10 @@ public static void DisplayErrorReport(String exception_type, String message, Str
 		title = "Ftn95 Exception";
 	else
 		title = "Common Language Runtime Exception";
-	String message1 = "";
+	String shown_message = "";
 	if (message.Length > 0 && message[0] >= '0' && message[0] <= '9')
-		message1 = "Error ";
-	message1 += message;
+		shown_message = "Error ";
+	shown_message += message;
 
 	Form form = new Form();
 	form.SuspendLayout();
@@ -45,7 +45,7 @@ public static void DisplayErrorReport(String exception_type, String message, Str
 
 	label = new Label();
 	label.Location = new Point(20, top);
-	label.Text = message1;
+	label.Text = shown_message;
 	label.Size = new Size(1024, 18);
 	form.Controls.Add(label);
 	top += label.Size.Height+14;
@@ -94,7 +94,7 @@ public static void DisplayErrorReport(String exception_type, String message, Str
 		}
 	}
 	
-	box.Lines = (String[]) lines.ToArray(Type.GetType("System.String"));
+	box.Lines = (String[]) lines.ToArray(typeof(String));
 	box.Select(0,0);
 
 	// Exit button...

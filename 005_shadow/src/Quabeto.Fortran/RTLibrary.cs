@@ -93,7 +93,7 @@ namespace Quabeto.Fortran {
             {
                 if (!allowSalflibcSet)
                 {
-                    allowSalflibc = (val == 0) ? false : true;
+                    allowSalflibc = val != 0;
                     allowSalflibcSet = true;
                 }
             }
@@ -180,9 +180,9 @@ namespace Quabeto.Fortran {
         }
 
 
-        public static double[] unbox_complex16(object xx)
+        public static double[] unbox_complex16(object boxed)
         {
-            Complex16 c16 = (Complex16)xx;
+            Complex16 c16 = (Complex16)boxed;
             return new double[2] { c16.Real, c16.Imaginary };
 
         }
@@ -238,15 +238,15 @@ namespace Quabeto.Fortran {
         }
 
 
-        public static double[] unbox_complex16_array(object xx)
+        public static double[] unbox_complex16_array(object boxed)
         {
            double[] ret=null;
-           System.Array x = (System.Array)xx;
+           System.Array x = (System.Array)boxed;
            switch (x.Rank)
            {
    	       case 1:
              {
-                Complex16[] y = (Complex16[])xx;
+                Complex16[] y = (Complex16[])boxed;
                 int i1;
                 int n1 = y.Length;
                 ret = new double[n1 * 2];
@@ -260,7 +260,7 @@ namespace Quabeto.Fortran {
              }
    	    	case 2:
     		{
-                Complex16[,] y = (Complex16[,])xx;
+                Complex16[,] y = (Complex16[,])boxed;
                 int i1, i2;
                 int n1 = y.GetUpperBound(0) + 1;
                 int n2 = y.GetUpperBound(1) + 1;
@@ -278,7 +278,7 @@ namespace Quabeto.Fortran {
     		}
     	    case 3:
     		{
-                Complex16[,,] y = (Complex16[,,])xx;
+                Complex16[,,] y = (Complex16[,,])boxed;
                 int i1, i2, i3;
                 int n1 = y.GetUpperBound(0) + 1;
                 int n2 = y.GetUpperBound(1) + 1;
@@ -635,22 +635,22 @@ namespace Quabeto.Fortran {
         {
             Type t = obj.GetType();
             MethodInfo getLength = t.GetMethod("GetLength");
-            MethodInfo getLen = t.GetMethod("get_Length");
+            MethodInfo getTotalLength = t.GetMethod("get_Length");
             MethodInfo getRank = t.GetMethod("get_Rank");
             int rank = (int)getRank.Invoke(obj, null);
-            int length = (int)getLen.Invoke(obj, null);
+            int length = (int)getTotalLength.Invoke(obj, null);
             int[] dims = new int[rank];
-            object[] args1 = new object[1];
-            Type[] tarr = new Type[rank];
+            object[] dim_arg = new object[1];
+            Type[] index_types = new Type[rank];
             int ind;
             for (ind=0; ind<rank; ind++)
             {
-                 args1[0] = ind;
-                 dims[ind] =(int)getLength.Invoke(obj, args1);
-                 tarr[ind] = typeof(Int32);
+                 dim_arg[0] = ind;
+                 dims[ind] =(int)getLength.Invoke(obj, dim_arg);
+                 index_types[ind] = typeof(Int32);
             }
 
-            MethodInfo get = t.GetMethod("GetValue",  tarr);
+            MethodInfo get = t.GetMethod("GetValue",  index_types);
             object [] indarr = new object[rank];
 
             for (ind=0; ind < length; ind++)
@@ -822,7 +822,7 @@ namespace Quabeto.Fortran {
              if (minfo != null)
              {
                    object[] attr = minfo.GetCustomAttributes(true);
-                   bool first = false;
+                   bool after_first = false;
                    foreach (object v in attr)
                    {
                       string s1 = v.ToString();
@@ -847,11 +847,11 @@ namespace Quabeto.Fortran {
                          s1 = s1 + "(" + info + ")";
                          }
                       }
-                      if (first)
+                      if (after_first)
                         s = s + ";" +s1;
                       else
                           s+=s1;
-                      first = true;
+                      after_first = true;
                    }
              }
           }
@@ -880,7 +880,7 @@ namespace Quabeto.Fortran {
 
       public static void IsMultiThreaded(int val)
       {
-          isMultiThreaded = val == 0 ? false : true;
+          isMultiThreaded = val != 0;
       }
 
 
@@ -2286,13 +2286,13 @@ namespace Quabeto.Fortran {
         } 
         else
         {
-          byte[] q = new byte[src_len];
+          byte[] copy = new byte[src_len];
           for (i=0; i < src_len; i++)
-             q[i] = src[i];
+             copy[i] = src[i];
             for (i=0;i<src_len;i++)
             {
                if (dest_len <= 0) break;
-               *dest++ = q[i];
+               *dest++ = copy[i];
                --dest_len;
             }
         }
@@ -2315,12 +2315,12 @@ namespace Quabeto.Fortran {
         } 
         else
         {
-          byte[] q = new byte[src_len];
+          byte[] copy = new byte[src_len];
           for (i=0; i < src_len; i++)
-             q[i] = src[i];
+             copy[i] = src[i];
             for (i=0;i<src_len && dest_len > 0;i++)
             {
-               *dest++ = q[i];
+               *dest++ = copy[i];
                --dest_len;
             }
         }
@@ -2621,24 +2621,24 @@ namespace Quabeto.Fortran {
 	          too_high = true;
 	    if (too_low || too_high)
 	    {
-		int errnum;
-		string msg1 = "too high";
-		string msg2;
+		int error_number;
+		string fault = "too high";
+		string point;
 		if (too_high)
 		{
 		    i = i + len;
-		    errnum = 17;
-		    msg2 = "ending point";
+		    error_number = 17;
+		    point = "ending point";
 		}
 		else
 		{
-		    errnum = 12;
-		    msg2 = "starting point";
+		    error_number = 12;
+		    point = "starting point";
 		    if (i < 1)
-			msg1 = "too low";
+			fault = "too low";
 		}
 		throw new BoundsException(string.Format(
-		   "{2}: Substring {3}, {0}, is {4} (valid range is 1..{1})", i, ubound, errnum, msg2, msg1));
+		   "{2}: Substring {3}, {0}, is {4} (valid range is 1..{1})", i, ubound, error_number, point, fault));
 	    }
 	 }
 	 return i;
@@ -3022,30 +3022,30 @@ public unsafe static void RandomI8Array(long *harvest, int size)
 	dateAndTimeC(date,time,zone,ldate,ltime,lzone,now);
    }
 
-    public static int ArrayGetLength(object foo, int dim)
+    public static int ArrayGetLength(object array, int dim)
     {
-            Type t = foo.GetType();
+            Type t = array.GetType();
             if (!t.IsArray)
             {
                 return 1;
             }
-            Array x = (Array)foo;
+            Array x = (Array)array;
             if (dim==unchecked((int)0xf0f0f0f0))  
                 return x.Length;
             else 
                 return x.GetLength(dim-1);
      }
 
-    public static int ArrayGetLowerBound(object foo, int dim)
+    public static int ArrayGetLowerBound(object array, int dim)
     {
 
-           Array t = (Array)foo; 
+           Array t = (Array)array; 
            return t.GetLowerBound(dim-1);
     }
 
-    public static int ArrayGetUpperBound(object foo, int dim)
+    public static int ArrayGetUpperBound(object array, int dim)
     {
-           Array t = (Array)foo; 
+           Array t = (Array)array; 
            return t.GetUpperBound(dim-1);
     }
 
