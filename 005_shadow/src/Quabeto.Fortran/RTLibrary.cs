@@ -373,7 +373,7 @@ namespace Quabeto.Fortran {
 		    throw new UserException(CharacterToString(q, n));
 	    }
 
-	    private static string Sayint3(int n)
+	    private static string SayintUnder100(int n)
 	    {
 		    string[] singles = {"zero", "one", "two", "three", "four",
 					    "five", "six", "seven", "eight", "nine",
@@ -389,34 +389,34 @@ namespace Quabeto.Fortran {
 		    return tens[n/10-2] + " " + singles[q];
 	    }
     
-	    private static string Sayint2(int n)
+	    private static string SayintUnder1000(int n)
 	    {
 		    if (n >= 100)
 		    {
-			    string ans = Sayint3(n/100) + " hundred";
+			    string ans = SayintUnder100(n/100) + " hundred";
 			    int q = n % 100;
 			    if (q != 0) 
-				    ans += " and " + Sayint3(n % 100);
+				    ans += " and " + SayintUnder100(n % 100);
 			    return ans;
 		    }
-		    return Sayint3(n);
+		    return SayintUnder100(n);
 	    }
 
-    	private static string Sayint1(int n)
+    	private static string SayintUnder1000000(int n)
 	    {
 		    if (n >= 1000)
 		    {
-			    string ans = Sayint2(n/1000) + " thousand";
+			    string ans = SayintUnder1000(n/1000) + " thousand";
 			    int q = n % 1000;
 			    if (q>0)
 			    {
 				    ans+=" ";
 				    if (q<100) ans+="and ";
-				    ans+=Sayint2(q);
+				    ans+=SayintUnder1000(q);
 			    }
 			    return ans;
 		    }
-		    return Sayint2(n);
+		    return SayintUnder1000(n);
 	    }
 
 	    public static string Sayint(int n)
@@ -429,7 +429,7 @@ namespace Quabeto.Fortran {
 		    }
 		    if (n >= 1000000000)
 		    {
-			    ans = ans + Sayint1(n/1000000000) + " billion";
+			    ans = ans + SayintUnder1000000(n/1000000000) + " billion";
 			    n %= 1000000000;
 			    if (n == 0)
 				    return ans;
@@ -438,18 +438,18 @@ namespace Quabeto.Fortran {
 		    }
 		    if (n >= 1000000)
 		    {
-			    ans = ans + Sayint1(n/1000000) + " million";
+			    ans = ans + SayintUnder1000000(n/1000000) + " million";
 			    int q = n % 1000000;
 			    if (q>0)
 			    {
 				    ans+=" ";
 				    if (q<100) ans+="and ";
-				    ans+=Sayint1(q);
+				    ans+=SayintUnder1000000(q);
 				    return ans;
 			    }
 			    return ans;
 		    }
-		    return ans + Sayint1(n);
+		    return ans + SayintUnder1000000(n);
 	    }
 
 	    private static RuntimeException NewRuntimeException(int n)
