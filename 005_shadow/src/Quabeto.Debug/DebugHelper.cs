@@ -31,12 +31,12 @@ namespace Quabeto.Debug
 
 			string TypeName;
 			string FieldName;
-			int sl_pos = Name.LastIndexOf('.');
+			int dot_pos = Name.LastIndexOf('.');
 			int comma_pos = 0;
-			if(sl_pos == (-1)) return -1;
+			if(dot_pos == (-1)) return -1;
 
-			TypeName = Name.Substring(0, sl_pos);
-			FieldName = Name.Substring(sl_pos + 1);
+			TypeName = Name.Substring(0, dot_pos);
+			FieldName = Name.Substring(dot_pos + 1);
 
 			comma_pos = FieldName.LastIndexOf(',');
 			if(comma_pos != (-1))

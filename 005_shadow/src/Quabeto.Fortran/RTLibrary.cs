@@ -352,10 +352,10 @@ namespace Quabeto.Fortran {
         public static void ReportUnhandledException(System.Exception e)
 	    {
 		    RegistryKey  key = Registry.LocalMachine.OpenSubKey("software\\microsoft\\.NETFramework");
-            object keyval;
+            object launch_setting;
 
-		    keyval = key.GetValue("DbgJITDebugLaunchSetting");
-            if (keyval == null || (int)keyval == 1)
+		    launch_setting = key.GetValue("DbgJITDebugLaunchSetting");
+            if (launch_setting == null || (int)launch_setting == 1)
             {
                 if (RTLibrary.Options.allowSalflibc)
                 {
@@ -650,7 +650,7 @@ namespace Quabeto.Fortran {
                  index_types[ind] = typeof(Int32);
             }
 
-            MethodInfo get = t.GetMethod("GetValue",  index_types);
+            MethodInfo getValue = t.GetMethod("GetValue",  index_types);
             object [] indarr = new object[rank];
 
             for (ind=0; ind < length; ind++)
@@ -680,7 +680,7 @@ namespace Quabeto.Fortran {
                     }
                     Console.Write("] = ");
                 }
-                Console.WriteLine("Value=" + get.Invoke(obj,indarr));
+                Console.WriteLine("Value=" + getValue.Invoke(obj,indarr));
              }
         }
     
@@ -2402,32 +2402,32 @@ namespace Quabeto.Fortran {
     
     public static int SelectedRealKind(int precision, int range)
     {
-      int res1 = 0, res2 = 0;
+      int precision_kind = 0, range_kind = 0;
 
       if (precision <= 6) 
       {
-         res1 = 1;
+         precision_kind = 1;
       }
       else 
          if (precision <= 15) 
-            res1 = 2;
+            precision_kind = 2;
 
       if (range <= 37)
-         res2 = 1;
+         range_kind = 1;
       else if (range <= 307)
-             res2 = 2;
+             range_kind = 2;
 
-      if (res1 == 0)
+      if (precision_kind == 0)
       {
-        if (res2 == 0) return -3;  
+        if (range_kind == 0) return -3;  
         return -1; // could not resolve precision
       }
-      if (res2 == 0) return -2;  // could not resolve exponent range
+      if (range_kind == 0) return -2;  // could not resolve exponent range
 
-      if (res1 > res2)
-         return res1;
+      if (precision_kind > range_kind)
+         return precision_kind;
 
-      return res2;
+      return range_kind;
     }
 
 
@@ -2610,21 +2610,21 @@ namespace Quabeto.Fortran {
 
     public static int CheckStrBounds(int i, int ubound, int len)
     {
-	 bool too_low = false;
-	 bool too_high = false;
+	 bool bad_start = false;
+	 bool bad_end = false;
 	 if (len > -1)
 	 {
 	    if (i > ubound || i < 1)
-	       too_low = true;
+	       bad_start = true;
 	    else
 	       if (i + len > ubound)
-	          too_high = true;
-	    if (too_low || too_high)
+	          bad_end = true;
+	    if (bad_start || bad_end)
 	    {
 		int error_number;
 		string fault = "too high";
 		string point;
-		if (too_high)
+		if (bad_end)
 		{
 		    i = i + len;
 		    error_number = 17;
