@@ -75,12 +75,12 @@ namespace BrasaTro
 			string MethodString = new string((sbyte*)xmethod);
 			sbyte* buffer = (sbyte*)xbuffer; 
 			*buffer=(sbyte)0;
-			Type o = get_type(TypeString);
-			if(o!=null)
+			Type t = get_type(TypeString);
+			if(t!=null)
 			{
 				BindingFlags flags= BindingFlags.Public | BindingFlags.Instance | 
 					BindingFlags.Static;
-				MethodInfo[] methods = o.GetMethods(flags);
+				MethodInfo[] methods = t.GetMethods(flags);
 				string name=" "+MethodString+"(";
 				foreach(MethodInfo method in methods)
 				{
@@ -189,15 +189,15 @@ namespace BrasaTro
 
 		public unsafe void GetMember(int xtype, int xmember, int xbuffer, ref int flags)
 		{
-			bool is_case_sensitive = (flags!=0)?true:false;
+			bool is_case_sensitive = flags!=0;
 			string _type=new string((sbyte*)xtype);
 			string _member=new string((sbyte*)xmember);
 
 			flags = 0;
-			Type o = get_type(_type);
-			if(o!=null)
+			Type t = get_type(_type);
+			if(t!=null)
 			{
-				MemberInfo[] members = o.GetMembers();
+				MemberInfo[] members = t.GetMembers();
 				byte *p= (byte *)xbuffer;
 
 				foreach(MemberInfo member in members)
@@ -214,7 +214,7 @@ namespace BrasaTro
 						string type_name = null;
 						if(member.MemberType==MemberTypes.Field)
 						{
-							FieldInfo fi = o.GetField(member.Name);
+							FieldInfo fi = t.GetField(member.Name);
 							if(!fi.IsStatic)
 							{
 								type_name = fi.FieldType.ToString();
@@ -227,7 +227,7 @@ namespace BrasaTro
 						}
 						else if(member.MemberType==MemberTypes.Property)
 						{
-							PropertyInfo pi = o.GetProperty(member.Name);
+							PropertyInfo pi = t.GetProperty(member.Name);
 							MethodInfo[] mis = pi.GetAccessors();
 							if((mis.Length>0) && !(mis[0].IsStatic))
 							{
@@ -268,21 +268,21 @@ namespace BrasaTro
 			string _member=new string((sbyte*)xmember);
 
 			flags = 0;
-			Type o = get_type(_type);
-			if(o!=null)
+			Type t = get_type(_type);
+			if(t!=null)
 			{
-				FieldInfo fi = o.GetField(_member);
+				FieldInfo fi = t.GetField(_member);
 				if(fi==null)
 				{
 					MemberInfo mi=null;
-					MemberInfo[] mis = o.GetMember(_member);
+					MemberInfo[] mis = t.GetMember(_member);
 					if(mis.Length>0)
 					{
 						mi=mis[0];
 					}
 					if((mi!=null) && mi.MemberType==MemberTypes.Property)
 					{
-						PropertyInfo pi = o.GetProperty(mi.Name);
+						PropertyInfo pi = t.GetProperty(mi.Name);
 						MethodInfo[] mis2 = pi.GetAccessors();
 						if((mis2.Length>0) && (mis2[0].IsStatic))
 						{

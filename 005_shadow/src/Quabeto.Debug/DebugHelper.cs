@@ -17,7 +17,7 @@ namespace Quabeto.Debug
 		}
 		public static int LookupStaticAddress(string Name)
 		{
-			object Object;
+			object cached;
 
 			if(CachedLookups == null) 
 			{
@@ -25,8 +25,8 @@ namespace Quabeto.Debug
 			}
 			else
 			{
-				Object = CachedLookups[Name];
-				if(Object != null) return((CachedLookup)(Object)).Address;
+				cached = CachedLookups[Name];
+				if(cached != null) return((CachedLookup)(cached)).Address;
 			}
 
 			string TypeName;

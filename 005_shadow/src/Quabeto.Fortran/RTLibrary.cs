@@ -828,8 +828,7 @@ namespace Quabeto.Fortran {
                       string s1 = v.ToString();
                       if (s1 == "Quabeto.Fortran.QuabetoUserInfoAttribute")
                       {
-                         QuabetoUserInfoAttribute ss = (QuabetoUserInfoAttribute)v;
-                         object info = ss.Info;
+                         object info = ((QuabetoUserInfoAttribute)v).Info;
                          Array aa = info as Array;
                          if (aa != null)
                          {
