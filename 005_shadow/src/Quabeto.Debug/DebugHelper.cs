@@ -17,7 +17,7 @@ namespace Quabeto.Debug
 		}
 		public static int LookupStaticAddress(string Name)
 		{
-			object Object;
+			object cached;
 
 			if(CachedLookups == null) 
 			{
@@ -25,18 +25,18 @@ namespace Quabeto.Debug
 			}
 			else
 			{
-				Object = CachedLookups[Name];
-				if(Object != null) return((CachedLookup)(Object)).Address;
+				cached = CachedLookups[Name];
+				if(cached != null) return((CachedLookup)(cached)).Address;
 			}
 
 			string TypeName;
 			string FieldName;
-			int sl_pos = Name.LastIndexOf('.');
+			int dot_pos = Name.LastIndexOf('.');
 			int comma_pos = 0;
-			if(sl_pos == (-1)) return -1;
+			if(dot_pos == (-1)) return -1;
 
-			TypeName = Name.Substring(0, sl_pos);
-			FieldName = Name.Substring(sl_pos + 1);
+			TypeName = Name.Substring(0, dot_pos);
+			FieldName = Name.Substring(dot_pos + 1);
 
 			comma_pos = FieldName.LastIndexOf(',');
 			if(comma_pos != (-1))

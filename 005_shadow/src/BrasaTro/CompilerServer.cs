@@ -75,17 +75,17 @@ namespace BrasaTro
 			string MethodString = new string((sbyte*)xmethod);
 			sbyte* buffer = (sbyte*)xbuffer; 
 			*buffer=(sbyte)0;
-			Type o = get_type(TypeString);
-			if(o!=null)
+			Type t = get_type(TypeString);
+			if(t!=null)
 			{
 				BindingFlags flags= BindingFlags.Public | BindingFlags.Instance | 
 					BindingFlags.Static;
-				MethodInfo[] methods = o.GetMethods(flags);
+				MethodInfo[] methods = t.GetMethods(flags);
 				string name=" "+MethodString+"(";
 				foreach(MethodInfo method in methods)
 				{
 					string temp = method.ReturnType.ToString() + " " +
-						method.Name.ToString() + "(";
+						method.Name + "(";
 					ParameterInfo[] _params = method.GetParameters();
 					for(int i=0;i<_params.Length;i++)
 					{
@@ -107,7 +107,7 @@ namespace BrasaTro
 							*buffer=(sbyte)'+';
 						}
 						buffer++;
-						buffer=(sbyte*)(LinkUtils.stpcpy(buffer, temp)+1);
+						buffer=LinkUtils.stpcpy(buffer, temp)+1;
 					}
 
                 }
@@ -167,7 +167,7 @@ namespace BrasaTro
 				foreach(ConstructorInfo ci in cis)
 				{				
 					string temp = ci.MemberType.ToString() + " " +
-						ci.Name.ToString() + "(";
+						ci.Name + "(";
 					ParameterInfo[] _params = ci.GetParameters();
 					for(int i=0;i<_params.Length;i++)
 					{
@@ -180,7 +180,7 @@ namespace BrasaTro
 					temp+=")";
 					*buffer=(sbyte)'-';
 					buffer++;
-					buffer=(sbyte*)(LinkUtils.stpcpy(buffer, temp)+1);
+					buffer=LinkUtils.stpcpy(buffer, temp)+1;
 
 				}
 				*buffer=(sbyte)0;
@@ -189,15 +189,15 @@ namespace BrasaTro
 
 		public unsafe void GetMember(int xtype, int xmember, int xbuffer, ref int flags)
 		{
-			bool is_case_sensitive = (flags!=0)?true:false;
+			bool is_case_sensitive = flags!=0;
 			string _type=new string((sbyte*)xtype);
 			string _member=new string((sbyte*)xmember);
 
 			flags = 0;
-			Type o = get_type(_type);
-			if(o!=null)
+			Type t = get_type(_type);
+			if(t!=null)
 			{
-				MemberInfo[] members = o.GetMembers();
+				MemberInfo[] members = t.GetMembers();
 				byte *p= (byte *)xbuffer;
 
 				foreach(MemberInfo member in members)
@@ -207,18 +207,18 @@ namespace BrasaTro
 					{
 						if(flags!=0)
 						{
-							flags |= 0x02;
+							flags |= mm_ambiguous;
 						}
 						/* member is found */
-						flags |= 0x01;
+						flags |= mm_found;
 						string type_name = null;
 						if(member.MemberType==MemberTypes.Field)
 						{
-							FieldInfo fi = o.GetField(member.Name);
+							FieldInfo fi = t.GetField(member.Name);
 							if(!fi.IsStatic)
 							{
 								type_name = fi.FieldType.ToString();
-								flags |= 0x04;
+								flags |= mm_simple_field;
 							}
 							else
 							{
@@ -227,7 +227,7 @@ namespace BrasaTro
 						}
 						else if(member.MemberType==MemberTypes.Property)
 						{
-							PropertyInfo pi = o.GetProperty(member.Name);
+							PropertyInfo pi = t.GetProperty(member.Name);
 							MethodInfo[] mis = pi.GetAccessors();
 							if((mis.Length>0) && !(mis[0].IsStatic))
 							{
@@ -240,7 +240,7 @@ namespace BrasaTro
 								{
 									flags|=mm_no_write;
 								}
-								flags |= 0x08;
+								flags |= mm_property;
 							}
 							else
 							{
@@ -252,9 +252,9 @@ namespace BrasaTro
 							break;
 						}
 						sbyte* buffer = (sbyte *)xbuffer;
-						buffer = (sbyte*)(LinkUtils.stpcpy(buffer, member.Name)+1);
-						buffer = (sbyte*)(LinkUtils.stpcpy(buffer, 
-							type_name + " " + member.Name)+1);
+						buffer = LinkUtils.stpcpy(buffer, member.Name)+1;
+						buffer = LinkUtils.stpcpy(buffer, 
+							type_name + " " + member.Name)+1;
 						*buffer=(sbyte)0;
 					}
 				}
@@ -268,21 +268,21 @@ namespace BrasaTro
 			string _member=new string((sbyte*)xmember);
 
 			flags = 0;
-			Type o = get_type(_type);
-			if(o!=null)
+			Type t = get_type(_type);
+			if(t!=null)
 			{
-				FieldInfo fi = o.GetField(_member);
+				FieldInfo fi = t.GetField(_member);
 				if(fi==null)
 				{
 					MemberInfo mi=null;
-					MemberInfo[] mis = o.GetMember(_member);
+					MemberInfo[] mis = t.GetMember(_member);
 					if(mis.Length>0)
 					{
 						mi=mis[0];
 					}
 					if((mi!=null) && mi.MemberType==MemberTypes.Property)
 					{
-						PropertyInfo pi = o.GetProperty(mi.Name);
+						PropertyInfo pi = t.GetProperty(mi.Name);
 						MethodInfo[] mis2 = pi.GetAccessors();
 						if((mis2.Length>0) && (mis2[0].IsStatic))
 						{
@@ -297,8 +297,8 @@ namespace BrasaTro
 							}
 							flags |= (mm_property|mm_found);
 							buffer = (sbyte*)(xbuffer);
-							buffer = (sbyte*)(LinkUtils.stpcpy(buffer, 
-								type_name + " " + mi.Name)+1);
+							buffer = LinkUtils.stpcpy(buffer, 
+								type_name + " " + mi.Name)+1;
 						}
 						else
 						{
@@ -315,9 +315,9 @@ namespace BrasaTro
 					if(fi.IsStatic)
 					{
 						buffer = (sbyte*)(xbuffer);
-						flags = 0x01;
-						buffer = (sbyte*)(LinkUtils.stpcpy(buffer, 
-							fi.FieldType.ToString() + " " + fi.Name)+1);
+						flags = mm_found;
+						buffer = LinkUtils.stpcpy(buffer, 
+							fi.FieldType.ToString() + " " + fi.Name)+1;
 					}
 				}
 			}

@@ -93,7 +93,7 @@ namespace Quabeto.Fortran {
             {
                 if (!allowSalflibcSet)
                 {
-                    allowSalflibc = (val == 0) ? false : true;
+                    allowSalflibc = val != 0;
                     allowSalflibcSet = true;
                 }
             }
@@ -180,12 +180,10 @@ namespace Quabeto.Fortran {
         }
 
 
-        public static double[] unbox_complex16(object xx)
+        public static double[] unbox_complex16(object boxed)
         {
-            double[] ret = null;
-            Complex16 c16 = (Complex16)xx;
-            ret = new double[2] { c16.Real, c16.Imaginary };
-            return ret;
+            Complex16 c16 = (Complex16)boxed;
+            return new double[2] { c16.Real, c16.Imaginary };
 
         }
 
@@ -240,15 +238,15 @@ namespace Quabeto.Fortran {
         }
 
 
-        public static double[] unbox_complex16_array(object xx)
+        public static double[] unbox_complex16_array(object boxed)
         {
            double[] ret=null;
-           System.Array x = (System.Array)xx;
+           System.Array x = (System.Array)boxed;
            switch (x.Rank)
            {
    	       case 1:
              {
-                Complex16[] y = (Complex16[])xx;
+                Complex16[] y = (Complex16[])boxed;
                 int i1;
                 int n1 = y.Length;
                 ret = new double[n1 * 2];
@@ -262,7 +260,7 @@ namespace Quabeto.Fortran {
              }
    	    	case 2:
     		{
-                Complex16[,] y = (Complex16[,])xx;
+                Complex16[,] y = (Complex16[,])boxed;
                 int i1, i2;
                 int n1 = y.GetUpperBound(0) + 1;
                 int n2 = y.GetUpperBound(1) + 1;
@@ -280,7 +278,7 @@ namespace Quabeto.Fortran {
     		}
     	    case 3:
     		{
-                Complex16[,,] y = (Complex16[,,])xx;
+                Complex16[,,] y = (Complex16[,,])boxed;
                 int i1, i2, i3;
                 int n1 = y.GetUpperBound(0) + 1;
                 int n2 = y.GetUpperBound(1) + 1;
@@ -354,10 +352,10 @@ namespace Quabeto.Fortran {
         public static void ReportUnhandledException(System.Exception e)
 	    {
 		    RegistryKey  key = Registry.LocalMachine.OpenSubKey("software\\microsoft\\.NETFramework");
-            object keyval;
+            object launch_setting;
 
-		    keyval = key.GetValue("DbgJITDebugLaunchSetting");
-            if (keyval == null || (int)keyval == 1)
+		    launch_setting = key.GetValue("DbgJITDebugLaunchSetting");
+            if (launch_setting == null || (int)launch_setting == 1)
             {
                 if (RTLibrary.Options.allowSalflibc)
                 {
@@ -375,7 +373,7 @@ namespace Quabeto.Fortran {
 		    throw new UserException(CharacterToString(q, n));
 	    }
 
-	    private static string Sayint3(int n)
+	    private static string SayintUnder100(int n)
 	    {
 		    string[] singles = {"zero", "one", "two", "three", "four",
 					    "five", "six", "seven", "eight", "nine",
@@ -391,34 +389,34 @@ namespace Quabeto.Fortran {
 		    return tens[n/10-2] + " " + singles[q];
 	    }
     
-	    private static string Sayint2(int n)
+	    private static string SayintUnder1000(int n)
 	    {
 		    if (n >= 100)
 		    {
-			    string ans = Sayint3(n/100) + " hundred";
+			    string ans = SayintUnder100(n/100) + " hundred";
 			    int q = n % 100;
 			    if (q != 0) 
-				    ans += " and " + Sayint3(n % 100);
+				    ans += " and " + SayintUnder100(n % 100);
 			    return ans;
 		    }
-		    return Sayint3(n);
+		    return SayintUnder100(n);
 	    }
 
-    	private static string Sayint1(int n)
+    	private static string SayintUnder1000000(int n)
 	    {
 		    if (n >= 1000)
 		    {
-			    string ans = Sayint2(n/1000) + " thousand";
+			    string ans = SayintUnder1000(n/1000) + " thousand";
 			    int q = n % 1000;
 			    if (q>0)
 			    {
 				    ans+=" ";
 				    if (q<100) ans+="and ";
-				    ans+=Sayint2(q);
+				    ans+=SayintUnder1000(q);
 			    }
 			    return ans;
 		    }
-		    return Sayint2(n);
+		    return SayintUnder1000(n);
 	    }
 
 	    public static string Sayint(int n)
@@ -431,7 +429,7 @@ namespace Quabeto.Fortran {
 		    }
 		    if (n >= 1000000000)
 		    {
-			    ans = ans + Sayint1(n/1000000000) + " billion";
+			    ans = ans + SayintUnder1000000(n/1000000000) + " billion";
 			    n %= 1000000000;
 			    if (n == 0)
 				    return ans;
@@ -440,18 +438,18 @@ namespace Quabeto.Fortran {
 		    }
 		    if (n >= 1000000)
 		    {
-			    ans = ans + Sayint1(n/1000000) + " million";
+			    ans = ans + SayintUnder1000000(n/1000000) + " million";
 			    int q = n % 1000000;
 			    if (q>0)
 			    {
 				    ans+=" ";
 				    if (q<100) ans+="and ";
-				    ans+=Sayint1(q);
+				    ans+=SayintUnder1000000(q);
 				    return ans;
 			    }
 			    return ans;
 		    }
-		    return ans + Sayint1(n);
+		    return ans + SayintUnder1000000(n);
 	    }
 
 	    private static RuntimeException NewRuntimeException(int n)
@@ -637,22 +635,22 @@ namespace Quabeto.Fortran {
         {
             Type t = obj.GetType();
             MethodInfo getLength = t.GetMethod("GetLength");
-            MethodInfo getLen = t.GetMethod("get_Length");
+            MethodInfo getTotalLength = t.GetMethod("get_Length");
             MethodInfo getRank = t.GetMethod("get_Rank");
             int rank = (int)getRank.Invoke(obj, null);
-            int length = (int)getLen.Invoke(obj, null);
+            int length = (int)getTotalLength.Invoke(obj, null);
             int[] dims = new int[rank];
-            object[] args1 = new object[1];
-            Type[] tarr = new Type[rank];
+            object[] dim_arg = new object[1];
+            Type[] index_types = new Type[rank];
             int ind;
             for (ind=0; ind<rank; ind++)
             {
-                 args1[0] = ind;
-                 dims[ind] =(int)getLength.Invoke(obj, args1);
-                 tarr[ind] = typeof(Int32);
+                 dim_arg[0] = ind;
+                 dims[ind] =(int)getLength.Invoke(obj, dim_arg);
+                 index_types[ind] = typeof(Int32);
             }
 
-            MethodInfo get = t.GetMethod("GetValue",  tarr);
+            MethodInfo getValue = t.GetMethod("GetValue",  index_types);
             object [] indarr = new object[rank];
 
             for (ind=0; ind < length; ind++)
@@ -682,7 +680,7 @@ namespace Quabeto.Fortran {
                     }
                     Console.Write("] = ");
                 }
-                Console.WriteLine("Value=" + get.Invoke(obj,indarr));
+                Console.WriteLine("Value=" + getValue.Invoke(obj,indarr));
              }
         }
     
@@ -824,14 +822,13 @@ namespace Quabeto.Fortran {
              if (minfo != null)
              {
                    object[] attr = minfo.GetCustomAttributes(true);
-                   bool first = false;
+                   bool after_first = false;
                    foreach (object v in attr)
                    {
                       string s1 = v.ToString();
                       if (s1 == "Quabeto.Fortran.QuabetoUserInfoAttribute")
                       {
-                         QuabetoUserInfoAttribute ss = (QuabetoUserInfoAttribute)v;
-                         object info = ss.Info;
+                         object info = ((QuabetoUserInfoAttribute)v).Info;
                          Array aa = info as Array;
                          if (aa != null)
                          {
@@ -849,11 +846,11 @@ namespace Quabeto.Fortran {
                          s1 = s1 + "(" + info + ")";
                          }
                       }
-                      if (first)
+                      if (after_first)
                         s = s + ";" +s1;
                       else
                           s+=s1;
-                      first = true;
+                      after_first = true;
                    }
              }
           }
@@ -882,7 +879,7 @@ namespace Quabeto.Fortran {
 
       public static void IsMultiThreaded(int val)
       {
-          isMultiThreaded = val == 0 ? false : true;
+          isMultiThreaded = val != 0;
       }
 
 
@@ -1565,7 +1562,7 @@ namespace Quabeto.Fortran {
 	       return 0;
 	     if (amt < 0)
 	       return (int)((uint)val >> -amt);
-	     return (int)(val << amt);
+	     return val << amt;
 	  }
 
 	  public static long Ishft(long val, long amt)
@@ -1574,7 +1571,7 @@ namespace Quabeto.Fortran {
 	       return 0;
 	     if (amt < 0)
 	       return (long)((ulong)val >> (int)-amt);
-	     return (long)(val << (int)amt);
+	     return val << (int)amt;
 	  }
 
       public static int IshftC(int i, int j, int k)
@@ -1603,11 +1600,11 @@ namespace Quabeto.Fortran {
           if (j < 0)
           {
             j = -j;
-            tmp = ((uint)tmp >> j) | ((uint)tmp << (k-j));
+            tmp = (tmp >> j) | (tmp << (k-j));
           }
           else
           {
-            tmp = ((uint)tmp << j) | ((uint)tmp >> (k-j));
+            tmp = (tmp << j) | (tmp >> (k-j));
           }
           res = i & (int)alllbits | (int)(tmp&onebits);
         }
@@ -1640,11 +1637,11 @@ namespace Quabeto.Fortran {
           if (j < 0)
           {
             j = -j;
-            tmp = ((ulong)tmp >> (int)j) | ((ulong)tmp << (int)(k-j));
+            tmp = (tmp >> (int)j) | (tmp << (int)(k-j));
           }
           else
           {
-            tmp = ((ulong)tmp << (int)j) | ((ulong)tmp >> (int)(k-j));
+            tmp = (tmp << (int)j) | (tmp >> (int)(k-j));
           }
           res = i & (long)alllbits | (long)(tmp&onebits);
         }
@@ -2156,8 +2153,7 @@ namespace Quabeto.Fortran {
        AssemblyInformationalVersionAttribute aa = my_attribute as AssemblyInformationalVersionAttribute;
        if (aa != null)
        {
-           int i = Convert.ToInt32(aa.InformationalVersion);
-           return i;
+           return Convert.ToInt32(aa.InformationalVersion);
        }
    }
    return 0;
@@ -2289,13 +2285,13 @@ namespace Quabeto.Fortran {
         } 
         else
         {
-          byte[] q = new byte[src_len];
+          byte[] copy = new byte[src_len];
           for (i=0; i < src_len; i++)
-             q[i] = src[i];
+             copy[i] = src[i];
             for (i=0;i<src_len;i++)
             {
                if (dest_len <= 0) break;
-               *dest++ = q[i];
+               *dest++ = copy[i];
                --dest_len;
             }
         }
@@ -2318,12 +2314,12 @@ namespace Quabeto.Fortran {
         } 
         else
         {
-          byte[] q = new byte[src_len];
+          byte[] copy = new byte[src_len];
           for (i=0; i < src_len; i++)
-             q[i] = src[i];
+             copy[i] = src[i];
             for (i=0;i<src_len && dest_len > 0;i++)
             {
-               *dest++ = q[i];
+               *dest++ = copy[i];
                --dest_len;
             }
         }
@@ -2405,32 +2401,32 @@ namespace Quabeto.Fortran {
     
     public static int SelectedRealKind(int precision, int range)
     {
-      int res1 = 0, res2 = 0;
+      int precision_kind = 0, range_kind = 0;
 
       if (precision <= 6) 
       {
-         res1 = 1;
+         precision_kind = 1;
       }
       else 
          if (precision <= 15) 
-            res1 = 2;
+            precision_kind = 2;
 
       if (range <= 37)
-         res2 = 1;
+         range_kind = 1;
       else if (range <= 307)
-             res2 = 2;
+             range_kind = 2;
 
-      if (res1 == 0)
+      if (precision_kind == 0)
       {
-        if (res2 == 0) return -3;  
+        if (range_kind == 0) return -3;  
         return -1; // could not resolve precision
       }
-      if (res2 == 0) return -2;  // could not resolve exponent range
+      if (range_kind == 0) return -2;  // could not resolve exponent range
 
-      if (res1 > res2)
-         return res1;
+      if (precision_kind > range_kind)
+         return precision_kind;
 
-      return res2;
+      return range_kind;
     }
 
 
@@ -2544,8 +2540,7 @@ namespace Quabeto.Fortran {
     {
         try
         {
-            void *buffer = (void *)Marshal.AllocHGlobal(size); 
-            return (buffer);
+            return (void *)Marshal.AllocHGlobal(size); 
         }   
         catch
         {
@@ -2614,35 +2609,35 @@ namespace Quabeto.Fortran {
 
     public static int CheckStrBounds(int i, int ubound, int len)
     {
-	 bool too_low = false;
-	 bool too_high = false;
+	 bool bad_start = false;
+	 bool bad_end = false;
 	 if (len > -1)
 	 {
 	    if (i > ubound || i < 1)
-	       too_low = true;
+	       bad_start = true;
 	    else
 	       if (i + len > ubound)
-	          too_high = true;
-	    if (too_low || too_high)
+	          bad_end = true;
+	    if (bad_start || bad_end)
 	    {
-		int errnum;
-		string msg1 = "too high";
-		string msg2;
-		if (too_high)
+		int error_number;
+		string fault = "too high";
+		string point;
+		if (bad_end)
 		{
 		    i = i + len;
-		    errnum = 17;
-		    msg2 = "ending point";
+		    error_number = 17;
+		    point = "ending point";
 		}
 		else
 		{
-		    errnum = 12;
-		    msg2 = "starting point";
+		    error_number = 12;
+		    point = "starting point";
 		    if (i < 1)
-			msg1 = "too low";
+			fault = "too low";
 		}
 		throw new BoundsException(string.Format(
-		   "{2}: Substring {3}, {0}, is {4} (valid range is 1..{1})", i, ubound, errnum, msg2, msg1));
+		   "{2}: Substring {3}, {0}, is {4} (valid range is 1..{1})", i, ubound, error_number, point, fault));
 	    }
 	 }
 	 return i;
@@ -2898,12 +2893,12 @@ public unsafe static void RandomI8Array(long *harvest, int size)
 
    public unsafe static void CpuTime(float *r)
    {
-     *r = ((float)Environment.TickCount)/1000.0F;
+     *r = Environment.TickCount/1000.0F;
    }
 
    public unsafe static void CpuTime(double *r)
    {
-     *r = ((double)Environment.TickCount)/1000.0;
+     *r = Environment.TickCount/1000.0;
    }
 
    public unsafe static void SystemClock(byte *count, byte *count_rate, byte *count_max)
@@ -2911,9 +2906,9 @@ public unsafe static void RandomI8Array(long *harvest, int size)
      if (arg_present(count))
         *count = (byte)((System.DateTime.Now.Ticks/1000000) % 255); 
      if (arg_present(count_rate))
-        *count_rate = (byte)10; 
+        *count_rate = 10; 
      if (arg_present(count_max))
-        *count_max = (byte)255; 
+        *count_max = 255; 
    }
 
    public unsafe static void SystemClock(short *count, short *count_rate, short *count_max)
@@ -2921,9 +2916,9 @@ public unsafe static void RandomI8Array(long *harvest, int size)
      if (arg_present(count))
         *count = (short)((System.DateTime.Now.Ticks/100000) % 32767); 
      if (arg_present(count_rate))
-        *count_rate = (short)100; 
+        *count_rate = 100; 
      if (arg_present(count_max))
-        *count_max = (short)32767; 
+        *count_max = 32767; 
    }
 
    public unsafe static void SystemClock(int *count, int *count_rate, int *count_max)
@@ -2931,7 +2926,7 @@ public unsafe static void RandomI8Array(long *harvest, int size)
      if (arg_present(count))
         *count = (int)((System.DateTime.Now.Ticks/10000) % 0x7fffffff); 
      if (arg_present(count_rate))
-        *count_rate = (int)1000; 
+        *count_rate = 1000; 
      if (arg_present(count_max))
         *count_max = 0x7fffffff; 
    }
@@ -2941,7 +2936,7 @@ public unsafe static void RandomI8Array(long *harvest, int size)
      if (arg_present(count))
         *count = System.DateTime.Now.Ticks; 
      if (arg_present(count_rate))
-        *count_rate = (long)10000000; 
+        *count_rate = 10000000; 
      if (arg_present(count_max))
         *count_max = System.DateTime.MaxValue.Ticks;
    }
@@ -2996,14 +2991,14 @@ public unsafe static void RandomI8Array(long *harvest, int size)
 	System.DateTime now = DateTime.Now;
 	if (arg_present(values))
 	{
-		*values = (int)now.Year;
-		*(values+1) = (int)now.Month;
-		*(values+2) = (int)now.Day;
-		*(values+3) = (int)getTimeZone(now);
-		*(values+4) = (int)now.Hour;
-		*(values+5) = (int)now.Minute;
-		*(values+6) = (int)now.Second;
-		*(values+7) = (int)now.Millisecond;
+		*values = now.Year;
+		*(values+1) = now.Month;
+		*(values+2) = now.Day;
+		*(values+3) = getTimeZone(now);
+		*(values+4) = now.Hour;
+		*(values+5) = now.Minute;
+		*(values+6) = now.Second;
+		*(values+7) = now.Millisecond;
 	}
 	dateAndTimeC(date,time,zone,ldate,ltime,lzone,now);
    }
@@ -3014,43 +3009,43 @@ public unsafe static void RandomI8Array(long *harvest, int size)
 	System.DateTime now = DateTime.Now;
 	if (arg_present(values))
 	{
-		*values = (long)now.Year;
-		*(values+1) = (long)now.Month;
-		*(values+2) = (long)now.Day;
-		*(values+3) = (long)getTimeZone(now);
-		*(values+4) = (long)now.Hour;
-		*(values+5) = (long)now.Minute;
-		*(values+6) = (long)now.Second;
-		*(values+7) = (long)now.Millisecond;
+		*values = now.Year;
+		*(values+1) = now.Month;
+		*(values+2) = now.Day;
+		*(values+3) = getTimeZone(now);
+		*(values+4) = now.Hour;
+		*(values+5) = now.Minute;
+		*(values+6) = now.Second;
+		*(values+7) = now.Millisecond;
 	}
 	dateAndTimeC(date,time,zone,ldate,ltime,lzone,now);
    }
 
-    public static int ArrayGetLength(object foo, int dim)
+    public static int ArrayGetLength(object array, int dim)
     {
-            Type t = foo.GetType();
+            Type t = array.GetType();
             if (!t.IsArray)
             {
                 return 1;
             }
-            Array x = (Array)foo;
+            Array x = (Array)array;
             if (dim==unchecked((int)0xf0f0f0f0))  
                 return x.Length;
             else 
                 return x.GetLength(dim-1);
      }
 
-    public static int ArrayGetLowerBound(object foo, int dim)
+    public static int ArrayGetLowerBound(object array, int dim)
     {
 
-           Array t = (Array)foo; 
-           return (int)t.GetLowerBound(dim-1);
+           Array t = (Array)array; 
+           return t.GetLowerBound(dim-1);
     }
 
-    public static int ArrayGetUpperBound(object foo, int dim)
+    public static int ArrayGetUpperBound(object array, int dim)
     {
-           Array t = (Array)foo; 
-           return (int)t.GetUpperBound(dim-1);
+           Array t = (Array)array; 
+           return t.GetUpperBound(dim-1);
     }
 
 	}
