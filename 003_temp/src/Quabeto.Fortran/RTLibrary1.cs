@@ -485,19 +485,19 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("A")]
         unsafe public static Complex8 RConst_Conjg_(Complex8* z)
         {
-            Complex8 _v;
-            _v.Imaginary = -(*z).Imaginary;
-            _v.Real = (*z).Real;
-            return _v;
+            Complex8 conj;
+            conj.Imaginary = -(*z).Imaginary;
+            conj.Real = (*z).Real;
+            return conj;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static Complex16 RConst_DConjg_(Complex16* z)
         {
-            Complex16 _v;
-            _v.Imaginary = -(*z).Imaginary;
-            _v.Real = (*z).Real;
-            return _v;
+            Complex16 conj;
+            conj.Imaginary = -(*z).Imaginary;
+            conj.Real = (*z).Real;
+            return conj;
         }
 
         [QuabetoArgumentInfo("A")]
@@ -526,108 +526,108 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("A")]
         unsafe public static short Nint_(float *r)
         {
-            _eq1 _w = default(_eq1);
+            _eq1 result = default(_eq1);
             if (*r < 0)
             {
-                double _x = *r + (-0.5);
-                double _y = (_x < 0)?Math.Ceiling(_x):Math.Floor(_x);
-                _w.tk = (short)_y;
+                double shifted = *r + (-0.5);
+                double rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
+                result.tk = (short)rounded;
             }
             else
             {
-                double _z = *r + (0.5);
-                double _aa = (_z < 0)?Math.Ceiling(_z):Math.Floor(_z);
-                _w.tk = (short)_aa;
+                double shifted = *r + (0.5);
+                double rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
+                result.tk = (short)rounded;
             }
-            return _w.tk;
+            return result.tk;
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static short Dnint_(double *a)
         {
-            _eq3 _ab = default(_eq3);
+            _eq3 result = default(_eq3);
             if (*a < 0)
             {
-                double _ac = *a + (-0.5);
-                double _ad = (_ac < 0)?Math.Ceiling(_ac):Math.Floor(_ac);
-                _ab.to = (short)_ad;
+                double shifted = *a + (-0.5);
+                double rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
+                result.to = (short)rounded;
             }
             else
             {
-                double _ae = *a + (0.5);
-                double _af = (_ae < 0)?Math.Ceiling(_ae):Math.Floor(_ae);
-                _ab.to = (short)_af;
+                double shifted = *a + (0.5);
+                double rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
+                result.to = (short)rounded;
             }
-            return _ab.tn;
+            return result.tn;
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static int Nint4_(float *r)
         {
-            _eq2 _ag = default(_eq2);
+            _eq2 result = default(_eq2);
             if (*r < 0)
             {
-                double _ah = *r + (-0.5);
-                double _ai = (_ah < 0)?Math.Ceiling(_ah):Math.Floor(_ah);
-                _ag.tm = (int)_ai;
+                double shifted = *r + (-0.5);
+                double rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
+                result.tm = (int)rounded;
             }
             else
             {
-                double _aj = *r + (0.5);
-                double _ak = (_aj < 0)?Math.Ceiling(_aj):Math.Floor(_aj);
-                _ag.tm = (int)_ak;
+                double shifted = *r + (0.5);
+                double rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
+                result.tm = (int)rounded;
             }
-            return _ag.tm;
+            return result.tm;
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static int Dnint4_(double *a)
         {
-            _eq4 _al = default(_eq4);
+            _eq4 result = default(_eq4);
             if (*a < 0)
             {
-                double _am = *a + (-0.5);
-                double _an = (_am < 0)?Math.Ceiling(_am):Math.Floor(_am);
-                _al.tq = (int)_an;
+                double shifted = *a + (-0.5);
+                double rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
+                result.tq = (int)rounded;
             }
             else
             {
-                double _ao = *a + (0.5);
-                double _ap = (_ao < 0)?Math.Ceiling(_ao):Math.Floor(_ao);
-                _al.tq = (int)_ap;
+                double shifted = *a + (0.5);
+                double rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
+                result.tq = (int)rounded;
             }
-            return _al.tp;
+            return result.tp;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static float R_Nint_(float *r)
         {
-            float _aq;
+            float rounded;
             if (*r < 0)
             {
-                float _ar = *r + (-0.5f);
-                _aq = (float)((_ar < 0)?Math.Ceiling(_ar):Math.Floor(_ar));
+                float shifted = *r + (-0.5f);
+                rounded = (float)((shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted));
             }
             else
             {
-                float _as = *r + (0.5f);
-                _aq = (float)((_as < 0)?Math.Ceiling(_as):Math.Floor(_as));
+                float shifted = *r + (0.5f);
+                rounded = (float)((shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted));
             }
-            return _aq;
+            return rounded;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static double D_Nint_(double *d)
         {
-            double _at;
+            double rounded;
             if (*d < 0)
             {
-                double _au = *d + (-0.5);
-                _at = (_au < 0)?Math.Ceiling(_au):Math.Floor(_au);
+                double shifted = *d + (-0.5);
+                rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
             }
             else
             {
-                double _av = *d + (0.5);
-                _at = (_av < 0)?Math.Ceiling(_av):Math.Floor(_av);
+                double shifted = *d + (0.5);
+                rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
             }
-            return _at;
+            return rounded;
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static Complex8 Csin_(Complex8 *z)
