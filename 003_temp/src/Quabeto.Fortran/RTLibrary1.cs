@@ -632,67 +632,67 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("A")]
         unsafe public static Complex8 Csin_(Complex8 *z)
         {
-            float _aw = (*z).Real;
-            float _ax = (*z).Imaginary;
-            Complex8 _ay;
-            _ay.Real = (float)(Math.Cosh(_ax) * Math.Sin(_aw));
-            _ay.Imaginary = (float)(Math.Sinh(_ax) * Math.Cos(_aw));
-            return _ay;
+            float re = (*z).Real;
+            float im = (*z).Imaginary;
+            Complex8 sin;
+            sin.Real = (float)(Math.Cosh(im) * Math.Sin(re));
+            sin.Imaginary = (float)(Math.Sinh(im) * Math.Cos(re));
+            return sin;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static Complex16 Zsin_(Complex16 *z)
         {
-            double _az = (*z).Real;
-            double _ba = (*z).Imaginary;
-            Complex16 _bb;
-            _bb.Real = Math.Cosh(_ba) * Math.Sin(_az);
-            _bb.Imaginary = Math.Sinh(_ba) * Math.Cos(_az);
-            return _bb;
+            double re = (*z).Real;
+            double im = (*z).Imaginary;
+            Complex16 sin;
+            sin.Real = Math.Cosh(im) * Math.Sin(re);
+            sin.Imaginary = Math.Sinh(im) * Math.Cos(re);
+            return sin;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static Complex8 Ccos_(Complex8 *z)
         {
-            float _bc = (*z).Real;
-            float _bd = (*z).Imaginary;
-            Complex8 _be;
-            _be.Real = (float)(Math.Cosh(_bd) * Math.Cos(_bc));
-            _be.Imaginary = (float)(-(Math.Sinh(_bd) * Math.Sin(_bc)));
-            return _be;
+            float re = (*z).Real;
+            float im = (*z).Imaginary;
+            Complex8 cos;
+            cos.Real = (float)(Math.Cosh(im) * Math.Cos(re));
+            cos.Imaginary = (float)(-(Math.Sinh(im) * Math.Sin(re)));
+            return cos;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static Complex16 Zcos_(Complex16 *z)
         {
-            double _bf = (*z).Real;
-            double _bg = (*z).Imaginary;
-            Complex16 _bh;
-            _bh.Real = Math.Cosh(_bg) * Math.Cos(_bf);
-            _bh.Imaginary = -(Math.Sinh(_bg) * Math.Sin(_bf));
-            return _bh;
+            double re = (*z).Real;
+            double im = (*z).Imaginary;
+            Complex16 cos;
+            cos.Real = Math.Cosh(im) * Math.Cos(re);
+            cos.Imaginary = -(Math.Sinh(im) * Math.Sin(re));
+            return cos;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static Complex8 Cexp_(Complex8 *z)
         {
-            float _bi = (float)Math.Exp((*z).Real);
-            float _bj = (*z).Imaginary;
-            Complex8 _bk;
-            _bk.Real = (float)(Math.Cos(_bj) * _bi);
-            _bk.Imaginary = (float)(Math.Sin(_bj) * _bi);
-            return _bk;
+            float modulus = (float)Math.Exp((*z).Real);
+            float im = (*z).Imaginary;
+            Complex8 exp;
+            exp.Real = (float)(Math.Cos(im) * modulus);
+            exp.Imaginary = (float)(Math.Sin(im) * modulus);
+            return exp;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static Complex16 Zexp_(Complex16 *z)
         {
-            double _bl = Math.Exp((*z).Real);
-            Complex16 _bm;
-            double _bn = (*z).Imaginary;
-            _bm.Imaginary = Math.Sin(_bn) * _bl;
-            _bm.Real = Math.Cos(_bn) * _bl;
-            return _bm;
+            double modulus = Math.Exp((*z).Real);
+            Complex16 exp;
+            double im = (*z).Imaginary;
+            exp.Imaginary = Math.Sin(im) * modulus;
+            exp.Real = Math.Cos(im) * modulus;
+            return exp;
         }
 		[QuabetoArgumentInfo("")]
 		unsafe public static void CMNAMR()
