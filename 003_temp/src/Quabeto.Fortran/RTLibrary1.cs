@@ -713,25 +713,23 @@ namespace Quabeto.Fortran
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static void GetMemory(int* addr, int* n)
 		{
-			IntPtr _ap;
+			IntPtr memory;
             try
             {
-            _ap = System.Runtime.InteropServices.Marshal.AllocHGlobal((int)*n);
+            memory = System.Runtime.InteropServices.Marshal.AllocHGlobal((int)*n);
             try
             {
-				*addr = checked((int)_ap.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
+				*addr = checked((int)memory.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
             }
-			catch (Exception _ak)
+			catch (Exception)
 			{
                 RTLibrary.CleanupSystemLock();
-				Exception e = _ak;
-                System.Runtime.InteropServices.Marshal.FreeHGlobal(_ap); // Added in case setting pointer to unmanaged memory failed
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(memory); // Added in case setting pointer to unmanaged memory failed
                 *addr = -1;
 			}
-            } catch (Exception _aj)
+            } catch (Exception)
             {
                 RTLibrary.CleanupSystemLock();
-				Exception e = _aj;
                 *addr = -1;
             }
 			return;
@@ -747,13 +745,12 @@ namespace Quabeto.Fortran
 		{
             try
             {
-			IntPtr _aq = System.Runtime.InteropServices.Marshal.ReAllocHGlobal(new IntPtr(*addr), new IntPtr(*n));
-			*addr = checked((int)_aq.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
+			IntPtr memory = System.Runtime.InteropServices.Marshal.ReAllocHGlobal(new IntPtr(*addr), new IntPtr(*n));
+			*addr = checked((int)memory.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
             }
-            catch (Exception _ar)
+            catch (Exception)
             {
                 RTLibrary.CleanupSystemLock();
-				Exception e = _ar;
                     RTLibrary.RuntimeError(30);
             }
 			return;
@@ -762,25 +759,23 @@ namespace Quabeto.Fortran
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static void GetStorage(int* addr, int* n)
 		{
-			IntPtr _as;
+			IntPtr memory;
             try
             {
-            _as = System.Runtime.InteropServices.Marshal.AllocHGlobal((int)*n);
+            memory = System.Runtime.InteropServices.Marshal.AllocHGlobal((int)*n);
             try
             {
-				*addr = checked((int)_as.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
+				*addr = checked((int)memory.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
             }
-            catch (Exception _aw)
+            catch (Exception)
             {
                 RTLibrary.CleanupSystemLock();
-				Exception e = _aw;
-                System.Runtime.InteropServices.Marshal.FreeHGlobal(_as); // Added in case setting pointer to unmanaged memory failed
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(memory); // Added in case setting pointer to unmanaged memory failed
                 *addr = -1;
             }
-            } catch (Exception _av)
+            } catch (Exception)
             {
                 RTLibrary.CleanupSystemLock();
-				Exception e = _av;
                 *addr = -1;
             }
 			return;
@@ -796,11 +791,10 @@ namespace Quabeto.Fortran
 		{
             try
             {
-			IntPtr _ax = System.Runtime.InteropServices.Marshal.ReAllocHGlobal(new IntPtr(*addr), new IntPtr(*n));
-			*addr = checked((int)_ax.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
-            } catch(Exception _ay){
+			IntPtr memory = System.Runtime.InteropServices.Marshal.ReAllocHGlobal(new IntPtr(*addr), new IntPtr(*n));
+			*addr = checked((int)memory.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
+            } catch(Exception){
                 RTLibrary.CleanupSystemLock();
-				Exception e = _ay;
                     RTLibrary.RuntimeError(30);
             }
 			return;
