@@ -802,76 +802,74 @@ namespace Quabeto.Fortran
 		[QuabetoArgumentInfo("AAxx")]
 		unsafe public static int CharIndex(Character* a, Character* b, int _length_of_a_, int _length_of_b_)
 		{
-			_eq5 _az = default(_eq5);
+			_eq5 result = default(_eq5);
 			int la = _length_of_a_;
 			int lb = _length_of_b_;
 			if (lb > la)
 				goto L__c;
-			int _ba = la - lb + 1;
+			int last = la - lb + 1;
 			int i;
-			for (i = 1; i <= _ba; i += 1)
+			for (i = 1; i <= last; i += 1)
 			{
 				if ((*((sbyte*)(((i) + (-1)) + ((sbyte*)a)))) != ((*((sbyte*)((sbyte*)b)))))
 					goto L__b;
 				if (lb == 1)
 				{
-			_az.ts = i;
+			result.ts = i;
 				goto L__d;
 				}
-				int _bb = lb;
 				int j;
-				for (j = 2; j <= _bb; j += 1)
+				for (j = 2; j <= lb; j += 1)
 				{
 					int k = j + i;
 					if ((*((sbyte*)(((k) + (-2)) + ((sbyte*)a)))) != ((*((sbyte*)(((j) + (-1)) + ((sbyte*)b))))))
 						goto L__b;
 				}
-			_az.ts = i;
+			result.ts = i;
 				goto L__d;
 L__b:
 				;
 			}
 L__c:
-			_az.ts = 0;
+			result.ts = 0;
 L__d:
-			return _az.ts;
+			return result.ts;
 		}
 		[QuabetoArgumentInfo("AAxx")]
-		unsafe public static int CharIndex2(Character* a, Character* b, int c, int d)
+		unsafe public static int CharIndex2(Character* a, Character* b, int _length_of_a_, int _length_of_b_)
 		{
-			_eq6 _bc = default(_eq6);
-			int i = c;
-			int j = d;
-			if (j > i)
+			_eq6 result = default(_eq6);
+			int la = _length_of_a_;
+			int lb = _length_of_b_;
+			if (lb > la)
 				goto L__c;
-			int _bd = i - j + 1;
+			int last = la - lb + 1;
 			int k;
-			for (k = 1; k <= _bd; k += 1)
+			for (k = 1; k <= last; k += 1)
 			{
 				if ((*((sbyte*)(((k) + (-1)) + ((sbyte*)a)))) != ((*((sbyte*)((sbyte*)b)))))
 					goto L__b;
-				if (j == 1)
+				if (lb == 1)
 				{
-			_bc.tu = k;
+			result.tu = k;
 				goto L__d;
 				}
-				int _be = j;
 				int l;
-				for (l = 2; l <= _be; l += 1)
+				for (l = 2; l <= lb; l += 1)
 				{
 					int n = k + l;
 					if ((*((sbyte*)(((n) + (-2)) + ((sbyte*)a)))) != ((*((sbyte*)(((l) + (-1)) + ((sbyte*)b))))))
 						goto L__b;
 				}
-			_bc.tu = k;
+			result.tu = k;
 				goto L__d;
 L__b:
 				;
 			}
 L__c:
-			_bc.tu = 0;
+			result.tu = 0;
 L__d:
-			return _bc.tt;
+			return result.tt;
 		}
 
 		[QuabetoArgumentInfo("Ax")]
