@@ -442,34 +442,34 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("A")]
         unsafe public static sbyte i1abs_(sbyte* i)
         {
-            int dummyi = (*(sbyte *)i);
-            if (dummyi < 0)
+            int value = *i;
+            if (value < 0)
             {
-                dummyi = -dummyi;
+                value = -value;
             }
-            return (sbyte)dummyi;
+            return (sbyte)value;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static short i2abs_(short* i)
         {
-            int dummyi = (*(short *)i);
-            if (dummyi < 0)
+            int value = *i;
+            if (value < 0)
             {
-                dummyi = -dummyi;
+                value = -value;
             }
-            return (short)dummyi;
+            return (short)value;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static int iabs_(int* i)
         {
-            int dummyi = (*(int*)i);
-            if (dummyi < 0)
+            int value = *i;
+            if (value < 0)
             {
-                dummyi = -dummyi;
+                value = -value;
             }
-            return dummyi;
+            return value;
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static double dabs_(double *d)
@@ -4907,7 +4907,7 @@ L__j:
         [QuabetoArgumentInfo("A")]
         unsafe public static uint u_status_bits(Unit *unit)
         {
-            uint dummy = (uint)(
+            uint bits = (uint)(
             (*(int *)((byte *)(unit) + 4*27))<<8|
             (*(int *)((byte *)(unit) + 4*26))<<9|
             (*(int *)((byte *)(unit) + 4*25))<<10|
@@ -4927,19 +4927,19 @@ L__j:
             (*(int *)((byte *)(unit) + 4*12))<<30|
             int.MinValue
             );
-            return dummy;
+            return bits;
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static uint u_mode_bits(Unit *unit)
         {
-            uint dummy2 = (uint)(
+            uint bits = (uint)(
             (*(int *)((byte *)(unit) + 4*31))<<3|
             (*(int *)((byte *)(unit) + 4*11))&7|
             (*(int *)((byte *)(unit) + 4*28))<<7|
             (*(int *)((byte *)(unit) + 4*29))<<6|
             (*(int *)((byte *)(unit) + 4*30))<<5|
             (*(int *)((byte *)(unit) + 4*32))<<4);
-            return dummy2;
+            return bits;
         }
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static void unit_main_insert(UnitList *unitlist, Unit *unit)
@@ -5107,14 +5107,14 @@ L__j:
 		{
 			int dim;
 			int dimensions = *((sbyte *)var + 13);
-			int off1 = *((int *)subs) - *((int *)((byte *)var + 14));
-			int off2 = *((int *)((byte *)var + 18)) - *((int *)((byte *)var + 14)) + 1;
+			int offset = *((int *)subs) - *((int *)((byte *)var + 14));
+			int stride = *((int *)((byte *)var + 18)) - *((int *)((byte *)var + 14)) + 1;
 			for (dim = 1; dim < dimensions; dim++)
 			{
-				off1 = (*((int *)(((byte *)subs + dim * 12))) - *((int *)((byte *)var + 8 * dim + 14))) * off2 + off1;
-				off2 = (*((int *)((byte *)var + 8 * dim + 18)) - *((int *)((byte *)var + 8 * dim + 14)) + 1) * off2;
+				offset = (*((int *)(((byte *)subs + dim * 12))) - *((int *)((byte *)var + 8 * dim + 14))) * stride + offset;
+				stride = (*((int *)((byte *)var + 8 * dim + 18)) - *((int *)((byte *)var + 8 * dim + 14)) + 1) * stride;
 			}
-			return off1;
+			return offset;
 		}
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static void SetupNamelistSubscripts(NamelistEntry *var, subscript *subs)
@@ -5329,24 +5329,24 @@ L__j:
 			sbyte delimiter;
 			delimiter = *s;
 			s++;
-			int locals2 = 0;
+			int length = 0;
 			while (*(s) != 0)
 			{
 				if ((*s) == delimiter)
 				{
 					if ((*(s + 1)) == delimiter)
 					{
-						locals2++;
+						length++;
 						s++;
 					} else
 					{
 						break;
 					}
 				}
-				else locals2++;
+				else length++;
 				s++;
 			}
-			return locals2;
+			return length;
 		}
 	}
 }
