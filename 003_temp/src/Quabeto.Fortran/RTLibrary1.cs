@@ -109,45 +109,45 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("AAAAxx")]
         unsafe public static void SearchSortedList(Character* item, Character* list, int* n, int* ires, int _length_of_item_, int _length_of_list_)
         {
-            int i, j, port = 0, compare;
+            int i, j, step = 0, compare;
             int twice;
             *ires = 0;
             if (*n <= 0)
-              goto L__e;
+              goto done;
             for (j = 1; ; )
             {
               twice = j + j;
               if (*n < twice)
-                goto L___c;
+                goto bisect;
               j = twice;
             }
-        L___c:
+        bisect:
             i = j;
-            port = i / 2;
+            step = i / 2;
             for (; ; )
             {
               if (*n < i)
-                goto L___d;
+                goto stepDown;
               compare = RTLibrary.c_comp((byte*)item, (byte*)list + (i - 1) * _length_of_list_, _length_of_item_, _length_of_list_);
               if (compare == 0)
               {
                 *ires = i;
-                goto L__e;
+                goto done;
               }
               if (compare < 0)
-                goto L___d;
-               i = port + i;
-              goto L___f;
-        L___d:
-              i -= port;
-        L___f:
-              if (port == 0)
-                goto L___b;
-              port /= 2;
+                goto stepDown;
+               i = step + i;
+              goto halveStep;
+        stepDown:
+              i -= step;
+        halveStep:
+              if (step == 0)
+                goto notFound;
+              step /= 2;
             }
-        L___b:
+        notFound:
             *ires = 0;
-        L__e:
+        done:
             ;
         }
         [QuabetoArgumentInfo("AA")]
@@ -806,33 +806,33 @@ namespace Quabeto.Fortran
 			int la = _length_of_a_;
 			int lb = _length_of_b_;
 			if (lb > la)
-				goto L__c;
+				goto notFound;
 			int last = la - lb + 1;
 			int i;
 			for (i = 1; i <= last; i += 1)
 			{
 				if ((*((sbyte*)(((i) + (-1)) + ((sbyte*)a)))) != ((*((sbyte*)((sbyte*)b)))))
-					goto L__b;
+					goto nextStart;
 				if (lb == 1)
 				{
 			result.ts = i;
-				goto L__d;
+				goto done;
 				}
 				int j;
 				for (j = 2; j <= lb; j += 1)
 				{
 					int k = j + i;
 					if ((*((sbyte*)(((k) + (-2)) + ((sbyte*)a)))) != ((*((sbyte*)(((j) + (-1)) + ((sbyte*)b))))))
-						goto L__b;
+						goto nextStart;
 				}
 			result.ts = i;
-				goto L__d;
-L__b:
+				goto done;
+nextStart:
 				;
 			}
-L__c:
+notFound:
 			result.ts = 0;
-L__d:
+done:
 			return result.ts;
 		}
 		[QuabetoArgumentInfo("AAxx")]
@@ -842,33 +842,33 @@ L__d:
 			int la = _length_of_a_;
 			int lb = _length_of_b_;
 			if (lb > la)
-				goto L__c;
+				goto notFound;
 			int last = la - lb + 1;
 			int k;
 			for (k = 1; k <= last; k += 1)
 			{
 				if ((*((sbyte*)(((k) + (-1)) + ((sbyte*)a)))) != ((*((sbyte*)((sbyte*)b)))))
-					goto L__b;
+					goto nextStart;
 				if (lb == 1)
 				{
 			result.tu = k;
-				goto L__d;
+				goto done;
 				}
 				int l;
 				for (l = 2; l <= lb; l += 1)
 				{
 					int n = k + l;
 					if ((*((sbyte*)(((n) + (-2)) + ((sbyte*)a)))) != ((*((sbyte*)(((l) + (-1)) + ((sbyte*)b))))))
-						goto L__b;
+						goto nextStart;
 				}
 			result.tu = k;
-				goto L__d;
-L__b:
+				goto done;
+nextStart:
 				;
 			}
-L__c:
+notFound:
 			result.tu = 0;
-L__d:
+done:
 			return result.tt;
 		}
 
@@ -887,19 +887,19 @@ L__d:
 			if (lb > la)
 			{
 				result = 0;
-				goto L__j;
+				goto done;
 			}
 			if (lb == 0)
 			{
 				if (*((int *)(back))==(0))
 				{
 					result = 1;
-					goto L__j;
+					goto done;
 				}
 				else
 				{
 					result = la + 1;
-					goto L__j;
+					goto done;
 				}
 			}
 			int i;
@@ -915,7 +915,7 @@ L__d:
 						if ((*((sbyte*)(((j) + (-1)) + ((sbyte*)a)))) == ((*((sbyte*)((sbyte*)b)))))
 						{
 							result = j;
-							goto L__j;
+							goto done;
 						}
 					}
 				}
@@ -927,7 +927,7 @@ L__d:
 						if ((*((sbyte*)(((j) + (-1)) + ((sbyte*)a)))) == ((*((sbyte*)((sbyte*)b)))))
 						{
 							result = j;
-							goto L__j;
+							goto done;
 						}
 					}
 				}
@@ -947,11 +947,11 @@ L__d:
 						{
 							int r = n + j;
 							if ((*((sbyte*)(((r) + (-2)) + ((sbyte*)a)))) != ((*((sbyte*)(((n) + (-1)) + ((sbyte*)b))))))
-								goto L__k;
+								goto nextStart;
 						}
 						result = j;
-						goto L__j;
-L__k:
+						goto done;
+nextStart:
 						;
 					}
 				}
@@ -964,17 +964,17 @@ L__k:
 						{
 							int x = n + j;
 							if ((*((sbyte*)(((x) + (-2)) + ((sbyte*)a)))) != ((*((sbyte*)(((n) + (-1)) + ((sbyte*)b))))))
-								goto L__l;
+								goto nextStart;
 						}
 						result = j;
-						goto L__j;
-L__l:
+						goto done;
+nextStart:
 						;
 					}
 				}
 			}
 			result = 0;
-L__j:
+done:
 			return result;
 		}
 		[QuabetoArgumentInfo("AAAAAx")]
