@@ -109,45 +109,45 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("AAAAxx")]
         unsafe public static void SearchSortedList(Character* item, Character* list, int* n, int* ires, int _length_of_item_, int _length_of_list_)
         {
-            int i, j, port = 0, compare;
+            int i, j, step = 0, compare;
             int twice;
             *ires = 0;
             if (*n <= 0)
-              goto L__e;
+              goto done;
             for (j = 1; ; )
             {
               twice = j + j;
               if (*n < twice)
-                goto L___c;
+                goto bisect;
               j = twice;
             }
-        L___c:
+        bisect:
             i = j;
-            port = i / 2;
+            step = i / 2;
             for (; ; )
             {
               if (*n < i)
-                goto L___d;
+                goto stepDown;
               compare = RTLibrary.c_comp((byte*)item, (byte*)list + (i - 1) * _length_of_list_, _length_of_item_, _length_of_list_);
               if (compare == 0)
               {
                 *ires = i;
-                goto L__e;
+                goto done;
               }
               if (compare < 0)
-                goto L___d;
-               i = port + i;
-              goto L___f;
-        L___d:
-              i -= port;
-        L___f:
-              if (port == 0)
-                goto L___b;
-              port /= 2;
+                goto stepDown;
+               i = step + i;
+              goto halveStep;
+        stepDown:
+              i -= step;
+        halveStep:
+              if (step == 0)
+                goto notFound;
+              step /= 2;
             }
-        L___b:
+        notFound:
             *ires = 0;
-        L__e:
+        done:
             ;
         }
         [QuabetoArgumentInfo("AA")]
@@ -442,34 +442,34 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("A")]
         unsafe public static sbyte i1abs_(sbyte* i)
         {
-            int dummyi = (*(sbyte *)i);
-            if (dummyi < 0)
+            int value = *i;
+            if (value < 0)
             {
-                dummyi = -dummyi;
+                value = -value;
             }
-            return (sbyte)dummyi;
+            return (sbyte)value;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static short i2abs_(short* i)
         {
-            int dummyi = (*(short *)i);
-            if (dummyi < 0)
+            int value = *i;
+            if (value < 0)
             {
-                dummyi = -dummyi;
+                value = -value;
             }
-            return (short)dummyi;
+            return (short)value;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static int iabs_(int* i)
         {
-            int dummyi = (*(int*)i);
-            if (dummyi < 0)
+            int value = *i;
+            if (value < 0)
             {
-                dummyi = -dummyi;
+                value = -value;
             }
-            return dummyi;
+            return value;
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static double dabs_(double *d)
@@ -485,19 +485,19 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("A")]
         unsafe public static Complex8 RConst_Conjg_(Complex8* z)
         {
-            Complex8 _v;
-            _v.Imaginary = -(*z).Imaginary;
-            _v.Real = (*z).Real;
-            return _v;
+            Complex8 conj;
+            conj.Imaginary = -(*z).Imaginary;
+            conj.Real = (*z).Real;
+            return conj;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static Complex16 RConst_DConjg_(Complex16* z)
         {
-            Complex16 _v;
-            _v.Imaginary = -(*z).Imaginary;
-            _v.Real = (*z).Real;
-            return _v;
+            Complex16 conj;
+            conj.Imaginary = -(*z).Imaginary;
+            conj.Real = (*z).Real;
+            return conj;
         }
 
         [QuabetoArgumentInfo("A")]
@@ -526,173 +526,173 @@ namespace Quabeto.Fortran
         [QuabetoArgumentInfo("A")]
         unsafe public static short Nint_(float *r)
         {
-            _eq1 _w = default(_eq1);
+            _eq1 result = default(_eq1);
             if (*r < 0)
             {
-                double _x = *r + (-0.5);
-                double _y = (_x < 0)?Math.Ceiling(_x):Math.Floor(_x);
-                _w.tk = (short)_y;
+                double shifted = *r + (-0.5);
+                double rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
+                result.tk = (short)rounded;
             }
             else
             {
-                double _z = *r + (0.5);
-                double _aa = (_z < 0)?Math.Ceiling(_z):Math.Floor(_z);
-                _w.tk = (short)_aa;
+                double shifted = *r + (0.5);
+                double rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
+                result.tk = (short)rounded;
             }
-            return _w.tk;
+            return result.tk;
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static short Dnint_(double *a)
         {
-            _eq3 _ab = default(_eq3);
+            _eq3 result = default(_eq3);
             if (*a < 0)
             {
-                double _ac = *a + (-0.5);
-                double _ad = (_ac < 0)?Math.Ceiling(_ac):Math.Floor(_ac);
-                _ab.to = (short)_ad;
+                double shifted = *a + (-0.5);
+                double rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
+                result.to = (short)rounded;
             }
             else
             {
-                double _ae = *a + (0.5);
-                double _af = (_ae < 0)?Math.Ceiling(_ae):Math.Floor(_ae);
-                _ab.to = (short)_af;
+                double shifted = *a + (0.5);
+                double rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
+                result.to = (short)rounded;
             }
-            return _ab.tn;
+            return result.tn;
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static int Nint4_(float *r)
         {
-            _eq2 _ag = default(_eq2);
+            _eq2 result = default(_eq2);
             if (*r < 0)
             {
-                double _ah = *r + (-0.5);
-                double _ai = (_ah < 0)?Math.Ceiling(_ah):Math.Floor(_ah);
-                _ag.tm = (int)_ai;
+                double shifted = *r + (-0.5);
+                double rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
+                result.tm = (int)rounded;
             }
             else
             {
-                double _aj = *r + (0.5);
-                double _ak = (_aj < 0)?Math.Ceiling(_aj):Math.Floor(_aj);
-                _ag.tm = (int)_ak;
+                double shifted = *r + (0.5);
+                double rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
+                result.tm = (int)rounded;
             }
-            return _ag.tm;
+            return result.tm;
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static int Dnint4_(double *a)
         {
-            _eq4 _al = default(_eq4);
+            _eq4 result = default(_eq4);
             if (*a < 0)
             {
-                double _am = *a + (-0.5);
-                double _an = (_am < 0)?Math.Ceiling(_am):Math.Floor(_am);
-                _al.tq = (int)_an;
+                double shifted = *a + (-0.5);
+                double rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
+                result.tq = (int)rounded;
             }
             else
             {
-                double _ao = *a + (0.5);
-                double _ap = (_ao < 0)?Math.Ceiling(_ao):Math.Floor(_ao);
-                _al.tq = (int)_ap;
+                double shifted = *a + (0.5);
+                double rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
+                result.tq = (int)rounded;
             }
-            return _al.tp;
+            return result.tp;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static float R_Nint_(float *r)
         {
-            float _aq;
+            float rounded;
             if (*r < 0)
             {
-                float _ar = *r + (-0.5f);
-                _aq = (float)((_ar < 0)?Math.Ceiling(_ar):Math.Floor(_ar));
+                float shifted = *r + (-0.5f);
+                rounded = (float)((shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted));
             }
             else
             {
-                float _as = *r + (0.5f);
-                _aq = (float)((_as < 0)?Math.Ceiling(_as):Math.Floor(_as));
+                float shifted = *r + (0.5f);
+                rounded = (float)((shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted));
             }
-            return _aq;
+            return rounded;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static double D_Nint_(double *d)
         {
-            double _at;
+            double rounded;
             if (*d < 0)
             {
-                double _au = *d + (-0.5);
-                _at = (_au < 0)?Math.Ceiling(_au):Math.Floor(_au);
+                double shifted = *d + (-0.5);
+                rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
             }
             else
             {
-                double _av = *d + (0.5);
-                _at = (_av < 0)?Math.Ceiling(_av):Math.Floor(_av);
+                double shifted = *d + (0.5);
+                rounded = (shifted < 0)?Math.Ceiling(shifted):Math.Floor(shifted);
             }
-            return _at;
+            return rounded;
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static Complex8 Csin_(Complex8 *z)
         {
-            float _aw = (*z).Real;
-            float _ax = (*z).Imaginary;
-            Complex8 _ay;
-            _ay.Real = (float)(Math.Cosh(_ax) * Math.Sin(_aw));
-            _ay.Imaginary = (float)(Math.Sinh(_ax) * Math.Cos(_aw));
-            return _ay;
+            float re = (*z).Real;
+            float im = (*z).Imaginary;
+            Complex8 sin;
+            sin.Real = (float)(Math.Cosh(im) * Math.Sin(re));
+            sin.Imaginary = (float)(Math.Sinh(im) * Math.Cos(re));
+            return sin;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static Complex16 Zsin_(Complex16 *z)
         {
-            double _az = (*z).Real;
-            double _ba = (*z).Imaginary;
-            Complex16 _bb;
-            _bb.Real = Math.Cosh(_ba) * Math.Sin(_az);
-            _bb.Imaginary = Math.Sinh(_ba) * Math.Cos(_az);
-            return _bb;
+            double re = (*z).Real;
+            double im = (*z).Imaginary;
+            Complex16 sin;
+            sin.Real = Math.Cosh(im) * Math.Sin(re);
+            sin.Imaginary = Math.Sinh(im) * Math.Cos(re);
+            return sin;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static Complex8 Ccos_(Complex8 *z)
         {
-            float _bc = (*z).Real;
-            float _bd = (*z).Imaginary;
-            Complex8 _be;
-            _be.Real = (float)(Math.Cosh(_bd) * Math.Cos(_bc));
-            _be.Imaginary = (float)(-(Math.Sinh(_bd) * Math.Sin(_bc)));
-            return _be;
+            float re = (*z).Real;
+            float im = (*z).Imaginary;
+            Complex8 cos;
+            cos.Real = (float)(Math.Cosh(im) * Math.Cos(re));
+            cos.Imaginary = (float)(-(Math.Sinh(im) * Math.Sin(re)));
+            return cos;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static Complex16 Zcos_(Complex16 *z)
         {
-            double _bf = (*z).Real;
-            double _bg = (*z).Imaginary;
-            Complex16 _bh;
-            _bh.Real = Math.Cosh(_bg) * Math.Cos(_bf);
-            _bh.Imaginary = -(Math.Sinh(_bg) * Math.Sin(_bf));
-            return _bh;
+            double re = (*z).Real;
+            double im = (*z).Imaginary;
+            Complex16 cos;
+            cos.Real = Math.Cosh(im) * Math.Cos(re);
+            cos.Imaginary = -(Math.Sinh(im) * Math.Sin(re));
+            return cos;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static Complex8 Cexp_(Complex8 *z)
         {
-            float _bi = (float)Math.Exp((*z).Real);
-            float _bj = (*z).Imaginary;
-            Complex8 _bk;
-            _bk.Real = (float)(Math.Cos(_bj) * _bi);
-            _bk.Imaginary = (float)(Math.Sin(_bj) * _bi);
-            return _bk;
+            float modulus = (float)Math.Exp((*z).Real);
+            float im = (*z).Imaginary;
+            Complex8 exp;
+            exp.Real = (float)(Math.Cos(im) * modulus);
+            exp.Imaginary = (float)(Math.Sin(im) * modulus);
+            return exp;
         }
 
         [QuabetoArgumentInfo("A")]
         unsafe public static Complex16 Zexp_(Complex16 *z)
         {
-            double _bl = Math.Exp((*z).Real);
-            Complex16 _bm;
-            double _bn = (*z).Imaginary;
-            _bm.Imaginary = Math.Sin(_bn) * _bl;
-            _bm.Real = Math.Cos(_bn) * _bl;
-            return _bm;
+            double modulus = Math.Exp((*z).Real);
+            Complex16 exp;
+            double im = (*z).Imaginary;
+            exp.Imaginary = Math.Sin(im) * modulus;
+            exp.Real = Math.Cos(im) * modulus;
+            return exp;
         }
 		[QuabetoArgumentInfo("")]
 		unsafe public static void CMNAMR()
@@ -713,25 +713,23 @@ namespace Quabeto.Fortran
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static void GetMemory(int* addr, int* n)
 		{
-			IntPtr _ap;
+			IntPtr memory;
             try
             {
-            _ap = System.Runtime.InteropServices.Marshal.AllocHGlobal((int)*n);
+            memory = System.Runtime.InteropServices.Marshal.AllocHGlobal((int)*n);
             try
             {
-				*addr = checked((int)_ap.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
+				*addr = checked((int)memory.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
             }
-			catch (Exception _ak)
+			catch (Exception)
 			{
                 RTLibrary.CleanupSystemLock();
-				Exception e = _ak;
-                System.Runtime.InteropServices.Marshal.FreeHGlobal(_ap); // Added in case setting pointer to unmanaged memory failed
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(memory); // Added in case setting pointer to unmanaged memory failed
                 *addr = -1;
 			}
-            } catch (Exception _aj)
+            } catch (Exception)
             {
                 RTLibrary.CleanupSystemLock();
-				Exception e = _aj;
                 *addr = -1;
             }
 			return;
@@ -747,13 +745,12 @@ namespace Quabeto.Fortran
 		{
             try
             {
-			IntPtr _aq = System.Runtime.InteropServices.Marshal.ReAllocHGlobal(new IntPtr(*addr), new IntPtr(*n));
-			*addr = checked((int)_aq.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
+			IntPtr memory = System.Runtime.InteropServices.Marshal.ReAllocHGlobal(new IntPtr(*addr), new IntPtr(*n));
+			*addr = checked((int)memory.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
             }
-            catch (Exception _ar)
+            catch (Exception)
             {
                 RTLibrary.CleanupSystemLock();
-				Exception e = _ar;
                     RTLibrary.RuntimeError(30);
             }
 			return;
@@ -762,25 +759,23 @@ namespace Quabeto.Fortran
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static void GetStorage(int* addr, int* n)
 		{
-			IntPtr _as;
+			IntPtr memory;
             try
             {
-            _as = System.Runtime.InteropServices.Marshal.AllocHGlobal((int)*n);
+            memory = System.Runtime.InteropServices.Marshal.AllocHGlobal((int)*n);
             try
             {
-				*addr = checked((int)_as.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
+				*addr = checked((int)memory.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
             }
-            catch (Exception _aw)
+            catch (Exception)
             {
                 RTLibrary.CleanupSystemLock();
-				Exception e = _aw;
-                System.Runtime.InteropServices.Marshal.FreeHGlobal(_as); // Added in case setting pointer to unmanaged memory failed
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(memory); // Added in case setting pointer to unmanaged memory failed
                 *addr = -1;
             }
-            } catch (Exception _av)
+            } catch (Exception)
             {
                 RTLibrary.CleanupSystemLock();
-				Exception e = _av;
                 *addr = -1;
             }
 			return;
@@ -796,11 +791,10 @@ namespace Quabeto.Fortran
 		{
             try
             {
-			IntPtr _ax = System.Runtime.InteropServices.Marshal.ReAllocHGlobal(new IntPtr(*addr), new IntPtr(*n));
-			*addr = checked((int)_ax.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
-            } catch(Exception _ay){
+			IntPtr memory = System.Runtime.InteropServices.Marshal.ReAllocHGlobal(new IntPtr(*addr), new IntPtr(*n));
+			*addr = checked((int)memory.ToInt64());   // Mono truncates ToInt32: an address past INTEGER*4 must fail
+            } catch(Exception){
                 RTLibrary.CleanupSystemLock();
-				Exception e = _ay;
                     RTLibrary.RuntimeError(30);
             }
 			return;
@@ -808,76 +802,74 @@ namespace Quabeto.Fortran
 		[QuabetoArgumentInfo("AAxx")]
 		unsafe public static int CharIndex(Character* a, Character* b, int _length_of_a_, int _length_of_b_)
 		{
-			_eq5 _az = default(_eq5);
+			_eq5 result = default(_eq5);
 			int la = _length_of_a_;
 			int lb = _length_of_b_;
 			if (lb > la)
-				goto L__c;
-			int _ba = la - lb + 1;
+				goto notFound;
+			int last = la - lb + 1;
 			int i;
-			for (i = 1; i <= _ba; i += 1)
+			for (i = 1; i <= last; i += 1)
 			{
 				if ((*((sbyte*)(((i) + (-1)) + ((sbyte*)a)))) != ((*((sbyte*)((sbyte*)b)))))
-					goto L__b;
+					goto nextStart;
 				if (lb == 1)
 				{
-			_az.ts = i;
-				goto L__d;
+			result.ts = i;
+				goto done;
 				}
-				int _bb = lb;
 				int j;
-				for (j = 2; j <= _bb; j += 1)
+				for (j = 2; j <= lb; j += 1)
 				{
 					int k = j + i;
 					if ((*((sbyte*)(((k) + (-2)) + ((sbyte*)a)))) != ((*((sbyte*)(((j) + (-1)) + ((sbyte*)b))))))
-						goto L__b;
+						goto nextStart;
 				}
-			_az.ts = i;
-				goto L__d;
-L__b:
+			result.ts = i;
+				goto done;
+nextStart:
 				;
 			}
-L__c:
-			_az.ts = 0;
-L__d:
-			return _az.ts;
+notFound:
+			result.ts = 0;
+done:
+			return result.ts;
 		}
 		[QuabetoArgumentInfo("AAxx")]
-		unsafe public static int CharIndex2(Character* a, Character* b, int c, int d)
+		unsafe public static int CharIndex2(Character* a, Character* b, int _length_of_a_, int _length_of_b_)
 		{
-			_eq6 _bc = default(_eq6);
-			int i = c;
-			int j = d;
-			if (j > i)
-				goto L__c;
-			int _bd = i - j + 1;
+			_eq6 result = default(_eq6);
+			int la = _length_of_a_;
+			int lb = _length_of_b_;
+			if (lb > la)
+				goto notFound;
+			int last = la - lb + 1;
 			int k;
-			for (k = 1; k <= _bd; k += 1)
+			for (k = 1; k <= last; k += 1)
 			{
 				if ((*((sbyte*)(((k) + (-1)) + ((sbyte*)a)))) != ((*((sbyte*)((sbyte*)b)))))
-					goto L__b;
-				if (j == 1)
+					goto nextStart;
+				if (lb == 1)
 				{
-			_bc.tu = k;
-				goto L__d;
+			result.tu = k;
+				goto done;
 				}
-				int _be = j;
 				int l;
-				for (l = 2; l <= _be; l += 1)
+				for (l = 2; l <= lb; l += 1)
 				{
 					int n = k + l;
 					if ((*((sbyte*)(((n) + (-2)) + ((sbyte*)a)))) != ((*((sbyte*)(((l) + (-1)) + ((sbyte*)b))))))
-						goto L__b;
+						goto nextStart;
 				}
-			_bc.tu = k;
-				goto L__d;
-L__b:
+			result.tu = k;
+				goto done;
+nextStart:
 				;
 			}
-L__c:
-			_bc.tu = 0;
-L__d:
-			return _bc.tt;
+notFound:
+			result.tu = 0;
+done:
+			return result.tt;
 		}
 
 		[QuabetoArgumentInfo("Ax")]
@@ -895,19 +887,19 @@ L__d:
 			if (lb > la)
 			{
 				result = 0;
-				goto L__j;
+				goto done;
 			}
 			if (lb == 0)
 			{
 				if (*((int *)(back))==(0))
 				{
 					result = 1;
-					goto L__j;
+					goto done;
 				}
 				else
 				{
 					result = la + 1;
-					goto L__j;
+					goto done;
 				}
 			}
 			int i;
@@ -923,7 +915,7 @@ L__d:
 						if ((*((sbyte*)(((j) + (-1)) + ((sbyte*)a)))) == ((*((sbyte*)((sbyte*)b)))))
 						{
 							result = j;
-							goto L__j;
+							goto done;
 						}
 					}
 				}
@@ -935,7 +927,7 @@ L__d:
 						if ((*((sbyte*)(((j) + (-1)) + ((sbyte*)a)))) == ((*((sbyte*)((sbyte*)b)))))
 						{
 							result = j;
-							goto L__j;
+							goto done;
 						}
 					}
 				}
@@ -955,11 +947,11 @@ L__d:
 						{
 							int r = n + j;
 							if ((*((sbyte*)(((r) + (-2)) + ((sbyte*)a)))) != ((*((sbyte*)(((n) + (-1)) + ((sbyte*)b))))))
-								goto L__k;
+								goto nextStart;
 						}
 						result = j;
-						goto L__j;
-L__k:
+						goto done;
+nextStart:
 						;
 					}
 				}
@@ -972,17 +964,17 @@ L__k:
 						{
 							int x = n + j;
 							if ((*((sbyte*)(((x) + (-2)) + ((sbyte*)a)))) != ((*((sbyte*)(((n) + (-1)) + ((sbyte*)b))))))
-								goto L__l;
+								goto nextStart;
 						}
 						result = j;
-						goto L__j;
-L__l:
+						goto done;
+nextStart:
 						;
 					}
 				}
 			}
 			result = 0;
-L__j:
+done:
 			return result;
 		}
 		[QuabetoArgumentInfo("AAAAAx")]
@@ -4915,7 +4907,7 @@ L__j:
         [QuabetoArgumentInfo("A")]
         unsafe public static uint u_status_bits(Unit *unit)
         {
-            uint dummy = (uint)(
+            uint bits = (uint)(
             (*(int *)((byte *)(unit) + 4*27))<<8|
             (*(int *)((byte *)(unit) + 4*26))<<9|
             (*(int *)((byte *)(unit) + 4*25))<<10|
@@ -4935,19 +4927,19 @@ L__j:
             (*(int *)((byte *)(unit) + 4*12))<<30|
             int.MinValue
             );
-            return dummy;
+            return bits;
         }
         [QuabetoArgumentInfo("A")]
         unsafe public static uint u_mode_bits(Unit *unit)
         {
-            uint dummy2 = (uint)(
+            uint bits = (uint)(
             (*(int *)((byte *)(unit) + 4*31))<<3|
             (*(int *)((byte *)(unit) + 4*11))&7|
             (*(int *)((byte *)(unit) + 4*28))<<7|
             (*(int *)((byte *)(unit) + 4*29))<<6|
             (*(int *)((byte *)(unit) + 4*30))<<5|
             (*(int *)((byte *)(unit) + 4*32))<<4);
-            return dummy2;
+            return bits;
         }
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static void unit_main_insert(UnitList *unitlist, Unit *unit)
@@ -5115,14 +5107,14 @@ L__j:
 		{
 			int dim;
 			int dimensions = *((sbyte *)var + 13);
-			int off1 = *((int *)subs) - *((int *)((byte *)var + 14));
-			int off2 = *((int *)((byte *)var + 18)) - *((int *)((byte *)var + 14)) + 1;
+			int offset = *((int *)subs) - *((int *)((byte *)var + 14));
+			int stride = *((int *)((byte *)var + 18)) - *((int *)((byte *)var + 14)) + 1;
 			for (dim = 1; dim < dimensions; dim++)
 			{
-				off1 = (*((int *)(((byte *)subs + dim * 12))) - *((int *)((byte *)var + 8 * dim + 14))) * off2 + off1;
-				off2 = (*((int *)((byte *)var + 8 * dim + 18)) - *((int *)((byte *)var + 8 * dim + 14)) + 1) * off2;
+				offset = (*((int *)(((byte *)subs + dim * 12))) - *((int *)((byte *)var + 8 * dim + 14))) * stride + offset;
+				stride = (*((int *)((byte *)var + 8 * dim + 18)) - *((int *)((byte *)var + 8 * dim + 14)) + 1) * stride;
 			}
-			return off1;
+			return offset;
 		}
 		[QuabetoArgumentInfo("AA")]
 		unsafe public static void SetupNamelistSubscripts(NamelistEntry *var, subscript *subs)
@@ -5337,24 +5329,24 @@ L__j:
 			sbyte delimiter;
 			delimiter = *s;
 			s++;
-			int locals2 = 0;
+			int length = 0;
 			while (*(s) != 0)
 			{
 				if ((*s) == delimiter)
 				{
 					if ((*(s + 1)) == delimiter)
 					{
-						locals2++;
+						length++;
 						s++;
 					} else
 					{
 						break;
 					}
 				}
-				else locals2++;
+				else length++;
 				s++;
 			}
-			return locals2;
+			return length;
 		}
 	}
 }
