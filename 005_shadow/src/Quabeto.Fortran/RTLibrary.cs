@@ -191,37 +191,37 @@ namespace Quabeto.Fortran {
         public unsafe static object box_complex16_array1(int xdata, int n)
         {
             double* xdouble = (double*)xdata;
-            Complex16[] xx = new Complex16[n];
+            Complex16[] res = new Complex16[n];
             int i;
             for (i = 0; i < n; i++)
             {
-                xx[i].Real = *xdouble++;
-                xx[i].Imaginary = *xdouble++;
+                res[i].Real = *xdouble++;
+                res[i].Imaginary = *xdouble++;
             }
-            return xx;
+            return res;
         }
 
 
         public unsafe static object box_complex16_array2(int xdata, int n1, int n2)
         {
             double* xdouble = (double*)xdata;
-            Complex16[,] xx = new Complex16[n1, n2];
+            Complex16[,] res = new Complex16[n1, n2];
             int i, j;
             for (i = 0; i < n1; i++)
             {
                 for (j = 0; j < n2; j++)
                 {
-                    xx[i, j].Real = *xdouble++;
-                    xx[i, j].Imaginary = *xdouble++;
+                    res[i, j].Real = *xdouble++;
+                    res[i, j].Imaginary = *xdouble++;
                 }
             }
-            return xx;
+            return res;
         }
 
         public unsafe static object box_complex16_array3(int xdata, int n1, int n2, int n3)
         {
             double* xdouble = (double*)xdata;
-            Complex16[,,] xx = new Complex16[n1, n2, n3];
+            Complex16[,,] res = new Complex16[n1, n2, n3];
             int i, j, k;
             for (i = 0; i < n1; i++)
             {
@@ -229,12 +229,12 @@ namespace Quabeto.Fortran {
                 {
                     for (k = 0; k < n3; k++)
                     {
-                        xx[i, j, k].Real = *xdouble++;
-                        xx[i, j, k].Imaginary = *xdouble++;
+                        res[i, j, k].Real = *xdouble++;
+                        res[i, j, k].Imaginary = *xdouble++;
                     }
                 }
             }
-            return xx;
+            return res;
         }
 
 
